@@ -1,0 +1,181 @@
+using System;
+using System.Linq;
+using Fabulous;
+using Shared;
+using Shared.BridgeMessages;
+using Shared.Client;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+using static CoreTypes;
+
+namespace WelsaRen;
+
+public static partial class CoreState
+{
+    public static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> init(CoreTypes.Dependencies dependencies)
+    {
+        const string ApiVersion = "1.0.20230719";
+
+        var keySeedBytes = dependencies.fs.CreateOrGetPrivateKey();
+
+        var keySeedB64 = Security.ToURIBase64(keySeedBytes);
+
+        var storedName = dependencies.fs.getAppSettings.Invoke("Name");
+        string name;
+        // A name is generated and saved only once; later starts reuse the stored one, so the
+        // device keeps its name.
+        if (string.IsNullOrEmpty(storedName))
+        {
+            name = dependencies.createName.Invoke(null);
+            FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "Name", name);
+        }
+        else
+        {
+            name = storedName;
+        }
+
+        var devSettingsServer = dependencies.fs.getAppSettings.Invoke("DevSettingsServer");
+        // Whitespace-only values are ignored so a blanked setting falls back to the built-in
+        // server.
+        if (!string.IsNullOrWhiteSpace(devSettingsServer))
+        {
+            Config.server = devSettingsServer;
+        }
+
+        var devSettingsChunkSize = dependencies.fs.getAppSettings.Invoke("DevSettingsChunkSize");
+        // A value that does not parse as a long leaves Config.chunkSize unchanged rather than
+        // failing startup.
+        if (!string.IsNullOrWhiteSpace(devSettingsChunkSize) && long.TryParse(devSettingsChunkSize, out var resultValue))
+        {
+            Config.chunkSize = resultValue;
+        }
+
+        var apiVersion = dependencies.fs.getAppSettings.Invoke("ApiVersion");
+        var peerApiVersion = dependencies.fs.getAppSettings.Invoke("PeerApiVersion");
+
+        // Only the stored value is overwritten; no data is converted here, and the log line shows
+        // the old value, empty when the setting was never written.
+        if (apiVersion != ApiVersion)
+        {
+            Console.Out.WriteLine($"Migrating api from {apiVersion} to {ApiVersion}");
+            FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "ApiVersion", ApiVersion);
+        }
+
+        if (peerApiVersion != ApiVersion)
+        {
+            Console.Out.WriteLine($"Migrating peer api from {peerApiVersion} to {ApiVersion}");
+            FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "PeerApiVersion", ApiVersion);
+        }
+
+        var useNativeSetting = dependencies.fs.getAppSettings.Invoke("UseNative");
+        // A missing or empty setting counts as true, so native peer connections are the default;
+        // only a stored value other than "True" turns them off.
+        var useNative = string.IsNullOrEmpty(useNativeSetting) || useNativeSetting == true.ToString();
+        Console.Out.WriteLine("UseNative:" + (useNative ? "true" : "false"));
+        if (useNative)
+        {
+            CoreTypes.createPeerConnection = createNativePeerConnection;
+        }
+        // Writes the resolved value back, so an empty setting becomes an explicit "True" on the
+        // next start.
+        FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "UseNative", useNative.ToString());
+
+        var peerDatastoreCaches = dependencies.fs.GetMappedPaths();
+        // The mapped paths are keyed by Guid; this flips each pair so devices can be looked up by
+        // path string.
+        var devices = MapModule.ToArray(peerDatastoreCaches).Select(x => new Tuple<string, Guid>(x.Item2, x.Item1)).ToArray();
+        var model = new CoreModel(
+            new KeyPair(keySeedBytes, keySeedB64, null, ""),
+            MapModule.Empty<string, Peer>(),
+            MapModule.Empty<Guid, DateTime>(),
+            MapModule.Empty<Guid, Tuple<Type, FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>>(),
+            BridgeConnectionState.InitialState,
+            null,
+            dependencies,
+            name,
+            SetModule.Empty<string>(),
+            null,
+            peerDatastoreCaches,
+            MapModule.OfArray(devices),
+            MapModule.Empty<Guid, Device>(),
+            new Dependencies.VFS("AlbeVex", createVFsPeerHandler),
+            false,
+            null,
+            MapModule.Empty<string, FSharpList<ClientBridgeMsg>>(),
+            false);
+        // Each mount gets a display path and an icon; the same key string must be used for both
+        // calls or the icon will not apply.
+        model.store.AddMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722", "/My Devices");
+        model.store.AddMountIconOverides("/8ddcca43-3362-48cb-b076-bdd604e05722", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Devices), null));
+        model.store.AddMountNormalizedPath("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", "/Shared With Me");
+        model.store.AddMountIconOverides("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Group), null));
+        // Stored before the commands are returned so code running outside the update loop sees the
+        // initial model.
+        currentModel = model;
+
+        var fetchAppNameAndCreateOrGetKeySeed = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new FetchAppNameAndKeySeed(dependencies, keySeedBytes));
+
+        Console.Out.WriteLine($"Server: {Config.server}");
+
+        // Both retry commands pass -1 as the retry count and restart through CoreMsg.Restart on
+        // failure.
+        return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(model,
+            Cmd.batch<FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>, CoreMsg>(ListModule.OfArray(new FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>[]
+            {
+                FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Cons(startupSub, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty),
+                waitAndRetry(-1, connectRetryHandler, CoreMsg.Restart, DEFAULT_TIMEOUT, ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(connectToServer)),
+                waitAndRetry(-1, keySeedRetryHandler, CoreMsg.Restart, DEFAULT_TIMEOUT, fetchAppNameAndCreateOrGetKeySeed),
+                registerHubCmd
+            })));
+    }
+
+    /// <summary>
+    /// Handles a session description received from a peer; the caller must pass a
+    /// ReceivedDescription, since the cast throws for any other message.
+    /// </summary>
+    internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> handleReceivedDescription(ClientBridgeMsg msg, CoreModel model, Unit unitVar)
+    {
+        var receivedDescription = (ClientBridgeMsg.ReceivedDescription)msg;
+        var peerId = receivedDescription.Item1;
+        var peerDesc = receivedDescription.Item2;
+        var peer = model.peers.TryFind(peerId.Id);
+        // A description can arrive before its peer is known, so it is queued in
+        // pendingPeerMessages under the peer id; a later description for the same id replaces the
+        // earlier one.
+        if (peer == null)
+        {
+            Console.Out.WriteLine("Peer not found");
+            var pendingPeerMessages = model.pendingPeerMessages.Change(peerId.Id, new QueueDescription(peerId, peerDesc));
+            var newModel = new CoreModel(model.keyPair, model.peers, model.lastSeen, model.pendingRequests, model.connection, model.hub, model.dependencies, model.name, model.peerIds, model.token, model.mappedPaths, model.devices, model.profiles, model.store, model.isRunningConnectOrCreateInstructed, model.hasAddedHubPeerConnection, pendingPeerMessages, model.isReconnecting);
+            return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(newModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty);
+        }
+
+        var foundPeer = peer.Value;
+        // An offer is answered asynchronously, and if answering fails the peer is reported as
+        // disconnected; an answer is applied as the remote description; any other type is ignored.
+        var cmd = peerDesc.Type switch
+        {
+            var type when type.IsOffer => Cmd.ofAsyncMsg<CoreMsg>(
+                FSharpAsync.FromContinuations<CoreMsg>(new RunOrDisconnect(
+                    CoreMsg.NewBridgeMsg(ClientBridgeMsg.NewPeerDisconnected(foundPeer.peerId)),
+                    ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new AnswerOffer(peerDesc, foundPeer))))),
+            var type when type.IsAnswer => FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Cons(
+                new SetRemoteAnswer(peerDesc, foundPeer), FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty),
+            _ => FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty
+        };
+        // The model is returned unchanged here because all peer-connection changes happen inside
+        // the commands.
+        return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(model, cmd);
+    }
+
+    internal static FSharpFunc<TMsg, Unit> createPeerHandler<TMsg>(Peer peer, FSharpFunc<CoreMsg, Unit> dispatch)
+    {
+        return new PeerHandler<TMsg>(peer, dispatch);
+    }
+
+    internal static FSharpFunc<TMsg, Unit> peerFilesHandler<TMsg>(Peer peer, FSharpFunc<CoreMsg, Unit> dispatch)
+    {
+        return new PeerFilesHandler<TMsg>(peer, dispatch);
+    }
+}

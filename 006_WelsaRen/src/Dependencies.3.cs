@@ -1,0 +1,531 @@
+using System;
+using System.Diagnostics;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+using Streams;
+
+namespace WelsaRen
+{
+  public static partial class Dependencies
+  {
+    internal sealed partial class bwf : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    {
+      [DebuggerNonUserCode]
+      internal bwf(FSharpAsync<IStream> computation, FSharpFunc<IStream, FSharpAsync<Unit>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+      {
+        // Binds the opened stream to the binder, the bwe built in bwg. The copy only starts once
+        // OpenFile has produced the stream.
+        return AsyncPrimitives.Bind<Unit, IStream>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwg : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string pathFrom;
+      public string pathTo;
+
+      public override FSharpAsync<Unit> Invoke(Unit _arg9)
+      {
+        // Both storages are looked up only after both paths have gone through pathResolver in bwk
+        // and bwi, so the lookups see any mounting that resolution performed.
+        FSharpOption<IFileSystem> fsOption1 = @this.getFS(pathFrom);
+        FSharpOption<IFileSystem> fsOption2 = @this.getFS(pathTo);
+        if (fsOption1 != null)
+        {
+          FSharpOption<IFileSystem> fsOption3 = fsOption1;
+          if (fsOption2 != null)
+          {
+            FSharpOption<IFileSystem> fsOption4 = fsOption2;
+            IFileSystem fileSystem1;
+            IFileSystem fileSystem2;
+            // Same storage on both sides (by F# generic equality): the move is delegated natively
+            // to that storage and no stream copy happens.
+            if (LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<IFileSystem>(fsOption3.Value, fsOption4.Value))
+            {
+              fileSystem1 = fsOption4.Value;
+              fileSystem2 = fsOption3.Value;
+              return fileSystem2.MoveFile(pathFrom, pathTo);
+            }
+            fileSystem1 = fsOption4.Value;
+            fileSystem2 = fsOption3.Value;
+            // Different storages: the source is opened on the first storage and bwe receives both
+            // storages to finish the transfer through the stream.
+            FSharpAsync<IStream> computation = fileSystem2.OpenFile(pathFrom);
+            FSharpFunc<IStream, FSharpAsync<Unit>> binder = new bwe(pathFrom, pathTo, fileSystem1, fileSystem2);
+            return AsyncPrimitives.MakeAsync<Unit>(new bwf(computation, binder));
+          }
+        }
+        // Raised when either path has no mount. It also covers the case where the source resolved
+        // and the destination did not, so nothing is opened or moved.
+        throw new Exception("One or more FS do not exist");
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwh : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+      [DebuggerNonUserCode]
+      internal bwh(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+      {
+        // Runs the resolution computation, then continues with bwg after it completes.
+        return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwi : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string pathFrom;
+      public string pathTo;
+
+      public override FSharpAsync<Unit> Invoke(Unit _arg8)
+      {
+        // Step 2 of the move: resolve the destination path with the same false flag as the source.
+        FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, pathTo, false);
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwg(@this, pathFrom, pathTo);
+        return AsyncPrimitives.MakeAsync<Unit>(new bwh(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwj : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+      [DebuggerNonUserCode]
+      internal bwj(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+      {
+        return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwk : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string pathFrom;
+      public string pathTo;
+
+      public override FSharpAsync<Unit> Invoke(Unit unitVar)
+      {
+        // Move pipeline, step 1: resolve the source path. bwi then resolves the destination, and
+        // bwg performs the move or copy. Each step starts only after the previous async finishes.
+        FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, pathFrom, false);
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwi(@this, pathFrom, pathTo);
+        return AsyncPrimitives.MakeAsync<Unit>(new bwj(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwl : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<Unit> Invoke(Unit _arg14)
+      {
+        // OptionModule.GetValue throws when getFS returns None, so deleting a path with no mount
+        // fails instead of doing nothing.
+        return OptionModule.GetValue<IFileSystem>(@this.getFS(path)).DeleteFile(path);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwm : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+      [DebuggerNonUserCode]
+      internal bwm(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+      {
+        return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwn : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<Unit> Invoke(Unit unitVar)
+      {
+        // Delete runs in two stages: resolve the path first, then bwl deletes on whichever storage
+        // getFS returns afterwards.
+        FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwl(@this, path);
+        return AsyncPrimitives.MakeAsync<Unit>(new bwm(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwo : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<Unit> Invoke(Unit _arg15)
+      {
+        // Like delete, this throws through GetValue when no storage is mounted for the path.
+        return OptionModule.GetValue<IFileSystem>(@this.getFS(path)).CreateFile(path);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwp : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+      [DebuggerNonUserCode]
+      internal bwp(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+      {
+        return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwq : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<Unit> Invoke(Unit unitVar)
+      {
+        // Create runs in two stages: resolve first, then bwo creates the file on the storage found
+        // after resolution.
+        FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwo(@this, path);
+        return AsyncPrimitives.MakeAsync<Unit>(new bwp(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwr : FSharpFunc<Unit, FSharpAsync<IStream>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<IStream> Invoke(Unit _arg16)
+      {
+        // The returned stream comes from the storage's OpenFile; this code does not dispose it.
+        return OptionModule.GetValue<IFileSystem>(@this.getFS(path)).OpenFile(path);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bws : FSharpFunc<AsyncActivation<IStream>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<IStream>> binder;
+
+      [DebuggerNonUserCode]
+      internal bws(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<IStream>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<IStream> ctxt)
+      {
+        // Result type is IStream while the first computation yields Unit. The resolution result is
+        // discarded and only the stream is passed on.
+        return AsyncPrimitives.Bind<IStream, Unit>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwt : FSharpFunc<Unit, FSharpAsync<IStream>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<IStream> Invoke(Unit unitVar)
+      {
+        // Open runs in two stages: resolve first, then bwr opens the file, yielding an IStream
+        // rather than Unit.
+        FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
+        FSharpFunc<Unit, FSharpAsync<IStream>> binder = new bwr(@this, path);
+        return AsyncPrimitives.MakeAsync<IStream>(new bws(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwu : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      /// <summary>
+      /// Shared stateless instance that completes immediately with true.
+      /// </summary>
+      internal static readonly bwu dmw = new bwu();
+
+      [DebuggerNonUserCode]
+      internal bwu()
+      {
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        return AsyncActivation<bool>.Success(ctxt, true);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bwv : FSharpFunc<string, bool>
+    {
+      public string path;
+
+      [DebuggerNonUserCode]
+      internal bwv(string path)
+      {
+        this.path = path;
+      }
+
+      public override bool Invoke(string key)
+      {
+        // Trailing slashes are stripped from the path before matching, so "/mnt/" and "/mnt"
+        // select the same keys. A key that only extends the path's text also matches, e.g. path
+        // "/a" matches key "/ab".
+        return key.StartsWith(path.TrimEnd('/'));
+      }
+    }
+
+    [Serializable]
+    internal sealed class bww : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      internal static readonly bww dmx = new bww();
+
+      [DebuggerNonUserCode]
+      internal bww()
+      {
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        return AsyncActivation<bool>.Success(ctxt, true);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwx : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      internal static readonly bwx dmy = new bwx();
+
+      [DebuggerNonUserCode]
+      internal bwx()
+      {
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        return AsyncActivation<bool>.Success(ctxt, true);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwy : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      internal static readonly bwy dmz = new bwy();
+
+      [DebuggerNonUserCode]
+      internal bwy()
+      {
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        // Completes immediately with false. The mirror image is bwu/bww/bwx, which return true.
+        return AsyncActivation<bool>.Success(ctxt, false);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bwz : FSharpFunc<string, Tuple<string, Tuple<IFileSystem, MountedFileSystemInfo>>>
+    {
+      public VFS @this;
+
+      public override Tuple<string, Tuple<IFileSystem, MountedFileSystemInfo>> Invoke(string key)
+      {
+        // Pairs each key with its mount entry. The dictionary indexer throws if the key was
+        // removed between selection and this lookup.
+        return new Tuple<string, Tuple<IFileSystem, MountedFileSystemInfo>>(key, @this.mountDictionary[key]);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bxa : FSharpFunc<string, bool>
+    {
+      public string path;
+
+      [DebuggerNonUserCode]
+      internal bxa(string path)
+      {
+        this.path = path;
+      }
+
+      public override bool Invoke(string arg00)
+      {
+        // Plain prefix test on the raw key with no separator check. A path "/database" also
+        // matches a mount key "/data".
+        return this.path.StartsWith(arg00);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bxb : OptimizedClosures.FSharpFunc<string, string, int>
+    {
+      internal static readonly bxb dna = new bxb();
+
+      [DebuggerNonUserCode]
+      internal bxb()
+      {
+      }
+
+      public override int Invoke(string a, string b)
+      {
+        // Sorts by descending length: b's length is compared against a's, so the longer key orders
+        // first. Example: "/data/shared" (12) sorts before "/data" (5), which lets the longest
+        // matching mount prefix win.
+        int length1 = b.Length;
+        int length2 = a.Length;
+        if (length1 < length2)
+          return -1;
+        return length1 > length2 ? 1 : 0;
+      }
+    }
+
+    [Serializable]
+    internal sealed class bxc : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public bool value;
+
+      [DebuggerNonUserCode]
+      internal bxc(bool value)
+      {
+        this.value = value;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        // Completes with a boolean captured at construction, so an already known result can be
+        // returned as an async without further work.
+        return AsyncActivation<bool>.Success(ctxt, this.value);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bxd : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      internal static readonly bxd dnb = new bxd();
+
+      [DebuggerNonUserCode]
+      internal bxd()
+      {
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        return AsyncActivation<bool>.Success(ctxt, false);
+      }
+    }
+
+    [Serializable]
+    internal sealed class bxf : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<bool>> binder;
+
+      [DebuggerNonUserCode]
+      internal bxf(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<bool>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
+      {
+        return AsyncPrimitives.Bind<bool, Unit>(ctxt, this.computation, this.binder);
+      }
+    }
+
+
+    [Serializable]
+    internal sealed class bxg : FSharpFunc<Unit, FSharpAsync<bool>>
+    {
+      public VFS @this;
+      public string path;
+
+      public override FSharpAsync<bool> Invoke(Unit unitVar)
+      {
+        // Resolves the path before bxe computes the boolean result for it.
+        FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
+        FSharpFunc<Unit, FSharpAsync<bool>> binder = new bxe(@this, path);
+        return AsyncPrimitives.MakeAsync<bool>(new bxf(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed partial class bxh : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public VFS @this;
+      public string path;
+    }
+  }
+}

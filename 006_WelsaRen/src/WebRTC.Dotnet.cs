@@ -1,0 +1,545 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+using Shared.RTC;
+using SIPSorcery.Net;
+using WebRTC;
+using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
+using static Microsoft.FSharp.Core.OptionModule;
+using static WebRTC.RTCDataChannelState;
+
+namespace WelsaRen
+{
+    public static partial class WebRTCImplementation
+    {
+        internal sealed partial class bmo : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal bmo(Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder)
+            {
+                this.computation = computation;
+                this.binder = binder;
+            }
+
+            /// <summary>
+            /// This runs the computation first, then passes its result to the binder within the
+            /// same async context.
+            /// </summary>
+            public override Microsoft.FSharp.Control.AsyncReturn Invoke(Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit> ctxt)
+            {
+                return Microsoft.FSharp.Control.AsyncPrimitives.Bind<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(ctxt, computation, binder);
+            }
+        }
+
+        /// <summary>
+        /// This closure builds the async that sets a session description through native callbacks.
+        /// Setting up the callbacks and releasing them are bound together in one async.
+        /// </summary>
+        [Serializable]
+        internal sealed class NativeSetDescriptionClosure : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            public WebRTCImplementation.NDRTCPeerConnection @this;
+            public Shared.RTC.RTCSessionDescription arg1;
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                // The success handler sits in a mutable ref cell, so the continuation captured
+                // later by FromContinuations can be written into it. The callback reads the cell
+                // when it fires, not when the delegate is built.
+                Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>>(WebRTCImplementation.bmh.dgv);
+
+                // The failure handler also lives in a ref cell for the same reason. It holds a
+                // placeholder until the real continuation is stored.
+                Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>>(WebRTCImplementation.bmi.dgw);
+
+                WebRTCImplementation.WebRTCNative.success_set_sdp successCallback = new WebRTCImplementation.WebRTCNative.success_set_sdp(new WebRTCImplementation.bmj(onSuccess).Invoke);
+
+                WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback = new WebRTCImplementation.WebRTCNative.failure_set_sdp(new WebRTCImplementation.bmk(onFailure).Invoke);
+
+                // Pinning the success delegate with a GCHandle keeps it from being collected while
+                // native code may still call it. Without this, a callback after a collection could
+                // jump into freed memory.
+                System.Runtime.InteropServices.GCHandle successHandle = System.Runtime.InteropServices.GCHandle.Alloc(successCallback);
+
+                // The failure delegate is pinned for the same reason. Both handles are handed to
+                // the release step, which must free them once the operation has finished.
+                System.Runtime.InteropServices.GCHandle failureHandle = System.Runtime.InteropServices.GCHandle.Alloc(failureCallback);
+
+                // FromContinuations does nothing until the async is started. Building it here does
+                // not call into native code yet.
+                Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> setDescription = Microsoft.FSharp.Control.FSharpAsync.FromContinuations<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.bml(this.@this, arg1, onSuccess, onFailure, successCallback, failureCallback));
+
+                // The release step gets the same refs, delegates and handles that the set step
+                // uses. This keeps them all reachable until release runs.
+                Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> release = new WebRTCImplementation.bmn(onSuccess, onFailure, successCallback, failureCallback, successHandle, failureHandle);
+
+                // Binding the two steps makes the release step run only after setDescription has
+                // completed. If release ran earlier, the handles would be freed while a native
+                // callback could still arrive.
+                return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.bmo(setDescription, release));
+            }
+        }
+
+        [Serializable]
+        internal sealed class EmptyAsync : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal EmptyAsync()
+            {
+            }
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                // Zero gives an async that completes at once with unit.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            }
+
+            /// <summary>
+            /// One shared instance is enough because this class has no state.
+            /// </summary>
+            internal static readonly WebRTCImplementation.EmptyAsync Instance = new WebRTCImplementation.EmptyAsync();
+        }
+
+        [Serializable]
+        internal sealed class IgnoreBinaryMessage : Microsoft.FSharp.Core.FSharpFunc<System.ReadOnlyMemory<byte>, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal IgnoreBinaryMessage()
+            {
+            }
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(System.ReadOnlyMemory<byte> message)
+            {
+                // This returns an async that completes at once and does nothing. It is the default
+                // binary handler, so incoming binary messages are dropped unless a handler is set.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(WebRTCImplementation.EmptyAsync.Instance);
+            }
+
+            internal static readonly WebRTCImplementation.IgnoreBinaryMessage Instance = new WebRTCImplementation.IgnoreBinaryMessage();
+        }
+
+        [Serializable]
+        internal sealed class IgnoreStringMessage : Microsoft.FSharp.Core.FSharpFunc<string, Microsoft.FSharp.Core.Unit>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal IgnoreStringMessage()
+            {
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(string message)
+            {
+                // Unit is represented as null, so returning null means there is no result.
+                // Incoming text is ignored by default.
+                return null;
+            }
+
+            internal static readonly WebRTCImplementation.IgnoreStringMessage Instance = new WebRTCImplementation.IgnoreStringMessage();
+        }
+
+        [Serializable]
+        internal sealed class IgnoreOpen : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal IgnoreOpen()
+            {
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                // This is the default open handler and does nothing.
+                return null;
+            }
+
+            internal static readonly WebRTCImplementation.IgnoreOpen Instance = new WebRTCImplementation.IgnoreOpen();
+        }
+
+        [Serializable]
+        internal sealed class IgnoreClose : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal IgnoreClose()
+            {
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                // This is the default close handler and does nothing.
+                return null;
+            }
+
+            internal static readonly WebRTCImplementation.IgnoreClose Instance = new WebRTCImplementation.IgnoreClose();
+        }
+
+        [Serializable]
+        internal sealed class IgnoreError : Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal IgnoreError()
+            {
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(System.Exception error)
+            {
+                // This is the default error handler, so errors are dropped silently unless a
+                // handler is set.
+                return null;
+            }
+
+            internal static readonly WebRTCImplementation.IgnoreError Instance = new WebRTCImplementation.IgnoreError();
+        }
+
+        [Serializable]
+        [CompilationMapping(SourceConstructFlags.ObjectType)]
+        public class DRTCDataChannel : WebRTC.RTCDataChannelBase
+        {
+            internal SIPSorcery.Net.RTCDataChannel dataChannel;
+            internal int initialized;
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> SendAsync(System.ReadOnlyMemory<byte> bMessage)
+            {
+                // Every member first checks that construction has finished. A call before that,
+                // for example from a base constructor, throws instead of reading unset fields.
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // Because of Delay, nothing is sent when SendAsync is called. The send happens
+                // each time the returned async is run.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.SendBinaryAsync(this, bMessage));
+            }
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> SendAsync(string message)
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.SendStringAsync(this, message));
+            }
+
+            public override void Close()
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // Closing goes straight to the library channel. The close handler is called later,
+                // through the close event.
+                dataChannel.close();
+            }
+
+            public override WebRTC.RTCDataChannelState ReadyState
+            {
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    // This maps the library's channel states one-to-one onto the app's states.
+                    switch (dataChannel.readyState)
+                    {
+                        case SIPSorcery.Net.RTCDataChannelState.connecting:
+                            return WebRTC.RTCDataChannelState.Connecting;
+                        case SIPSorcery.Net.RTCDataChannelState.open:
+                            return WebRTC.RTCDataChannelState.Open;
+                        case SIPSorcery.Net.RTCDataChannelState.closing:
+                            return WebRTC.RTCDataChannelState.Closing;
+                        case SIPSorcery.Net.RTCDataChannelState.closed:
+                            return WebRTC.RTCDataChannelState.Closed;
+                        default:
+                            // Any state outside the four mapped ones throws.
+                            throw new Microsoft.FSharp.Core.MatchFailureException("C:\\Users\\devuser\\source\\repos\\SAFEWelsaRen\\src\\Library\\WebRTC.Dotnet.fs", 536, 18);
+                    }
+                }
+            }
+
+            public override string Label
+            {
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    return dataChannel.label;
+                }
+            }
+
+            public override void Destroy()
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [SpecialName]
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
+        internal sealed class MessageReceivedHandler
+        {
+            /// <summary>
+            /// The channel is reached through a ref cell because this handler is created before the
+            /// channel object is complete. CheckThis throws if the cell is still empty when an
+            /// event arrives.
+            /// </summary>
+            public Microsoft.FSharp.Core.FSharpRef<WebRTCImplementation.DRTCDataChannel> @this;
+
+            internal void Invoke(SIPSorcery.Net.RTCDataChannel channel, SIPSorcery.Net.DataChannelPayloadProtocols proto, byte[] message)
+            {
+                switch (proto)
+                {
+                    case SIPSorcery.Net.DataChannelPayloadProtocols.WebRTC_String:
+                        // String payloads are decoded as UTF-8 and passed to the handler
+                        // synchronously, on the thread that raised the event.
+                        Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<WebRTCImplementation.DRTCDataChannel>(this.@this.contents).OnStringMessage.Invoke(System.Text.Encoding.UTF8.GetString(message));
+                        return;
+                    case SIPSorcery.Net.DataChannelPayloadProtocols.WebRTC_Binary:
+                        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> receive = Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<WebRTCImplementation.DRTCDataChannel>(this.@this.contents).OnBinaryMessage.Invoke(new System.ReadOnlyMemory<byte>(message));
+
+                        // The binary handler is started and not awaited, so this event returns
+                        // before the handler finishes. Passing no token means the default
+                        // cancellation token is used.
+                        Microsoft.FSharp.Control.FSharpAsync.Start(receive, (Microsoft.FSharp.Core.FSharpOption<System.Threading.CancellationToken>)null);
+                        return;
+                    default:
+                        // Payload protocols other than string and binary end up here and throw.
+                        throw new Microsoft.FSharp.Core.MatchFailureException("C:\\Users\\devuser\\source\\repos\\SAFEWelsaRen\\src\\Library\\WebRTC.Dotnet.fs", 501, 18);
+                }
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [SpecialName]
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
+        internal sealed class OpenedHandler
+        {
+            public Microsoft.FSharp.Core.FSharpRef<WebRTCImplementation.DRTCDataChannel> @this;
+
+            internal void Invoke()
+            {
+                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<WebRTCImplementation.DRTCDataChannel>(this.@this.contents).OnOpen.Invoke((Microsoft.FSharp.Core.Unit)null);
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [SpecialName]
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
+        internal sealed class ErrorHandler
+        {
+            public Microsoft.FSharp.Core.FSharpRef<WebRTCImplementation.DRTCDataChannel> @this;
+
+            internal void Invoke(string e)
+            {
+                // The channel reports errors as plain text. The text is wrapped in an Exception so
+                // the handler has the same shape as the other error handlers.
+                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<WebRTCImplementation.DRTCDataChannel>(this.@this.contents).OnError.Invoke(new System.Exception(e));
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
+        [SpecialName]
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
+        internal sealed class ClosedHandler
+        {
+            public Microsoft.FSharp.Core.FSharpRef<WebRTCImplementation.DRTCDataChannel> @this;
+
+            internal void Invoke()
+            {
+                Microsoft.FSharp.Core.LanguagePrimitives.IntrinsicFunctions.CheckThis<WebRTCImplementation.DRTCDataChannel>(this.@this.contents).OnClose.Invoke((Microsoft.FSharp.Core.Unit)null);
+            }
+        }
+
+        [Serializable]
+        internal sealed class SendBinaryAsync : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            public WebRTCImplementation.DRTCDataChannel @this;
+            public System.ReadOnlyMemory<byte> bMessage;
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                // ToArray copies the bytes at the moment the async runs. Changes the caller makes
+                // to the buffer after that point do not affect what is sent.
+                this.@this.dataChannel.send(bMessage.ToArray());
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            }
+        }
+
+        [Serializable]
+        internal sealed class SendStringAsync : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            public WebRTCImplementation.DRTCDataChannel @this;
+            public string message;
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                // The send call returns before any delivery is confirmed. The async completes as
+                // soon as the call returns.
+                this.@this.dataChannel.send(message);
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            }
+        }
+
+        [Serializable]
+        [CompilationMapping(SourceConstructFlags.ObjectType)]
+        public partial class DRTCPeerConnection : IRTCPeerConnection
+        {
+            internal SIPSorcery.Net.RTCPeerConnection connection;
+            /// <summary>
+            /// Each queued item pairs a piece of work with a reply channel. The reply carries
+            /// either unit or the exception the work raised.
+            /// </summary>
+            internal FSharpMailboxProcessor<System.Tuple<FSharpAsyncReplyChannel<FSharpChoice<Unit, System.Exception>>, FSharpAsync<Unit>>> processor;
+            internal FSharpFunc<Shared.RTC.RTCSessionDescription, Unit> answerSuccess;
+            internal FSharpFunc<Shared.RTC.RTCSessionDescription, Unit> offerSuccess;
+            internal FSharpFunc<Unit, Unit> onConnectionStateChange;
+            internal FSharpFunc<WebRTC.RTCDataChannelBase, Unit> onDataChannel;
+            internal FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Unit> onIceCandidate;
+            internal FSharpAsync<Unit> iceGathered;
+            internal int initialized;
+
+            internal FSharpFunc<Shared.RTC.RTCSessionDescription, Unit> AnswerSuccess
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    return answerSuccess;
+                }
+                [DebuggerNonUserCode]
+                set
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    answerSuccess = value;
+                }
+            }
+
+            internal FSharpFunc<Shared.RTC.RTCSessionDescription, Unit> OfferSuccess
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    return offerSuccess;
+                }
+                [DebuggerNonUserCode]
+                set
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    offerSuccess = value;
+                }
+            }
+
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.AddIceCandidate(string candidate, string sdpMid, int sdpMLineIndex, FSharpOption<string> usernameFragment)
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                SIPSorcery.Net.RTCPeerConnection peer = connection;
+
+                SIPSorcery.Net.RTCIceCandidateInit candidateInit = new SIPSorcery.Net.RTCIceCandidateInit();
+
+                candidateInit.candidate = candidate;
+                candidateInit.sdpMid = sdpMid;
+                // The cast to ushort wraps out-of-range values instead of throwing. For example,
+                // -1 becomes 65535 and 65536 becomes 0.
+                candidateInit.sdpMLineIndex = (ushort)sdpMLineIndex;
+                // ToObj turns None into null, so a missing username fragment is passed on as null.
+                candidateInit.usernameFragment = ToObj(usernameFragment);
+                // The candidate is added as soon as this method is called, before the returned
+                // async runs. Starting that async does not add the candidate again.
+                peer.addIceCandidate(candidateInit);
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(WebRTCImplementation.bod.dhw);
+            }
+
+            FSharpAsync<Shared.RTC.RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateAnswer()
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // Delay means no answer is created until the returned async is run, and every run
+                // starts a new one.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Shared.RTC.RTCSessionDescription>(new WebRTCImplementation.bof(this));
+            }
+
+            FSharpAsync<WebRTC.RTCDataChannelBase> WebRTC.IRTCPeerConnection.CreateDataChannel(string label, bool ordered)
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // The channel is created only when the returned async runs, not when this method
+                // is called.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<WebRTC.RTCDataChannelBase>(new WebRTCImplementation.bok(this, label, ordered));
+            }
+
+            FSharpAsync<Shared.RTC.RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateOffer()
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // Delay means no offer is created until the returned async is run, and every run
+                // starts a new one.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Shared.RTC.RTCSessionDescription>(new WebRTCImplementation.bom(this));
+            }
+
+            FSharpFunc<Unit, Unit> WebRTC.IRTCPeerConnection.OnConnectionStateChange
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    return onConnectionStateChange;
+                }
+                [DebuggerNonUserCode]
+                set
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    onConnectionStateChange = value;
+                }
+            }
+
+            FSharpFunc<WebRTC.RTCDataChannelBase, Unit> WebRTC.IRTCPeerConnection.OnDataChannel
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    return onDataChannel;
+                }
+                [DebuggerNonUserCode]
+                set
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    onDataChannel = value;
+                }
+            }
+
+            FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Unit> WebRTC.IRTCPeerConnection.OnIceCandidate
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    return onIceCandidate;
+                }
+                [DebuggerNonUserCode]
+                set
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    onIceCandidate = value;
+                }
+            }
+
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.IceGathered
+            {
+                [DebuggerNonUserCode]
+                get
+                {
+                    if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                    // This returns the same async object each time, so each await runs that
+                    // computation again rather than sharing one result.
+                    return iceGathered;
+                }
+            }
+
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetLocalDescription(Shared.RTC.RTCSessionDescription arg1)
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // The local description is applied only when the returned async runs.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WebRTCImplementation.bon(this, arg1));
+            }
+
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetRemoteDescription(Shared.RTC.RTCSessionDescription arg1)
+            {
+                if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
+                // The remote description is applied only when the returned async runs.
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WebRTCImplementation.boo(this, arg1));
+            }
+        }
+    }
+}

@@ -1,0 +1,622 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Diagnostics;
+using System.IO;
+using System.Buffers;
+using Shared.RTC;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using static Microsoft.FSharp.Core.LanguagePrimitives;
+namespace WelsaRen
+{
+    public static partial class WebRTCImplementation
+    {
+        public partial class NDRTCPeerConnection : WebRTC.IRTCPeerConnection
+        {
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.AddIceCandidate(string candidate, string sdpMid, int sdpMLineIndex, FSharpOption<string> usernameFragment)
+            {
+                // Every member first checks dfu and calls FailInit when dfu is below 1.
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                // Delay defers the work, so nothing reaches the connection until the returned
+                // async is run.
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new blc(this, candidate, sdpMid, sdpMLineIndex));
+            }
+
+            FSharpAsync<RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateAnswer()
+            {
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<RTCSessionDescription>(new bll(this));
+            }
+
+            FSharpAsync<WebRTC.RTCDataChannelBase> WebRTC.IRTCPeerConnection.CreateDataChannel(string label, bool ordered)
+            {
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<WebRTC.RTCDataChannelBase>(new blo(this, label, ordered));
+            }
+
+            FSharpAsync<RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateOffer()
+            {
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<RTCSessionDescription>(new blx(this));
+            }
+
+            FSharpFunc<Unit, Unit> WebRTC.IRTCPeerConnection.OnConnectionStateChange
+            {
+                [System.Diagnostics.DebuggerNonUserCode]
+                get
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    return dfq;
+                }
+                [System.Diagnostics.DebuggerNonUserCode]
+                set
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    dfq = value;
+                }
+            }
+
+            FSharpFunc<WebRTC.RTCDataChannelBase, Unit> WebRTC.IRTCPeerConnection.OnDataChannel
+            {
+                [System.Diagnostics.DebuggerNonUserCode]
+                get
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    return dfr;
+                }
+                [System.Diagnostics.DebuggerNonUserCode]
+                set
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    dfr = value;
+                }
+            }
+
+            FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Unit> WebRTC.IRTCPeerConnection.OnIceCandidate
+            {
+                [System.Diagnostics.DebuggerNonUserCode]
+                get
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    return dfs;
+                }
+                [System.Diagnostics.DebuggerNonUserCode]
+                set
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    dfs = value;
+                }
+            }
+
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetLocalDescription(RTCSessionDescription arg1)
+            {
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bmg(this, arg1));
+            }
+
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetRemoteDescription(RTCSessionDescription arg1)
+            {
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bmp(this, arg1));
+            }
+
+            /// <summary>
+            /// Returns the stored async for ICE gathering. The getter does not start it.
+            /// </summary>
+            FSharpAsync<Unit> WebRTC.IRTCPeerConnection.IceGathered
+            {
+                [System.Diagnostics.DebuggerNonUserCode]
+                get
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    return dft;
+                }
+            }
+
+            /// <summary>
+            /// This always reports Stable, whatever the real negotiation state is.
+            /// </summary>
+            WebRTC.RTCSignalingState WebRTC.IRTCPeerConnection.SignalingState
+            {
+                get
+                {
+                    if (Volatile.Read(ref dfu) < 1)
+                    {
+                        IntrinsicFunctions.FailInit();
+                    }
+                    else
+                    {
+                    }
+
+                    return WebRTC.RTCSignalingState.Stable;
+                }
+            }
+
+            /// <summary>
+            /// Each channel's handlers are swapped for no-op handlers before Close, so callbacks
+            /// raised during or after the close do not reach consumer code that is being torn down.
+            /// </summary>
+            void IDisposable.Dispose()
+            {
+                if (Volatile.Read(ref dfu) < 1)
+                {
+                    IntrinsicFunctions.FailInit();
+                }
+                else
+                {
+                }
+
+                try
+                {
+                    PrintfFormat<Unit, TextWriter, Unit, Unit> format = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Destroying the data channels");
+                    PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, format);
+                    NDRTCDataChannel[] array;
+                    List<NDRTCDataChannel> list = this.dcs;
+                    // The list is copied to an array first, so a close callback that changes dcs
+                    // cannot break the loop.
+                    array = SeqModule.ToArray<NDRTCDataChannel>(list);
+                    int i = 0;
+                    while (i < array.Length)
+                    {
+                        NDRTCDataChannel curr = array[i];
+                        curr.OnBinaryMessage = bmr.dgy;
+                        curr.OnStringMessage = bms.dgz;
+                        curr.OnClose = bmt.dha;
+                        curr.OnOpen = bmu.dhb;
+                        curr.OnError = bmv.dhc;
+                        ((WebRTC.RTCDataChannelBase)curr).Close();
+                        i++;
+                    }
+
+                    format = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Destroying the peer connection");
+                    PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, format);
+                    // These delegates are kept reachable until this point so that native code
+                    // still holding callbacks does not call into collected delegates before the
+                    // processor is disposed.
+                    GC.KeepAlive(this.onIceCandidate);
+                    GC.KeepAlive(this.onConnectionState);
+                    GC.KeepAlive(this.onDatachannel);
+                    ((IDisposable)this.processor).Dispose();
+                }
+                catch (Exception ex)
+                {
+                    Exception ex2 = ex;
+                    PrintfFormat<FSharpFunc<Exception, Unit>, TextWriter, Unit, Unit> errorFormat = new PrintfFormat<FSharpFunc<Exception, Unit>, TextWriter, Unit, Unit, Exception>("Error: %A");
+                    PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<Exception, Unit>>(Console.Out, errorFormat).Invoke(ex2);
+                }
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [SpecialName]
+        internal sealed class bja
+        {
+            public FSharpRef<NDRTCDataChannel> @this;
+            /// <summary>
+            /// State 1 fires OnOpen and state 3 fires OnClose. Every other state value is ignored.
+            /// </summary>
+            internal void Invoke(int state)
+            {
+                NDRTCDataChannel contents;
+                switch (state - 1)
+                {
+                    case 0:
+                        contents = this.@this.contents;
+                        IntrinsicFunctions.CheckThis<NDRTCDataChannel>(contents).OnOpen.Invoke(null);
+                        return;
+
+                    default:
+                        if (state - 3 == 0)
+                        {
+                            contents = this.@this.contents;
+                            IntrinsicFunctions.CheckThis<NDRTCDataChannel>(contents).OnClose.Invoke(null);
+                        }
+                        break;
+                }
+            }
+        }
+
+        [Serializable]
+        internal sealed class bjb : FSharpFunc<Unit, FSharpAsync<Unit>>
+        {
+            public byte[] arr;
+
+            [DebuggerNonUserCode]
+            internal bjb(byte[] arr)
+            {
+                this.arr = arr;
+            }
+
+            /// <summary>
+            /// Gives the rented array back without clearing it, so a later renter can see stale
+            /// bytes beyond its own length.
+            /// </summary>
+            public override FSharpAsync<Unit> Invoke(Unit _arg1)
+            {
+                WebRTC.webRTCArrayPool.Return(this.arr, false);
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            }
+        }
+
+        [Serializable]
+        internal sealed class bjc : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpAsync<Unit> computation;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+            [DebuggerNonUserCode]
+            internal bjc(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            {
+                this.computation = computation;
+                this.binder = binder;
+            }
+
+            /// <summary>
+            /// Runs computation, then binder. Because of this order, the array is returned only
+            /// after the handler finishes.
+            /// </summary>
+            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+            {
+                return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+            }
+        }
+
+        [Serializable]
+        internal sealed class bjd : FSharpFunc<Unit, FSharpAsync<Unit>>
+        {
+            public FSharpRef<NDRTCDataChannel> @this;
+            public byte[] arr;
+            public Memory<byte> mem;
+            /// <summary>
+            /// Hands the pooled payload to OnBinaryMessage and returns the array to the pool only
+            /// after that async has finished. Handlers must not keep mem once their async
+            /// completes, because the array may then be rented out again.
+            /// </summary>
+            public override FSharpAsync<Unit> Invoke(Unit unitVar)
+            {
+                NDRTCDataChannel contents = this.@this.contents;
+                FSharpAsync<Unit> computation = IntrinsicFunctions.CheckThis<NDRTCDataChannel>(contents).OnBinaryMessage.Invoke(this.mem);
+                FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bjb(this.arr);
+                return AsyncPrimitives.MakeAsync<Unit>(new bjc(computation, binder));
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [SpecialName]
+        internal sealed class bje
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public NDRTCDataChannel @this;
+
+            public FSharpRef<NDRTCDataChannel> this0;
+            /// <summary>
+            /// Native message callback. Binary payloads are copied out of the native buffer into a
+            /// pooled array before the async handler starts, because the pointer is only valid
+            /// during this call. Text payloads are decoded as UTF-8 and handled synchronously on
+            /// the calling thread.
+            /// </summary>
+            internal unsafe void Invoke(bool isBinary, IntPtr ptr, IntPtr size)
+            {
+                // This value is read before the increment and is not used afterwards.
+                ulong num = this.@this.receivedCount;
+                try
+                {
+                    // The counter is bumped before decoding, so a message that throws below is
+                    // still counted.
+                    this.@this.receivedCount = this.@this.receivedCount + 1uL;
+                    // A size above int.MaxValue wraps when cast, and the Rent or copy that follows
+                    // then throws into the catch below.
+                    int num2 = (int)size;
+                    if (isBinary)
+                    {
+                        // Rent may hand back an array longer than num2, so the Memory slice, not
+                        // arr.Length, marks the payload bounds.
+                        byte[] arr = WebRTC.webRTCArrayPool.Rent(num2);
+                        Memory<byte> mem = new Memory<byte>(arr, 0, num2);
+                        new ReadOnlySpan<byte>(ptr.ToPointer(), num2).CopyTo(mem.Span);
+                        // The handler runs later on the thread pool, so mem must own its bytes by
+                        // then and cannot point back at ptr.
+                        FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bjd(this.this0, arr, mem));
+                        FSharpAsync.Start(computation, null);
+                    }
+                    else
+                    {
+                        string contents = Marshal.PtrToStringUTF8(ptr, num2);
+                        NDRTCDataChannel contents2 = this.this0.contents;
+                        IntrinsicFunctions.CheckThis<NDRTCDataChannel>(contents2).OnStringMessage.Invoke(contents);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Exception ex2 = ex;
+                    PrintfFormat<FSharpFunc<Exception, Unit>, TextWriter, Unit, Unit> errorFormat = new PrintfFormat<FSharpFunc<Exception, Unit>, TextWriter, Unit, Unit, Exception>("Error on message %A");
+                    PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<Exception, Unit>>(Console.Out, errorFormat).Invoke(ex2);
+                }
+            }
+        }
+
+        [Serializable]
+        [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
+        [CompilationMapping(SourceConstructFlags.Closure)]
+        [SpecialName]
+        internal sealed class bjf
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public NDRTCDataChannel @this;
+
+            /// <summary>
+            /// Records the bytes still queued and signals waiters. The sent argument is not used.
+            /// </summary>
+            internal void Invoke(ulong left, ulong sent)
+            {
+                this.@this.currentLeft = left;
+                this.@this.bufferChangedEvent.Trigger(left);
+            }
+        }
+
+        [Serializable]
+        internal sealed class bjg : FSharpFunc<ulong, FSharpOption<Unit>>
+        {
+            [DebuggerNonUserCode]
+            internal bjg()
+            {
+            }
+
+            /// <summary>
+            /// Reports that the buffer is low enough to send more. For example, with a chunkSize of
+            /// 16384 the limit is 8 * 16384 = 131072 bytes, so 131072 left passes and 131073 does
+            /// not.
+            /// </summary>
+            public override FSharpOption<Unit> Invoke(ulong left)
+            {
+                // The product is computed in long, so it does not overflow int for large chunk
+                // sizes.
+                if (left <= (ulong)(8L * Config.chunkSize))
+                {
+                    return new FSharpOption<Unit>(null);
+                }
+
+                return null;
+            }
+
+            internal static readonly bjg dfv = new bjg();
+        }
+
+        [Serializable]
+        internal sealed class bjh : FSharpFunc<Unit, Unit>
+        {
+            public NDRTCDataChannel @this;
+            /// <summary>
+            /// Re-raises the last known level, so a waiter can re-check the threshold without
+            /// waiting for a new native callback.
+            /// </summary>
+            public override Unit Invoke(Unit unitVar0)
+            {
+                this.@this.bufferChangedEvent.Trigger(this.@this.currentLeft);
+                return null;
+            }
+        }
+
+        [Serializable]
+        internal sealed class bji : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        {
+            [DebuggerNonUserCode]
+            internal bji()
+            {
+            }
+
+            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+            {
+                return AsyncActivation<Unit>.Success(ctxt, null);
+            }
+
+            internal static readonly bji dfw = new bji();
+        }
+
+        [Serializable]
+        internal sealed class bjj : FSharpFunc<Unit, FSharpAsync<Unit>>
+        {
+            [DebuggerNonUserCode]
+            internal bjj()
+            {
+            }
+
+            public override FSharpAsync<Unit> Invoke(Unit _arg2)
+            {
+                return AsyncPrimitives.MakeAsync<Unit>(bji.dfw);
+            }
+
+            internal static readonly bjj dfx = new bjj();
+        }
+
+        [Serializable]
+        internal sealed class bjk : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        {
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpAsync<Unit> computation;
+
+            [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+            public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+            [DebuggerNonUserCode]
+            internal bjk(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            {
+                this.computation = computation;
+                this.binder = binder;
+            }
+
+            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+            {
+                return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+            }
+        }
+
+        [Serializable]
+        internal sealed class bjl : FSharpFunc<ulong, FSharpOption<Unit>>
+        {
+            [DebuggerNonUserCode]
+            internal bjl()
+            {
+            }
+
+            public override FSharpOption<Unit> Invoke(ulong left)
+            {
+                if (left <= (ulong)(8L * Config.chunkSize))
+                {
+                    return new FSharpOption<Unit>(null);
+                }
+
+                return null;
+            }
+
+            internal static readonly bjl dfy = new bjl();
+        }
+
+        [Serializable]
+        internal sealed class bjm : FSharpFunc<Unit, Unit>
+        {
+            public NDRTCDataChannel @this;
+            public override Unit Invoke(Unit unitVar0)
+            {
+                this.@this.bufferChangedEvent.Trigger(this.@this.currentLeft);
+                return null;
+            }
+        }
+
+        [Serializable]
+        internal sealed class bjn : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        {
+            [DebuggerNonUserCode]
+            internal bjn()
+            {
+            }
+
+            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+            {
+                return AsyncActivation<Unit>.Success(ctxt, null);
+            }
+
+            internal static readonly bjn dfz = new bjn();
+        }
+
+        [Serializable]
+        internal sealed class bjo : FSharpFunc<Unit, FSharpAsync<Unit>>
+        {
+            [DebuggerNonUserCode]
+            internal bjo()
+            {
+            }
+
+            public override FSharpAsync<Unit> Invoke(Unit _arg4)
+            {
+                return AsyncPrimitives.MakeAsync<Unit>(bjn.dfz);
+            }
+
+            internal static readonly bjo dga = new bjo();
+        }
+
+    }
+}

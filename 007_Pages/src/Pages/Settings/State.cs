@@ -1,0 +1,59 @@
+using WelsaRen.CoreTypes;
+
+using Fabulous;
+
+using Feliz;
+
+using FSharp.Control;
+
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+
+using System;
+
+using Types;
+
+namespace Pages.Settings;
+
+public static partial class State
+{
+    public static Tuple<Types.Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>> Initialize(
+      FSharpOption<int> setup)
+    {
+        // Only first-run setup step 0 resets history, to a single entry holding the current route
+        // with no query pairs.
+        if (setup != null && setup.Value == 0)
+        {
+            Router.urlHistory = FSharpList<Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>>.Cons(
+              new Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>(Router.evj.currentUrl(), FSharpList<Tuple<string, string>>.Empty),
+              FSharpList<Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>>.Empty);
+        }
+        string str = Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("Name");
+        string name = "";
+        WelsaRen.Dependencies.MountedFileSystemInfo[] mountedFileSystemInfoArray = Array.Empty<WelsaRen.Dependencies.MountedFileSystemInfo>();
+        Theme theme = Helper.coreClient.Model.Dependencies.Storage.GetTheme();
+        string newPassword = "";
+        string newPassword1 = "";
+        string invite = "";
+        int num = 1;
+        // The stored flag must equal "True" exactly, since the comparison is case-sensitive;
+        // "true" or a missing value read as false.
+        bool flag = string.Equals(Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("UseNative"), true.ToString());
+        FSharpOption<int> setup1 = setup;
+        bool flag1 = string.Equals(Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("DevSettings"), true.ToString());
+        string str1 = Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("DevSettingsServer");
+        long result;
+        // A missing or non-numeric stored chunk size falls back to the configured default rather
+        // than zero.
+        long devSettingsChunkSize = long.TryParse(Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("DevSettingsChunkSize"), out result) ? result : WelsaRen.Config.chunkSize;
+        Types.Model model = new Types.Model(str, name, mountedFileSystemInfoArray, theme, newPassword, newPassword1, invite, num != 0, flag, setup1, flag1,
+          str1, devSettingsChunkSize);
+        Msg error = Msg.NewShowErrorMessage("Something went wrong, please try again later");
+        // Delay defers the load until the command runs it, not while the model is built.
+        FSharpAsync<Msg> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(AsyncMessageSource.hxb);
+        return new Tuple<Types.Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>(model,
+          Cmd.ofAsyncMsg(FSharpAsync.FromContinuations<Msg>(
+            new ErrorMessageContinuation(error, fsharpAsync))));
+    }
+}

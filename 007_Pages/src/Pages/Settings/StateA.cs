@@ -1,0 +1,36 @@
+using System;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+
+namespace Pages.Settings
+{
+    public static partial class State
+    {
+        internal sealed partial class CommandRunner : FSharpFunc<Tuple<FSharpFunc<Types.Msg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
+        {
+            /// <summary>
+            /// Takes the success, error and cancel continuations as one tuple and returns once the
+            /// command is started, before any message is produced.
+            /// </summary>
+            public override Unit Invoke(Tuple<FSharpFunc<Types.Msg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>> tupledArg)
+            {
+                FSharpFunc<Types.Msg, Unit> completed;
+                FSharpFunc<Exception, Unit> error;
+                FSharpFunc<OperationCanceledException, Unit> canceled;
+
+                completed = tupledArg.Item1;
+                error = tupledArg.Item2;
+                canceled = tupledArg.Item3;
+                System.Threading.CancellationTokenSource cancellationTokenSource = new System.Threading.CancellationTokenSource();
+                System.Threading.CancellationTokenSource cancellationTokenSource2 = new System.Threading.CancellationTokenSource();
+                // Delay defers building the command's workflow until it is started, so nothing
+                // runs here.
+                FSharpAsync<Types.Msg> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay((FSharpFunc<Unit, FSharpAsync<Types.Msg>>) new State.DeferredCmd(defaultCmd, aCmd));
+                // Start returns at once; None means the default cancellation token.
+                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay((FSharpFunc<Unit, FSharpAsync<Unit>>) new State.CmdWorkflow(defaultCmd, completed, cancellationTokenSource, cancellationTokenSource2, fSharpAsync)), FSharpOption<System.Threading.CancellationToken>.None);
+                // F# represents unit as null.
+                return null;
+            }
+        }
+    }
+}

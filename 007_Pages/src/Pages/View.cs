@@ -1,0 +1,93 @@
+namespace Pages {
+  namespace Preview {
+    using System;
+    using System.Diagnostics;
+    using System.IO;
+    using Fabulous;
+    using Fabulous.Eto;
+    using Fabulous.StackAllocatedCollections;
+    using Microsoft.FSharp.Collections;
+    using Microsoft.FSharp.Core;
+    using Shared;
+    using Types;
+    using static Fabulous.Eto.DynamicItem;
+    using ScalarList = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
+
+    public static partial class View {
+      [DebuggerNonUserCode]
+      internal static Content<TMsg> BuildFileWebView<TMsg>(Model model, Unit unitVar) {
+        // Picks the updater applied to the value when the option is Some, or the defaults function
+        // when it is None (a null FSharpOption), then runs it on the list.
+        ScalarList ApplyScalar<T>(FSharpFunc<ScalarList, ScalarList> defaults, FSharpFunc<T, FSharpFunc<ScalarList, ScalarList>> updater, FSharpOption<T> value, ScalarList attributes) =>
+            OptionModule.DefaultValue(defaults, OptionModule.Map(updater, value)).Invoke(attributes);
+
+        WidgetBuilder<TMsg, TMarker> WithScalar<TMarker>(WidgetBuilder<TMsg, TMarker> builder, ScalarAttribute attribute) {
+          var (scalars, widgets, collections) = builder.Attributes;
+          // Adds to a local copy of the tuple's scalars and returns a new builder with the same
+          // key; the builder passed in keeps its old attributes.
+          return new WidgetBuilder<TMsg, TMarker>(builder.Key, (ScalarList.add(ref scalars, attribute), widgets, collections));
+        }
+
+        Console.WriteLine("Getting mount point");
+        var mppoint = Helper.coreClient.Model.Dependencies.GetMountPoint.Invoke(null);
+        var normiePath = Helper.coreClient.Model.VFS.GetMountNormalizedPath(model.hoh);
+        // The normalized path uses '/', so it is converted only where the platform separator
+        // differs.
+        var final = (Path.DirectorySeparatorChar == '/' ? normiePath : normiePath.Replace('/', Path.DirectorySeparatorChar));
+        var prefix = "file://";
+        var suffix = (Helper.coreClient.Model.Dependencies.DeviceType == DeviceType.Realandroid ? "/" : "");
+        // Nothing is inserted between the mount point and the path, so any separator between them
+        // must come from one of the two values.
+        var url = prefix + suffix + mppoint + final;
+        // Logged before the Uri is built, so the address still shows up if the constructor throws
+        // on a malformed string.
+        Console.WriteLine("File: " + url);
+
+        var source = new Uri(url);
+        // Null is F# None here, so each of these attributes falls back to its defaults.
+        FSharpOption<bool> isEnabled = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>> onLoaded = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>> onLoadedSecondary = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadingEventArgs, TMsg>>> onLoading = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewNewWindowEventArgs, TMsg>>> onNewWindow = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewTitleEventArgs, TMsg>>> onTitleChanged = null;
+        FSharpOption<WidgetBuilder<TMsg, ICursor>> cursor = null;
+
+        var webViewScalars = ScalarList.empty();
+        webViewScalars = ApplyScalar(SourceDefaults.hgu, SourceUpdater.hgv, FSharpOption<Uri>.Some(source), webViewScalars);
+        webViewScalars = ApplyScalar(IsEnabledDefaults.hgw, IsEnabledUpdater.hgx, isEnabled, webViewScalars);
+        webViewScalars = ApplyScalar(LoadedDefaults.hgy, LoadedUpdater<TMsg>.hgz, onLoaded, webViewScalars);
+        webViewScalars = ApplyScalar(LoadedSecondaryDefaults.hha, LoadedSecondaryUpdater<TMsg>.hhb, onLoadedSecondary, webViewScalars);
+        webViewScalars = ApplyScalar(LoadingDefaults.hhc, LoadingUpdater<TMsg>.hhd, onLoading, webViewScalars);
+        webViewScalars = ApplyScalar(NewWindowDefaults.hhe, NewWindowUpdater<TMsg>.hhf, onNewWindow, webViewScalars);
+        webViewScalars = ApplyScalar(TitleDefaults.hhg, TitleUpdater<TMsg>.hhh, onTitleChanged, webViewScalars);
+        // Choose drops None entries, so with no cursor this is an empty array, still passed as
+        // ValueSome.
+        var webViewWidgets = ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(
+            ChooseFirstFilter.hhi,
+            new[] { OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(CursorMapper<TMsg>.hhj, cursor) });
+        var webView = new WidgetBuilder<TMsg, IWebView>(
+            WebView.WidgetKey,
+            (webViewScalars, FSharpValueOption<WidgetAttribute[]>.NewValueSome(webViewWidgets), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+
+        FSharpOption<bool?> appFlag = null;
+        FSharpOption<bool?> bpsFlag = null;
+        var controlScalars = ScalarList.empty();
+        controlScalars = ApplyScalar(AppDefaults.hhk, AppUpdater.hhl, appFlag, controlScalars);
+        controlScalars = ApplyScalar(BpsDefaults.hhm, BpsUpdater.hhn, bpsFlag, controlScalars);
+        var controlWidgets = ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(
+            ChooseSecondFilter.hho,
+            new[] { OptionModule.Map<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>(CommandMapper<TMsg>.hhp, FSharpOption<WidgetBuilder<TMsg, IWebView>>.Some(webView)) });
+        var control = new WidgetBuilder<TMsg, IDynamicControl>(
+            DynamicControl.WidgetKey,
+            (controlScalars, FSharpValueOption<WidgetAttribute[]>.NewValueSome(controlWidgets), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+
+        // Both scales true make the control stretch horizontally and vertically.
+        control = WithScalar(control, new ScalarAttribute(XScale<object>().Key, new bool?(true), 0ul));
+        control = WithScalar(control, new ScalarAttribute(YScale<object>().Key, new bool?(true), 0ul));
+
+        return new Content<TMsg>(MutStackArray1.T<Widget>.NewOne(control.Compile()));
+      }
+    }
+  }
+}
