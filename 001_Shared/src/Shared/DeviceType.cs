@@ -17,7 +17,7 @@ namespace Shared
         IOS,
         Windows,
         Linux,
-        MacOs,
+        MacOS,
         Unknown
     }
 }
