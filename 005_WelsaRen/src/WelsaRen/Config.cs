@@ -29,31 +29,31 @@ namespace WelsaRen
 
     public const string IOS_PHOTO_LIBRARY = "Photo Library";
 
-    public static ExtraCoders extra { get; }
+    public static ExtraCoders extra => w.ac.Config.extraCoders;
 
-    internal static ExtraCoders extraInternal { get; }
+    internal static ExtraCoders extraInternal => w.ac.Config.emptyCoders;
 
-    internal static Guid instanceId { get; set; }
+    internal static Guid instanceId { get => w.ac.Config.coderId; set => w.ac.Config.coderId = value; }
 
-    internal static FSharpMap<string, Tuple<BoxedEncoder, BoxedDecoder>> coderMap { get; }
+    internal static FSharpMap<string, Tuple<BoxedEncoder, BoxedDecoder>> coderMap => w.ac.Config.baseCoders;
 
-    internal static string coderName { get; }
+    internal static string coderName => w.ac.Config.int64TypeName;
 
-    internal static BoxedEncoder boxedEncoder { get; }
+    internal static BoxedEncoder boxedEncoder => w.ac.Config.int64Encoder;
 
-    internal static BoxedDecoder boxedDecoder { get; }
+    internal static BoxedDecoder boxedDecoder => w.ac.Config.int64Decoder;
 
-    internal static Tuple<BoxedEncoder, BoxedDecoder> boxedCoders { get; }
+    internal static Tuple<BoxedEncoder, BoxedDecoder> boxedCoders => w.ac.Config.int64Coder;
 
-    public static FSharpAsync<FSharpOption<string>> iosFCMTokenResolver { get; set; }
+    public static FSharpAsync<FSharpOption<string>> iosFCMTokenResolver { get => w.ac.Config.lookupAsync; set => w.ac.Config.lookupAsync = value; }
 
-    public static long chunkSize { get; set; }
+    public static long chunkSize { get => w.ac.Config.chunkSize; set => w.ac.Config.chunkSize = value; }
 
-    public static string[] stunServers { get; }
+    public static string[] stunServers => w.ac.Config.stunServers;
 
-    public static DateTime unixEpoch { get; }
+    public static DateTime unixEpoch => w.ac.Config.unixEpoch;
 
-    internal static IDictionary<string, string> mimeDict { get; }
+    internal static IDictionary<string, string> mimeDict => w.ac.Config.mimeTypes;
 
     // https://developer.mozilla.org/en-US/docs/Web/HTTP/Basics_of_HTTP/MIME_types/Common_types
     public static FSharpOption<string> tryFileMimeType(string file)
@@ -67,9 +67,9 @@ namespace WelsaRen
         : null;
     }
 
-    public static long SupportedCapabilities { get; }
+    public static long SupportedCapabilities => w.ac.Config.defaultLimit;
 
-    public static string server { get; set; }
+    public static string server { get => w.ac.Config.serverUrl; set => w.ac.Config.serverUrl = value; }
 
     public static string nameFromPath(string path)
     {
@@ -111,7 +111,7 @@ namespace WelsaRen
       return "/" + string.Join('/', parts.Take(parts.Length - 1).ToArray());
     }
 
-    public static bool FlushSystemStreams { get; set; }
+    public static bool FlushSystemStreams { get => w.ac.Config.isActive; set => w.ac.Config.isActive = value; }
 
     /// <summary>
     /// Runs f against a timer and completes with whichever finishes first. If the timer wins, the
@@ -128,7 +128,7 @@ namespace WelsaRen
           // calling success, so the continuation normally runs once.
           var cancelTimeout = new CancellationTokenSource();
           var cancelRequest = new CancellationTokenSource();
-          AsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
+          FSharpAsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
 
           if (timeout > 0)
           {
@@ -168,7 +168,7 @@ namespace WelsaRen
         }));
     }
 
-    public static FSharpFunc<Unit, Unit> printTestDiagnostics { get; set; }
+    public static FSharpFunc<Unit, Unit> printTestDiagnostics { get => w.ac.Config.callback; set => w.ac.Config.callback = value; }
 
     /// <summary>
     /// Writes an int64 as an invariant-culture string, so values beyond the exact range of a
@@ -187,5 +187,29 @@ namespace WelsaRen
       errors == SslPolicyErrors.None;
 
     internal static Unit NoTestDiagnostics(Unit unitVar) => null;
+
+    /// <summary>
+    /// A failed request reports errRetFun's value as its result, unless the timer has already
+    /// answered; either way the timer is stopped.
+    /// </summary>
+    internal static FSharpAsync<Unit> HandleRequestException<A>(FSharpFunc<Unit, A> errRetFun, FSharpFunc<A, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn)
+    {
+      if (!cancelRequest.IsCancellationRequested)
+      {
+        cancelTimeout.Cancel();
+        success.Invoke(errRetFun.Invoke(null));
+      }
+      return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+    }
+
+    /// <summary>The handler for the server's HTTP and web socket calls, checking its certificate.</summary>
+    public static HttpMessageHandler getHandler(HttpClientHandler handler)
+    {
+      handler.ServerCertificateCustomValidationCallback = ValidateServerCertificate;
+      return handler;
+    }
+
+    /// <summary>The folder files are loaded into to be opened, without a trailing separator.</summary>
+    public static string tempDir() => System.IO.Path.GetTempPath().TrimEnd(System.IO.Path.DirectorySeparatorChar);
   }
 }
