@@ -24,7 +24,7 @@ namespace WelsaRen {
         else
           num1 = this.streamRead;
         int num2 = num1;
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<T>(new ccy<M, T>(slice, get_Length, buffer, op, lockedPosition, stream, num, num2));
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<T>(new SlicedPartOperation<M, T>(slice, get_Length, buffer, op, lockedPosition, stream, num, num2));
       }
     }
 
@@ -38,6 +38,17 @@ namespace WelsaRen {
       public M buffer;
       public FSharpFunc<Streams.IStream, FSharpFunc<M, FSharpAsync<T>>> op;
       public int alignTo;
+
+      [DebuggerNonUserCode]
+      internal MapParallel(FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice, FSharpFunc<M, int> get_Length, MultiStream @this, M buffer, FSharpFunc<Streams.IStream, FSharpFunc<M, FSharpAsync<T>>> op, int alignTo) {
+        this.slice = slice;
+        this.get_Length = get_Length;
+        this.@this = @this;
+        this.buffer = buffer;
+        this.op = op;
+        this.alignTo = alignTo;
+      }
+
       public override FSharpAsync<T[]> Invoke(Unit unitVar) {
         long position = ((Streams.IStream)this.@this).Position;
         int length = get_Length.Invoke(buffer);
@@ -52,19 +63,6 @@ namespace WelsaRen {
           return FSharpAsync.Parallel<T>((IEnumerable<FSharpAsync<T>>)async);
         }
       }
-    }
-
-    [Serializable]
-    internal sealed class SucceedUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
-      [DebuggerNonUserCode]
-      internal SucceedUnit() {
-      }
-
-      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) {
-        return AsyncActivation<Unit>.Success(ctxt, (Unit)null);
-      }
-
-      internal static readonly FSharpFunc<AsyncActivation<Unit>, AsyncReturn> Instance = new SucceedUnit();
     }
 
     [Serializable]
@@ -102,6 +100,11 @@ namespace WelsaRen {
     internal sealed class FlushAll : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public MultiStream @this;
 
+      [DebuggerNonUserCode]
+      internal FlushAll(MultiStream @this) {
+        this.@this = @this;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar) {
         // Flushes every part at once and finishes only when all of them have completed. The
         // individual Unit results are thrown away.
@@ -132,6 +135,13 @@ namespace WelsaRen {
     internal sealed partial class StoreSize : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public MultiStream @this;
       public long v;
+
+      [DebuggerNonUserCode]
+      internal StoreSize(MultiStream @this, long v) {
+        this.@this = @this;
+        this.v = v;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit _arg3) {
         this.@this.size = this.v;
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
@@ -160,6 +170,13 @@ namespace WelsaRen {
     internal sealed class SetLength : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public MultiStream @this;
       public long v;
+
+      [DebuggerNonUserCode]
+      internal SetLength(MultiStream @this, long v) {
+        this.@this = @this;
+        this.v = v;
+      }
+
       /// <summary>
       /// The new length is applied only to the first part. The other parts are left unchanged.
       /// </summary>
@@ -183,6 +200,10 @@ namespace WelsaRen {
       [DebuggerNonUserCode]
       internal ReadMemory(IStream stream) {
         this.stream = stream;
+      }
+
+      public override FSharpAsync<int> Invoke(Memory<byte> buffer) {
+        return this.stream.ReadAsync(buffer);
       }
     }
 
@@ -284,7 +305,7 @@ namespace WelsaRen {
           // The absolute offset is the shared base position plus this part's offset inside the
           // buffer. The stream itself is not asked for its current position.
           this.stream.Position = this.lockedPosition + (long)this.start;
-          async = Streams.doc(this.stream).Invoke(this.buffer.Slice(this.start, this.toRead));
+          async = Streams.readFunc(this.stream).Invoke(this.buffer.Slice(this.start, this.toRead));
           binder = ReadBinder.Instance;
           return AsyncPrimitives.MakeAsync<int>(
             new ReadBind(async, binder)
@@ -307,6 +328,15 @@ namespace WelsaRen {
       public int length;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public int streamRead;
+
+      [DebuggerNonUserCode]
+      internal ReadSegmentAt(MultiStream @this, Memory<byte> buffer, long lockedPosition, int length, int streamRead) {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.lockedPosition = lockedPosition;
+        this.length = length;
+        this.streamRead = streamRead;
+      }
 
       /// <summary>
       /// Part i starts at streamRead * i. For example, with a 100000-byte buffer, 3 parts and
@@ -336,6 +366,13 @@ namespace WelsaRen {
       public Memory<byte> buffer;
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public int alignTo;
+
+      [DebuggerNonUserCode]
+      internal ReadAllSegments(MultiStream @this, Memory<byte> buffer, int alignTo) {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.alignTo = alignTo;
+      }
 
       public override FSharpAsync<int[]> Invoke(Unit unitVar) {
         // This captures the shared position before the reads start. It is not moved until every
@@ -373,6 +410,12 @@ namespace WelsaRen {
     internal sealed partial class AdvancePosition : FSharpFunc<int[], FSharpAsync<int>> {
       public MultiStream @this;
       public Memory<byte> buffer;
+
+      [DebuggerNonUserCode]
+      internal AdvancePosition(MultiStream @this, Memory<byte> buffer) {
+        this.@this = @this;
+        this.buffer = buffer;
+      }
 
       public override FSharpAsync<int> Invoke(int[] read) {
         int num;
@@ -435,6 +478,12 @@ namespace WelsaRen {
       public MultiStream @this;
       public Memory<byte> buffer;
 
+      [DebuggerNonUserCode]
+      internal ReadBuffer(MultiStream @this, Memory<byte> buffer) {
+        this.@this = @this;
+        this.buffer = buffer;
+      }
+
       public override FSharpAsync<int> Invoke(Unit unitVar) {
         // The number of bytes left, measured from the logical length and position of the combined
         // stream.
@@ -463,6 +512,10 @@ namespace WelsaRen {
       [DebuggerNonUserCode]
       internal WriteMemory(IStream stream) {
         this.stream = stream;
+      }
+
+      public override FSharpAsync<Unit> Invoke(ReadOnlyMemory<byte> buffer) {
+        return this.stream.WriteAsync(buffer);
       }
     }
 

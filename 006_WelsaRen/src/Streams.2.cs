@@ -10,8 +10,8 @@ namespace WelsaRen {
         // Without flush the step completes immediately as an empty async.
         if (flush) {
           var flushing = s.FlushAsync();
-          FSharpFunc<Unit, FSharpAsync<Unit>> afterFlush = caq.dop;
-          return AsyncPrimitives.MakeAsync<Unit>(new car(flushing, afterFlush));
+          FSharpFunc<Unit, FSharpAsync<Unit>> afterFlush = ReturnUnitStep.Instance;
+          return AsyncPrimitives.MakeAsync<Unit>(new BindFlush(flushing, afterFlush));
         }
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
       }
@@ -52,8 +52,18 @@ namespace WelsaRen {
       public FSharpOption<int> bufferLength;
       public FSharpOption<Memory<byte>[]> buffers;
 
+      internal CopyToBody(IStream @this, IStream s, FSharpOption<FSharpFunc<long, Unit>> onCopy, FSharpOption<bool> flush, FSharpOption<long> copyLimit, FSharpOption<int> bufferLength, FSharpOption<Memory<byte>[]> buffers) {
+        this.@this = @this;
+        this.s = s;
+        this.onCopy = onCopy;
+        this.flush = flush;
+        this.copyLimit = copyLimit;
+        this.bufferLength = bufferLength;
+        this.buffers = buffers;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar) {
-        var onCopyCallback = Operators.DefaultArg<FSharpFunc<long, Unit>>(onCopy, cai.dol);
+        var onCopyCallback = Operators.DefaultArg<FSharpFunc<long, Unit>>(onCopy, IgnoreCopyProgress.Instance);
         // The destination is flushed unless the caller passes false.
         var shouldFlush = Operators.DefaultArg(flush, true);
         // With no limit given, the copy runs from the current position to the end of the source.
@@ -92,8 +102,8 @@ namespace WelsaRen {
         // afterwards.
         if (firstReadLength > 0) {
           var firstRead = @this.ReadAsync(copyBuffers[bufferIndex.contents].Slice(0, firstReadLength));
-          FSharpFunc<int, FSharpAsync<Unit>> afterRead = new can(@this, s, onCopyCallback, chunkLength, endPosition, startPosition, bufferIndex, firstReadLength, copyBuffers);
-          copying = AsyncPrimitives.MakeAsync<Unit>(new cao(firstRead, afterRead));
+          FSharpFunc<int, FSharpAsync<Unit>> afterRead = new CopyAfterRead(@this, s, onCopyCallback, chunkLength, endPosition, startPosition, bufferIndex, firstReadLength, copyBuffers);
+          copying = AsyncPrimitives.MakeAsync<Unit>(new BindRead(firstRead, afterRead));
         } else {
           copying = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
@@ -126,6 +136,59 @@ namespace WelsaRen {
       public System.Collections.Generic.List<Tuple<long, long>> SortedDownloadedRanges => sortedDownloadedRangesValue;
       public IStream CacheStream => cacheStreamValue;
       public IStream StreamToCache => streamToCacheValue;
+
+      public CachedStream(System.Collections.Generic.List<Tuple<long, long>> sortedDownloadedRanges, IStream cacheStream, IStream streamToCache) {
+        this.sortedDownloadedRanges = sortedDownloadedRanges;
+        this.cacheStream = cacheStream;
+        this.streamToCache = streamToCache;
+        this.sortedDownloadedRangesValue = sortedDownloadedRanges;
+        this.cacheStreamValue = cacheStream;
+        this.streamToCacheValue = streamToCache;
+        this.position = 0L;
+      }
+
+      public override long Length => streamToCache.Length;
+
+      public override long Position {
+        get => position;
+        set => position = value;
+      }
+
+      public override FSharpAsync<Unit> SetLengthAsync(long v) {
+        var b = ExtraTopLevelOperators.DefaultAsyncBuilder;
+        return b.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unitVar =>
+          b.Bind(streamToCache.SetLengthAsync(v), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => cacheStream.SetLengthAsync(v)))));
+      }
+
+      /// <summary>
+      /// Writes go through to the cached stream and into the cache; the written span then counts
+      /// as downloaded.
+      /// </summary>
+      public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer) {
+        var b = ExtraTopLevelOperators.DefaultAsyncBuilder;
+        return b.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unitVar => {
+          streamToCache.Position = position;
+          return b.Bind(streamToCache.WriteAsync(buffer), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => {
+            cacheStream.Position = position;
+            return b.Bind(cacheStream.WriteAsync(buffer), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(__ => {
+              markDownloaded(this, position + buffer.Length, null);
+              position = position + buffer.Length;
+              return b.Zero();
+            }));
+          }));
+        }));
+      }
+
+      public override FSharpAsync<Unit> FlushAsync() {
+        var b = ExtraTopLevelOperators.DefaultAsyncBuilder;
+        return b.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unitVar =>
+          b.Bind(streamToCache.FlushAsync(), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => cacheStream.FlushAsync()))));
+      }
+
+      public override void Close() {
+        cacheStream.Close();
+        streamToCache.Close();
+      }
 
       /// <summary>
       /// The read is delayed, so nothing touches either stream until the returned async is started.
@@ -261,6 +324,13 @@ namespace WelsaRen {
       public long dOffset;
       public int dCount;
 
+      internal ReadMissingRange(CachedStream @this, Memory<byte> buffer, long dOffset, int dCount) {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.dOffset = dOffset;
+        this.dCount = dCount;
+      }
+
       /// <summary>
       /// Seeks the remote stream to the gap start before reading, as ReadAsync reads from the
       /// current position.
@@ -384,11 +454,52 @@ namespace WelsaRen {
     }
 
     [Serializable]
-    internal sealed partial class ReadRangeStep : FSharpFunc<Unit, FSharpAsync<Unit>> {
+    internal sealed partial class ReadCachedRange : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public CachedStream @this;
       public Memory<byte> buffer;
       public long lS;
       public long lE;
+
+      internal ReadCachedRange(CachedStream @this, Memory<byte> buffer, long lS, long lE) {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.lS = lS;
+        this.lE = lE;
+      }
+    }
+
+    /// <summary>
+    /// Body of CachedStream.ReadAsync: finds the cached ranges inside position..endL, trims them to
+    /// that span, then reads the gaps from the cached stream and the rest from the cache.
+    /// </summary>
+    [Serializable]
+    internal sealed class ccm : FSharpFunc<Unit, FSharpAsync<int>> {
+      public CachedStream @this;
+      public Memory<byte> buffer;
+
+      internal ccm(CachedStream @this, Memory<byte> buffer) {
+        this.@this = @this;
+        this.buffer = buffer;
+      }
+
+      public override FSharpAsync<int> Invoke(Unit unitVar) {
+        long endL = Math.Min(@this.position + buffer.Length, @this.Length);
+        if (endL <= @this.position)
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(0);
+        Tuple<long, long>[] localRangesToRead = downloadedRangesFor(@this, endL, null);
+        FSharpAsync<Unit> trim;
+        if (localRangesToRead.Length > 0) {
+          // The first range may start before the position; it is read from the position on.
+          var firstRange = localRangesToRead[0];
+          if (firstRange.Item1 < @this.position)
+            localRangesToRead[0] = new Tuple<long, long>(@this.position, firstRange.Item2);
+          trim = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new TrimLastRange(endL, localRangesToRead));
+        } else {
+          trim = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        }
+        FSharpAsync<int> read = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new CachedReadRanges(@this, buffer, endL, localRangesToRead));
+        return AsyncPrimitives.MakeAsync<int>(new ReadCountBind(trim, new ReadCountContinuation(read)));
+      }
     }
   }
 }

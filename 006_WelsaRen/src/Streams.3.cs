@@ -43,23 +43,6 @@ namespace WelsaRen
             }
         }
 
-        internal sealed class BindNextTask : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
-        {
-            public FSharpAsync<Unit> nextTask;
-            public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
-
-            internal BindNextTask(FSharpAsync<Unit> nextTask, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
-            {
-                this.nextTask = nextTask;
-                this.binder = binder;
-            }
-
-            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
-            {
-                return AsyncPrimitives.Bind<Unit, Unit>(ctxt, nextTask, binder);
-            }
-        }
-
         internal sealed class RunNextTask : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public FSharpAsync<Unit> nextTask;
@@ -73,23 +56,6 @@ namespace WelsaRen
             {
                 FSharpFunc<Unit, FSharpAsync<Unit>> binder = ContinueAfterNextTask.Instance;
                 return AsyncPrimitives.MakeAsync<Unit>(new BindNextTask(nextTask, binder));
-            }
-        }
-
-        internal sealed class BindCurrentTask : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
-        {
-            public FSharpAsync<Unit> currentTask;
-            public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
-
-            internal BindCurrentTask(FSharpAsync<Unit> currentTask, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
-            {
-                this.currentTask = currentTask;
-                this.binder = binder;
-            }
-
-            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
-            {
-                return AsyncPrimitives.Bind<Unit, Unit>(ctxt, currentTask, binder);
             }
         }
 
@@ -157,27 +123,15 @@ namespace WelsaRen
             }
         }
 
-        internal sealed class BindFlush : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
-        {
-            public FSharpAsync<Unit> computation;
-            public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
-
-            internal BindFlush(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
-            {
-                this.computation = computation;
-                this.binder = binder;
-            }
-
-            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
-            {
-                return AsyncPrimitives.Bind<Unit, Unit>(ctxt, computation, binder);
-            }
-        }
-
         /// Flushes the cache after the downloaded bytes have been written to it.
         internal sealed class FlushCache : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CachedStream @this;
+
+            internal FlushCache(CachedStream @this)
+            {
+                this.@this = @this;
+            }
 
             public override FSharpAsync<Unit> Invoke(Unit result)
             {
@@ -233,6 +187,11 @@ namespace WelsaRen
         internal sealed class IsRangeBeforePosition
         {
             public CachedStream @this;
+
+            internal IsRangeBeforePosition(CachedStream @this)
+            {
+                this.@this = @this;
+            }
 
             internal bool Invoke(Tuple<long, long> range)
             {
@@ -298,6 +257,14 @@ namespace WelsaRen
             public long endL;
             public Tuple<long, int>[] downloadRequests;
 
+            internal UpdateCache(CachedStream @this, Memory<byte> buffer, long endL, Tuple<long, int>[] downloadRequests)
+            {
+                this.@this = @this;
+                this.buffer = buffer;
+                this.endL = endL;
+                this.downloadRequests = downloadRequests;
+            }
+
             public override FSharpAsync<int> Invoke(Unit result)
             {
                 FSharpAsync<Unit> cacheUpdate;
@@ -331,6 +298,28 @@ namespace WelsaRen
             }
         }
 
+        /// Ends a cached read: position..endL now counts as downloaded, the position moves to endL
+        /// and the read reports the bytes between them.
+        internal sealed class CompleteRead : FSharpFunc<Unit, FSharpAsync<int>>
+        {
+            public CachedStream @this;
+            public long endL;
+
+            internal CompleteRead(CachedStream @this, long endL)
+            {
+                this.@this = @this;
+                this.endL = endL;
+            }
+
+            public override FSharpAsync<int> Invoke(Unit unitVar)
+            {
+                markDownloaded(@this, endL, null);
+                int read = (int)(endL - @this.position);
+                @this.position = endL;
+                return AsyncPrimitives.MakeAsync<int>(new ReturnReadBytes(read));
+            }
+        }
+
         internal sealed class BindReadJobs : FSharpFunc<AsyncActivation<int>, AsyncReturn>
         {
             public FSharpAsync<Unit> computation;
@@ -356,6 +345,15 @@ namespace WelsaRen
             public long endL;
             public Tuple<long, long>[] localRangesToRead;
             public Tuple<long, int>[] downloadRequests;
+
+            internal GetBytesFromCache(CachedStream @this, Memory<byte> buffer, long endL, Tuple<long, long>[] localRangesToRead, Tuple<long, int>[] downloadRequests)
+            {
+                this.@this = @this;
+                this.buffer = buffer;
+                this.endL = endL;
+                this.localRangesToRead = localRangesToRead;
+                this.downloadRequests = downloadRequests;
+            }
 
             public override FSharpAsync<int> Invoke(Unit unitVar)
             {

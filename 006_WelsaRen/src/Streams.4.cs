@@ -19,7 +19,7 @@ namespace WelsaRen
             /// </summary>
             internal IStream[] streams;
             
-            internal int blockSize;
+            internal int dpe;
             
             /// <summary>
             /// This position is shared by all the streams. Each operation reads it once and then
@@ -28,6 +28,23 @@ namespace WelsaRen
             internal long position;
             
             internal long size;
+
+            /// <summary>
+            /// blockSize defaults to Config.chunkSize. The length starts as the longest of the
+            /// streams' lengths.
+            /// </summary>
+            public MultiStream(IStream[] streams, FSharpOption<int> blockSize)
+            {
+                this.streams = streams;
+                this.dpe = Operators.DefaultArg<int>(blockSize, (int) Config.chunkSize);
+                this.position = 0L;
+                this.size = 0L;
+                foreach (IStream stream in streams)
+                {
+                    if (stream.Length > this.size)
+                    { this.size = stream.Length; }
+                }
+            }
             
             /// <summary>
             /// op is curried, first on the stream and then on the buffer part, and gives one result
@@ -44,12 +61,12 @@ namespace WelsaRen
             /// </summary>
             internal FSharpAsync<T[]> PrepareSlicedReadWrite<M, T>(FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice, FSharpFunc<M, int> get_Length, M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, int alignTo)
             {
-                return DefaultAsyncBuilder.Delay<T[]>((FSharpFunc<Unit, FSharpAsync<T[]>>) new Streams.cda<M, T>(slice, get_Length, this, buffer, op, alignTo));
+                return DefaultAsyncBuilder.Delay<T[]>((FSharpFunc<Unit, FSharpAsync<T[]>>) new Streams.MapParallel<M, T>(slice, get_Length, this, buffer, op, alignTo));
             }
 
             public override FSharpAsync<Unit> FlushAsync()
             {
-                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.cde(this));
+                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.FlushAll(this));
             }
 
             public override long Length
@@ -62,7 +79,7 @@ namespace WelsaRen
 
             public override FSharpAsync<Unit> SetLengthAsync(long v)
             {
-                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.cdh(this, v));
+                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.SetLength(this, v));
             }
 
             public override long Position
@@ -81,7 +98,7 @@ namespace WelsaRen
 
             public override FSharpAsync<int> ReadAsync(Memory<byte> buffer)
             {
-                return DefaultAsyncBuilder.Delay<int>((FSharpFunc<Unit, FSharpAsync<int>>) new Streams.cdu(this, buffer));
+                return DefaultAsyncBuilder.Delay<int>((FSharpFunc<Unit, FSharpAsync<int>>) new Streams.ReadBuffer(this, buffer));
             }
 
             public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer)
@@ -140,6 +157,15 @@ namespace WelsaRen
             public long endL;
             
             public Tuple<long, long>[] localRangesToRead;
+
+            [DebuggerNonUserCode]
+            internal CachedReadRanges(CachedStream @this, Memory<byte> buffer, long endL, Tuple<long, long>[] localRangesToRead)
+            {
+                this.@this = @this;
+                this.buffer = buffer;
+                this.endL = endL;
+                this.localRangesToRead = localRangesToRead;
+            }
             
             public override FSharpAsync<int> Invoke(Unit unitVar)
             {
@@ -156,7 +182,7 @@ namespace WelsaRen
                 {
                     // The fold starts at the current position and walks the ranges in order,
                     // collecting the gaps between them into a list built in reverse.
-                    FSharpList<Tuple<long, long>> gaps = ArrayModule.Fold<Tuple<long, long>, Tuple<long, FSharpList<Tuple<long, long>>>>((FSharpFunc<Tuple<long, FSharpList<Tuple<long, long>>>, FSharpFunc<Tuple<long, long>, Tuple<long, FSharpList<Tuple<long, long>>>>>) Streams.cbb.dot, new Tuple<long, FSharpList<Tuple<long, long>>>(@this.position, FSharpList<Tuple<long, long>>.Empty), localRangesToRead).Item2;
+                    FSharpList<Tuple<long, long>> gaps = ArrayModule.Fold<Tuple<long, long>, Tuple<long, FSharpList<Tuple<long, long>>>>((FSharpFunc<Tuple<long, FSharpList<Tuple<long, long>>>, FSharpFunc<Tuple<long, long>, Tuple<long, FSharpList<Tuple<long, long>>>>>) Streams.CollectGapFolder.Instance, new Tuple<long, FSharpList<Tuple<long, long>>>(@this.position, FSharpList<Tuple<long, long>>.Empty), localRangesToRead).Item2;
                     ListCollector<Tuple<long, long>> tail = default(ListCollector<Tuple<long, long>>);
                     if (localRangesToRead == null)
                     { throw new ArgumentNullException("array"); }
@@ -199,19 +225,19 @@ namespace WelsaRen
                 {
                     long offset = ranges[index].Item1;
                     int count = ranges[index].Item2;
-                    reads[index] = DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.cbc(@this, buffer, offset, count));
+                    reads[index] = DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.ReadMissingRange(@this, buffer, offset, count));
                     index += 1;
                 }
                 // The reads are folded onto an empty starting computation, so they run one after
                 // another in offset order rather than all at once. If one read fails, the ones
                 // after it never start.
                 fSharpAsync = ArrayModule.Fold<FSharpAsync<Unit>, FSharpAsync<Unit>>(
-                    (FSharpFunc<FSharpAsync<Unit>, FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>>>) Streams.cbj.dow,
-                    DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) Streams.cbk.dox),
+                    (FSharpFunc<FSharpAsync<Unit>, FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>>>) Streams.SequenceTasksFolder.Instance,
+                    DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) Streams.ReturnZero.Instance),
                     reads);
                 // The continuation gets the computed ranges as well as the originals, so the
                 // returned count can be worked out once every gap has been filled.
-                FSharpFunc<Unit, FSharpAsync<int>> part = new Streams.cch(@this, buffer, endL, localRangesToRead, ranges);
+                FSharpFunc<Unit, FSharpAsync<int>> part = new Streams.GetBytesFromCache(@this, buffer, endL, localRangesToRead, ranges);
                 return AsyncPrimitives.MakeAsync<int>(new Streams.ReadRangesBind(fSharpAsync, part));
             }
         }
@@ -240,13 +266,13 @@ namespace WelsaRen
         }
         
         [Serializable]
-        internal sealed class ReturnReadCount : FSharpFunc<Unit, FSharpAsync<int>>
+        internal sealed class ReadCountContinuation : FSharpFunc<Unit, FSharpAsync<int>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<int> computation2;
             
             [DebuggerNonUserCode]
-            internal ReturnReadCount(FSharpAsync<int> computation2)
+            internal ReadCountContinuation(FSharpAsync<int> computation2)
             {
                 this.computation2 = computation2;
             }
@@ -429,6 +455,15 @@ namespace WelsaRen
             public FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op;
             
             public int alignTo;
+
+            [DebuggerNonUserCode]
+            internal PrepareReadWriteBody(MultiStream @this, M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, int alignTo)
+            {
+                this.@this = @this;
+                this.buffer = buffer;
+                this.op = op;
+                this.alignTo = alignTo;
+            }
             
             public override FSharpAsync<T[]> Invoke(Unit unitVar)
             {
@@ -575,7 +610,7 @@ namespace WelsaRen
         }
         
         [Serializable]
-        internal sealed partial class SlicedPartOperationMapper<M, T> : OptimizedClosures.FSharpFunc<int, IStream, FSharpAsync<T>>
+        internal sealed partial class ccz<M, T> : OptimizedClosures.FSharpFunc<int, IStream, FSharpAsync<T>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice;
@@ -594,6 +629,19 @@ namespace WelsaRen
             public int length;
             
             public int streamRead;
+
+            [DebuggerNonUserCode]
+            internal ccz(FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice, FSharpFunc<M, int> get_Length, MultiStream @this, M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, long lockedPosition, int length, int streamRead)
+            {
+                this.slice = slice;
+                this.get_Length = get_Length;
+                this.@this = @this;
+                this.buffer = buffer;
+                this.op = op;
+                this.lockedPosition = lockedPosition;
+                this.length = length;
+                this.streamRead = streamRead;
+            }
         }
     }
 }

@@ -8,14 +8,27 @@ namespace WelsaRen
 {
   public static partial class Streams
   {
+    [Serializable]
     internal sealed partial class BufferedReadBody : FSharpFunc<Unit, FSharpAsync<int>>
     {
+      public Streams.BufferedStream @this;
+      public Memory<byte> buffer;
+      public int count;
+
+      [DebuggerNonUserCode]
+      internal BufferedReadBody(Streams.BufferedStream @this, Memory<byte> buffer, int count)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.count = count;
+      }
+
       public override FSharpAsync<int> Invoke(Unit unitVar)
       {
         FSharpAsync<Unit> a;
         // The background read is awaited only while it is enabled and not yet complete. Once it
         // has completed, or when it was never enabled, the buffered read goes ahead at once.
-        if (this.@this.backgroundReadEnabled && !this.@this.backgroundCompleted)
+        if (this.@this.useCaching && !this.@this.backgroundCompleted)
         {
           // The read can be served from the buffer only when the whole range [position, position +
           // count) lies inside [bufPos, bufPos + bufCount]. For example, with bufPos 100 and
@@ -41,6 +54,124 @@ namespace WelsaRen
         // wrapped in Delay and does not begin until the wait has finished.
         return AsyncPrimitives.MakeAsync<int>(new Streams.BufferReadBind(computation1, part2));
       }
+    }
+
+    [Serializable]
+    internal sealed class BufferedAwaitDone : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      [DebuggerNonUserCode]
+      internal BufferedAwaitDone()
+      {
+      }
+
+      public override FSharpAsync<Unit> Invoke(Unit _arg5) => AsyncPrimitives.MakeAsync<Unit>(Streams.DirectAwaitSuccess.Instance);
+
+      internal static readonly Streams.BufferedAwaitDone Instance = new Streams.BufferedAwaitDone();
+    }
+
+    [Serializable]
+    internal sealed class BufferedAwaitBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+
+      [DebuggerNonUserCode]
+      internal BufferedAwaitBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      {
+        this.computation = computation;
+        this.binder = binder;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
+    }
+
+    /// <summary>
+    /// Serves a read of count bytes from the internal buffer when the whole range is in it, and
+    /// otherwise refills the buffer from the stream at the position first. With useCaching, once
+    /// more than half of a full buffer has been read, the unread rest moves to the front and a
+    /// background read (ceq) fills the space freed behind it.
+    /// </summary>
+    [Serializable]
+    internal sealed class ReadFromBuffer : FSharpFunc<Unit, FSharpAsync<int>>
+    {
+      public Streams.BufferedStream @this;
+      public Memory<byte> buffer;
+      public int count;
+
+      [DebuggerNonUserCode]
+      internal ReadFromBuffer(Streams.BufferedStream @this, Memory<byte> buffer, int count)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.count = count;
+      }
+
+      public override FSharpAsync<int> Invoke(Unit unitVar)
+      {
+        if (this.@this.position >= this.@this.bufPos && this.@this.position + count <= this.@this.bufPos + this.@this.bufCount)
+        {
+          int i = (int)(this.@this.position - this.@this.bufPos);
+          this.@this._buffer.Slice(i, count).CopyTo(buffer);
+          int read = i + count;
+          if (this.@this.useCaching && read > this.@this._buffer.Length / 2 && this.@this.bufCount == this.@this._buffer.Length && this.@this.backgroundCompleted)
+          {
+            this.@this.backgroundCompleted = false;
+            // The rest is copied out first, as it overlaps the front it moves to.
+            Memory<byte> remaining = new Memory<byte>(this.@this._buffer.Slice(read).ToArray());
+            remaining.CopyTo(this.@this._buffer);
+            this.@this.bufPos = this.@this.bufPos + read;
+            this.@this.bufCount = this.@this.bufCount - read;
+            long streamPosition = this.@this.bufPos + this.@this.bufCount;
+            int toRead = (int)Math.Min((long)read, this.@this.stream.Length - streamPosition);
+            System.Threading.Tasks.Task<Unit> backgroundRead = FSharpAsync.StartAsTask<Unit>(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new Streams.ceq(this.@this, streamPosition, toRead)), null, null);
+            this.@this.currentBackgroundReadTask = global::Shared.Async.Cache<Unit>(AsyncPrimitives.MakeAsync<Unit>(new Streams.cek(FSharpAsync.AwaitTask<Unit>(backgroundRead), Streams.cej.dpr)));
+          }
+          this.@this.position = this.@this.position + count;
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(count);
+        }
+        this.@this.stream.Position = this.@this.position;
+        FSharpAsync<int> refill = this.@this.stream.ReadAsync(this.@this._buffer);
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind<int, int>(refill, FSharpFunc<int, FSharpAsync<int>>.FromConverter(read =>
+        {
+          this.@this.bufCount = read;
+          this.@this.bufPos = this.@this.position;
+          this.@this._buffer.Slice(0, count).CopyTo(buffer);
+          this.@this.position = this.@this.position + count;
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(count);
+        }));
+      }
+    }
+
+    [Serializable]
+    internal sealed class ContinueWithBufferRead : FSharpFunc<Unit, FSharpAsync<int>>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<int> computation2;
+
+      [DebuggerNonUserCode]
+      internal ContinueWithBufferRead(FSharpAsync<int> computation2) => this.computation2 = computation2;
+
+      public override FSharpAsync<int> Invoke(Unit unitVar0) => this.computation2;
+    }
+
+    [Serializable]
+    internal sealed class BufferReadBind : FSharpFunc<AsyncActivation<int>, AsyncReturn>
+    {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<Unit> computation1;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<Unit, FSharpAsync<int>> part2;
+
+      [DebuggerNonUserCode]
+      internal BufferReadBind(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<int>> part2)
+      {
+        this.computation1 = computation1;
+        this.part2 = part2;
+      }
+
+      public override AsyncReturn Invoke(AsyncActivation<int> ctxt) => AsyncPrimitives.Bind<int, Unit>(ctxt, this.computation1, this.part2);
     }
     
     /// <summary>
@@ -114,6 +245,9 @@ namespace WelsaRen
     {
       public Streams.BufferedStream@this;
 
+      [DebuggerNonUserCode]
+      internal UpdatePositionAfterRead(Streams.BufferedStream @this) => this.@this = @this;
+
       public override FSharpAsync<int> Invoke(int read)
       {
         // The position is taken from the stream after the read, not worked out as position + read.
@@ -148,6 +282,14 @@ namespace WelsaRen
       public Streams.BufferedStream@this;
       public Memory<byte> buffer;
       public int count;
+
+      [DebuggerNonUserCode]
+      internal ReadFromStream(Streams.BufferedStream @this, Memory<byte> buffer, int count)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.count = count;
+      }
 
       public override FSharpAsync<int> Invoke(Unit unitVar)
       {
@@ -208,13 +350,21 @@ namespace WelsaRen
       public Memory<byte> buffer;
       public int count;
 
+      [DebuggerNonUserCode]
+      internal DirectReadBody(BufferedStream @this, Memory<byte> buffer, int count)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+        this.count = count;
+      }
+
       public override FSharpAsync<int> Invoke(Unit unitVar)
       {
         FSharpAsync<Unit> a;
         // A direct read waits for the background read whenever background reading is enabled, even
         // if that read has already completed. This stops the background reader and this read from
         // moving the shared stream's Position at the same moment.
-        if (this.@this.backgroundReadEnabled)
+        if (this.@this.useCaching)
         {
           FSharpAsync<Unit> fsharpAsync = this.@this.currentBackgroundReadTask;
           FSharpFunc<Unit, FSharpAsync<Unit>> awaitDone = Streams.DirectAwaitDone.Instance;
@@ -234,6 +384,9 @@ namespace WelsaRen
     internal sealed partial class UpdatePositionAfterWrite : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public BufferedStream@this;
+
+      [DebuggerNonUserCode]
+      internal UpdatePositionAfterWrite(BufferedStream @this) => this.@this = @this;
 
       public override FSharpAsync<Unit> Invoke(Unit _arg9)
       {
@@ -269,6 +422,13 @@ namespace WelsaRen
       public Streams.BufferedStream@this;
       public ReadOnlyMemory<byte> buffer;
 
+      [DebuggerNonUserCode]
+      internal WriteToStream(Streams.BufferedStream @this, ReadOnlyMemory<byte> buffer)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         // Writes also seek to the tracked position first, so a write lands where this wrapper last
@@ -284,6 +444,9 @@ namespace WelsaRen
     internal sealed partial class DisposeInnerStream : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public BufferedStream@this;
+
+      [DebuggerNonUserCode]
+      internal DisposeInnerStream(BufferedStream @this) => this.@this = @this;
 
       public override FSharpAsync<Unit> Invoke(Unit _arg10)
       {
@@ -315,6 +478,9 @@ namespace WelsaRen
     {
       public BufferedStream@this;
 
+      [DebuggerNonUserCode]
+      internal CloseBody(BufferedStream @this) => this.@this = @this;
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         // Close waits for the current background read before it disposes the inner stream. This
@@ -330,6 +496,21 @@ namespace WelsaRen
     public partial class NullStream : Streams.IStream
     {
       public override FSharpAsync<Unit> FlushAsync() => ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(Streams.NullFlush.Instance);
+
+      /// <summary>
+      /// The stream is always empty and stays at position 0.
+      /// </summary>
+      public override long Length => 0L;
+
+      public override long Position
+      {
+        get => 0L;
+        set { }
+      }
+
+      public override void Close()
+      {
+      }
 
       /// <summary>
       /// The requested length is ignored, and the operation just completes.
@@ -433,6 +614,34 @@ namespace WelsaRen
       internal long position;
 
       /// <summary>
+      /// Reads come from inputStream and everything else goes to outputStream.
+      /// </summary>
+      public CombinedStream(Streams.IStream outputStream, Streams.IStream inputStream)
+      {
+        this.outputStream = outputStream;
+        this.inputStream = inputStream;
+        this.position = 0L;
+      }
+
+      public override long Length => this.inputStream.Length;
+
+      public override long Position
+      {
+        get => this.position;
+        set => this.position = value;
+      }
+
+      public override FSharpAsync<Unit> SetLengthAsync(long v) => this.outputStream.SetLengthAsync(v);
+
+      public override FSharpAsync<Unit> FlushAsync() => this.outputStream.FlushAsync();
+
+      public override void Close()
+      {
+        this.outputStream.Close();
+        this.inputStream.Close();
+      }
+
+      /// <summary>
       /// Delay defers all work until the async is started, so building the read here has no side
       /// effects.
       /// </summary>
@@ -456,6 +665,52 @@ namespace WelsaRen
     internal sealed partial class UpdateCombinedPositionAfterRead : FSharpFunc<int, FSharpAsync<int>>
     {
       public Streams.CombinedStream@this;
+
+      [DebuggerNonUserCode]
+      internal UpdateCombinedPositionAfterRead(Streams.CombinedStream @this) => this.@this = @this;
+
+      public override FSharpAsync<int> Invoke(int read)
+      {
+        this.@this.position = this.@this.position + read;
+        return AsyncPrimitives.MakeAsync<int>(new Streams.ReturnCombinedReadCount(read));
+      }
+    }
+
+    [Serializable]
+    internal sealed class CombinedReadBody : FSharpFunc<Unit, FSharpAsync<int>>
+    {
+      public Streams.CombinedStream @this;
+      public Memory<byte> buffer;
+
+      [DebuggerNonUserCode]
+      internal CombinedReadBody(Streams.CombinedStream @this, Memory<byte> buffer)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+      }
+
+      public override FSharpAsync<int> Invoke(Unit unitVar)
+      {
+        FSharpAsync<int> computation = this.@this.inputStream.ReadAsync(buffer);
+        FSharpFunc<int, FSharpAsync<int>> binder = new Streams.UpdateCombinedPositionAfterRead(this.@this);
+        return AsyncPrimitives.MakeAsync<int>(new Streams.ReadPositionBind(computation, binder));
+      }
+    }
+
+    [Serializable]
+    internal sealed class CombinedWriteBody : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+      public Streams.CombinedStream @this;
+      public ReadOnlyMemory<byte> buffer;
+
+      [DebuggerNonUserCode]
+      internal CombinedWriteBody(Streams.CombinedStream @this, ReadOnlyMemory<byte> buffer)
+      {
+        this.@this = @this;
+        this.buffer = buffer;
+      }
+
+      public override FSharpAsync<Unit> Invoke(Unit unitVar) => this.@this.outputStream.WriteAsync(buffer);
     }
   }
 }

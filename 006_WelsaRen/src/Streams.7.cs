@@ -20,6 +20,30 @@ namespace WelsaRen
             /// </summary>
             internal Lazy<T> lazyStream;
 
+            public LazyStream(Lazy<T> lazyStream)
+            {
+                this.lazyStream = lazyStream;
+            }
+
+            /// <summary>Creates the wrapped stream if it does not exist yet.</summary>
+            public override long Length => this.lazyStream.Value.Length;
+
+            /// <summary>Creates the wrapped stream if it does not exist yet.</summary>
+            public override long Position
+            {
+                get => this.lazyStream.Value.Position;
+                set => this.lazyStream.Value.Position = value;
+            }
+
+            /// <summary>A stream that was never created has nothing to close.</summary>
+            public override void Close()
+            {
+                if (this.lazyStream.IsValueCreated)
+                {
+                    this.lazyStream.Value.Close();
+                }
+            }
+
             /// <summary>Flushes the underlying stream.</summary>
             /// <returns>A workflow that does the flushing on resumption.</returns>
             public override FSharpAsync<Unit> FlushAsync()
@@ -85,6 +109,14 @@ namespace WelsaRen
             /// becomes resolvedStream.
             /// </summary>
             internal FSharpAsync<IStream> resolveStream;
+
+            public AsyncLazyStream(FSharpAsync<IStream> resolveStream, long initialLength)
+            {
+                this.resolveStream = resolveStream;
+                this.initialLength = initialLength;
+                this.resolvedStream = null;
+                this.position = 0L;
+            }
 
             /// <summary>Flushes the underlying stream.</summary>
             /// <returns>A workflow that does the flushing on resumption.</returns>

@@ -16,6 +16,29 @@ namespace WelsaRen
             internal int bucketSize;
             internal long bucketSizeL;
             internal long position;
+            public MemoryStream(int bucketSize, List<Memory<byte>> buckets)
+            {
+                this.buckets = buckets;
+                this.bucketSize = bucketSize;
+                this.bucketSizeL = (long)bucketSize;
+                this.position = 0L;
+            }
+            public override long Length => this.GetLength();
+            public override long Position { get => this.position; set => this.position = value; }
+            public override FSharpAsync<int> ReadAsync(Memory<byte> buffer)
+            {
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(FSharpFunc<Unit, FSharpAsync<int>>.FromConverter((unitVar) => ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(readMemory(this, buffer, null))));
+            }
+            public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer)
+            {
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((unitVar) => { writeMemory(this, buffer, null); return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }));
+            }
+            /// <summary>
+            /// The buckets belong to the store that handed them out, so closing keeps them.
+            /// </summary>
+            public override void Close()
+            {
+            }
             /// <summary>
             /// Every bucket except the last holds exactly bucketSize bytes. With bucketSize 4 and
             /// three buckets whose last holds 2 bytes, the length is 4*2+2 = 10.
@@ -119,6 +142,15 @@ namespace WelsaRen
             public Memory<byte> Buffer { [DebuggerNonUserCode] get; [DebuggerNonUserCode] set; }
             public override long Length => this.Buffer.Length;
             internal long position;
+            public SimpleMemoryStream(Memory<byte> buffer)
+            {
+                this.Buffer = buffer;
+                this.position = 0L;
+            }
+            public override long Position { get => this.position; set => this.position = value; }
+            public override void Close()
+            {
+            }
             public override FSharpAsync<Unit> SetLengthAsync(long v)
             {
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((unitVar) =>

@@ -15,6 +15,35 @@ namespace WelsaRen
       internal FSharpOption<string> path;
       internal long _position;
 
+      /// <summary>Wraps a dotnet stream; path names the file behind it, if any</summary>
+      public SystemStreamStream(System.IO.Stream stream, FSharpOption<string> path)
+      {
+        this.stream = stream;
+        this.path = path;
+        this._position = 0L;
+      }
+
+      /// <summary>Length of the underlying stream</summary>
+      public override long Length => stream.Length;
+
+      /// <summary>Position of the underlying stream, or the count of bytes moved when it cannot seek</summary>
+      public override long Position
+      {
+        get => stream.CanSeek ? stream.Position : _position;
+        set
+        {
+          if (stream.CanSeek) stream.Position = value;
+          else _position = value;
+        }
+      }
+
+      public override bool CanRead => stream.CanRead;
+
+      public override bool CanWrite => stream.CanWrite;
+
+      /// <summary>Close the underlying stream</summary>
+      public override void Close() => stream.Close();
+
       /// <summary>Asynchronously set the length of the stream object</summary>
       /// <param name="v">New length to set the stream length to</param>
       public override FSharpAsync<Unit> SetLengthAsync(long v)
@@ -91,6 +120,45 @@ namespace WelsaRen
     {
       internal Streams.IStream stream;
       internal bool _isDisposed = false;
+      internal bool leaveOpen;
+
+      /// <summary>Wraps an IStream; unless leaveOpen is true, disposing the wrapper closes it</summary>
+      public IStreamWrapper(Streams.IStream stream, FSharpOption<bool> leaveOpen)
+      {
+        this.stream = stream;
+        this.leaveOpen = Operators.DefaultArg(leaveOpen, false);
+      }
+
+      public override bool CanRead => stream.CanRead;
+      public override bool CanSeek => true;
+      public override bool CanWrite => stream.CanWrite;
+      public override long Length => stream.Length;
+
+      public override long Position
+      {
+        get => stream.Position;
+        set => stream.Position = value;
+      }
+
+      public override int Read(byte[] buffer, int offset, int count) =>
+        FSharpAsync.RunSynchronously(stream.ReadAsync(new Memory<byte>(buffer, offset, count)), null, null);
+
+      public override void Write(byte[] buffer, int offset, int count) =>
+        FSharpAsync.RunSynchronously(stream.WriteAsync(new ReadOnlyMemory<byte>(buffer, offset, count)), null, null);
+
+      public override void Flush() => FSharpAsync.RunSynchronously(stream.FlushAsync(), null, null);
+
+      public override void SetLength(long value) => FSharpAsync.RunSynchronously(stream.SetLengthAsync(value), null, null);
+
+      protected override void Dispose(bool disposing)
+      {
+        if (!_isDisposed)
+        {
+          _isDisposed = true;
+          if (disposing && !leaveOpen) stream.Close();
+        }
+        base.Dispose(disposing);
+      }
 
       public override long Seek(long offset, System.IO.SeekOrigin origin)
       {

@@ -17,7 +17,7 @@ namespace WelsaRen
         internal static FSharpAsync<Unit> copyChunk(global::WelsaRen.Streams.IStream @this, global::WelsaRen.Streams.IStream s, global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit> onCopy, int bufferLength, global::System.Int64 endPosition, global::System.Int64 startPosition, global::System.Memory<byte>[] buffers, global::Microsoft.FSharp.Core.FSharpRef<int> index, int read) =>
             global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.Streams.CopyChunkStep(@this, s, onCopy, bufferLength, endPosition, startPosition, buffers, index, read));
 
-        internal static global::System.Collections.Generic.IComparer<global::System.Tuple<a, a>> rangeComparer<a>() => new global::WelsaRen.Streams.caw<a>();
+        internal static global::System.Collections.Generic.IComparer<global::System.Tuple<a, a>> rangeComparer<a>() => new global::WelsaRen.Streams.RangeOverlapComparer<a>();
 
         /// <summary>
         /// Starting at acc, this steps by toAdd (either -1 or +1) while the next range still
@@ -69,7 +69,7 @@ namespace WelsaRen
             return @this.sortedDownloadedRanges.GetRange(prevIndex, nextIndex - prevIndex + 1).ToArray();
         }
 
-        internal static global::System.Collections.Generic.IComparer<global::System.Tuple<a, a>> mergeComparer<a>() => new global::WelsaRen.Streams.cbz<a>();
+        internal static global::System.Collections.Generic.IComparer<global::System.Tuple<a, a>> mergeComparer<a>() => new global::WelsaRen.Streams.OverlapComparer<a>();
 
         internal static int findMergeBound(global::WelsaRen.Streams.CachedStream @this, global::System.Int64 endL, int acc, int compareIndex, int toAdd)
         {
@@ -171,7 +171,7 @@ namespace WelsaRen
                 // merged with the preceding range only when the two touch exactly.
                 if (@this.sortedDownloadedRanges.Count != 0)
                 {
-                    var rightIndex = @this.sortedDownloadedRanges.FindLastIndex(new global::System.Predicate<global::System.Tuple<long, long>>(new global::WelsaRen.Streams.cca(@this).Invoke));
+                    var rightIndex = @this.sortedDownloadedRanges.FindLastIndex(new global::System.Predicate<global::System.Tuple<long, long>>(new global::WelsaRen.Streams.IsRangeBeforePosition(@this).Invoke));
                     if (rightIndex >= 0)
                     {
                         var prev = @this.sortedDownloadedRanges[rightIndex];
@@ -209,10 +209,10 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-        internal static global::Microsoft.FSharp.Core.FSharpFunc<global::System.Memory<byte>, global::Microsoft.FSharp.Control.FSharpAsync<int>> readFunc(global::WelsaRen.Streams.IStream stream) => new global::WelsaRen.Streams.cdi(stream);
+        internal static global::Microsoft.FSharp.Core.FSharpFunc<global::System.Memory<byte>, global::Microsoft.FSharp.Control.FSharpAsync<int>> readFunc(global::WelsaRen.Streams.IStream stream) => new global::WelsaRen.Streams.ReadMemory(stream);
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-        internal static global::Microsoft.FSharp.Core.FSharpFunc<global::System.ReadOnlyMemory<byte>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> writeFunc(global::WelsaRen.Streams.IStream stream) => new global::WelsaRen.Streams.cdv(stream);
+        internal static global::Microsoft.FSharp.Core.FSharpFunc<global::System.ReadOnlyMemory<byte>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> writeFunc(global::WelsaRen.Streams.IStream stream) => new global::WelsaRen.Streams.WriteMemory(stream);
 
         [global::Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[] { 1, 1 })]
         public static global::Microsoft.FSharp.Core.FSharpFunc<global::System.Guid, global::WelsaRen.Streams.IStream> cachedStreamAccessor<a, b>(FSharpFunc<Guid, a> cacheStreamAccessor, FSharpFunc<Guid, b> streamToCacheAccessor) where a : Streams.IStream where b : global::WelsaRen.Streams.IStream
@@ -227,7 +227,7 @@ namespace WelsaRen
         /// last, which is sized to the remainder. Example: with bucketSize 4096 and 10000 bytes,
         /// the buckets are 4096, 4096 and 1808.
         /// </summary>
-        internal static void allocateBuckets(WelsaRen.Streams.MemoryStream @this, long lengthLeft)
+        internal static void dof(WelsaRen.Streams.MemoryStream @this, long lengthLeft)
         {
             while (true)
             {
@@ -277,7 +277,7 @@ namespace WelsaRen
         {
             // Reads only as many bytes as remain before the end, so len is 0 at or past the end
             // and the read then returns 0 without moving position.
-            int len = (int)global::System.Math.Min(@this.GetLength() - @this.position, (long)buffer.Length);
+            int len = (int)global::System.Math.Max(0L, global::System.Math.Min(@this.GetLength() - @this.position, (long)buffer.Length));
             if (len != 0)
             {
                 var index = (int)(@this.position / @this.bucketSizeL);
@@ -404,12 +404,21 @@ namespace WelsaRen
             public abstract void Close();
 
             /// <summary>
+            /// Disposing an IStream closes it.
+            /// </summary>
+            public void Dispose() => this.Close();
+
+            public virtual bool CanRead => true;
+
+            public virtual bool CanWrite => true;
+
+            /// <summary>
             /// Copies from this stream into s. onCopy, flush, copyLimit, bufferLength and buffers
             /// are all optional.
             /// </summary>
             public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> CopyToAsync(global::WelsaRen.Streams.IStream s, [global::Microsoft.FSharp.Core.OptionalArgumentAttribute] global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit>> onCopy, [global::Microsoft.FSharp.Core.OptionalArgumentAttribute] global::Microsoft.FSharp.Core.FSharpOption<bool> flush, [global::Microsoft.FSharp.Core.OptionalArgumentAttribute] global::Microsoft.FSharp.Core.FSharpOption<long> copyLimit, [global::Microsoft.FSharp.Core.OptionalArgumentAttribute] global::Microsoft.FSharp.Core.FSharpOption<int> bufferLength, [global::Microsoft.FSharp.Core.OptionalArgumentAttribute] global::Microsoft.FSharp.Core.FSharpOption<global::System.Memory<byte>[]> buffers)
             {
-                return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.Streams.cav(this, s, onCopy, flush, copyLimit, bufferLength, buffers));
+                return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.Streams.CopyToBody(this, s, onCopy, flush, copyLimit, bufferLength, buffers));
             }
         }
 
@@ -454,6 +463,20 @@ namespace WelsaRen
             public global::System.Memory<byte>[] buffers;
             public global::Microsoft.FSharp.Core.FSharpRef<int> index;
             public global::System.Int32 nextRead;
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal ContinueCopy(global::WelsaRen.Streams.IStream @this, global::WelsaRen.Streams.IStream s, global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit> onCopy, int bufferLength, long endPosition, long startPosition, global::System.Memory<byte>[] buffers, global::Microsoft.FSharp.Core.FSharpRef<int> index, int nextRead)
+            {
+                this.@this = @this;
+                this.s = s;
+                this.onCopy = onCopy;
+                this.bufferLength = bufferLength;
+                this.endPosition = endPosition;
+                this.startPosition = startPosition;
+                this.buffers = buffers;
+                this.index = index;
+                this.nextRead = nextRead;
+            }
 
             public override Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit _arg2)
             {
@@ -507,6 +530,20 @@ namespace WelsaRen
             public global::Microsoft.FSharp.Core.FSharpRef<int> index;
             public global::System.Int32 read;
 
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal CopyChunkStep(global::WelsaRen.Streams.IStream @this, global::WelsaRen.Streams.IStream s, global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit> onCopy, int bufferLength, long endPosition, long startPosition, global::System.Memory<byte>[] buffers, global::Microsoft.FSharp.Core.FSharpRef<int> index, int read)
+            {
+                this.@this = @this;
+                this.s = s;
+                this.onCopy = onCopy;
+                this.bufferLength = bufferLength;
+                this.endPosition = endPosition;
+                this.startPosition = startPosition;
+                this.buffers = buffers;
+                this.index = index;
+                this.read = read;
+            }
+
             public override Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar)
             {
                 // This is the size of the next read. It is the bytes left up to endPosition,
@@ -547,6 +584,20 @@ namespace WelsaRen
             public global::Microsoft.FSharp.Core.FSharpRef<int> index;
             public global::System.Int32 len;
             public global::System.Memory<byte>[] buffers;
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal CopyAfterRead(global::WelsaRen.Streams.IStream @this, global::WelsaRen.Streams.IStream s, global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit> onCopy, int bufferLength, long endPosition, long startPosition, global::Microsoft.FSharp.Core.FSharpRef<int> index, int len, global::System.Memory<byte>[] buffers)
+            {
+                this.@this = @this;
+                this.s = s;
+                this.onCopy = onCopy;
+                this.bufferLength = bufferLength;
+                this.endPosition = endPosition;
+                this.startPosition = startPosition;
+                this.index = index;
+                this.len = len;
+                this.buffers = buffers;
+            }
 
             public override Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::System.Int32 _arg1) => global::WelsaRen.Streams.copyChunk(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, this.len);
         }
@@ -614,16 +665,39 @@ namespace WelsaRen
         }
 
         [global::System.Serializable]
-        internal sealed partial class FlushStep : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>>
+        internal sealed partial class FlushAfterCopy : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>>
         {
             public global::WelsaRen.Streams.IStream s;
             public bool flush;
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal FlushStep(global::WelsaRen.Streams.IStream s, bool flush)
+            internal FlushAfterCopy(global::WelsaRen.Streams.IStream s, bool flush)
             {
                 this.s = s;
                 this.flush = flush;
+            }
+        }
+
+        /// <summary>
+        /// Body of streamToBytes: reads the whole stream from its start into a new array.
+        /// </summary>
+        [global::System.Serializable]
+        internal sealed class cjb : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<byte[]>>
+        {
+            public global::WelsaRen.Streams.IStream stream;
+
+            [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+            internal cjb(global::WelsaRen.Streams.IStream stream)
+            {
+                this.stream = stream;
+            }
+
+            public override global::Microsoft.FSharp.Control.FSharpAsync<byte[]> Invoke(global::Microsoft.FSharp.Core.Unit unitVar)
+            {
+                byte[] bytes = new byte[(int)this.stream.Length];
+                this.stream.Position = 0L;
+                global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> read = global::Microsoft.FSharp.Control.FSharpAsync.Ignore<int>(this.stream.ReadAsync(new global::System.Memory<byte>(bytes)));
+                return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Bind<global::Microsoft.FSharp.Core.Unit, byte[]>(read, global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<byte[]>>.FromConverter(_ => global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Return<byte[]>(bytes)));
             }
         }
     }

@@ -75,8 +75,8 @@ namespace WelsaRen
                     // Each backing stream is set to the same absolute offset as its slice of the
                     // buffer, so the part ends up where a single stream would have put it.
                     this.stream.Position = this.lockedPosition + this.start;
-                    Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> tupledArg = Streams.dod(this.stream).Invoke(this.buffer.Slice(this.start, this.toRead));
-                    Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder = Streams.cdx.dpm;
+                    Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> tupledArg = Streams.writeFunc(this.stream).Invoke(this.buffer.Slice(this.start, this.toRead));
+                    Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder = Streams.WriteBinder.Instance;
                     return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new Streams.WritePartBind(tupledArg, binder));
                 }
                 else
@@ -286,6 +286,54 @@ namespace WelsaRen
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.ObjectType)]
         public class BufferedStream : Streams.IStream
         {
+            /// <summary>
+            /// bufferSize is the size of the internal buffer. useCaching (the background
+            /// read-ahead) defaults to true.
+            /// </summary>
+            public BufferedStream(int bufferSize, Streams.IStream stream, Microsoft.FSharp.Core.FSharpOption<bool> useCaching) : base()
+            {
+                this.stream = stream;
+                this._buffer = new System.Memory<byte>(new byte[bufferSize]);
+                this.useCaching = Microsoft.FSharp.Core.Operators.DefaultArg<bool>(useCaching, true);
+                // No background read is running yet: the task is an empty one, and it counts as
+                // completed.
+                this.currentBackgroundReadTask = global::Shared.Async.Cache<Microsoft.FSharp.Core.Unit>(Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(Streams.ceh.dpp));
+                this.bufPos = 0L;
+                this.bufCount = 0;
+                this.backgroundCompleted = true;
+                this.position = 0L;
+            }
+
+            public override long Length
+            {
+                get
+                {
+                    return this.stream.Length;
+                }
+            }
+
+            public override long Position
+            {
+                get
+                {
+                    return this.position;
+                }
+                set
+                {
+                    this.position = value;
+                }
+            }
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> SetLengthAsync(long v)
+            {
+                return this.stream.SetLengthAsync(v);
+            }
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> FlushAsync()
+            {
+                return this.stream.FlushAsync();
+            }
+
             public override Microsoft.FSharp.Control.FSharpAsync<int> ReadAsync(System.Memory<byte> buffer)
             {
                 // The read is clamped to the bytes left in the underlying stream, so toRead is
@@ -305,17 +353,17 @@ namespace WelsaRen
                 // (cfl). Requests the buffer could not hold go through cfv.
                 if (toRead < this._buffer.Length)
                 {
-                    return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new Streams.cfl(this, buffer, toRead));
+                    return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new Streams.BufferedReadBody(this, buffer, toRead));
                 }
                 else
                 {
-                    return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new Streams.cfv(this, buffer, toRead));
+                    return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new Streams.DirectReadBody(this, buffer, toRead));
                 }
             }
 
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> WriteAsync(System.ReadOnlyMemory<byte> buffer)
             {
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new Streams.cfy(this, buffer));
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new Streams.WriteToStream(this, buffer));
             }
 
             public override void Close()
@@ -327,7 +375,7 @@ namespace WelsaRen
                 {
                     if (!this.backgroundCompleted)
                     {
-                        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> asyncPart = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new Streams.cgb(this));
+                        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> asyncPart = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new Streams.CloseBody(this));
                         // This is fire-and-forget with no cancellation token. Close returns before
                         // the underlying stream is disposed.
                         Microsoft.FSharp.Control.FSharpAsync.Start(asyncPart, (Microsoft.FSharp.Core.FSharpOption<System.Threading.CancellationToken>)null);
