@@ -44,7 +44,7 @@ else
 {
 // Ordering uses dlu, then dlv, by ordinal comparison; equal pairs fall through to dkz for the
 // remaining fields.
-int num = string.CompareOrdinal(this.dlu, obj.dlu);
+int num = string.CompareOrdinal(this.name, obj.name);
 if (num < 0)
 {
 result = num;
@@ -56,7 +56,7 @@ result = num;
 else
 {
 // Reached only when dlu values are equal.
-int num2 = string.CompareOrdinal(this.dlv, obj.dlv);
+int num2 = string.CompareOrdinal(this.mountedAt, obj.mountedAt);
 if (num2 < 0)
 {
 result = num2;
@@ -67,7 +67,7 @@ result = num2;
 }
 else
 {
-result = Dependencies.dkz(this, obj, null);
+result = Dependencies.MountedFileSystemInfoCompareTo(this, obj, null);
 }
 }
 }
@@ -103,7 +103,7 @@ result = 1;
 }
 else
 {
-int num = string.CompareOrdinal(this.dlu, mountedFileSystemInfo.dlu);
+int num = string.CompareOrdinal(this.name, mountedFileSystemInfo.name);
 if (num < 0)
 {
 result = num;
@@ -114,7 +114,7 @@ result = num;
 }
 else
 {
-int num2 = string.CompareOrdinal(this.dlv, mountedFileSystemInfo.dlv);
+int num2 = string.CompareOrdinal(this.mountedAt, mountedFileSystemInfo.mountedAt);
 if (num2 < 0)
 {
 result = num2;
@@ -126,7 +126,7 @@ result = num2;
 else
 {
 // The comparer is passed on so structural comparison of the remaining fields honours it.
-result = Dependencies.dla(comp, this, mountedFileSystemInfo, null);
+result = Dependencies.MountedFileSystemInfoCompareToWithComparer(comp, this, mountedFileSystemInfo, null);
 }
 }
 }
@@ -145,7 +145,7 @@ else
 {
 // The hash is taken with the supplied comparer, so it must stay consistent with Equals(object,
 // IEqualityComparer).
-result = Dependencies.dlb(comp, this, null);
+result = Dependencies.MountedFileSystemInfoGetHashCode(comp, this, null);
 }
 return result;
 }
@@ -171,30 +171,30 @@ if (mountedFileSystemInfo == null)
 {
 result = false;
 }
-else if (!string.Equals(this.dlu, mountedFileSystemInfo.dlu))
+else if (!string.Equals(this.name, mountedFileSystemInfo.name))
 {
 result = false;
 }
-else if (!string.Equals(this.dlv, mountedFileSystemInfo.dlv))
+else if (!string.Equals(this.mountedAt, mountedFileSystemInfo.mountedAt))
 {
 result = false;
 }
-else if (!string.Equals(this.dlw, mountedFileSystemInfo.dlw))
+else if (!string.Equals(this.nativePath, mountedFileSystemInfo.nativePath))
 {
 result = false;
 }
-else if (!(this.dlx == mountedFileSystemInfo.dlx))
+else if (!(this.hidden == mountedFileSystemInfo.hidden))
 {
 result = false;
 }
-else if (!(this.dly == mountedFileSystemInfo.dly))
+else if (!(this.orderPriority == mountedFileSystemInfo.orderPriority))
 {
 result = false;
 }
 else
 {
 // dlz is compared last, structurally with comp; all five earlier fields must match exactly.
-result = ((IStructuralEquatable)this.dlz).Equals(mountedFileSystemInfo.dlz, comp);
+result = ((IStructuralEquatable)this.metadata).Equals(mountedFileSystemInfo.metadata, comp);
 }
 }
 return result;
@@ -212,30 +212,30 @@ else if (obj == null)
 {
 result = false;
 }
-else if (!string.Equals(this.dlu, obj.dlu))
+else if (!string.Equals(this.name, obj.name))
 {
 result = false;
 }
-else if (!string.Equals(this.dlv, obj.dlv))
+else if (!string.Equals(this.mountedAt, obj.mountedAt))
 {
 result = false;
 }
-else if (!string.Equals(this.dlw, obj.dlw))
+else if (!string.Equals(this.nativePath, obj.nativePath))
 {
 result = false;
 }
-else if (!(this.dlx == obj.dlx))
+else if (!(this.hidden == obj.hidden))
 {
 result = false;
 }
-else if (!(this.dly == obj.dly))
+else if (!(this.orderPriority == obj.orderPriority))
 {
 result = false;
 }
 else
 {
 // Unlike the comparer overload, dlz here uses its own Equals.
-result = this.dlz.Equals(obj.dlz);
+result = this.metadata.Equals(obj.metadata);
 }
 return result;
 }
@@ -329,6 +329,12 @@ FSharpAsync<Unit> IFileSystem.MoveDirectory(string pathFrom, string pathTo)
 return Delayed(() => DefaultAsyncBuilder.Zero());
 }
 
+FSharpAsync<Unit> IFileSystem.SetFileLength(string path, long length)
+{
+// Like CreateFile and OpenFile, a write to a file that cannot exist here fails when run.
+return Delayed<Unit>(() => throw new Exception("No"));
+}
+
 void IDisposable.Dispose()
 {
 }
@@ -366,6 +372,12 @@ internal sealed partial class buy : IFileSystem
 public string key;
 
 public IFileSystem fs;
+
+internal buy(string key, IFileSystem fs)
+{
+this.key = key;
+this.fs = fs;
+}
 
 FSharpAsync<bool> IFileSystem.FileExists(string path)
 {

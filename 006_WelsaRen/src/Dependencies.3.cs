@@ -2,14 +2,50 @@ using System;
 using System.Diagnostics;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using Streams;
+using static WelsaRen.Streams;
 
 namespace WelsaRen
 {
   public static partial class Dependencies
   {
+    /// <summary>
+    /// A move across two storages once the source is open as f1: the target, which must exist,
+    /// is opened on fs2, f1 is copied into it, and only then is pathFrom deleted on fs1.
+    /// </summary>
+    [Serializable]
+    internal sealed class bwe : FSharpFunc<IStream, FSharpAsync<Unit>>
+    {
+      public string pathFrom;
+      public string pathTo;
+      public IFileSystem fs2;
+      public IFileSystem fs1;
+
+      [DebuggerNonUserCode]
+      internal bwe(string pathFrom, string pathTo, IFileSystem fs2, IFileSystem fs1)
+      {
+        this.pathFrom = pathFrom;
+        this.pathTo = pathTo;
+        this.fs2 = fs2;
+        this.fs1 = fs1;
+      }
+
+      public override FSharpAsync<Unit> Invoke(IStream f1)
+      {
+        FSharpAsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
+        return builder.Bind<IStream, Unit>(fs2.OpenFile(pathTo), FSharpFunc<IStream, FSharpAsync<Unit>>.FromConverter(f2 =>
+          builder.Bind<Unit, Unit>(f1.CopyToAsync(f2, null, null, null, null, null), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
+            fs1.DeleteFile(pathFrom)))));
+      }
+    }
+
+    [Serializable]
     internal sealed partial class bwf : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpAsync<IStream> computation;
+      [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+      public FSharpFunc<IStream, FSharpAsync<Unit>> binder;
+
       [DebuggerNonUserCode]
       internal bwf(FSharpAsync<IStream> computation, FSharpFunc<IStream, FSharpAsync<Unit>> binder)
       {
@@ -32,6 +68,14 @@ namespace WelsaRen
       public VFS @this;
       public string pathFrom;
       public string pathTo;
+
+      [DebuggerNonUserCode]
+      internal bwg(VFS @this, string pathFrom, string pathTo)
+      {
+        this.@this = @this;
+        this.pathFrom = pathFrom;
+        this.pathTo = pathTo;
+      }
 
       public override FSharpAsync<Unit> Invoke(Unit _arg9)
       {
@@ -100,6 +144,14 @@ namespace WelsaRen
       public string pathFrom;
       public string pathTo;
 
+      [DebuggerNonUserCode]
+      internal bwi(VFS @this, string pathFrom, string pathTo)
+      {
+        this.@this = @this;
+        this.pathFrom = pathFrom;
+        this.pathTo = pathTo;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit _arg8)
       {
         // Step 2 of the move: resolve the destination path with the same false flag as the source.
@@ -138,6 +190,14 @@ namespace WelsaRen
       public string pathFrom;
       public string pathTo;
 
+      [DebuggerNonUserCode]
+      internal bwk(VFS @this, string pathFrom, string pathTo)
+      {
+        this.@this = @this;
+        this.pathFrom = pathFrom;
+        this.pathTo = pathTo;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         // Move pipeline, step 1: resolve the source path. bwi then resolves the destination, and
@@ -153,6 +213,13 @@ namespace WelsaRen
     {
       public VFS @this;
       public string path;
+
+      [DebuggerNonUserCode]
+      internal bwl(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
 
       public override FSharpAsync<Unit> Invoke(Unit _arg14)
       {
@@ -190,6 +257,13 @@ namespace WelsaRen
       public VFS @this;
       public string path;
 
+      [DebuggerNonUserCode]
+      internal bwn(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         // Delete runs in two stages: resolve the path first, then bwl deletes on whichever storage
@@ -205,6 +279,13 @@ namespace WelsaRen
     {
       public VFS @this;
       public string path;
+
+      [DebuggerNonUserCode]
+      internal bwo(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
 
       public override FSharpAsync<Unit> Invoke(Unit _arg15)
       {
@@ -241,6 +322,13 @@ namespace WelsaRen
       public VFS @this;
       public string path;
 
+      [DebuggerNonUserCode]
+      internal bwq(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         // Create runs in two stages: resolve first, then bwo creates the file on the storage found
@@ -256,6 +344,13 @@ namespace WelsaRen
     {
       public VFS @this;
       public string path;
+
+      [DebuggerNonUserCode]
+      internal bwr(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
 
       public override FSharpAsync<IStream> Invoke(Unit _arg16)
       {
@@ -293,6 +388,13 @@ namespace WelsaRen
     {
       public VFS @this;
       public string path;
+
+      [DebuggerNonUserCode]
+      internal bwt(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
 
       public override FSharpAsync<IStream> Invoke(Unit unitVar)
       {
@@ -398,6 +500,12 @@ namespace WelsaRen
     {
       public VFS @this;
 
+      [DebuggerNonUserCode]
+      internal bwz(VFS @this)
+      {
+        this.@this = @this;
+      }
+
       public override Tuple<string, Tuple<IFileSystem, MountedFileSystemInfo>> Invoke(string key)
       {
         // Pairs each key with its mount entry. The dictionary indexer throws if the key was
@@ -484,6 +592,39 @@ namespace WelsaRen
       }
     }
 
+    /// <summary>
+    /// A path is a folder when a mount key starts with it (so the root, a mount and the folders
+    /// leading to one exist), and otherwise when the storage that owns it says so. A path no
+    /// storage owns is no folder.
+    /// </summary>
+    [Serializable]
+    internal sealed class bxe : FSharpFunc<Unit, FSharpAsync<bool>>
+    {
+      public VFS @this;
+      public string path;
+
+      [DebuggerNonUserCode]
+      internal bxe(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
+
+      public override FSharpAsync<bool> Invoke(Unit _arg17)
+      {
+        if (Microsoft.FSharp.Collections.SeqModule.Exists<string>(new bwv(path), @this.mountDictionary.Keys))
+        {
+          return AsyncPrimitives.MakeAsync<bool>(bwu.dmw);
+        }
+        FSharpOption<IFileSystem> fsOption = @this.getFS(path);
+        if (fsOption != null)
+        {
+          return fsOption.Value.DirectoryExists(path);
+        }
+        return AsyncPrimitives.MakeAsync<bool>(bwy.dmz);
+      }
+    }
+
     [Serializable]
     internal sealed class bxf : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
     {
@@ -512,6 +653,13 @@ namespace WelsaRen
       public VFS @this;
       public string path;
 
+      [DebuggerNonUserCode]
+      internal bxg(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
+
       public override FSharpAsync<bool> Invoke(Unit unitVar)
       {
         // Resolves the path before bxe computes the boolean result for it.
@@ -522,10 +670,17 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed partial class bxh : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed partial class CreateDirectoryAfterResolve : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string path;
+
+      [DebuggerNonUserCode]
+      internal CreateDirectoryAfterResolve(VFS @this, string path)
+      {
+        this.@this = @this;
+        this.path = path;
+      }
     }
   }
 }

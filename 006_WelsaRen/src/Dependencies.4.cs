@@ -49,6 +49,12 @@ public static partial class Dependencies
         public VFS @this;
         public string path;
 
+        internal CreateDirectoryAsync(VFS @this, string path)
+        {
+            this.@this = @this;
+            this.path = path;
+        }
+
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
             var resolve = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, path, false);
@@ -94,6 +100,12 @@ public static partial class Dependencies
         public VFS @this;
         public string path;
 
+        internal MountChildChooser(VFS @this, string path)
+        {
+            this.@this = @this;
+            this.path = path;
+        }
+
         public override FSharpOption<EntryTuple> Invoke(MountPair mount)
         {
             if (!mount.Key.StartsWith(path))
@@ -102,7 +114,7 @@ public static partial class Dependencies
             }
 
             var segments = mount.Key.Substring(path.Length).Split('/', StringSplitOptions.RemoveEmptyEntries);
-            if (segments.Length == 0 || mount.Value.Item2.IsHidden)
+            if (segments.Length == 0 || mount.Value.Item2.Hidden)
             {
                 return null;
             }
@@ -191,6 +203,17 @@ public static partial class Dependencies
         public FSharpOption<bool> isAsc;
         public FSharpOption<bool> recursive;
 
+        internal EnumerateEntriesBody(VFS @this, string path, FSharpOption<int> pageSize, FSharpOption<string> filter, FSharpOption<string> sortby, FSharpOption<bool> isAsc, FSharpOption<bool> recursive)
+        {
+            this.@this = @this;
+            this.path = path;
+            this.pageSize = pageSize;
+            this.filter = filter;
+            this.sortby = sortby;
+            this.isAsc = isAsc;
+            this.recursive = recursive;
+        }
+
         public override AsyncEntries Invoke(Unit unit)
         {
             var pageSizeValue = Operators.DefaultArg(pageSize, 100);
@@ -205,7 +228,7 @@ public static partial class Dependencies
             for (var index = 0; index < withOrder.Length; index++)
             {
                 var entry = mountEntries[index];
-                var order = @this.mountDictionary.TryGetValue(entry.Item1, out var mount) ? mount.Item2.Order : 0;
+                var order = @this.mountDictionary.TryGetValue(entry.Item1, out var mount) ? mount.Item2.OrderPriority : 0;
                 withOrder[index] = new OrderedEntry(new EntryTuple(entry.Item1, entry.Item2), order);
             }
 
@@ -235,6 +258,17 @@ public static partial class Dependencies
         public FSharpOption<bool> isAsc;
         public FSharpOption<bool> recursive;
 
+        internal EnumerateEntriesSeq(VFS @this, string path, FSharpOption<int> pageSize, FSharpOption<string> filter, FSharpOption<string> sortby, FSharpOption<bool> isAsc, FSharpOption<bool> recursive)
+        {
+            this.@this = @this;
+            this.path = path;
+            this.pageSize = pageSize;
+            this.filter = filter;
+            this.sortby = sortby;
+            this.isAsc = isAsc;
+            this.recursive = recursive;
+        }
+
         public override AsyncEntries Invoke(Unit unit)
         {
             return AsyncSeqExtensions.asyncSeq.Bind<Unit, EntryTuple>(FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, path, true), new EnumerateEntriesBody(@this, path, pageSize, filter, sortby, isAsc, recursive));
@@ -248,6 +282,12 @@ public static partial class Dependencies
     {
         public VFS @this;
         public string path;
+
+        internal DeleteDirectoryAfterResolve(VFS @this, string path)
+        {
+            this.@this = @this;
+            this.path = path;
+        }
 
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
@@ -280,6 +320,12 @@ public static partial class Dependencies
         public VFS @this;
         public string path;
 
+        internal DeleteDirectoryAsync(VFS @this, string path)
+        {
+            this.@this = @this;
+            this.path = path;
+        }
+
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
             var resolve = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, path, false);
@@ -297,13 +343,20 @@ public static partial class Dependencies
         public string pathFrom;
         public string pathTo;
 
+        internal MoveFileAfterResolve(VFS @this, string pathFrom, string pathTo)
+        {
+            this.@this = @this;
+            this.pathFrom = pathFrom;
+            this.pathTo = pathTo;
+        }
+
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
             var fromFs = @this.getFS(pathFrom);
             var toFs = @this.getFS(pathTo);
             if (fromFs != null && toFs != null && LanguagePrimitives.HashCompare.GenericEqualityIntrinsic(fromFs.Value, toFs.Value))
             {
-                return fromFs.Value.MoveFile(pathFrom, pathTo);
+                return fromFs.Value.MoveDirectory(pathFrom, pathTo);
             }
 
             throw new Exception("One or more FS do not exist");
@@ -336,6 +389,13 @@ public static partial class Dependencies
         public string pathFrom;
         public string pathTo;
 
+        internal MoveFileAsync(VFS @this, string pathFrom, string pathTo)
+        {
+            this.@this = @this;
+            this.pathFrom = pathFrom;
+            this.pathTo = pathTo;
+        }
+
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
             var resolve = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, pathTo, false);
@@ -358,6 +418,31 @@ public static partial class Dependencies
         public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
         {
             return AsyncPrimitives.Bind<Unit, Unit>(ctxt, computation, binder);
+        }
+    }
+
+    /// <summary>
+    /// Moves a directory: resolves the source path, then MoveFileAsync resolves the target and
+    /// moves it within the one file system that owns both.
+    /// </summary>
+    internal sealed class bya : FSharpFunc<Unit, FSharpAsync<Unit>>
+    {
+        public VFS @this;
+        public string pathFrom;
+        public string pathTo;
+
+        internal bya(VFS @this, string pathFrom, string pathTo)
+        {
+            this.@this = @this;
+            this.pathFrom = pathFrom;
+            this.pathTo = pathTo;
+        }
+
+        public override FSharpAsync<Unit> Invoke(Unit unit)
+        {
+            var resolve = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, pathFrom, false);
+            FSharpFunc<Unit, FSharpAsync<Unit>> move = new MoveFileAsync(@this, pathFrom, pathTo);
+            return AsyncPrimitives.MakeAsync<Unit>(new ResolveBind(resolve, move));
         }
     }
 }

@@ -20,7 +20,16 @@ namespace WelsaRen {
     internal Dictionary<string, Shared.FileMetaData> metadataStore;
     internal Dictionary<string, FSharpSet<string>> folderStore;
 
-    static AsyncBuilder builder => ExtraTopLevelOperators.DefaultAsyncBuilder;
+    /// <summary>
+    /// Starts empty but for the root folder "/", which files and folders are made in.
+    /// </summary>
+    public InMemoryFileSystem() {
+      fileStore = new Dictionary<string, List<Memory<byte>>>();
+      metadataStore = new Dictionary<string, Shared.FileMetaData>();
+      folderStore = new Dictionary<string, FSharpSet<string>> { ["/"] = SetModule.Empty<string>() };
+    }
+
+    static FSharpAsyncBuilder builder => ExtraTopLevelOperators.DefaultAsyncBuilder;
 
     static FSharpFunc<T, TResult> fn<T, TResult>(Converter<T, TResult> f) =>
       FSharpFunc<T, TResult>.FromConverter(f);
@@ -31,6 +40,15 @@ namespace WelsaRen {
     static FSharpAsync<T> ret<T>(T value) => builder.Return(value);
 
     static FSharpAsync<Unit> done() => builder.Zero();
+
+    static FSharpFunc<Entries, Entries> attachComparison<TKey>(bool isAsc, FSharpFunc<Entry, TKey> key) =>
+      SortedFilter(isAsc, key);
+
+    /// <summary>
+    /// The stored metadata with the length the file's stream has now.
+    /// </summary>
+    FSharpAsync<Shared.FileMetaData> deepCopyMetadata(Streams.IStream stream, string path) =>
+      ret(InMemoryMetadataWithLength(this, path, stream.Length, null));
 
     FSharpAsync<bool> IFileSystem.FileExists(string path) =>
       delay(() => ret(fileStore.ContainsKey(pathResolver(path))));
@@ -88,7 +106,7 @@ namespace WelsaRen {
       if (fileStore.ContainsKey(p)) {
         throw new IOException("File already exists");
       }
-      fileStore.Add(p, new List<Memory<byte>>());
+      InMemoryCreateFile(this, p, null);
       return done();
     });
 
@@ -98,7 +116,7 @@ namespace WelsaRen {
       
       // The stream works directly on the stored block list, so writes through it change the file's
       // contents.
-      return ret<Streams.IStream>(new InMemoryStream(memoryBlocks, 5000000 ,100000000 ));
+      return ret<Streams.IStream>(new Streams.MemoryStream(5000000, memoryBlocks));
     });
 
     FSharpAsync<bool> IFileSystem.DirectoryExists(string path) => delay(() => {
@@ -110,8 +128,8 @@ namespace WelsaRen {
       if (folderStore.ContainsKey(p)) {
         throw new IOException("Directory already exists");
       }
-      // A new folder starts with an empty name set and is not added to its parent's set here.
-      folderStore.Add(p, new FSharpSet<string>(new string[0]));
+      // A new folder starts with an empty name set and is added to its parent's set.
+      InMemoryCreateFolder(this, p, null);
       return done();
     });
 
@@ -195,11 +213,11 @@ namespace WelsaRen {
           // Folders have no size, so they sort as 0, and with "LastModified" they sort as
           // DateTime.MinValue.
           result = attachComparison(isAsc1, fn<Entry, long>(entry =>
-            entry.Item2 is Shared.EntryMetadata.File file ? file.Item.fileSize : 0L));
+            entry.Item2 is Shared.EntryMetadata.File file ? file.Item.Size : 0L));
           break;
         case "LastModified":
           result = attachComparison(isAsc1, fn<Entry, DateTime>(entry =>
-            entry.Item2 is Shared.EntryMetadata.File file ? file.Item.lastModified : DateTime.MinValue));
+            entry.Item2 is Shared.EntryMetadata.File file ? file.Item.LastModified : DateTime.MinValue));
           break;
         default:
           result = fn<Entries, Entries>(x => x);
@@ -247,6 +265,14 @@ namespace WelsaRen {
       }
       return done();
     });
+
+    /// <summary>
+    /// Through a stream on the file's own blocks, so the bytes past the new length go at once.
+    /// </summary>
+    FSharpAsync<Unit> IFileSystem.SetFileLength(string path, long length) =>
+      builder.Bind(((IFileSystem) this).OpenFile(path),
+        fn<Streams.IStream, FSharpAsync<Unit>>(stream =>
+          builder.Using(stream, fn<Streams.IStream, FSharpAsync<Unit>>(s => s.SetLengthAsync(length)))));
 
     string IFileSystem.Name() => "InMemoryFileSystem";
 

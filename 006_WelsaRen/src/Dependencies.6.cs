@@ -4,7 +4,7 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared;
-using Streams;
+using static WelsaRen.Streams;
 using static Shared.EntryMetadata;
 
 namespace WelsaRen
@@ -68,6 +68,9 @@ namespace WelsaRen
 
             FSharpAsync<Unit> MoveDirectory(string pathFrom, string pathTo);
 
+            /// <summary>Cuts the file at path to length bytes, or pads it with zeros.</summary>
+            FSharpAsync<Unit> SetFileLength(string path, long length);
+
             string Name();
             string NativePath();
 
@@ -118,6 +121,23 @@ namespace WelsaRen
         // Files are yielded as they are, directories are expanded further.
         internal sealed partial class ExpandEntry : FSharpFunc<Tuple<string, EntryMetadata>, IAsyncEnumerable<Tuple<string, EntryMetadata>>>
         {
+            public IFileSystem @this;
+            public int pageSize;
+            public string filter;
+            public string sortby;
+            public bool isAsc;
+            public bool recursive;
+
+            internal ExpandEntry(IFileSystem @this, int pageSize, string filter, string sortby, bool isAsc, bool recursive)
+            {
+                this.@this = @this;
+                this.pageSize = pageSize;
+                this.filter = filter;
+                this.sortby = sortby;
+                this.isAsc = isAsc;
+                this.recursive = recursive;
+            }
+
             /// <summary>
             /// Both branches are delayed, so nothing is read from the file system until the result
             /// is enumerated.
@@ -134,6 +154,52 @@ namespace WelsaRen
                 // same page size, filter and order.
                 return AsyncSeqExtensions.asyncSeq.Delay<Tuple<string, EntryMetadata>>(new ExpandDirectory(@this, pageSize, filter, sortby, isAsc, recursive, path, metadata));
             }
+        }
+
+        internal sealed class YieldFile : FSharpFunc<Unit, IAsyncEnumerable<Tuple<string, EntryMetadata>>>
+        {
+            public string path;
+            public EntryMetadata metadata;
+
+            internal YieldFile(string path, EntryMetadata metadata)
+            {
+                this.path = path;
+                this.metadata = metadata;
+            }
+
+            public override IAsyncEnumerable<Tuple<string, EntryMetadata>> Invoke(Unit unitVar) =>
+                AsyncSeq.singleton(new Tuple<string, EntryMetadata>(path, metadata));
+        }
+
+        // The directory itself comes first, then its own listing with the same options.
+        internal sealed class ExpandDirectory : FSharpFunc<Unit, IAsyncEnumerable<Tuple<string, EntryMetadata>>>
+        {
+            public IFileSystem @this;
+            public int pageSize;
+            public string filter;
+            public string sortby;
+            public bool isAsc;
+            public bool recursive;
+            public string path;
+            public EntryMetadata metadata;
+
+            internal ExpandDirectory(IFileSystem @this, int pageSize, string filter, string sortby, bool isAsc, bool recursive, string path, EntryMetadata metadata)
+            {
+                this.@this = @this;
+                this.pageSize = pageSize;
+                this.filter = filter;
+                this.sortby = sortby;
+                this.isAsc = isAsc;
+                this.recursive = recursive;
+                this.path = path;
+                this.metadata = metadata;
+            }
+
+            public override IAsyncEnumerable<Tuple<string, EntryMetadata>> Invoke(Unit unitVar) =>
+                AsyncSeqExtensions.asyncSeq.Combine<Tuple<string, EntryMetadata>>(
+                    AsyncSeq.singleton(new Tuple<string, EntryMetadata>(path, metadata)),
+                    AsyncSeqExtensions.asyncSeq.Delay<Tuple<string, EntryMetadata>>(FSharpFunc<Unit, IAsyncEnumerable<Tuple<string, EntryMetadata>>>.FromConverter(_ =>
+                        @this.EnumerateEntries(path, FSharpOption<int>.Some(pageSize), FSharpOption<string>.Some(filter), FSharpOption<string>.Some(sortby), FSharpOption<bool>.Some(isAsc), FSharpOption<bool>.Some(recursive)))));
         }
 
         internal static readonly FSharpFunc<Tuple<string, EntryMetadata>, string> SortByNamed =

@@ -466,7 +466,7 @@ namespace WelsaRen {
       System.Collections.Generic.IDictionary<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>> dictionaries = vfs.mountDictionary;
       // The map is an immutable snapshot, ordered by key. Mounts added or removed afterwards do
       // not change it.
-      return MapModule.OfSeq<string, Dependencies.MountedFileSystemInfo>(SeqModule.Map<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>, Tuple<string, Dependencies.MountedFileSystemInfo>>(Dependencies.bvd.dmq, (System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>)dictionaries));
+      return MapModule.OfSeq<string, Dependencies.MountedFileSystemInfo>(SeqModule.Map<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>, Tuple<string, Dependencies.MountedFileSystemInfo>>(Dependencies.MountInfoSelector.Instance, (System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>)dictionaries));
     }
 
     /// <summary>Searches for a mounted filesystem based off of a path</summary>
@@ -494,7 +494,7 @@ namespace WelsaRen {
     internal static FSharpOption<Dependencies.IFileSystem> VFSTryFindFileSystem(Dependencies.VFS @this, string path, Unit unitVar0) {
       Dependencies.VFS fVFS = @this;
       Dependencies.byd dependency = new Dependencies.byd(fVFS);
-      Dependencies.bye dependency1 = new Dependencies.bye(path);
+      Dependencies.bxa dependency1 = new Dependencies.bxa(path);
       System.Collections.Generic.ICollection<string> keys = fVFS.mountDictionary.Keys;
       System.Collections.Generic.IEnumerable<string> source = keys;
       if (source == null) {
@@ -502,7 +502,7 @@ namespace WelsaRen {
       }
       // The search uses the same sort-then-first-match scheme as VFSTryFindMount, but only the
       // file system is returned.
-      return OptionModule.Map<string, Dependencies.IFileSystem>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.byf.dni, source)));
+      return OptionModule.Map<string, Dependencies.IFileSystem>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.bxb.dna, source)));
     }
 
     /// <summary>Gets file metadata from a filesystem with a new file length</summary>
@@ -617,8 +617,37 @@ namespace WelsaRen {
       @this.folderStore[str] = SetModule.Empty<string>();
     }
 
+    /// <summary>The file system of the mount at key.</summary>
+    [Serializable]
+    internal sealed class byd : FSharpFunc<string, Dependencies.IFileSystem> {
+      public Dependencies.VFS fVFS;
+
+      [DebuggerNonUserCode]
+      internal byd(Dependencies.VFS fVFS) {
+        this.fVFS = fVFS;
+      }
+
+      public override Dependencies.IFileSystem Invoke(string key) {
+        return this.fVFS.mountDictionary[key].Item1;
+      }
+    }
+
+    /// <summary>A copy of a chunk in a new array, so the two files no longer share bytes.</summary>
+    [Serializable]
+    internal sealed class byn : FSharpFunc<Memory<byte>, Memory<byte>> {
+      internal static readonly Dependencies.byn dnj = new Dependencies.byn();
+
+      [DebuggerNonUserCode]
+      internal byn() {
+      }
+
+      public override Memory<byte> Invoke(Memory<byte> chunk) {
+        return new Memory<byte>(chunk.ToArray());
+      }
+    }
+
     internal static FSharpFunc<FSharp.Control.IAsyncEnumerable<TItem>, FSharp.Control.IAsyncEnumerable<TItem>> SortedFilter<TItem, TKey>(bool isAsc, FSharpFunc<TItem, TKey> filter) {
-      return new Dependencies.bzj<TItem, TKey>(isAsc, filter);
+      return Dependencies.FlattenAndSortBy<TItem, TKey>(isAsc, filter);
     }
 
     /// <summary>Deletes a folder</summary>

@@ -2,7 +2,7 @@ using Microsoft.FSharp.Control;
 using Shared;
 using System;
 using System.Collections.Generic;
-using static Streams;
+using static WelsaRen.Streams;
 
 using FSharp.Control;
 using Microsoft.FSharp.Core;
@@ -85,6 +85,11 @@ namespace WelsaRen
                 return fs.MoveDirectory(pathFrom.Substring(key.Length), pathTo.Substring(key.Length));
             }
 
+            FSharpAsync<Unit> IFileSystem.SetFileLength(string path, long length)
+            {
+                return fs.SetFileLength(path.Substring(key.Length), length);
+            }
+
             /// <summary>
             /// Disposing this wrapper also disposes the wrapped file system.
             /// </summary>
@@ -125,6 +130,44 @@ namespace WelsaRen
             /// Maps each mount key to its file system and mount info. Dispose empties it.
             /// </summary>
             internal IDictionary<string, Tuple<IFileSystem, MountedFileSystemInfo>> mountDictionary;
+
+            /// <summary>
+            /// Starts with no mounts, path mappings or icon overrides; pathResolver is awaited
+            /// before each operation, so it can mount what a path needs first.
+            /// </summary>
+            public VFS(string name, FSharpFunc<VFS, FSharpFunc<string, FSharpFunc<bool, FSharpAsync<Unit>>>> pathResolver)
+            {
+                this.pathResolver = pathResolver;
+                this.name = name;
+                this.pathToNormailizedPath = new Dictionary<string, string>();
+                this.normalizedPathToPath = new Dictionary<string, string>();
+                this.pathIcons = new Dictionary<string, IconOverrides>();
+                this.mountDictionary = new Dictionary<string, Tuple<IFileSystem, MountedFileSystemInfo>>();
+            }
+
+            /// <summary>The file system mounted at the longest key that starts the path.</summary>
+            internal FSharpOption<IFileSystem> getFS(string path)
+            {
+                return VFSTryFindFileSystem(this, path, null);
+            }
+
+            FSharpMap<string, MountedFileSystemInfo> IMountableFileSystem.MountedFileSystems()
+            {
+                return VFSToMap(this, null);
+            }
+
+            /// <summary>
+            /// Unset options mount a visible folder of order 0.
+            /// </summary>
+            bool IMountableFileSystem.Mount(string mountTo, IFileSystem fs, FSharpOption<bool> hidden, FSharpOption<int> orderPriority, FSharpOption<EntryMetadata> metadata)
+            {
+                return VFSMount(this, mountTo, fs, Operators.DefaultArg<bool>(hidden, false), Operators.DefaultArg<int>(orderPriority, 0), Operators.DefaultArg<EntryMetadata>(metadata, EntryMetadata.Folder), null);
+            }
+
+            bool IMountableFileSystem.UnMount(string mount)
+            {
+                return VFSUnmount(this, mount, null);
+            }
 
             string IMountableFileSystem.GetMountPathFromNormalizedPath(string path)
             {
@@ -265,17 +308,17 @@ namespace WelsaRen
 
             FSharpAsync<Unit> IFileSystem.CreateDirectory(string path)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bxj(this, path));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new CreateDirectoryAsync(this, path));
             }
 
             FSharp.Control.IAsyncEnumerable<Tuple<string, EntryMetadata>> IFileSystem.EnumerateEntries(string path, FSharpOption<int> pageSize, FSharpOption<string> filter, FSharpOption<string> sortby, FSharpOption<bool> isAsc, FSharpOption<bool> recursive)
             {
-                return FSharp.Control.AsyncSeqExtensions.asyncSeq.Delay<Tuple<string, EntryMetadata>>(new bxs(this, path, pageSize, filter, sortby, isAsc, recursive));
+                return FSharp.Control.AsyncSeqExtensions.asyncSeq.Delay<Tuple<string, EntryMetadata>>(new EnumerateEntriesSeq(this, path, pageSize, filter, sortby, isAsc, recursive));
             }
 
             FSharpAsync<Unit> IFileSystem.DeleteDirectory(string path)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bxv(this, path));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new DeleteDirectoryAsync(this, path));
             }
 
             FSharpAsync<Unit> IFileSystem.MoveDirectory(string pathFrom, string pathTo)
@@ -300,6 +343,15 @@ namespace WelsaRen
             {
                 // The virtual tree's native path is always the root "/".
                 return "/";
+            }
+
+            FSharpAsync<Unit> IFileSystem.SetFileLength(string path, long length)
+            {
+                // Resolved like the other operations, then set on the file system that owns the
+                // path; GetValue throws when none does.
+                return DelayAsync(() =>
+                    BindAsync(FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(pathResolver, this, path, false), _ =>
+                    OptionModule.GetValue<IFileSystem>(getFS(path)).SetFileLength(path, length)));
             }
         }
 
@@ -592,6 +644,70 @@ namespace WelsaRen
             [System.Diagnostics.DebuggerNonUserCode]
             internal bvm()
             {
+            }
+
+            /// <summary>Ends a chain with unit once the step before it has finished.</summary>
+            public override FSharpAsync<Unit> Invoke(Unit unitVar) => AsyncPrimitives.MakeAsync<Unit>(ReturnUnit.Instance);
+
+            internal static readonly bvm Instance = new bvm();
+        }
+
+        [Serializable]
+        internal sealed class byb : FSharpFunc<IFileSystem, Unit>
+        {
+            internal static readonly byb dng = new byb();
+
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal byb()
+            {
+            }
+
+            public override Unit Invoke(IFileSystem fs)
+            {
+                fs.Dispose();
+                return null;
+            }
+        }
+
+        [Serializable]
+        internal sealed class byc : FSharpFunc<Tuple<IFileSystem, MountedFileSystemInfo>, IFileSystem>
+        {
+            internal static readonly byc dnh = new byc();
+
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal byc()
+            {
+            }
+
+            public override IFileSystem Invoke(Tuple<IFileSystem, MountedFileSystemInfo> mount)
+            {
+                return mount.Item1;
+            }
+        }
+
+        /// <summary>
+        /// The copy: both paths are resolved, then the storages copy it themselves or through
+        /// their streams (copyFile).
+        /// </summary>
+        [Serializable]
+        internal sealed class bvw : FSharpFunc<Unit, FSharpAsync<Unit>>
+        {
+            public VFS @this;
+
+            public string pathFrom;
+
+            public string pathTo;
+
+            internal bvw(VFS @this, string pathFrom, string pathTo)
+            {
+                this.@this = @this;
+                this.pathFrom = pathFrom;
+                this.pathTo = pathTo;
+            }
+
+            public override FSharpAsync<Unit> Invoke(Unit unitVar)
+            {
+                return this.@this.copyFile(pathFrom, pathTo);
             }
         }
     }

@@ -89,4 +89,13 @@ namespace w.ac
             counter = 0;
         }
     }
+
+    /// <summary>
+    /// The start-up value of the Dependencies module: its one null file system (nullFS).
+    /// </summary>
+    internal static class Dependencies
+    {
+        [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly WelsaRen.Dependencies.IFileSystem dnp = new WelsaRen.Dependencies.buv();
+    }
 }
