@@ -42,7 +42,7 @@ result = 1;
 }
 else
 {
-// Ordering uses dlu, then dlv, by ordinal comparison; equal pairs fall through to dkz for the
+// Ordering uses name, then mountedAt, by ordinal comparison; equal pairs fall through to the
 // remaining fields.
 int num = string.CompareOrdinal(this.name, obj.name);
 if (num < 0)
@@ -55,7 +55,7 @@ result = num;
 }
 else
 {
-// Reached only when dlu values are equal.
+// Reached only when names are equal.
 int num2 = string.CompareOrdinal(this.mountedAt, obj.mountedAt);
 if (num2 < 0)
 {
@@ -193,7 +193,7 @@ result = false;
 }
 else
 {
-// dlz is compared last, structurally with comp; all five earlier fields must match exactly.
+// metadata is compared last, structurally with comp; all five earlier fields must match exactly.
 result = ((IStructuralEquatable)this.metadata).Equals(mountedFileSystemInfo.metadata, comp);
 }
 }
@@ -234,7 +234,7 @@ result = false;
 }
 else
 {
-// Unlike the comparer overload, dlz here uses its own Equals.
+// Unlike the comparer overload, metadata here uses its own Equals.
 result = this.metadata.Equals(obj.metadata);
 }
 return result;

@@ -45,8 +45,8 @@ public sealed class VFSTests : IDisposable
         return Encoding.UTF8.GetString(Run(Streams.streamToBytes(stream)));
     }
 
-    string[] List(string path, string filter = null, string sortBy = null, bool isAsc = true) =>
-        Run(AsyncSeq.toArrayAsync(vfs.EnumerateEntries(path, null, FSharpOption<string>.Some(filter ?? ""), FSharpOption<string>.Some(sortBy ?? ""), FSharpOption<bool>.Some(isAsc), null)))
+    string[] List(string path, string filter = null, string sortBy = null, bool isAsc = true, bool recursive = false) =>
+        Run(AsyncSeq.toArrayAsync(vfs.EnumerateEntries(path, null, FSharpOption<string>.Some(filter ?? ""), FSharpOption<string>.Some(sortBy ?? ""), FSharpOption<bool>.Some(isAsc), FSharpOption<bool>.Some(recursive))))
             .Select(entry => entry.Item2.IsFolder ? entry.Item1 + "/" : entry.Item1).ToArray();
 
     [Fact]
@@ -63,6 +63,7 @@ public sealed class VFSTests : IDisposable
             Assert.Equal(new[] { mount + "/docs/b.txt", mount + "/docs/a.txt" }, List(mount + "/docs", ".TXT", "Name", false));
             Assert.Equal(new[] { mount + "/docs/a.txt", mount + "/docs/b.txt", mount + "/docs/c.md" }, List(mount + "/docs", sortBy: "Name"));
             Assert.Equal(new[] { mount + "/docs/" }, List(mount));
+            Assert.Equal(new[] { mount + "/docs/", mount + "/docs/a.txt", mount + "/docs/b.txt", mount + "/docs/c.md" }, List(mount, sortBy: "Name", recursive: true));
         }
         Assert.Equal(new[] { "/local/", "/mem/" }, List("/").Order());
         Assert.True(File.Exists(Path.Combine(folder, "docs", "c.md")));
