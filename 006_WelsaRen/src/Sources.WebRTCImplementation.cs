@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
-using WebRTC;
+using static WelsaRen.WebRTC;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -12,6 +12,12 @@ namespace WelsaRen {
   public static partial class WebRTCImplementation {
 
     internal sealed partial class ReplyToCaller : FSharpFunc<JobResult, FSharpAsync<Unit>> {
+      public FSharpAsyncReplyChannel<JobResult> reply;
+
+      internal ReplyToCaller(FSharpAsyncReplyChannel<JobResult> reply) {
+        this.reply = reply;
+      }
+
       /// <summary>
       /// Replies exactly once per job; without this the caller waiting on the reply channel would
       /// never resume.
@@ -53,15 +59,37 @@ namespace WelsaRen {
       }
     }
 
-    internal sealed class HandleLoopError : FSharpFunc<Exception, FSharpAsync<Unit>> {
-      internal HandleLoopError() {
+    internal sealed class AgentLoopError : FSharpFunc<Exception, FSharpAsync<Unit>> {
+      internal AgentLoopError() {
       }
 
       public override FSharpAsync<Unit> Invoke(Exception exn) {
         return handleAgentError(exn);
       }
 
-      internal static readonly HandleLoopError Instance = new HandleLoopError();
+      internal static readonly AgentLoopError Instance = new AgentLoopError();
+    }
+
+    /// <summary>
+    /// The agent's error handler: the error is printed and the loop goes on.
+    /// </summary>
+    internal static FSharpAsync<Unit> handleAgentError(Exception exn) {
+      PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<Exception, Unit>>(Console.Out, new PrintfFormat<FSharpFunc<Exception, Unit>, System.IO.TextWriter, Unit, Unit, Exception>("Error: %A")).Invoke(exn);
+      return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+    }
+
+    /// <summary>
+    /// The agent loop's condition: it runs as long as the agent lives.
+    /// </summary>
+    internal sealed class KeepRunning : FSharpFunc<Unit, bool> {
+      internal KeepRunning() {
+      }
+
+      public override bool Invoke(Unit unit) {
+        return true;
+      }
+
+      internal static readonly KeepRunning Instance = new KeepRunning();
     }
 
     internal sealed class ReceiveOrRecover : FSharpFunc<Unit, FSharpAsync<Unit>> {
@@ -75,7 +103,7 @@ namespace WelsaRen {
         FSharpAsync<Unit> body = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new ReceiveAndRun(inbox));
         // A failure while receiving or running one message is handed to handleAgentError, and the
         // While loop then continues with the next message.
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.TryWith(body, HandleLoopError.Instance);
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.TryWith(body, AgentLoopError.Instance);
       }
     }
 
@@ -159,61 +187,18 @@ namespace WelsaRen {
       }
     }
 
-    /// <summary>
-    /// A no-op async that can be shared wherever an empty step is needed.
-    /// </summary>
-    internal sealed class EmptyAsync : FSharpFunc<Unit, FSharpAsync<Unit>> {
-      internal EmptyAsync() {
-      }
-
-      public override FSharpAsync<Unit> Invoke(Unit unit) {
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
-      }
-
-      internal static readonly EmptyAsync Instance = new EmptyAsync();
-    }
-
-    internal sealed class UnitIdentity : FSharpFunc<Unit, Unit> {
-      internal UnitIdentity() {
-      }
-
-      public override Unit Invoke(Unit x) {
-        return x;
-      }
-
-      internal static readonly UnitIdentity Instance = new UnitIdentity();
-    }
-
-    /// <summary>
-    /// Placeholder handlers that do nothing, usable before real handlers are assigned.
-    /// </summary>
-    internal sealed class IgnoreDataChannel : FSharpFunc<RTCDataChannelBase, Unit> {
-      internal IgnoreDataChannel() {
-      }
-
-      public override Unit Invoke(RTCDataChannelBase channel) {
-        return null;
-      }
-
-      internal static readonly IgnoreDataChannel Instance = new IgnoreDataChannel();
-    }
-
-    internal sealed class IgnoreIceEvent : FSharpFunc<RTCPeerConnectionIceEvent, Unit> {
-      internal IgnoreIceEvent() {
-      }
-
-      public override Unit Invoke(RTCPeerConnectionIceEvent iceEvent) {
-        return null;
-      }
-
-      internal static readonly IgnoreIceEvent Instance = new IgnoreIceEvent();
-    }
-
     internal sealed class AddIceCandidateAsync : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public NDRTCPeerConnection connection;
       public string candidate;
       public string sdpMid;
       public int sdpMLineIndex;
+
+      internal AddIceCandidateAsync(NDRTCPeerConnection connection, string candidate, string sdpMid, int sdpMLineIndex) {
+        this.connection = connection;
+        this.candidate = candidate;
+        this.sdpMid = sdpMid;
+        this.sdpMLineIndex = sdpMLineIndex;
+      }
 
       public override unsafe FSharpAsync<Unit> Invoke(Unit unit) {
         // Runs synchronously when the async starts; the returned async only completes it.

@@ -500,7 +500,7 @@ namespace WelsaRen
             /// </summary>
             [Serializable]
             [SpecialName]
-            [DebuggerTypeProxy(typeof(ResponseDebugView))]
+            [DebuggerTypeProxy(typeof(ResponseProxy))]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class Response : PeerMsg
             {
@@ -546,7 +546,7 @@ namespace WelsaRen
             /// </summary>
             [Serializable]
             [SpecialName]
-            [DebuggerTypeProxy(typeof(ResponseErrorDebugView))]
+            [DebuggerTypeProxy(typeof(ResponseErrorProxy))]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class ResponseError : PeerMsg
             {
@@ -593,7 +593,7 @@ namespace WelsaRen
             /// </summary>
             [Serializable]
             [SpecialName]
-            [DebuggerTypeProxy(typeof(AuxMessageDebugView))]
+            [DebuggerTypeProxy(typeof(AuxMessageProxy))]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class AuxMessage : PeerMsg
             {

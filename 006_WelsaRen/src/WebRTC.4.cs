@@ -1,6 +1,5 @@
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
-using All;
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -86,6 +85,11 @@ internal sealed class SignalBinaryReady
   [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
   public readonly WebRTC.RTCDataChannelBase @this;
   
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal SignalBinaryReady(WebRTC.RTCDataChannelBase @this) {
+    this.@this = @this;
+  }
+  
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar) {
     // Every subscriber waiting on the event at this moment is released, so all binary messages
     // queued behind the same wait are handed on together once the loop ends.
@@ -142,11 +146,16 @@ internal sealed class WaitUntilReady
   [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
   public readonly WebRTC.RTCDataChannelBase @this;
   
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal WaitUntilReady(WebRTC.RTCDataChannelBase @this) {
+    this.@this = @this;
+  }
+  
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar) {
     // Loops while the bpb condition on this channel holds, sleeping 100 ms per pass; once it stops
     // holding, the bind below triggers waitBinaryAsyncEvent. If the condition never stops holding,
     // the loop and the waiting message never finish.
-    var whileAsync = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.While(new WebRTC.bpb(this.@this), Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(WebRTC.PollDelay.Instance));
+    var whileAsync = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.While(new WebRTC.BinaryHandlerUnsetFunc(this.@this), Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(WebRTC.PollDelay.Instance));
     var computation2 = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WebRTC.SignalBinaryReady(this.@this));
     var continuation = new WebRTC.ThenSignal(computation2);
     return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WebRTC.PollThenSignalBind(whileAsync, continuation));
@@ -159,6 +168,11 @@ internal sealed class StartWaitUntilReady
   : FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> {
   [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
   public readonly WebRTC.RTCDataChannelBase @this;
+  
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal StartWaitUntilReady(WebRTC.RTCDataChannelBase @this) {
+    this.@this = @this;
+  }
   
   public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar0) {
     var spawnedAsync = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WebRTC.WaitUntilReady(this.@this));
@@ -231,6 +245,11 @@ internal sealed class HandleBinaryMessage
   
   public readonly ReadOnlyMemory<byte> message;
   
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal HandleBinaryMessage(FSharpRef<WebRTC.RTCDataChannelBase> thisRef, ReadOnlyMemory<byte> message) {
+    this.thisRef = thisRef; this.message = message;
+  }
+  
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit _arg2) {
     // thisRef is read only when the message is handled, not when the handler closure was built, so
     // the channel it names must be set by then; CheckThis guards reads of a self reference made
@@ -276,11 +295,16 @@ internal sealed class WaitThenHandleBinaryMessage
   
   public readonly ReadOnlyMemory<byte> message;
   
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal WaitThenHandleBinaryMessage(WebRTC.RTCDataChannelBase @this, FSharpRef<WebRTC.RTCDataChannelBase> thisRef, ReadOnlyMemory<byte> message) {
+    this.@this = @this; this.thisRef = thisRef; this.message = message;
+  }
+  
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar) {
     // The -1 passed to waitWithTimeout is kept as given; StartWaitUntilReady is the start action,
     // so the polling loop is spawned only after the wait has subscribed to waitBinaryAsyncEvent,
     // and a signal raised by that loop cannot be missed by this wait.
-    var computation1 = Event.waitWithTimeout<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(WebRTC.bpa.djf, -1, this.@this.waitBinaryAsyncEvent.Publish, new WebRTC.StartWaitUntilReady(this.@this));
+    var computation1 = Event.waitWithTimeout<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>(WebRTC.SomeUnitFunc.Instance, -1, this.@this.waitBinaryAsyncEvent.Publish, new WebRTC.StartWaitUntilReady(this.@this));
     var part2 = new WebRTC.HandleBinaryMessage(thisRef, message);
     return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WebRTC.WaitThenHandleBind(computation1, part2));
   }
@@ -295,6 +319,11 @@ internal sealed class BinaryMessageHandler
   
   public readonly FSharpRef<WebRTC.RTCDataChannelBase> thisRef;
   
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal BinaryMessageHandler(WebRTC.RTCDataChannelBase @this, FSharpRef<WebRTC.RTCDataChannelBase> thisRef) {
+    this.@this = @this; this.thisRef = thisRef;
+  }
+  
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(ReadOnlyMemory<byte> message) {
     // Delay defers everything, so calling the handler only builds an async; nothing waits or polls
     // until that async is run, and each run starts a fresh wait and polling loop.
@@ -307,6 +336,11 @@ internal sealed class BinaryMessageHandler
 internal sealed class DestroyOnClose
   : FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> {
   public readonly FSharpRef<WebRTC.RTCDataChannelBase> thisRef;
+  
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal DestroyOnClose(FSharpRef<WebRTC.RTCDataChannelBase> thisRef) {
+    this.thisRef = thisRef;
+  }
   
   public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit _arg1) {
     // Destroys the channel read through thisRef at call time; it carries no other cleanup, unlike
@@ -362,6 +396,11 @@ internal sealed class CloseAndDestroy
   
   public readonly FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> closeHandler;
   
+  [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+  internal CloseAndDestroy(WebRTC.RTCDataChannelBase @this, FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> closeHandler) {
+    this.@this = @this; this.closeHandler = closeHandler;
+  }
+  
   /// <summary>
   /// Order matters: the caller's close handler runs first while the processor is still live, then
   /// the processor is disposed, then the channel is destroyed; an exception from the close handler
@@ -409,18 +448,18 @@ internal sealed class AfterSendReturn
       
 
 [Serializable]
-internal sealed class AfterSend
+internal sealed class AfterSendString
   : FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> {
   
   [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-  internal AfterSend() {
+  internal AfterSendString() {
   }
   
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit _arg4) {
     return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>((FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>) WebRTC.AfterSendReturn.Instance);
   }
 
-  internal static readonly WebRTC.AfterSend Instance = new WebRTC.AfterSend();
+  internal static readonly WebRTC.AfterSendString Instance = new WebRTC.AfterSendString();
 }
 
 
@@ -452,11 +491,16 @@ internal sealed class AfterSend
     
     public readonly string msg;
     
+    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    internal SendString(WebRTC.RTCDataChannelBase @this, string msg) {
+      this.@this = @this; this.msg = msg;
+    }
+    
     public override FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar) {
       // The send async is built at call time but runs only when the returned async runs; binding
       // it to AfterSend makes completion wait for SendAsync to finish.
       var computation = this.@this.SendAsync(msg);
-      var binder = WebRTC.AfterSend.Instance;
+      var binder = WebRTC.AfterSendString.Instance;
       return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WebRTC.SendBind(computation, binder));
     }
   }

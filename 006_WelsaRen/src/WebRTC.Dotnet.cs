@@ -8,10 +8,10 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared.RTC;
 using SIPSorcery.Net;
-using WebRTC;
+using static WelsaRen.WebRTC;
 using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
 using static Microsoft.FSharp.Core.OptionModule;
-using static WebRTC.RTCDataChannelState;
+using static WelsaRen.WebRTC.RTCDataChannelState;
 
 namespace WelsaRen
 {
@@ -36,6 +36,165 @@ namespace WelsaRen
             }
         }
 
+        internal sealed partial class bmo
+        {
+            [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation;
+            [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+            public Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder;
+        }
+
+        /// <summary>
+        /// Success placeholder until the real continuation is stored; it only logs.
+        /// </summary>
+        [Serializable]
+        internal sealed class bmh : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal bmh()
+            {
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                System.Console.Out.WriteLine("Called before assigned");
+                return null;
+            }
+
+            internal static readonly WebRTCImplementation.bmh dgv = new WebRTCImplementation.bmh();
+        }
+
+        /// <summary>
+        /// Failure placeholder until the real continuation is stored; it only logs.
+        /// </summary>
+        [Serializable]
+        internal sealed class bmi : Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>
+        {
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal bmi()
+            {
+            }
+
+            public override Microsoft.FSharp.Core.Unit Invoke(System.Exception error)
+            {
+                System.Console.Out.WriteLine("Called error before assigned");
+                return null;
+            }
+
+            internal static readonly WebRTCImplementation.bmi dgw = new WebRTCImplementation.bmi();
+        }
+
+        /// <summary>
+        /// The native success callback: completes with whatever continuation the ref holds then.
+        /// </summary>
+        [Serializable]
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
+        internal sealed class bmj
+        {
+            public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess;
+
+            internal bmj(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess)
+            {
+                this.onSuccess = onSuccess;
+            }
+
+            internal void Invoke()
+            {
+                this.onSuccess.contents.Invoke(null);
+            }
+        }
+
+        /// <summary>
+        /// The native failure callback; the native side gives no detail, so the message is fixed.
+        /// </summary>
+        [Serializable]
+        [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
+        internal sealed class bmk
+        {
+            public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure;
+
+            internal bmk(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure)
+            {
+                this.onFailure = onFailure;
+            }
+
+            internal void Invoke()
+            {
+                this.onFailure.contents.Invoke(new System.Exception("Something went wrong setting the local description"));
+            }
+        }
+
+        /// <summary>
+        /// Stores the continuations in the refs, then asks the native side to set the local
+        /// description (as an offer when its type is Offer).
+        /// </summary>
+        [Serializable]
+        internal sealed class bml : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.OperationCanceledException, Microsoft.FSharp.Core.Unit>>, Microsoft.FSharp.Core.Unit>
+        {
+            public WebRTCImplementation.NDRTCPeerConnection @this;
+            public Shared.RTC.RTCSessionDescription arg1;
+            public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess;
+            public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure;
+            public WebRTCImplementation.WebRTCNative.success_set_sdp successCallback;
+            public WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback;
+
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal bml(WebRTCImplementation.NDRTCPeerConnection @this, Shared.RTC.RTCSessionDescription arg1, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure, WebRTCImplementation.WebRTCNative.success_set_sdp successCallback, WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback)
+            {
+                this.@this = @this;
+                this.arg1 = arg1;
+                this.onSuccess = onSuccess;
+                this.onFailure = onFailure;
+                this.successCallback = successCallback;
+                this.failureCallback = failureCallback;
+            }
+
+            public override unsafe Microsoft.FSharp.Core.Unit Invoke(System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.OperationCanceledException, Microsoft.FSharp.Core.Unit>> tupledArg)
+            {
+                this.onSuccess.contents = tupledArg.Item1;
+                this.onFailure.contents = tupledArg.Item2;
+                WebRTCImplementation.WebRTCNative.setLocalDescription(this.@this.pco, this.arg1.Type.Tag == 0, this.arg1.SDP, this.successCallback, this.failureCallback);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Runs once the description is set: keeps the callbacks alive until then and releases
+        /// their handles.
+        /// </summary>
+        [Serializable]
+        internal sealed class bmn : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess;
+            public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure;
+            public WebRTCImplementation.WebRTCNative.success_set_sdp successCallback;
+            public WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback;
+            public System.Runtime.InteropServices.GCHandle successHandle;
+            public System.Runtime.InteropServices.GCHandle failureHandle;
+
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal bmn(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure, WebRTCImplementation.WebRTCNative.success_set_sdp successCallback, WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback, System.Runtime.InteropServices.GCHandle successHandle, System.Runtime.InteropServices.GCHandle failureHandle)
+            {
+                this.onSuccess = onSuccess;
+                this.onFailure = onFailure;
+                this.successCallback = successCallback;
+                this.failureCallback = failureCallback;
+                this.successHandle = successHandle;
+                this.failureHandle = failureHandle;
+            }
+
+            public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                System.GC.KeepAlive(this.successCallback);
+                System.GC.KeepAlive(this.failureCallback);
+                System.GC.KeepAlive(this.onSuccess.contents);
+                System.GC.KeepAlive(this.onFailure.contents);
+                this.successHandle.Free();
+                this.failureHandle.Free();
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            }
+        }
+
         /// <summary>
         /// This closure builds the async that sets a session description through native callbacks.
         /// Setting up the callbacks and releasing them are bound together in one async.
@@ -45,6 +204,13 @@ namespace WelsaRen
         {
             public WebRTCImplementation.NDRTCPeerConnection @this;
             public Shared.RTC.RTCSessionDescription arg1;
+
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal NativeSetDescriptionClosure(WebRTCImplementation.NDRTCPeerConnection @this, Shared.RTC.RTCSessionDescription arg1)
+            {
+                this.@this = @this;
+                this.arg1 = arg1;
+            }
 
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
             {
@@ -200,6 +366,23 @@ namespace WelsaRen
             internal SIPSorcery.Net.RTCDataChannel dataChannel;
             internal int initialized;
 
+            /// <summary>
+            /// Wraps a library channel; its events reach this channel's handlers. Operations are
+            /// queued on processor, the peer connection's queue. The first argument is not used.
+            /// </summary>
+            public DRTCDataChannel(FSharpFunc<object, Unit> _arg1, SIPSorcery.Net.RTCDataChannel dataChannel, FSharpMailboxProcessor<System.Tuple<FSharpAsyncReplyChannel<FSharpChoice<Unit, System.Exception>>, FSharpAsync<Unit>>> processor)
+                : base(processor)
+            {
+                FSharpRef<WebRTCImplementation.DRTCDataChannel> @this = new FSharpRef<WebRTCImplementation.DRTCDataChannel>(null);
+                this.dataChannel = dataChannel;
+                @this.contents = this;
+                dataChannel.onmessage += new MessageReceivedHandler { @this = @this }.Invoke;
+                dataChannel.onopen += new OpenedHandler { @this = @this }.Invoke;
+                dataChannel.onerror += new ErrorHandler { @this = @this }.Invoke;
+                dataChannel.onclose += new ClosedHandler { @this = @this }.Invoke;
+                System.Threading.Volatile.Write(ref initialized, 1);
+            }
+
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> SendAsync(System.ReadOnlyMemory<byte> bMessage)
             {
                 // Every member first checks that construction has finished. A call before that,
@@ -349,6 +532,13 @@ namespace WelsaRen
             public WebRTCImplementation.DRTCDataChannel @this;
             public System.ReadOnlyMemory<byte> bMessage;
 
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal SendBinaryAsync(WebRTCImplementation.DRTCDataChannel @this, System.ReadOnlyMemory<byte> bMessage)
+            {
+                this.@this = @this;
+                this.bMessage = bMessage;
+            }
+
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
             {
                 // ToArray copies the bytes at the moment the async runs. Changes the caller makes
@@ -363,6 +553,13 @@ namespace WelsaRen
         {
             public WebRTCImplementation.DRTCDataChannel @this;
             public string message;
+
+            [System.Diagnostics.DebuggerNonUserCode]
+            internal SendStringAsync(WebRTCImplementation.DRTCDataChannel @this, string message)
+            {
+                this.@this = @this;
+                this.message = message;
+            }
 
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
             {
@@ -390,6 +587,34 @@ namespace WelsaRen
             internal FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Unit> onIceCandidate;
             internal FSharpAsync<Unit> iceGathered;
             internal int initialized;
+
+            /// <summary>
+            /// A managed peer connection with the STUN servers from Config; its operations run one
+            /// at a time on processor, and its events reach the handlers set on the interface.
+            /// </summary>
+            public DRTCPeerConnection()
+            {
+                SIPSorcery.Net.RTCConfiguration configuration = new SIPSorcery.Net.RTCConfiguration();
+                configuration.iceServers = new System.Collections.Generic.List<SIPSorcery.Net.RTCIceServer>();
+                foreach (string server in Config.stunServers)
+                {
+                    configuration.iceServers.Add(new SIPSorcery.Net.RTCIceServer { urls = "stun:" + server });
+                }
+                connection = new SIPSorcery.Net.RTCPeerConnection(configuration);
+                processor = FSharpMailboxProcessor<System.Tuple<FSharpAsyncReplyChannel<FSharpChoice<Unit, System.Exception>>, FSharpAsync<Unit>>>.Start(WebRTCImplementation.MailboxLoop.Instance, null);
+                answerSuccess = WebRTCImplementation.IgnoreSessionDescription.Instance;
+                offerSuccess = WebRTCImplementation.IgnoreOtherSessionDescription.Instance;
+                onConnectionStateChange = WebRTCImplementation.UnitIdentity.Instance;
+                onDataChannel = WebRTCImplementation.IgnoreDataChannel.Instance;
+                onIceCandidate = WebRTCImplementation.IgnoreIceEvent.Instance;
+                iceGathered = FSharpAsync.FromContinuations(new WebRTCImplementation.AwaitIceGathering { @this = this });
+                connection.onicecandidateerror += WebRTCImplementation.OnIceCandidateError.Invoke;
+                connection.onnegotiationneeded += WebRTCImplementation.OnNegotiationNeeded.Invoke;
+                connection.onconnectionstatechange += new WebRTCImplementation.ConnectionStateChangeHandler(this).Invoke;
+                connection.ondatachannel += new WebRTCImplementation.DataChannelHandler { @this = this, bThis = this }.Invoke;
+                connection.onicecandidate += new WebRTCImplementation.IceCandidateHandler(this).Invoke;
+                System.Threading.Volatile.Write(ref initialized, 1);
+            }
 
             internal FSharpFunc<Shared.RTC.RTCSessionDescription, Unit> AnswerSuccess
             {
@@ -440,7 +665,7 @@ namespace WelsaRen
                 // The candidate is added as soon as this method is called, before the returned
                 // async runs. Starting that async does not add the candidate again.
                 peer.addIceCandidate(candidateInit);
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(WebRTCImplementation.bod.dhw);
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(WebRTCImplementation.EmptyAsync.Instance);
             }
 
             FSharpAsync<Shared.RTC.RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateAnswer()
@@ -448,7 +673,7 @@ namespace WelsaRen
                 if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
                 // Delay means no answer is created until the returned async is run, and every run
                 // starts a new one.
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Shared.RTC.RTCSessionDescription>(new WebRTCImplementation.bof(this));
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Shared.RTC.RTCSessionDescription>(new WebRTCImplementation.CreateAnswerAsync(this));
             }
 
             FSharpAsync<WebRTC.RTCDataChannelBase> WebRTC.IRTCPeerConnection.CreateDataChannel(string label, bool ordered)
@@ -456,7 +681,7 @@ namespace WelsaRen
                 if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
                 // The channel is created only when the returned async runs, not when this method
                 // is called.
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<WebRTC.RTCDataChannelBase>(new WebRTCImplementation.bok(this, label, ordered));
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<WebRTC.RTCDataChannelBase>(new WebRTCImplementation.CreateDataChannelAsync(this, label, ordered));
             }
 
             FSharpAsync<Shared.RTC.RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateOffer()
@@ -464,7 +689,7 @@ namespace WelsaRen
                 if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
                 // Delay means no offer is created until the returned async is run, and every run
                 // starts a new one.
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Shared.RTC.RTCSessionDescription>(new WebRTCImplementation.bom(this));
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Shared.RTC.RTCSessionDescription>(new WebRTCImplementation.CreateOfferAsync(this));
             }
 
             FSharpFunc<Unit, Unit> WebRTC.IRTCPeerConnection.OnConnectionStateChange
@@ -531,14 +756,14 @@ namespace WelsaRen
             {
                 if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
                 // The local description is applied only when the returned async runs.
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WebRTCImplementation.bon(this, arg1));
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WebRTCImplementation.SetLocalDescriptionAsync(this, arg1));
             }
 
             FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetRemoteDescription(Shared.RTC.RTCSessionDescription arg1)
             {
                 if (System.Threading.Volatile.Read(ref initialized) < 1) { LanguagePrimitives.IntrinsicFunctions.FailInit(); } else { };
                 // The remote description is applied only when the returned async runs.
-                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WebRTCImplementation.boo(this, arg1));
+                return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WebRTCImplementation.SetRemoteDescriptionAsync(this, arg1));
             }
         }
     }

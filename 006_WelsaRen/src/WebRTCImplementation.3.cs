@@ -29,7 +29,7 @@ namespace WelsaRen
                             // The pinned handle stays valid only inside this Using scope; the
                             // native send must complete its read of the buffer before the handle
                             // is disposed.
-                            WebRTCNative.sendDC(@this.dcPtr, false, (IntPtr)handle.Pointer, bMessage.Length);
+                            WebRTCNative.sendDC(@this.dcPtr, false, (IntPtr)handle.Pointer, (IntPtr)bMessage.Length);
                             return waitForBufferDrain(@this);
                         }));
                 }));
@@ -51,7 +51,7 @@ namespace WelsaRen
                     ExtraTopLevelOperators.DefaultAsyncBuilder.Using<MemoryHandle, Unit>(bMessage.Pin(),
                         FSharpFunc<MemoryHandle, FSharpAsync<Unit>>.FromConverter(handle =>
                         {
-                            WebRTCNative.sendDC(@this.dcPtr, true, (IntPtr)handle.Pointer, bMessage.Length);
+                            WebRTCNative.sendDC(@this.dcPtr, true, (IntPtr)handle.Pointer, (IntPtr)bMessage.Length);
                             // Only binary sends are counted; text messages leave sendCount
                             // unchanged.
                             @this.sendCount = @this.sendCount + (ulong)1;
@@ -62,6 +62,11 @@ namespace WelsaRen
                     FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => computation2));
             }));
 
+        /// <summary>
+        /// Passes once at most eight chunks are left in the native buffer.
+        /// </summary>
+        private static FSharpFunc<ulong, FSharpOption<Unit>> bufferWaitHandler => bjg.dfv;
+
         private static FSharpAsync<Unit> waitForBufferDrain(NDRTCDataChannel @this)
         {
             // Text sends wait until at most eight chunks remain queued, e.g. with chunkSize 16384
@@ -69,7 +74,7 @@ namespace WelsaRen
             if (@this.currentLeft > (ulong)(8L * Config.chunkSize))
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(
                     Event.waitWithTimeout<ulong, Unit>(bufferWaitHandler, -1, @this.bufferChangedEvent.Publish,
-                        FSharpFunc<Unit, bool>.FromConverter(unitVar => @this.currentLeft <= (ulong)(8L * Config.chunkSize))),
+                        new bjh { @this = @this }),
                     FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => ExtraTopLevelOperators.DefaultAsyncBuilder.Zero()));
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }

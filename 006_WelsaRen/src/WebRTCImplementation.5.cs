@@ -32,9 +32,9 @@ namespace WelsaRen
                 success_sdp successSdp = (desc) =>
                 {
                     // Every description this produces is tagged as an offer.
-                    successRef.contents.Invoke(new RTCSessionDescription(Shared.RTC.RTCSdpType.Offer, desc));
+                    successRef.contents.Invoke(new RTCSessionDescription(Shared.RTC.RTCSdpType.Offer, Marshal.PtrToStringAnsi(desc)));
                 };
-                failure_sdp failureSdp = (err) =>
+                failure_sdp failureSdp = () =>
                 {
                     errorRef.contents.Invoke(new Exception("Something went wrong setting the local description"));
                 };

@@ -23,7 +23,7 @@ namespace WelsaRen
                 {
                     // Fails with an initialization error if dhk is still below 1, so the state is
                     // never read before setup has finished.
-                    if (Volatile.Read(ref dhk) < 1)
+                    if (Volatile.Read(ref initialized) < 1)
                     {
                         LanguagePrimitives.IntrinsicFunctions.FailInit();
                     }
@@ -52,7 +52,7 @@ namespace WelsaRen
             {
                 // Checks dhk the same way as the getter; past that check this Dispose has no
                 // further effect.
-                if (Volatile.Read(ref dhk) < 1)
+                if (Volatile.Read(ref initialized) < 1)
                 {
                     LanguagePrimitives.IntrinsicFunctions.FailInit();
                 }
@@ -235,6 +235,16 @@ namespace WelsaRen
             }
 
             internal static readonly WebRTCImplementation.HandleLoopError Instance = new WebRTCImplementation.HandleLoopError();
+        }
+
+        /// <summary>
+        /// Loop error handler of the peer connection's queue: the error is printed and the loop
+        /// goes on with the next request.
+        /// </summary>
+        internal static FSharpAsync<Unit> dfn(Exception exn)
+        {
+            PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<Exception, Unit>>(global::System.Console.Out, new PrintfFormat<FSharpFunc<Exception, Unit>, global::System.IO.TextWriter, Unit, Unit, Exception>("Error: %A")).Invoke(exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
 
         [Serializable]
@@ -471,6 +481,11 @@ namespace WelsaRen
         {
             [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
             public FSharpFunc<string, Unit> callback;
+
+            public override Unit Invoke(string value)
+            {
+                return this.callback.Invoke(value);
+            }
         }
     }
 }

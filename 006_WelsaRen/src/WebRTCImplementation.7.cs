@@ -2,7 +2,7 @@ namespace WelsaRen
 {
   using System;
   using System.Net;
-  using WebRTC;
+  using static WebRTC;
   using Shared.RTC;
   using Microsoft.FSharp.Control;
   using Microsoft.FSharp.Core;
@@ -116,6 +116,9 @@ namespace WelsaRen
 		
     internal sealed partial class CandidateErrorLine : FSharpFunc<string, Unit>
     {
+      [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+      public FSharpFunc<string, Unit> clo2;
+
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
       internal CandidateErrorLine(FSharpFunc<string, Unit> clo2)
       {
@@ -281,26 +284,6 @@ namespace WelsaRen
       internal static readonly IgnoreIceEvent Instance = new IgnoreIceEvent();
     }
 
-    [Serializable]
-    internal sealed class EmptyAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
-    {
-      [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal EmptyAsync()
-      {
-      
-      }
-
-      /// <summary>
-      /// An async that completes at once with unit, for places that need an async but have no work.
-      /// </summary>
-      public override FSharpAsync<Unit> Invoke(Unit unitVar)
-      {
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
-      }
-      
-      internal static readonly EmptyAsync Instance = new EmptyAsync();
-    }
-
     /// <summary>
     /// Completes the continuation with a description captured when the async was built, so
     /// rerunning it returns the same value.
@@ -326,6 +309,12 @@ namespace WelsaRen
     internal sealed class CreateAnswerAsync : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
     {
       public DRTCPeerConnection @this;
+
+      [System.Diagnostics.DebuggerNonUserCodeAttribute]
+      internal CreateAnswerAsync(DRTCPeerConnection @this)
+      {
+        this.@this = @this;
+      }
 
 
       public override FSharpAsync<RTCSessionDescription> Invoke(Unit unitVar)
@@ -382,6 +371,12 @@ namespace WelsaRen
     {
       public DRTCPeerConnection @this;
 
+      [System.Diagnostics.DebuggerNonUserCodeAttribute]
+      internal WrapDataChannel(DRTCPeerConnection @this)
+      {
+        this.@this = @this;
+      }
+
 
       public override FSharpAsync<RTCDataChannelBase> Invoke(SIPSorcery.Net.RTCDataChannel dataChannel)
       {
@@ -428,6 +423,15 @@ namespace WelsaRen
       public string label;
       public bool ordered;
 
+      [System.Diagnostics.DebuggerNonUserCodeAttribute]
+      internal CreateDataChannelAsync(DRTCPeerConnection @this, string label, bool ordered)
+      {
+        this.@this = @this;
+        this.label = label;
+        this.ordered = ordered;
+      }
+
+
       public override FSharpAsync<RTCDataChannelBase> Invoke(Unit unitVar)
       {
         // The task from createDataChannel is only turned into an async here; the channel is not
@@ -468,6 +472,13 @@ namespace WelsaRen
     {
       public DRTCPeerConnection @this;
 
+      [System.Diagnostics.DebuggerNonUserCodeAttribute]
+      internal CreateOfferAsync(DRTCPeerConnection @this)
+      {
+        this.@this = @this;
+      }
+
+
       public override FSharpAsync<RTCSessionDescription> Invoke(Unit unitVar)
       {
         // Same pattern as the answer: the SDP is produced at run time and wrapped as an offer of
@@ -486,6 +497,14 @@ namespace WelsaRen
       public DRTCPeerConnection @this;
       public RTCSessionDescription arg1;
 
+      [System.Diagnostics.DebuggerNonUserCodeAttribute]
+      internal SetLocalDescriptionAsync(DRTCPeerConnection @this, RTCSessionDescription arg1)
+      {
+        this.@this = @this;
+        this.arg1 = arg1;
+      }
+
+
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         // Unlike the remote side, this waits for the managed stack to finish applying the local
@@ -503,6 +522,13 @@ namespace WelsaRen
     {
       public DRTCPeerConnection @this;
       public RTCSessionDescription arg1;
+
+      [System.Diagnostics.DebuggerNonUserCodeAttribute]
+      internal SetRemoteDescriptionAsync(DRTCPeerConnection @this, RTCSessionDescription arg1)
+      {
+        this.@this = @this;
+        this.arg1 = arg1;
+      }
 
 
       public override FSharpAsync<Unit> Invoke(Unit unitVar)

@@ -250,6 +250,41 @@ namespace WelsaRen
 
             internal unsafe void* cbPtr;
 
+            /// <summary>
+            /// Wraps a native channel of pc and registers its callbacks; events the native side
+            /// held until then arrive afterwards. id is not used.
+            /// </summary>
+            public unsafe NDRTCDataChannel(NDRTCPeerConnection pc, void* dcPtr, int id, FSharpMailboxProcessor<Tuple<FSharpAsyncReplyChannel<FSharpChoice<Microsoft.FSharp.Core.Unit, System.Exception>>, FSharpAsync<Microsoft.FSharp.Core.Unit>>> processor)
+                : base(processor)
+            {
+                FSharpRef<NDRTCDataChannel> @this = new FSharpRef<NDRTCDataChannel>(null);
+                this.pc = pc;
+                this.dcPtr = dcPtr;
+                destroyed = false;
+                closed = false;
+                onStateChange = new WebRTCImplementation.WebRTCNative.dc_on_state_change(new WebRTCImplementation.bja { @this = @this }.Invoke);
+                bufferChangedEvent = new FSharpEvent<ulong>();
+                onMessage = new WebRTCImplementation.WebRTCNative.dc_on_message(new WebRTCImplementation.bje { @this = this, this0 = @this }.Invoke);
+                onBufferedAmountChange = new WebRTCImplementation.WebRTCNative.dc_on_ba_change(new WebRTCImplementation.bjf { @this = this }.Invoke);
+                onStateChangeHandle = GCHandle.Alloc(onStateChange);
+                onMessageHandle = GCHandle.Alloc(onMessage);
+                onBufferedAmountChangeHandle = GCHandle.Alloc(onBufferedAmountChange);
+                @this.contents = this;
+                cbPtr = WebRTCImplementation.WebRTCNative.registerDCCallbacks(dcPtr, onStateChange, onMessage, onBufferedAmountChange);
+            }
+
+            /// <summary>
+            /// Unregisters the native callbacks and frees their handles, once.
+            /// </summary>
+            public override void Destroy()
+            {
+                if (!destroyed)
+                {
+                    destroyed = true;
+                    WebRTCImplementation.destroy(this);
+                }
+            }
+
             public void Delete<a>(a pcPtr)
             {
             }
@@ -311,6 +346,48 @@ namespace WelsaRen
             }
         }
 
+        /// <summary>
+        /// Sends text once the native buffer has room.
+        /// </summary>
+        [Serializable]
+        internal sealed class SendTextAsync : FSharpFunc<Microsoft.FSharp.Core.Unit, FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            public NDRTCDataChannel @this;
+            public string message;
+
+            internal SendTextAsync(NDRTCDataChannel @this, string message)
+            {
+                this.@this = @this;
+                this.message = message;
+            }
+
+            public override FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                return this.@this.sendStringWithKeepGoing(message);
+            }
+        }
+
+        /// <summary>
+        /// Sends bytes once at most one chunk is pending.
+        /// </summary>
+        [Serializable]
+        internal sealed class SendBytesAsync : FSharpFunc<Microsoft.FSharp.Core.Unit, FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        {
+            public NDRTCDataChannel @this;
+            public ReadOnlyMemory<byte> bMessage;
+
+            internal SendBytesAsync(NDRTCDataChannel @this, ReadOnlyMemory<byte> bMessage)
+            {
+                this.@this = @this;
+                this.bMessage = bMessage;
+            }
+
+            public override FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
+            {
+                return this.@this.sendBytes(bMessage);
+            }
+        }
+
         [Serializable]
         public partial class NDRTCPeerConnection : WebRTC.IRTCPeerConnection
         {
@@ -328,13 +405,38 @@ namespace WelsaRen
 
             internal WebRTCImplementation.MainCreator mainValue;
 
-            internal FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> onNegotiationNeededHandler;
+            internal FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> dfq;
 
-            internal FSharpFunc<WebRTC.RTCDataChannelBase, Microsoft.FSharp.Core.Unit> onDataChannelHandler;
+            internal FSharpFunc<WebRTC.RTCDataChannelBase, Microsoft.FSharp.Core.Unit> dfr;
 
-            internal FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Microsoft.FSharp.Core.Unit> onIceCandidateHandler;
+            internal FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Microsoft.FSharp.Core.Unit> dfs;
 
-            internal FSharpAsync<Microsoft.FSharp.Core.Unit> init;
+            internal FSharpAsync<Microsoft.FSharp.Core.Unit> dft;
+
+            internal int dfu;
+
+            /// <summary>
+            /// A native peer connection; its callbacks reach the handlers set on the interface,
+            /// and its operations run one at a time on processor.
+            /// </summary>
+            public unsafe NDRTCPeerConnection()
+            {
+                FSharpRef<NDRTCPeerConnection> @this = new FSharpRef<NDRTCPeerConnection>(null);
+                totalDC = 0;
+                dcs = new List<WebRTCImplementation.NDRTCDataChannel>();
+                processor = FSharpMailboxProcessor<Tuple<FSharpAsyncReplyChannel<FSharpChoice<Microsoft.FSharp.Core.Unit, System.Exception>>, FSharpAsync<Microsoft.FSharp.Core.Unit>>>.Start(WebRTCImplementation.AgentBody.Instance, null);
+                onIceCandidate = new WebRTCImplementation.WebRTCNative.on_ice_candidate(new WebRTCImplementation.IceCandidateCallback { selfRef = @this }.Invoke);
+                onConnectionState = new WebRTCImplementation.WebRTCNative.on_connection_state_change(new WebRTCImplementation.ConnectionStateChangeCallback { selfRef = @this }.Invoke);
+                onDatachannel = new WebRTCImplementation.WebRTCNative.on_datachannel(new WebRTCImplementation.DataChannelCallback { connection = this, selfRef = @this }.Invoke);
+                pco = WebRTCImplementation.WebRTCNative.createPeerConnection("stun:" + Config.stunServers[0], onIceCandidate, onConnectionState, onDatachannel);
+                mainValue = WebRTCImplementation.MainCreator.NoMain;
+                dfq = WebRTCImplementation.UnitIdentity.Instance;
+                dfr = WebRTCImplementation.IgnoreDataChannel.Instance;
+                dfs = WebRTCImplementation.IgnoreIceEvent.Instance;
+                dft = WebRTCImplementation.cache(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(WebRTCImplementation.EmptyAsync.Instance));
+                @this.contents = this;
+                Volatile.Write(ref dfu, 1);
+            }
 
             public WebRTCImplementation.MainCreator main
             {

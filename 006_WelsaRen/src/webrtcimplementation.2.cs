@@ -31,7 +31,7 @@ namespace WelsaRen
 
                 // Delay defers the work, so nothing reaches the connection until the returned
                 // async is run.
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new blc(this, candidate, sdpMid, sdpMLineIndex));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new AddIceCandidateAsync(this, candidate, sdpMid, sdpMLineIndex));
             }
 
             FSharpAsync<RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateAnswer()
@@ -173,7 +173,7 @@ namespace WelsaRen
                 {
                 }
 
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bmg(this, arg1));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new NativeSetDescriptionClosure(this, arg1));
             }
 
             FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetRemoteDescription(RTCSessionDescription arg1)
@@ -255,17 +255,19 @@ namespace WelsaRen
                     while (i < array.Length)
                     {
                         NDRTCDataChannel curr = array[i];
-                        curr.OnBinaryMessage = bmr.dgy;
-                        curr.OnStringMessage = bms.dgz;
-                        curr.OnClose = bmt.dha;
-                        curr.OnOpen = bmu.dhb;
-                        curr.OnError = bmv.dhc;
+                        curr.OnBinaryMessage = IgnoreBinaryMessage.Instance;
+                        curr.OnStringMessage = IgnoreStringMessage.Instance;
+                        curr.OnClose = IgnoreClose.Instance;
+                        curr.OnOpen = IgnoreOpen.Instance;
+                        curr.OnError = IgnoreError.Instance;
                         ((WebRTC.RTCDataChannelBase)curr).Close();
                         i++;
                     }
 
                     format = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Destroying the peer connection");
                     PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, format);
+                    // The native connection closes with its channels and calls back no more.
+                    unsafe { WebRTCNative.deletePC(this.pco); }
                     // These delegates are kept reachable until this point so that native code
                     // still holding callbacks does not call into collected delegates before the
                     // processor is disposed.
@@ -280,6 +282,80 @@ namespace WelsaRen
                     PrintfFormat<FSharpFunc<Exception, Unit>, TextWriter, Unit, Unit> errorFormat = new PrintfFormat<FSharpFunc<Exception, Unit>, TextWriter, Unit, Unit, Exception>("Error: %A");
                     PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<Exception, Unit>>(Console.Out, errorFormat).Invoke(ex2);
                 }
+            }
+        }
+
+        [Serializable]
+        internal sealed class bll : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
+        {
+            public NDRTCPeerConnection @this;
+
+            [DebuggerNonUserCode]
+            internal bll(NDRTCPeerConnection @this)
+            {
+                this.@this = @this;
+            }
+
+            public override FSharpAsync<RTCSessionDescription> Invoke(Unit unitVar)
+            {
+                return this.@this.CreateAnswer();
+            }
+        }
+
+        [Serializable]
+        internal sealed class blo : FSharpFunc<Unit, FSharpAsync<WebRTC.RTCDataChannelBase>>
+        {
+            public NDRTCPeerConnection @this;
+            public string label;
+            public bool ordered;
+
+            [DebuggerNonUserCode]
+            internal blo(NDRTCPeerConnection @this, string label, bool ordered)
+            {
+                this.@this = @this;
+                this.label = label;
+                this.ordered = ordered;
+            }
+
+            public override FSharpAsync<WebRTC.RTCDataChannelBase> Invoke(Unit unitVar)
+            {
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<WebRTC.RTCDataChannelBase>(createDataChannel(this.@this, this.label, this.ordered));
+            }
+        }
+
+        [Serializable]
+        internal sealed class blx : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
+        {
+            public NDRTCPeerConnection @this;
+
+            [DebuggerNonUserCode]
+            internal blx(NDRTCPeerConnection @this)
+            {
+                this.@this = @this;
+            }
+
+            public override FSharpAsync<RTCSessionDescription> Invoke(Unit unitVar)
+            {
+                return this.@this.CreateOffer();
+            }
+        }
+
+        [Serializable]
+        internal sealed class bmp : FSharpFunc<Unit, FSharpAsync<Unit>>
+        {
+            public NDRTCPeerConnection @this;
+            public RTCSessionDescription arg1;
+
+            [DebuggerNonUserCode]
+            internal bmp(NDRTCPeerConnection @this, RTCSessionDescription arg1)
+            {
+                this.@this = @this;
+                this.arg1 = arg1;
+            }
+
+            public override FSharpAsync<Unit> Invoke(Unit unitVar)
+            {
+                return this.@this.setRemoteSdp(this.arg1);
             }
         }
 
@@ -368,6 +444,14 @@ namespace WelsaRen
             public FSharpRef<NDRTCDataChannel> @this;
             public byte[] arr;
             public Memory<byte> mem;
+
+            [DebuggerNonUserCode]
+            internal bjd(FSharpRef<NDRTCDataChannel> @this, byte[] arr, Memory<byte> mem)
+            {
+                this.@this = @this;
+                this.arr = arr;
+                this.mem = mem;
+            }
             /// <summary>
             /// Hands the pooled payload to OnBinaryMessage and returns the array to the pool only
             /// after that async has finished. Handlers must not keep mem once their async

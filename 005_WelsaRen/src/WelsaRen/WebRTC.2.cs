@@ -303,7 +303,7 @@ namespace WelsaRen
 
         [Serializable]
         [global::System.Diagnostics.DebuggerDisplayAttribute("{__DebugDisplay(),nq}")]
-        [CompilationMapping(SourceConstructFlags.UnionType)]
+        [CompilationMapping(SourceConstructFlags.SumType)]
         public sealed class RTCSignalingState : IEquatable<WebRTC.RTCSignalingState>, global::System.Collections.IStructuralEquatable, IComparable<WebRTC.RTCSignalingState>, IComparable, global::System.Collections.IStructuralComparable
         {
             [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]

@@ -24,7 +24,7 @@ namespace WelsaRen
                         // Fields are compared in order: dju with ordinal string equality, then
                         // djv, then djw through the supplied comparer. The comparison stops at the
                         // first mismatch.
-                        return string.Equals(dju, other.dju) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, djv, other.djv) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, djw, other.djw) : false : false;
+                        return string.Equals(_candidate, other._candidate) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, _sdpMid, other._sdpMid) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, _sdpMLineIndex, other._sdpMLineIndex) : false : false;
                     }
                     else
                     {
@@ -47,7 +47,7 @@ namespace WelsaRen
                         // Same field order as the comparer overload, but this uses the ER equality
                         // form in place of a supplied comparer. The two overloads can differ only
                         // where the ER form treats a value differently from the comparer.
-                        return string.Equals(dju, obj.dju) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(djv, obj.djv) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(djw, obj.djw) : false : false;
+                        return string.Equals(_candidate, obj._candidate) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(_sdpMid, obj._sdpMid) ? Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(_sdpMLineIndex, obj._sdpMLineIndex) : false : false;
                     }
                     else
                     {
@@ -618,7 +618,7 @@ namespace WelsaRen
 
             [System.Serializable]
             [System.Runtime.CompilerServices.SpecialName]
-            [System.Diagnostics.DebuggerTypeProxy(typeof(bpb))]
+            [System.Diagnostics.DebuggerTypeProxy(typeof(CandidateDebugTypeProxy))]
             [System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class Candidate : AuxMessage {
                 [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -638,7 +638,7 @@ namespace WelsaRen
 
             [System.Serializable]
             [System.Runtime.CompilerServices.SpecialName]
-            [System.Diagnostics.DebuggerTypeProxy(typeof(bpc))]
+            [System.Diagnostics.DebuggerTypeProxy(typeof(DescriptionDebugTypeProxy))]
             [System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class Description : AuxMessage {
                 [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -657,7 +657,7 @@ namespace WelsaRen
             }
 
             [System.Runtime.CompilerServices.SpecialName]
-            internal partial class bpb {
+            internal partial class CandidateDebugTypeProxy {
                 [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
                 internal Candidate _obj;
             }

@@ -19,7 +19,7 @@ namespace WelsaRen
   {
     public abstract partial class PeerMsg
     {
-      internal partial class RequestProxy
+      internal partial class RequestDebugView
       {
         [CompilationMapping(SourceConstructFlags.Field, 4, 0), DebuggerNonUserCode]
         public Guid callBackId { [DebuggerNonUserCode] get { return this._obj._callBackId;} }
@@ -166,6 +166,28 @@ namespace WelsaRen
       internal int successBinaryCalled;
       internal int unresolved;
       internal FSharpEvent<Unit> waitBinaryAsyncEvent;
+      /// <summary>
+      /// The channel's operations are queued on processor (its peer connection's queue). Until
+      /// handlers are set, text is queued, binary messages wait for a binary handler, a close
+      /// destroys the channel, and errors and opens are ignored.
+      /// </summary>
+      protected RTCDataChannelBase(FSharpMailboxProcessor<Tuple<FSharpAsyncReplyChannel<FSharpChoice<Unit,Exception>>,FSharpAsync<Unit>>> processor)
+      {
+        FSharpRef<RTCDataChannelBase> @this = new FSharpRef<RTCDataChannelBase>(null);
+        this.processor = processor;
+        this.messageStringList = new List<string>();
+        this.messageStringListCleared = false;
+        this.successBinaryCalled = 0;
+        this.waitBinaryAsyncEvent = new FSharpEvent<Unit>();
+        this.onStringMessage = new QueueStringMessage(@this, this);
+        this.onBinaryMessage = new BinaryMessageHandler(this, @this);
+        this.onClose = new DestroyOnClose(@this);
+        this.mailbox = processor;
+        this.onError = IgnoreError.Instance;
+        this.onOpen = IgnoreUnit.Instance;
+        @this.contents = this;
+        this.initCount = 1;
+      }
       public abstract FSharpAsync<Unit> SendAsync(ReadOnlyMemory<byte> p0);
       public abstract FSharpAsync<Unit> SendAsync(string msg);
       public abstract void Close();
@@ -187,13 +209,14 @@ namespace WelsaRen
       public FSharpFunc<Unit,Unit> OnClose {
         get { return this.onClose; }
         // The getter does not return the value that was set. The setter stores the handler wrapped
-        // in bqi together with this channel, so OnClose afterwards gives back the wrapper.
-        set { this.onClose = new bqi(this, value); } }
+        // in CloseAndDestroy together with this channel, so OnClose afterwards gives back the wrapper.
+        set { this.onClose = new CloseAndDestroy(this, value); } }
       /// <summary>
-      /// This property has no setter, so the string handler can only be assigned from inside the
-      /// assembly through onStringMessage.
+      /// Text that arrived before a handler was set is queued; setting a handler hands it the
+      /// queued messages first, in arrival order.
       /// </summary>
       public FSharpFunc<string, Unit> OnStringMessage {
+        set { WebRTC.SetStringMessageHandler(this, value); }
         get { return this.onStringMessage; } }
       /// <summary>
       /// Only the first assignment of a binary handler triggers waitBinaryAsyncEvent, because
@@ -209,7 +232,7 @@ namespace WelsaRen
       /// </summary>
       public FSharpAsync<Unit> SendMsg(string msg)
       {
-        FSharpAsync<Unit> action1 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bqn(this, msg));
+        FSharpAsync<Unit> action1 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SendString(this, msg));
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bqs(this, action1));
       }
       /// <summary>
@@ -254,13 +277,27 @@ namespace WelsaRen
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public RTCDataChannelBase @this;
+      [DebuggerNonUserCode]
+      internal BinaryHandlerUnsetFunc(RTCDataChannelBase @this) { this.@this = @this; }
       public override bool Invoke(Unit unitVar) { return this.@this.successBinaryCalled == 0; }
     }
+    /// <summary>
+    /// The string handler a channel starts with: it queues text until a handler is set.
+    /// </summary>
     [Serializable]
-    internal sealed partial class AsyncStepFunc : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class QueueStringMessage : FSharpFunc<string, Unit>
+    {
+      public FSharpRef<RTCDataChannelBase> self;
+      public RTCDataChannelBase channel;
+      [DebuggerNonUserCode]
+      internal QueueStringMessage(FSharpRef<RTCDataChannelBase> self, RTCDataChannelBase channel) { this.self = self; this.channel = channel; }
+      public override Unit Invoke(string message) { WebRTC.ReceiveStringMessage(this.self, this.channel, message); return null; }
+    }
+    [Serializable]
+    internal sealed partial class bpc : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerNonUserCode]
-      internal AsyncStepFunc() { }
+      internal bpc() { }
     }
   }
 }

@@ -60,7 +60,7 @@ namespace WelsaRen {
     /// <summary>
     /// buffer array object for WelsaRen WebRTC messages
     /// </summary>
-    public static ArrayPool<byte> webRTCArrayPool => webRTCArrayPoolInstance;
+    public static ArrayPool<byte> webRTCArrayPool => global::w.ac.WebRTC.webRTCArrayPool;
 
     internal static void ReceiveStringMessage(FSharpRef<RTCDataChannelBase> self, RTCDataChannelBase channel, string message) {
       // Until a handler is set, incoming text is queued instead of being passed to a handler that
@@ -172,6 +172,108 @@ namespace WelsaRen {
       }
       // Cleared only after all channels are notified.
       manager.dataChannels.Clear();
+    }
+
+    /// <summary>
+    /// Carries many virtual channels over one pair of data channels: frames go out on outDC and
+    /// come in on inDC, each a 36-character GUID, a selector (VirtaulMessageSelectorContstants)
+    /// and the payload.
+    /// </summary>
+    [CompilationMapping(SourceConstructFlags.ObjectType)]
+    public class VirtualDataChannelManager {
+      internal RTCDataChannelBase managerInDC;
+      internal RTCDataChannelBase managerOutDC;
+      internal Dictionary<Guid, VirtualDataChannel> dataChannels;
+      internal FSharpFunc<RTCDataChannelBase, Unit> onDataChannel;
+
+      public VirtualDataChannelManager(RTCDataChannelBase inDC, RTCDataChannelBase outDC) {
+        FSharpRef<VirtualDataChannelManager> self = new FSharpRef<VirtualDataChannelManager>(null);
+        managerInDC = inDC;
+        managerOutDC = outDC;
+        dataChannels = new Dictionary<Guid, VirtualDataChannel>();
+        onDataChannel = FSharpFunc<RTCDataChannelBase, Unit>.FromConverter(channel => null);
+        self.contents = this;
+        inDC.OnStringMessage = FSharpFunc<string, Unit>.FromConverter(msg => {
+          Guid id;
+          if (msg.Length > 36 && Guid.TryParse(msg.Substring(0, 36), out id)) {
+            HandleManagerMessage(self, this, msg, msg.Substring(36, 1), new FSharpRef<Guid>(id));
+          } else {
+            Console.WriteLine("Error: Virtual Datachannel message without an id");
+          }
+          return null;
+        });
+      }
+
+      /// <summary>
+      /// Called with each virtual channel the remote side opens, already Open.
+      /// </summary>
+      public FSharpFunc<RTCDataChannelBase, Unit> OnDataChannel {
+        get { return onDataChannel; }
+        set { onDataChannel = value; }
+      }
+
+      /// <summary>
+      /// Registers a new channel under a fresh GUID and asks the remote side to open it; the
+      /// channel turns Open (and raises OnOpen) when the remote side acknowledges.
+      /// </summary>
+      public FSharpAsync<RTCDataChannelBase> CreateVirtualDataChannel(string label) {
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FSharpFunc<Unit, FSharpAsync<RTCDataChannelBase>>.FromConverter(unitVar => {
+          Guid vDCId = Guid.NewGuid();
+          VirtualDataChannel channel = CreateDataChannel(this, label, vDCId);
+          FSharpAsync<Unit> request = managerOutDC.SendMsg(vDCId.ToString() + VirtaulMessageSelectorContstants.New + label);
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(request, FSharpFunc<Unit, FSharpAsync<RTCDataChannelBase>>.FromConverter(sent =>
+            ExtraTopLevelOperators.DefaultAsyncBuilder.Return<RTCDataChannelBase>(channel)));
+        }));
+      }
+
+      public void RemoveDataChannel(Guid vcId, VirtualDataChannel vDC) {
+        WebRTC.RemoveDataChannel(this, vcId, vDC);
+      }
+    }
+
+    /// <summary>
+    /// One channel of a VirtualDataChannelManager. It shares the manager's outgoing channel and
+    /// that channel's queue; text goes out framed with its GUID, bytes go out as they are.
+    /// </summary>
+    [CompilationMapping(SourceConstructFlags.ObjectType)]
+    public class VirtualDataChannel : RTCDataChannelBase {
+      internal VirtualDataChannelManager manager;
+      internal string label;
+      internal Guid guid;
+
+      public VirtualDataChannel(VirtualDataChannelManager manager, string label, Guid guid)
+        : base(manager.managerOutDC.Processor) {
+        this.manager = manager;
+        this.label = label;
+        this.guid = guid;
+        InternalReadyState = RTCDataChannelState.Connecting;
+      }
+
+      public RTCDataChannelState InternalReadyState { get; set; }
+
+      public override FSharpAsync<Unit> SendAsync(string msg) {
+        return manager.managerOutDC.SendAsync(guid.ToString() + VirtaulMessageSelectorContstants.Message + msg);
+      }
+
+      public override FSharpAsync<Unit> SendAsync(ReadOnlyMemory<byte> p0) {
+        return manager.managerOutDC.SendAsync(p0);
+      }
+
+      /// <summary>
+      /// Removes the channel here and tells the remote side, which removes it and raises its
+      /// OnClose.
+      /// </summary>
+      public override void Close() {
+        manager.RemoveDataChannel(guid, this);
+        FSharpAsync.Start(manager.managerOutDC.SendMsg(guid.ToString() + VirtaulMessageSelectorContstants.Closed), null);
+      }
+
+      public override RTCDataChannelState ReadyState => InternalReadyState;
+
+      public override string Label => label;
+
+      public override void Destroy() {
+      }
     }
 
     [Serializable]

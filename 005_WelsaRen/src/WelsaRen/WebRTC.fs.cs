@@ -1,11 +1,7 @@
-using Elmish;
 using FSharp.Control;
-using Microsoft.AspNetCore.Http.Connections.Client;
-using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using Org.BouncyCastle.Crypto.Parameters;
 using SIPSorcery.Net;
 using System;
 using Thoth.Json.Net;
@@ -75,6 +71,12 @@ namespace WelsaRen {
     internal sealed class bqs : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> op;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal bqs(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> op) {
+        this.@this = @this;
+        this.op = op;
+      }
+
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
         global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>> computation = @this.processor.PostAndAsyncReply<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>>(new global::WelsaRen.WebRTC.RequestWithOp(op), (global::Microsoft.FSharp.Core.FSharpOption<int>)null);
         global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder = global::WelsaRen.WebRTC.RaiseOnError.Instance;
@@ -192,6 +194,11 @@ namespace WelsaRen {
     [global::System.Serializable]
     internal sealed class bra : global::Microsoft.FSharp.Core.FSharpFunc<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal bra(global::WelsaRen.WebRTC.RTCDataChannelBase @this) {
+        this.@this = @this;
+      }
+
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg> signedMessage) {
         string json = global::Thoth.Json.Net.Encode.Auto.toString<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>>(4, signedMessage, (global::Microsoft.FSharp.Core.FSharpOption<global::Thoth.Json.Net.CaseStrategy>)null, global::Microsoft.FSharp.Core.FSharpOption<global::Thoth.Json.Net.ExtraCoders>.Some(global::WelsaRen.Config.extra), (global::Microsoft.FSharp.Core.FSharpOption<bool>)null);
         global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation = @this.SendMsg(json);
@@ -222,6 +229,13 @@ namespace WelsaRen {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public byte[] privateKey;
       public global::WelsaRen.WebRTC.PeerMsg msg;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal brc(global::WelsaRen.WebRTC.RTCDataChannelBase @this, byte[] privateKey, global::WelsaRen.WebRTC.PeerMsg msg) {
+        this.@this = @this;
+        this.privateKey = privateKey;
+        this.msg = msg;
+      }
+
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
         global::Microsoft.FSharp.Control.FSharpAsync<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>> computation = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>>(new global::WelsaRen.WebRTC.SignMessage(privateKey, msg));
         global::Microsoft.FSharp.Core.FSharpFunc<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder = new global::WelsaRen.WebRTC.bra(@this);
@@ -261,6 +275,13 @@ namespace WelsaRen {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public byte[] privateKey;
       public global::WelsaRen.WebRTC.PeerMsg msg;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal brf(global::WelsaRen.WebRTC.RTCDataChannelBase @this, byte[] privateKey, global::WelsaRen.WebRTC.PeerMsg msg) {
+        this.@this = @this;
+        this.privateKey = privateKey;
+        this.msg = msg;
+      }
+
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
         global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.brc(@this, privateKey, msg));
         return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.TryWithSend(computation));
@@ -304,6 +325,78 @@ namespace WelsaRen {
         this.computation = computation;
         this.binder = binder;
       }
+
+      public override global::Microsoft.FSharp.Control.AsyncReturn Invoke(global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit> ctxt) {
+        return global::Microsoft.FSharp.Control.AsyncPrimitives.Bind<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit>(ctxt, computation, binder);
+      }
+    }
+
+    /// <summary>
+    /// The inner step of SendPeerBinary: sends the bytes, then completes with unit.
+    /// </summary>
+    [global::System.Serializable]
+    internal sealed class brj : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+      public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
+      public global::System.ReadOnlyMemory<byte> binary;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal brj(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::System.ReadOnlyMemory<byte> binary) {
+        this.@this = @this;
+        this.binary = binary;
+      }
+
+      public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
+        global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation = @this.SendAsync(binary);
+        return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.bri(computation, global::WelsaRen.WebRTC.brh.dkt));
+      }
+    }
+
+    /// <summary>
+    /// A failed binary send is printed with its length and bytes, then raised to the caller.
+    /// </summary>
+    [global::System.Serializable]
+    internal sealed class ReportBinarySendError : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+      public global::System.ReadOnlyMemory<byte> binary;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal ReportBinarySendError(global::System.ReadOnlyMemory<byte> binary) {
+        this.binary = binary;
+      }
+
+      public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception> res) {
+        if (res is global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>.Choice2Of2 error) {
+          global::Microsoft.FSharp.Core.PrintfModule.PrintFormatLineToTextWriter<global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::System.ReadOnlyMemory<byte>, global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Microsoft.FSharp.Core.Unit>>>>(global::System.Console.Out, new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.FSharpFunc<int, global::Microsoft.FSharp.Core.FSharpFunc<global::System.ReadOnlyMemory<byte>, global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Microsoft.FSharp.Core.Unit>>>, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit>("Error sending: %i %A %A")).Invoke(binary.Length).Invoke(binary).Invoke(error.Item);
+          throw error.Item;
+        }
+        return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+      }
+    }
+
+    /// <summary>
+    /// The outer step of SendPeerBinary: queues the send on the processor and waits for it.
+    /// </summary>
+    [global::System.Serializable]
+    internal sealed class brr : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+      public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
+      public global::System.ReadOnlyMemory<byte> binary;
+      public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> wav;
+      [global::System.Diagnostics.DebuggerNonUserCode]
+      internal brr(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::System.ReadOnlyMemory<byte> binary, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> wav) {
+        this.@this = @this;
+        this.binary = binary;
+        this.wav = wav;
+      }
+
+      public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
+        global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>> computation = @this.processor.PostAndAsyncReply<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>>(new global::WelsaRen.WebRTC.RequestWithOp(wav), (global::Microsoft.FSharp.Core.FSharpOption<int>)null);
+        return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.BindReply(computation, new global::WelsaRen.WebRTC.ReportBinarySendError(binary)));
+      }
+    }
+
+    /// <summary>
+    /// Error printer of SendPeerMsg: a failed sign or send is printed and goes no further.
+    /// </summary>
+    internal static global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> djf(global::System.Exception exn) {
+      global::Microsoft.FSharp.Core.PrintfModule.PrintFormatLineToTextWriter<global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Microsoft.FSharp.Core.Unit>>(global::System.Console.Out, new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Microsoft.FSharp.Core.Unit>, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit, global::System.Exception>("Error sending the message: %A")).Invoke(exn);
+      return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
     }
   }
 }
