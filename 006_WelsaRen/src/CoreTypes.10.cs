@@ -136,8 +136,8 @@ namespace WelsaRen
                 // zero-length buffer or a position at or beyond size, and completes at once.
                 if (count > 0)
                 {
-                    FSharpAsync<Unit> receive = FSharpAsync.FromContinuations<Unit>(new bgg(@this, buffer, start, count));
-                    request = AsyncPrimitives.MakeAsync<Unit>(new ReadBindStep(receive, bgi.dcr));
+                    FSharpAsync<Unit> receive = FSharpAsync.FromContinuations<Unit>(new ReceiveFileDataRead(@this, buffer, start, count));
+                    request = AsyncPrimitives.MakeAsync<Unit>(new ReadBindStep(receive, ReceiveFileDataReturn.Instance));
                 }
                 else
                 {

@@ -29,6 +29,29 @@ namespace WelsaRen
                 return false;
             }
 
+            /// <summary>The case, then each field in order: the byte arrays by content, the reply
+            /// channels by reference.</summary>
+            [DebuggerNonUserCode]
+            public bool Equals(object obj, global::System.Collections.IEqualityComparer comp)
+            {
+                return obj is EddsaRequest other && other.GetType() == GetType()
+                    && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, Fields(), other.Fields());
+            }
+
+            [DebuggerNonUserCode]
+            public bool Equals(EddsaRequest obj) => Equals(obj, LanguagePrimitives.GenericEqualityERComparer);
+
+            [DebuggerNonUserCode]
+            public int GetHashCode(global::System.Collections.IEqualityComparer comp) =>
+                LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, Fields());
+
+            [DebuggerNonUserCode]
+            public sealed override int GetHashCode() => GetHashCode(LanguagePrimitives.GenericEqualityComparer);
+
+            private object[] Fields() => this is Sign sign
+                ? new object[] { 0, sign._hash, sign._privateKey, sign._signatureChannel }
+                : new object[] { 1, ((Verify)this)._signature, ((Verify)this)._hash, ((Verify)this)._publicKey, ((Verify)this)._verifiedChannel };
+
             [global::System.Serializable]
             [SpecialName]
             [DebuggerDisplay("{__DebugDisplay(),nq}"), DebuggerTypeProxy(typeof(WelsaRen.CoreTypes.EddsaRequest.SignDebugView))]

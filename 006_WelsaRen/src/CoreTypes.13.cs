@@ -1,6 +1,6 @@
 using Microsoft.FSharp.Core;
 using Shared.BridgeMessages;
-using Shared.Client;
+using static Shared.Client;
 using System;
 using System.Collections;
 using System.Diagnostics;

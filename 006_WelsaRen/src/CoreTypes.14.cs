@@ -441,7 +441,7 @@ namespace WelsaRen
 
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 3, 1)]
-        public global::WebRTC.RTCDataChannelBase Item2
+        public global::WelsaRen.WebRTC.RTCDataChannelBase Item2
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
           {
@@ -484,7 +484,7 @@ namespace WelsaRen
 
         [global::System.Diagnostics.DebuggerNonUserCode]
         [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 4, 1)]
-        public global::WebRTC.PeerMsg Item2
+        public global::WelsaRen.WebRTC.PeerMsg Item2
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
           {

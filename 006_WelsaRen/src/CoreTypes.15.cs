@@ -13,7 +13,7 @@ namespace WelsaRen
     {
         public partial class CoreMsg
         {
-            internal partial class bhv
+            internal partial class LoginAttemptDebugProxy
             {
                 /// <summary>
                 /// Field indexes 0 to 2 under case 9 give the order of the tuple: the login model,
@@ -51,12 +51,12 @@ namespace WelsaRen
                 }
             }
 
-            internal class bhw
+            internal class ApiVersionIsCompatibleDebugProxy
             {
                 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
                 internal CoreMsg.ApiVersionIsCompatible _obj;
                 [DebuggerNonUserCode]
-                public bhw(CoreMsg.ApiVersionIsCompatible obj)
+                public ApiVersionIsCompatibleDebugProxy(CoreMsg.ApiVersionIsCompatible obj)
                 {
                     _obj = obj;
                 }
@@ -72,12 +72,12 @@ namespace WelsaRen
                 }
             }
 
-            internal class bhx
+            internal class AddMappedPathDebugProxy
             {
                 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
                 internal CoreMsg.AddMappedPath _obj;
                 [DebuggerNonUserCode]
-                public bhx(CoreMsg.AddMappedPath obj)
+                public AddMappedPathDebugProxy(CoreMsg.AddMappedPath obj)
                 {
                     _obj = obj;
                 }
@@ -117,12 +117,12 @@ namespace WelsaRen
                 }
             }
 
-            internal class bhy
+            internal class RunTestsDebugProxy
             {
                 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
                 internal CoreMsg.RunTests _obj;
                 [DebuggerNonUserCode]
-                public bhy(CoreMsg.RunTests obj)
+                public RunTestsDebugProxy(CoreMsg.RunTests obj)
                 {
                     _obj = obj;
                 }
@@ -138,12 +138,12 @@ namespace WelsaRen
                 }
             }
 
-            internal class bhz
+            internal class AddVirtualManagerToPeerDebugProxy
             {
                 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
                 internal CoreMsg.AddVirtualManagerToPeer _obj;
                 [DebuggerNonUserCode]
-                public bhz(CoreMsg.AddVirtualManagerToPeer obj)
+                public AddVirtualManagerToPeerDebugProxy(CoreMsg.AddVirtualManagerToPeer obj)
                 {
                     _obj = obj;
                 }
@@ -173,12 +173,12 @@ namespace WelsaRen
                 }
             }
 
-            internal class bia
+            internal class RemovePendingConnectionDebugProxy
             {
                 [DebuggerBrowsable(DebuggerBrowsableState.Never)]
                 internal CoreMsg.RemovePendingConnection _obj;
                 [DebuggerNonUserCode]
-                public bia(CoreMsg.RemovePendingConnection obj)
+                public RemovePendingConnectionDebugProxy(CoreMsg.RemovePendingConnection obj)
                 {
                     _obj = obj;
                 }
@@ -372,9 +372,36 @@ namespace WelsaRen
                 return false;
             }
 
+            /// <summary>
+            /// Equal when the tags match and, for the cases with data, the fields do: the byte
+            /// arrays by content, the nested positions structurally, the exception by the comparer.
+            /// </summary>
+            [DebuggerNonUserCode]
+            public bool Equals(object obj, IEqualityComparer comp)
+            {
+                TestPosition other = obj as TestPosition;
+                if (other == null || other.Tag != Tag)
+                    return false;
+                switch (Tag)
+                {
+                    case 5:
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, ((MemoryDifferent)this).item1, ((MemoryDifferent)other).item1)
+                            && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, ((MemoryDifferent)this).item2, ((MemoryDifferent)other).item2);
+                    case 6:
+                        return ((TimeoutAt)this).item.Equals(((TimeoutAt)other).item, comp);
+                    case 7:
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, ((ErrorAt)this).item1, ((ErrorAt)other).item1)
+                            && ((ErrorAt)this).item2.Equals(((ErrorAt)other).item2, comp);
+                }
+                return true;
+            }
+
+            [DebuggerNonUserCode]
+            public bool Equals(TestPosition obj) => Equals(obj, LanguagePrimitives.GenericEqualityERComparer);
+
             [SpecialName]
             [Serializable]
-            [DebuggerTypeProxy(typeof(TestPosition.bib))]
+            [DebuggerTypeProxy(typeof(TestPosition.MemoryDifferentDebugTypeProxy))]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class MemoryDifferent : TestPosition
             {
@@ -411,7 +438,7 @@ namespace WelsaRen
 
             [SpecialName]
             [Serializable]
-            [DebuggerTypeProxy(typeof(TestPosition.bic))]
+            [DebuggerTypeProxy(typeof(TestPosition.TimeoutAtDebugTypeProxy))]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class TimeoutAt : TestPosition
             {
@@ -436,7 +463,7 @@ namespace WelsaRen
 
             [SpecialName]
             [Serializable]
-            [DebuggerTypeProxy(typeof(TestPosition.bid))]
+            [DebuggerTypeProxy(typeof(TestPosition.ErrorAtDebugTypeProxy))]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
             public class ErrorAt : TestPosition
             {

@@ -1,8 +1,8 @@
 using Shared;
-using Shared.Client;
+using static Shared.Client;
 using System;
 using System.Collections.Generic;
-using WebRTC;
+using static WelsaRen.WebRTC;
 
 namespace WelsaRen
 {

@@ -183,6 +183,12 @@ namespace WelsaRen
                 /// property.
                 /// </summary>
                 internal static readonly IPCClientMessage _unique_Ping = new _Ping();
+
+                /// <summary>The Ping case: no fields, so one shared instance.</summary>
+                [Serializable]
+                internal class _Ping : IPCClientMessage
+                {
+                }
                 
                 /// <summary>
                 /// The constructor is internal, so outside code has to use NewDispatch, NewCallFunc

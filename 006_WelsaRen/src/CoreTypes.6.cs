@@ -17,7 +17,7 @@ namespace WelsaRen
             /// that the remote side answers.
             /// </summary>
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 4)]
-            public FSharpFunc<Unit, FSharpAsync<Unit>> Ping => dbq;
+            public FSharpFunc<Unit, FSharpAsync<Unit>> Ping => unitOperation;
 
             /// <summary>
             /// The parameters map in order to the five stored functions: listing, entry info, path
@@ -26,11 +26,11 @@ namespace WelsaRen
             /// </summary>
             public IPeerAPI(FSharpFunc<Tuple<int, int, string, string, string, bool, bool>, FSharpAsync<Tuple<string, Shared.EntryMetadata>[]>> listEntries, FSharpFunc<string, FSharpAsync<FSharpOption<Shared.EntryMetadata>>> getEntryInfo, FSharpFunc<global::WelsaRen.CoreTypes.PeerPathOperations, FSharpAsync<bool>> pathOperations, FSharpFunc<string, FSharpAsync<Tuple<string, Guid, FSharpList<Shared.ShareMember>>>> sharePath, FSharpFunc<Unit, FSharpAsync<Unit>> ping)
             {
-                dbm = listEntries;
-                dbn = getEntryInfo;
-                dbo = pathOperations;
-                dbp = sharePath;
-                dbq = ping;
+                this.listEntries = listEntries;
+                this.getEntryInfo = getEntryInfo;
+                this.pathOperations = pathOperations;
+                this.sharePath = sharePath;
+                this.unitOperation = ping;
             }
 
             /// <summary>

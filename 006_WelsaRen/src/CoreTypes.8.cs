@@ -3,7 +3,7 @@ using FSharp.Control;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared;
-using Streams;
+using static WelsaRen.Streams;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -12,9 +12,9 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using static Shared.Operation;
 using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
 using System.IO;
+using Thoth.Json.Net;
 namespace WelsaRen
 {
     public static partial class CoreTypes
@@ -41,17 +41,58 @@ namespace WelsaRen
 
             public IEvent<FSharpHandler<NetworkEvent>, NetworkEvent> Events { get; }
 
-            public override FSharpAsync<Unit> FlushAsync()
+            /// <summary>
+            /// A stream over one transfer's data channel. Text messages starting with "!" carry an
+            /// OpRequest (a read or flush request, or a flush's answer); data travels as chunks
+            /// whose first 8 bytes hold the chunk's file position, least significant byte first:
+            /// binary messages for a Binary transfer, Base64 text for a String one, where a chunk
+            /// holds 3/4 of the chunk size so that its text fits. A data message is passed on with
+            /// the function that acknowledges it; the channel takes its next message only then.
+            /// </summary>
+            public NetworkStream(Peer peer, WebRTC.RTCDataChannelBase dc, TransferRequest transferRequest, FileMetaData metadata, bool sendRequests, bool serving,
+                FSharpOption<FSharpFunc<OpRequest, Unit>> onOpRequest, FSharpOption<FSharpFunc<Tuple<FSharpFunc<Unit, Unit>, ReadOnlyMemory<byte>>, Unit>> onWrite)
             {
-                return DefaultAsyncBuilder.Delay<Unit>(FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(_arg2 =>
+                this.peer = peer;
+                this.dc = dc;
+                this.transferRequest = transferRequest;
+                this.sendRequests = sendRequests;
+                this.size = metadata.Size;
+                this.onMessageEvent = new FSharpEvent<OpRequest>();
+                this.onBinMessageEvent = new FSharpEvent<Tuple<FSharpFunc<Unit, Unit>, ReadOnlyMemory<byte>>>();
+                if (onOpRequest != null)
                 {
-                    // Flushing does not push data anywhere. It only resets the running count that
-                    // WriteAsync checks against Length, so later writes are counted from zero
-                    // again.
-                    writtenSoFar = 0L;
-                    return DefaultAsyncBuilder.Zero();
-                }));
+                    ObservableModule.Add(onOpRequest.Value, this.onMessageEvent.Publish);
+                }
+                if (onWrite != null)
+                {
+                    ObservableModule.Add(onWrite.Value, this.onBinMessageEvent.Publish);
+                }
+                bool binary = transferRequest.type.IsBinary;
+                this.writingBuffer = new byte[binary ? transferRequest.maxChunkSize : transferRequest.maxChunkSize * 3 / 4];
+                this.send = binary
+                    ? FuncConvert.FromFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>(chunk => dc.SendAsync(chunk))
+                    : FuncConvert.FromFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>(chunk => dc.SendMsg(Convert.ToBase64String(chunk.Span)));
+                dc.OnStringMessage = FuncConvert.FromAction<string>(msg =>
+                {
+                    if (msg.StartsWith("!"))
+                    {
+                        this.onMessageEvent.Trigger(Decode.Auto.unsafeFromString<OpRequest>(msg.Substring(1), null, FSharpOption<ExtraCoders>.Some(Config.extra)));
+                    }
+                    else
+                    {
+                        FSharpAsync.StartImmediate(receiveData(Convert.FromBase64String(msg)), null);
+                    }
+                });
+                dc.OnBinaryMessage = FuncConvert.FromFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>(receiveData);
             }
+
+            /// <summary>Hands one data message on and completes when it is acknowledged.</summary>
+            private FSharpAsync<Unit> receiveData(ReadOnlyMemory<byte> data) =>
+                FSharpAsync.FromContinuations(FuncConvert.FromAction<Tuple<FSharpFunc<Unit, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>>(k =>
+                    this.onBinMessageEvent.Trigger(new Tuple<FSharpFunc<Unit, Unit>, ReadOnlyMemory<byte>>(k.Item1, data))));
+
+            public override FSharpAsync<Unit> FlushAsync() => DefaultAsyncBuilder.Delay(new ReceiveFileDataFlush(this));
+
             public override long Length
             {
                 get
@@ -60,17 +101,7 @@ namespace WelsaRen
                 }
             }
 
-            public override FSharpAsync<Unit> SetLengthAsync(long v)
-            {
-                return DefaultAsyncBuilder.Delay(FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(_arg3 =>
-                {
-                    // Only the recorded size changes here. Position is left as it is, so after
-                    // shrinking, Position may sit beyond Length, and reads and writes then act as
-                    // if the stream is at its end.
-                    size = v;
-                    return DefaultAsyncBuilder.Zero();
-                }));
-            }
+            public override FSharpAsync<Unit> SetLengthAsync(long v) => DefaultAsyncBuilder.Delay(new ReceiveFileDataSetLength(this, v));
 
             public override long Position
             {
@@ -86,111 +117,15 @@ namespace WelsaRen
                 }
             }
 
-            public override FSharpAsync<int> ReadAsync(Memory<byte> buffer)
-            {
-                return DefaultAsyncBuilder.Delay(FuncConvert.FromFunc<Unit, FSharpAsync<int>>(__ =>
-                {
-                    base.check_closed();
-                    // Bytes still available before the declared size; this can be negative when
-                    // Position was set past Length, which is why the slice below clamps it at
-                    // zero.
-                    long length = this.size - this.position;
+            public override FSharpAsync<int> ReadAsync(Memory<byte> buffer) => DefaultAsyncBuilder.Delay(new ReadAsyncBody(this, buffer));
 
-                    bool buffer_slice_smaller = length < buffer.Length;
-                    // The read never goes past the declared size. A 4096-byte buffer with 1000
-                    // bytes left is cut to 1000, and once Position reaches or passes Length the
-                    // slice is empty.
-                    Span<byte> buffer_slice = buffer_slice_smaller ? buffer.Span.Slice(0, (int)Math.Max(0L, length)) : buffer.Span;
-                    // Reads go to the peer's byte map at the current position rather than the data
-                    // channel. The position then advances only by the count actually copied, which
-                    // may be fewer than requested.
-                    int actual = peer.bytesMap.TryRead(buffer_slice, this.position);
-                    this.position += actual;
-                    return FSharpAsync.AwaitTask(Task.FromResult(actual));
-                }));
-            }
+            public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer) => DefaultAsyncBuilder.Delay(new WriteAsyncBody(this, buffer));
 
-            public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer)
-            {
-                return DefaultAsyncBuilder.Delay(FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(_arg6 =>
-                {
-                    base.check_closed();
-                    ReadOnlyMemory<byte> memory = buffer;
-                    // Room left before the declared size. A write is capped so the stream never
-                    // sends past Length.
-                    long num = size - position;
-                    bool flag2 = num < buffer.Length;
-                    ReadOnlyMemory<byte> lhs;
-                    if (flag2)
-                    {
-                        // Clamping at zero makes a write at or past the end send nothing and
-                        // finish quietly.
-                        lhs = memory.Slice(0, (int)Math.Max(0L, num));
-                    }
-                    else
-                    {
-                        lhs = memory;
-                    }
-                    // An empty capped slice skips the send, so a zero-length buffer, or a write
-                    // once the stream is full, completes without touching the channel.
-                    bool flag = lhs.Length > 0;
-                    if (flag)
-                    {
-                        ReadOnlyMemory<byte> memory2 = buffer.Slice(0, lhs.Length);
-
-                        // The counters below are updated only after the send finishes, so a failed
-                        // send leaves position and writtenSoFar unchanged.
-                        return DefaultAsyncBuilder.Bind(send.Invoke(buffer.Slice(0, lhs.Length)), FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(_arg7 =>
-                        {
-                            writtenSoFar += lhs.Length;
-                            // writtenSoFar counts bytes sent since the last FlushAsync and must
-                            // never exceed Length. Because FlushAsync resets it to zero, this
-                            // check covers only the bytes sent since the most recent flush.
-                            bool flag3 = writtenSoFar > size;
-                            if (flag3)
-                            {
-                                throw new InvalidDataException("Peer sent more bytes than it was supposed to");
-                            }
-                            position = position + memory2.Length;
-                            // When the buffer was cut short, the rest is passed back into
-                            // WriteAsync. With the capacity now used up, that call sees no room
-                            // left and sends nothing, so the tail beyond Length is dropped rather
-                            // than queued.
-                            bool flag4 = lhs.Length == memory.Length;
-                            if (!flag4)
-                            {
-                                ReadOnlyMemory<byte> buffer2 = memory.Slice(lhs.Length);
-                                return WriteAsync(buffer2);
-                            }
-                            return DefaultAsyncBuilder.Zero();
-                        }));
-                    }
-                    return DefaultAsyncBuilder.Zero();
-                }));
-            }
-
+            /// <summary>Flushes, then closes the channel; the caller does not wait for it.</summary>
             public override void Close()
             {
-                // Only a stream created to send requests does anything on close. Otherwise Close
-                // returns without any effect.
-                bool flag = sendRequests;
-                if (flag)
-                {
-                    // The transfer request goes to the peer before the marker byte below is
-                    // written.
-                    transferRequest.send(peer);
-                    // Sets the first byte of the writing buffer to the marker value 11, then
-                    // writes the whole buffer through WriteAsync, so it is subject to the same
-                    // Length cap as any other write.
-                    writingBuffer.Span[0] = 11;
-                    // Close does not wait for this write. StartImmediate runs it on the caller's
-                    // thread up to its first suspension point, so a send failure is not reported
-                    // to the caller of Close.
-                    FSharpAsync.StartImmediate(WriteAsync(writingBuffer), null);
-                    return;
-                }
+                FSharpAsync.StartImmediate(DefaultAsyncBuilder.Delay(new CloseAsyncBody(this)), null);
             }
-
         }
 
         public sealed partial class OpRequest : IEquatable<OpRequest>, IStructuralEquatable, IComparable<OpRequest>, IComparable, IStructuralComparable
@@ -230,11 +165,11 @@ namespace WelsaRen
                     }
                     else
                     {
-                        // The ordering goes field by field: dck first, then dcl, then dcm. The
+                        // The ordering goes field by field: op first, then position, then count. The
                         // first field that differs decides the result, and null counts as smaller
                         // than any instance.
-                        PathOp y = dck;
-                        PathOp y2 = opRequest.dck;
+                        PathOp y = op;
+                        PathOp y2 = opRequest.op;
 
                         int difference = y.CompareTo(y2, comp);
 
@@ -254,8 +189,8 @@ namespace WelsaRen
                             else
                             {
                                 int num8 = 0;
-                                long x = dcl;
-                                long x2 = opRequest.dcl;
+                                long x = position;
+                                long x2 = opRequest.position;
                                 bool flag6 = x < x2;
                                 int num9;
                                 if (flag6)
@@ -289,8 +224,8 @@ namespace WelsaRen
                                     }
                                     else
                                     {
-                                        int value = dcm;
-                                        int value2 = opRequest.dcm;
+                                        int value = count;
+                                        int value2 = opRequest.count;
                                         bool flag10 = value < value2;
                                         if (flag10)
                                         {
@@ -329,14 +264,14 @@ namespace WelsaRen
                 else
                 {
                     int num = 0;
-                    // This hash combines dcm, then dcl, then dck, in the reverse of the comparison
+                    // This hash combines count, then position, then op, in the reverse of the comparison
                     // order. The constant -1640531527 is the golden-ratio mixing constant, and
                     // each step folds in the previous value shifted left by 6 and right by 2.
-                    num = -1640531527 + (dcm + ((num << 6) + (num >> 2)));
-                    // The 64-bit dcl is folded into 32 bits by XOR-ing its low and high halves, so
+                    num = -1640531527 + (count + ((num << 6) + (num >> 2)));
+                    // The 64-bit position is folded into 32 bits by XOR-ing its low and high halves, so
                     // values that differ only in the upper half still hash differently.
-                    num = -1640531527 + (((int)dcl ^ (int)(dcl >> 32)) + ((num << 6) + (num >> 2)));
-                    num = -1640531527 + (dck.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+                    num = -1640531527 + (((int)position ^ (int)(position >> 32)) + ((num << 6) + (num >> 2)));
+                    num = -1640531527 + (op.GetHashCode(comp) + ((num << 6) + (num >> 2)));
                     result = num;
                 }
                 return result;
@@ -367,17 +302,17 @@ namespace WelsaRen
                     if (flag2)
                     {
                         OpRequest opRequest = (OpRequest)obj;
-                        PathOp y = this.dck;
-                        PathOp y2 = opRequest.dck;
-                        // Equality needs dck, dcl and dcm all to match, the same fields the
+                        PathOp y = this.op;
+                        PathOp y2 = opRequest.op;
+                        // Equality needs op, position and count all to match, the same fields the
                         // ordering uses, so equal requests compare as 0.
                         bool flag3 = y.Equals(y2, comp);
                         if (flag3)
                         {
-                            bool flag4 = this.dcl == opRequest.dcl;
+                            bool flag4 = this.position == opRequest.position;
                             if (flag4)
                             {
-                                bool flag5 = this.dcm == opRequest.dcm;
+                                bool flag5 = this.count == opRequest.count;
                                 result = flag5;
                             }
                             else
@@ -414,17 +349,17 @@ namespace WelsaRen
                     if (flag3)
                     {
                         OpRequest opRequest = obj;
-                        PathOp y = this.dck;
-                        PathOp y2 = opRequest.dck;
-                        // Here dck is compared with its own Equals rather than through a supplied
+                        PathOp y = this.op;
+                        PathOp y2 = opRequest.op;
+                        // Here op is compared with its own Equals rather than through a supplied
                         // comparer.
                         bool flag4 = y.Equals(y2);
                         if (flag4)
                         {
-                            bool flag5 = this.dcl == opRequest.dcl;
+                            bool flag5 = this.position == opRequest.position;
                             if (flag5)
                             {
-                                bool flag6 = this.dcm == opRequest.dcm;
+                                bool flag6 = this.count == opRequest.count;
                                 result = flag6;
                                 return result;
                             }

@@ -8,10 +8,10 @@ namespace WelsaRen
     {
         /// <summary>
         /// Makes the peer connections of the core. It starts as PeerConnectionFactory.Instance
-        /// (managed, SIPSorcery) once that CoreTypes piece is in the build; CoreState.init puts
-        /// createNativePeerConnection here when the setting UseNative is empty or "True".
+        /// (managed, SIPSorcery); CoreState.init puts createNativePeerConnection here when the
+        /// setting UseNative is empty or "True".
         /// </summary>
-        public static FSharpFunc<Unit, WebRTC.IRTCPeerConnection> createPeerConnection { get; set; }
+        public static FSharpFunc<Unit, WebRTC.IRTCPeerConnection> createPeerConnection { get; set; } = PeerConnectionFactory.Instance;
 
         /// <summary>
         /// Makes a native peer connection (the WebRTC library through DllImport).

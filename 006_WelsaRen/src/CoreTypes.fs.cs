@@ -5,7 +5,7 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Shared;
 using Shared.BridgeMessages;
-using WebRTC;
+using static WelsaRen.WebRTC;
 using PeerId = Shared.Client.PeerId;
 
 namespace WelsaRen

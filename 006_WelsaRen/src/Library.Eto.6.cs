@@ -395,7 +395,7 @@ namespace WelsaRen
         }
         // After that, fields are compared in this order: det, deu, dev, dew, then the rest in deh;
         // the first nonzero result wins.
-        int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, CoreTypes.IPCTypes.PeerIPC>>(LanguagePrimitives.GenericComparer, @this.det, obj.det);
+        int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, CoreTypes.IPCTypes.PeerIPC>>(LanguagePrimitives.GenericComparer, @this.Peers, obj.Peers);
         if (num < 0)
         {
           return num;
@@ -404,7 +404,7 @@ namespace WelsaRen
         {
           return num;
         }
-        int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime>>(LanguagePrimitives.GenericComparer, @this.deu, obj.deu);
+        int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime>>(LanguagePrimitives.GenericComparer, @this.PendingConnections, obj.PendingConnections);
         if (num1 < 0)
         {
           return num1;
@@ -413,7 +413,7 @@ namespace WelsaRen
         {
           return num1;
         }
-        int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<Shared.TokenResult>>(LanguagePrimitives.GenericComparer, @this.dev, obj.dev);
+        int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<Shared.TokenResult>>(LanguagePrimitives.GenericComparer, @this.LoginToken, obj.LoginToken);
         if (num2 < 0)
         {
           return num2;
@@ -424,7 +424,7 @@ namespace WelsaRen
         }
         // Ordinal string compare, so the order is by character code and does not depend on
         // culture.
-        int num3 = string.CompareOrdinal(@this.dew, obj.dew);
+        int num3 = string.CompareOrdinal(@this.DisplayName, obj.DisplayName);
         if (num3 < 0)
         {
           return num3;
@@ -442,7 +442,7 @@ namespace WelsaRen
         {
           return n;
         }
-        int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, CoreTypes.IPCTypes.PeerIPC>>(comp, @this.det, objTemp.det);
+        int num = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, CoreTypes.IPCTypes.PeerIPC>>(comp, @this.Peers, objTemp.Peers);
         if (num < 0)
         {
           return num;
@@ -451,7 +451,7 @@ namespace WelsaRen
         {
           return num;
         }
-        int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime>>(comp, @this.deu, objTemp.deu);
+        int num1 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime>>(comp, @this.PendingConnections, objTemp.PendingConnections);
         if (num1 < 0)
         {
           return num1;
@@ -460,7 +460,7 @@ namespace WelsaRen
         {
           return num1;
         }
-        int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<Shared.TokenResult>>(comp, @this.dev, objTemp.dev);
+        int num2 = LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FSharpOption<Shared.TokenResult>>(comp, @this.LoginToken, objTemp.LoginToken);
         if (num2 < 0)
         {
           return num2;
@@ -469,7 +469,7 @@ namespace WelsaRen
         {
           return num2;
         }
-        int num3 = string.CompareOrdinal(@this.dew, objTemp.dew);
+        int num3 = string.CompareOrdinal(@this.DisplayName, objTemp.DisplayName);
         if (num3 < 0)
         {
           return num3;
@@ -487,21 +487,21 @@ namespace WelsaRen
         // The hash runs from dfb back to des, the reverse of the order in which equality checks
         // the fields. Changing either list does not break the hash, as long as every field that
         // equality checks is still hashed.
-        num = -1640531527 + ((@this.dfb ? 1 : 0) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, Guid>>(comp, @this.dfa) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, string>>(comp, @this.dez) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, Shared.Device>>(comp, @this.dey) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.dex) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + ((@this.IdReceived ? 1 : 0) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, Guid>>(comp, @this.MappedShares) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, string>>(comp, @this.MappedPaths) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, Shared.Device>>(comp, @this.Devices) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<bool>>(comp, @this.ApiVersionCompatible) + ((num << 6) + (num >> 2)));
         int num1 = -1640531527;
-        string str = @this.dew;
+        string str = @this.DisplayName;
         // A null dew hashes to 0 instead of throwing.
         int num2 = str == null ? 0 : str.GetHashCode();
         num = num1 + (num2 + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<Shared.TokenResult>>(comp, @this.dev) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime>>(comp, @this.deu) + ((num << 6) + (num >> 2)));
-        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, CoreTypes.IPCTypes.PeerIPC>>(comp, @this.det) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpOption<Shared.TokenResult>>(comp, @this.LoginToken) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime>>(comp, @this.PendingConnections) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<global::Microsoft.FSharp.Collections.FSharpMap<string, CoreTypes.IPCTypes.PeerIPC>>(comp, @this.Peers) + ((num << 6) + (num >> 2)));
         // des is dereferenced directly, so des must not be null here.
-        num = -1640531527 + (@this.des.GetHashCode(comp) + ((num << 6) + (num >> 2)));
+        num = -1640531527 + (@this.Id.GetHashCode(comp) + ((num << 6) + (num >> 2)));
         return num;
       }
       [DebuggerNonUserCode]
@@ -509,23 +509,23 @@ namespace WelsaRen
       {
         // Fields are checked det through dfb and the chain stops at the first mismatch. This
         // overload never looks at des, which EqualsStrict does check first.
-        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.det, that.det))
+        if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Peers, that.Peers))
         {
-          if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.deu, that.deu))
+          if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.PendingConnections, that.PendingConnections))
           {
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.dev, that.dev))
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.LoginToken, that.LoginToken))
             {
-              if (string.Equals(@this.dew, that.dew))
+              if (string.Equals(@this.DisplayName, that.DisplayName))
               {
-                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.dex, that.dex))
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.ApiVersionCompatible, that.ApiVersionCompatible))
                 {
-                  if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.dey, that.dey))
+                  if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.Devices, that.Devices))
                   {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.dez, that.dez))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.MappedPaths, that.MappedPaths))
                     {
-                      if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.dfa, that.dfa))
+                      if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, @this.MappedShares, that.MappedShares))
                       {
-                        return @this.dfb.Equals(that.dfb);
+                        return @this.IdReceived.Equals(that.IdReceived);
                       }
                       return false;
                     }
@@ -547,25 +547,25 @@ namespace WelsaRen
       internal static bool EqualsStrict(CoreTypes.IPCTypes.CoreModelIPCData @this, CoreTypes.IPCTypes.CoreModelIPCData obj, Unit unitVar)
       {
         // Strict equality compares des first and uses ER semantics for the remaining fields.
-        if (@this.des.Equals(obj.des))
+        if (@this.Id.Equals(obj.Id))
         {
-          if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.det, obj.det))
+          if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Peers, obj.Peers))
           {
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.deu, obj.deu))
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.PendingConnections, obj.PendingConnections))
             {
-              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.dev, obj.dev))
+              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.LoginToken, obj.LoginToken))
               {
-                if (string.Equals(@this.dew, obj.dew))
+                if (string.Equals(@this.DisplayName, obj.DisplayName))
                 {
-                  if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.dex, obj.dex))
+                  if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.ApiVersionCompatible, obj.ApiVersionCompatible))
                   {
-                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.dey, obj.dey))
+                    if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.Devices, obj.Devices))
                     {
-                      if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.dez, obj.dez))
+                      if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.MappedPaths, obj.MappedPaths))
                       {
-                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.dfa, obj.dfa))
+                        if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(@this.MappedShares, obj.MappedShares))
                         {
-                          return @this.dfb.Equals(obj.dfb);
+                          return @this.IdReceived.Equals(obj.IdReceived);
                         }
                         return false;
                       }
@@ -591,20 +591,20 @@ namespace WelsaRen
         : IEquatable<CoreTypes.IPCTypes.PeerIPC>, IStructuralEquatable, IComparable<CoreTypes.IPCTypes.PeerIPC>, IComparable, IStructuralComparable
       {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal Shared.Client.PeerId idField;
+        internal Shared.Client.PeerId deo;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal FSharpOption<WebRTC.PeerConfig> configField;
+        internal FSharpOption<WebRTC.PeerConfig> dep;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal FSharpSet<Guid> permissionsField;
+        internal FSharpSet<Guid> deq;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal CoreTypes.ConnectionStatus statusField;
+        internal CoreTypes.ConnectionStatus der;
         [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 0)]
         public Shared.Client.PeerId Id
         {
           [DebuggerNonUserCode]
           get
           {
-            return this.idField;
+            return this.deo;
           }
         }
         [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 1)]
@@ -613,7 +613,7 @@ namespace WelsaRen
           [DebuggerNonUserCode]
           get
           {
-            return this.configField;
+            return this.dep;
           }
         }
         [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 2)]
@@ -622,7 +622,7 @@ namespace WelsaRen
           [DebuggerNonUserCode]
           get
           {
-            return this.permissionsField;
+            return this.deq;
           }
         }
       }
