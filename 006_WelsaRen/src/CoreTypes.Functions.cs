@@ -172,6 +172,13 @@ namespace WelsaRen
 
         public static partial class IPCTypes
         {
+            /// <summary>What a UI process sees of the core's model: the peers without their
+            /// connections and API.</summary>
+            public static CoreModelIPCData coreModelToIPC(CoreModel model) =>
+                new CoreModelIPCData(model.ddf,
+                    MapModule.Map(FuncConvert.FromFunc<string, Peer, PeerIPC>((id, peer) => new PeerIPC(peer.Id, peer.Config, peer.Permissions, peer.ConnectionStatus)), model.ddg),
+                    model.ddh, model.ddo, model.ddm, model.ddu, model.ddr, model.ddp, model.ddq, model.ddw);
+
             /// <summary>The rest of a snapshot comparison, after DisplayName: ApiVersionCompatible,
             /// Devices, MappedPaths, MappedShares, then IdReceived.</summary>
             internal static int deh(CoreModelIPCData @this, CoreModelIPCData obj, Unit unitVar) =>
