@@ -3,8 +3,8 @@ using System.Diagnostics;
 using Microsoft.FSharp.Core;
 using DokanNet;
 using System.IO;
-using WelsaRen.Streams;
-using WelsaRen.Dependencies;
+using static WelsaRen.Streams;
+using static WelsaRen.Dependencies;
 using System.Runtime.CompilerServices;
 using Microsoft.FSharp.Control;
 using System.Threading.Tasks;
@@ -41,6 +41,14 @@ namespace b.i
 
             public Microsoft.Extensions.Caching.Memory.ICacheEntry entry;
 
+            internal CacheLookupComputation(Service.QuickFileService @this, string fileName, FSharpRef<FSharpOption<Exception>> didError, Microsoft.Extensions.Caching.Memory.ICacheEntry entry)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+                this.didError = didError;
+                this.entry = entry;
+            }
+
             public override FSharpAsync<Tuple<Boolean, Boolean>> Invoke(Unit unitVar)
             {
                 var asyncBuilder = ExtraTopLevelOperators.DefaultAsyncBuilder;
@@ -71,9 +79,15 @@ namespace b.i
 
             public string fileName;
 
+            internal OpenFileStream(Service.QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
+
             public override FSharpAsync<IStream> Invoke(Unit unitVar0)
             {
-                return ((IFileSystem)this.@this.coreClient.Model.VFS).OpenFile(this.@fileName);
+                return ((IFileSystem)this.@this.coreClient.Model.dds).OpenFile(this.@fileName);
             }
         }
 
@@ -141,6 +155,12 @@ namespace b.i
 
             public string fileName;
 
+            internal RemoveEntryStatus(Service.QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
+
             public override FSharpAsync<NtStatus> Invoke(Unit _arg7)
             {
                 // Runs synchronously when the continuation is invoked, before the status async is
@@ -188,9 +208,15 @@ namespace b.i
 
             public string fileName;
 
+            internal OpenFileStreamLater(Service.QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
+
             public override FSharpAsync<IStream> Invoke(Unit unitVar0)
             {
-                return ((IFileSystem)this.@this.coreClient.Model.VFS).OpenFile(this.@fileName);
+                return ((IFileSystem)this.@this.coreClient.Model.dds).OpenFile(this.@fileName);
             }
         }
 
@@ -219,6 +245,13 @@ namespace b.i
             public IDokanFileInfo info;
 
             public string fileName;
+
+            internal AttachContextStatus(Service.QuickFileService @this, IDokanFileInfo info, string fileName)
+            {
+                this.@this = @this;
+                this.info = info;
+                this.fileName = fileName;
+            }
 
             public override FSharpAsync<NtStatus> Invoke(Unit unitVar)
             {
@@ -284,6 +317,13 @@ namespace b.i
             public IDokanFileInfo info;
 
             public string fileName;
+
+            internal CloseContextAndRemove(Service.QuickFileService @this, IDokanFileInfo info, string fileName)
+            {
+                this.@this = @this;
+                this.info = info;
+                this.fileName = fileName;
+            }
 
             public override FSharpAsync<NtStatus> Invoke(Unit _arg8)
             {
@@ -398,6 +438,16 @@ namespace b.i
 
             public bool dExists;
 
+            internal CreateModeDispatch(Service.QuickFileService @this, FileMode mode, IDokanFileInfo info, string fileName, bool fExists, bool dExists)
+            {
+                this.@this = @this;
+                this.mode = mode;
+                this.info = info;
+                this.fileName = fileName;
+                this.fExists = fExists;
+                this.dExists = dExists;
+            }
+
             public override FSharpAsync<NtStatus> Invoke(Unit unitVar)
             {
                 FSharpOption<bool> fSharpOption;
@@ -499,7 +549,7 @@ namespace b.i
                 {
                     // CreateDirectory's result is discarded. Only its completion matters before
                     // removeAndParent runs.
-                    var anyComputingVoid = FSharpAsync.Ignore<Unit>(((IFileSystem)this.@this.coreClient.Model.VFS).CreateDirectory(this.@fileName));
+                    var anyComputingVoid = FSharpAsync.Ignore<Unit>(((IFileSystem)this.@this.coreClient.Model.dds).CreateDirectory(this.@fileName));
 
                     FSharpFunc<Unit, FSharpAsync<NtStatus>> part2Voidy = new RemoveEntryStatus(this.@this, this.@fileName);
 
@@ -509,7 +559,7 @@ namespace b.i
                 {
                     // If CreateFile fails, BindCreateResult never invokes CloseContextAndRemove.
                     // In that case removeAndParent does not run and no context is attached.
-                    var asyncFile = ((IFileSystem)this.@this.coreClient.Model.VFS).CreateFile(this.@fileName);
+                    var asyncFile = ((IFileSystem)this.@this.coreClient.Model.dds).CreateFile(this.@fileName);
 
                     FSharpFunc<Unit, FSharpAsync<NtStatus>> part2 = new CloseContextAndRemove(this.@this, this.@info, this.@fileName);
                     
@@ -571,6 +621,13 @@ namespace b.i
 
             public FSharpRef<FSharpOption<Exception>> didError;
 
+            internal CacheEntryRunner(Service.QuickFileService @this, string fileName, FSharpRef<FSharpOption<Exception>> didError)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+                this.didError = didError;
+            }
+
             /// <summary>
             /// Runs the cached existence check for one cache entry. StartImmediateAsTask executes
             /// it on the calling thread up to its first asynchronous wait and returns it as a Task.
@@ -611,6 +668,15 @@ namespace b.i
             public string fileName;
 
             public FSharpRef<FSharpOption<Exception>> didError;
+
+            internal ExistenceResultHandler(Service.QuickFileService @this, FileMode mode, IDokanFileInfo info, string fileName, FSharpRef<FSharpOption<Exception>> didError)
+            {
+                this.@this = @this;
+                this.mode = mode;
+                this.info = info;
+                this.fileName = fileName;
+                this.didError = didError;
+            }
 
             public override FSharpAsync<NtStatus> Invoke(Tuple<bool, bool> _arg6)
             {

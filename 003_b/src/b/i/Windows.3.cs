@@ -40,6 +40,14 @@ internal static partial class Windows
 
         public string fileName;
 
+        internal CachedExistsCheck(Service.QuickFileService @this, FileMode mode, IDokanFileInfo info, string fileName)
+        {
+            this.@this = @this;
+            this.mode = mode;
+            this.info = info;
+            this.fileName = fileName;
+        }
+
         public override FSharpAsync<NtStatus> Invoke(Unit unit)
         {
             // A null FSharpOption is None, so the cell starts out empty for every call.
@@ -152,6 +160,14 @@ internal static partial class Windows
 
         public string fileName;
 
+        internal OpenFileAsync(Service.QuickFileService @this, FileMode mode, IDokanFileInfo info, string fileName)
+        {
+            this.@this = @this;
+            this.mode = mode;
+            this.info = info;
+            this.fileName = fileName;
+        }
+
         public override FSharpAsync<NtStatus> Invoke(Unit unit)
         {
             object context = info.Context;
@@ -232,7 +248,7 @@ internal static partial class Windows
             // The tuple only runs the DeleteOnClose assignment before yielding Zero. The flag is
             // set when this closure runs, before the open is attempted. The test is equality, so a
             // value that combines DeleteOnClose with other FileOptions leaves the flag unset.
-            FSharpAsync<Unit> part = (options == FileOptions.DeleteOnClose) ? (info.DeleteOnClose = true, ExtraTopLevelOperators.DefaultAsyncBuilder.Zero()).Item2 : ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            FSharpAsync<Unit> part = (options == FileOptions.DeleteOnClose) ? (info.DeletePending = true, ExtraTopLevelOperators.DefaultAsyncBuilder.Zero()).Item2 : ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             FSharpAsync<NtStatus> computation2 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new OpenFileAsync(@this, mode, info, sanitized_file_name));
             FSharpFunc<Unit, FSharpAsync<NtStatus>> part2 = new ReturnComputation2(computation2);
             return AsyncPrimitives.MakeAsync(new SequenceThen(part, part2));
@@ -259,6 +275,12 @@ internal static partial class Windows
         public Service.QuickFileService @this;
 
         public string fileName;
+
+        internal RemoveEntryAsync(Service.QuickFileService @this, string fileName)
+        {
+            this.@this = @this;
+            this.fileName = fileName;
+        }
 
         public override FSharpAsync<NtStatus> Invoke(Unit unit)
         {
@@ -304,7 +326,7 @@ internal static partial class Windows
             string fixed_file_name = ServiceHelper.fileNameCleaner(@this.coreClient.Model, fileName);
             // The cache entry is removed only after the store deletion completes. If
             // DeleteDirectory fails, Bind skips removeAndParent and the exception propagates.
-            FSharpAsync<Unit> computation = ((WelsaRen.Dependencies.IFileSystem)@this.coreClient.Model.VFS).DeleteDirectory(fixed_file_name);
+            FSharpAsync<Unit> computation = ((WelsaRen.Dependencies.IFileSystem)@this.coreClient.Model.dds).DeleteDirectory(fixed_file_name);
             FSharpFunc<Unit, FSharpAsync<NtStatus>> part2 = new RemoveEntryAsync(@this, fixed_file_name);
             return AsyncPrimitives.MakeAsync(new BindUnitComputation(computation, part2));
         }
@@ -330,6 +352,12 @@ internal static partial class Windows
         public Service.QuickFileService @this;
 
         public string fileName;
+
+        internal RemoveFileEntry(Service.QuickFileService @this, string fileName)
+        {
+            this.@this = @this;
+            this.fileName = fileName;
+        }
 
         public override FSharpAsync<NtStatus> Invoke(Unit unit)
         {
@@ -369,13 +397,20 @@ internal static partial class Windows
 
         public string fileName;
 
+        internal DeleteFileAsync(Service.QuickFileService @this, IDokanFileInfo info, string fileName)
+        {
+            this.@this = @this;
+            this.info = info;
+            this.fileName = fileName;
+        }
+
         public override FSharpAsync<NtStatus> Invoke(Unit unit)
         {
             // The context is cleared before the store call, so it is already gone even if
             // DeleteFile then fails.
             info.Context = null;
             // fileName here is already cleaned by CleanupFileAsync.
-            FSharpAsync<Unit> computation = ((WelsaRen.Dependencies.IFileSystem)@this.coreClient.Model.VFS).DeleteFile(fileName);
+            FSharpAsync<Unit> computation = ((WelsaRen.Dependencies.IFileSystem)@this.coreClient.Model.dds).DeleteFile(fileName);
             FSharpFunc<Unit, FSharpAsync<NtStatus>> part2 = new RemoveFileEntry(@this, fileName);
             return AsyncPrimitives.MakeAsync(new ChainedUnitBind(computation, part2));
         }

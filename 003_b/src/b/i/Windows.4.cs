@@ -43,7 +43,12 @@ namespace b.i
             {
                 // Suspends the state machine if the task has not finished yet, and resumes with
                 // the continuation once it has.
-                return TaskBuilderExtensions.HighPriority.__n42f5c17c0795311728964aa3<Tuple<string, EntryMetadata>[], Tuple<string, EntryMetadata>[], Tuple<string, EntryMetadata>[]>(ref sm, task, continuation);
+                // The F# inline helper is the public FSharp.Core member below; its name holds dots,
+                // so it is reached by reflection and the state machine copied back after the call.
+                object[] args = { sm, task, continuation };
+                bool done = (bool)typeof(Microsoft.FSharp.Control.TaskBuilderExtensions.HighPriority).GetMethod("TaskBuilderBase.BindDynamic.Static").MakeGenericMethod(typeof(Tuple<string, EntryMetadata>[]), typeof(Tuple<string, EntryMetadata>[]), typeof(Tuple<string, EntryMetadata>[])).Invoke(null, args);
+                sm = (ResumableStateMachine<TaskStateMachineData<Tuple<string, EntryMetadata>[]>>)args[0];
+                return done;
             }
         }
 
@@ -56,6 +61,13 @@ namespace b.i
 
             public ICacheEntry entry;
 
+            internal EntryFetcher(QuickFileService @this, string fileName, ICacheEntry entry)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+                this.entry = entry;
+            }
+
             public override ResumableCode<TaskStateMachineData<Tuple<string, EntryMetadata>[]>, Tuple<string, EntryMetadata>[]> Invoke(Unit unitVar)
             {
                 // This cleans the name it was handed before asking the file system for its
@@ -67,7 +79,7 @@ namespace b.i
                 // StartImmediateAsTask runs the enumeration on the calling thread up to its first
                 // asynchronous wait. No cancellation token is passed, so the fetch cannot be
                 // cancelled from here.
-                Task<Tuple<string, EntryMetadata>[]> value = FSharpAsync.StartImmediateAsTask<Tuple<string, EntryMetadata>[]>(FSharp.Control.AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(((WelsaRen.Dependencies.IFileSystem)this.@this.coreClient.Model.VFS).EnumerateEntries(fileName, (FSharpOption<int>)null, (FSharpOption<string>)null, (FSharpOption<string>)null, (FSharpOption<bool>)null, (FSharpOption<bool>)null)), (FSharpOption<CancellationToken>)null);
+                Task<Tuple<string, EntryMetadata>[]> value = FSharpAsync.StartImmediateAsTask<Tuple<string, EntryMetadata>[]>(FSharp.Control.AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(((WelsaRen.Dependencies.IFileSystem)this.@this.coreClient.Model.dds).EnumerateEntries(fileName, (FSharpOption<int>)null, (FSharpOption<string>)null, (FSharpOption<string>)null, (FSharpOption<bool>)null, (FSharpOption<bool>)null)), (FSharpOption<CancellationToken>)null);
                 // The fetched array is handed on to FilesLoader once the task completes.
                 FSharpFunc<Tuple<string, EntryMetadata>[], ResumableCode<TaskStateMachineData<Tuple<string, EntryMetadata>[]>, Tuple<string, EntryMetadata>[]>> continuation = new FilesLoader(this.@this);
                 return new ResumableCode<TaskStateMachineData<Tuple<string, EntryMetadata>[]>, Tuple<string, EntryMetadata>[]>(new TaskAwaitContinuation(value, continuation).Invoke);
@@ -182,6 +194,13 @@ namespace b.i
 
             public ICacheEntry entry;
 
+            internal ListingBodyFactory(QuickFileService @this, string fileName, ICacheEntry entry)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+                this.entry = entry;
+            }
+
             public override ResumableCode<TaskStateMachineData<Tuple<string, EntryMetadata>[]>, Tuple<string, EntryMetadata>[]> Invoke(Unit unitVar)
             {
                 ResumableCode<TaskStateMachineData<Tuple<string, EntryMetadata>[]>, Tuple<string, EntryMetadata>[]> body = new ResumableCode<TaskStateMachineData<Tuple<string, EntryMetadata>[]>, Tuple<string, EntryMetadata>[]>(new GeneratorStep2(new EntryFetcher(this.@this, fileName, entry)).Invoke);
@@ -218,6 +237,12 @@ namespace b.i
             public QuickFileService @this;
 
             public string fileName;
+
+            internal CachedListing(QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
 
             /// <summary>
             /// Cache factory. It runs only when the key is missing or has expired, and it receives
@@ -259,6 +284,12 @@ namespace b.i
 
             public List<FileInformation> fileInfos;
 
+            internal FillFileInfos(QuickFileService @this, List<FileInformation> fileInfos)
+            {
+                this.@this = @this;
+                this.fileInfos = fileInfos;
+            }
+
             public override FSharpAsync<NtStatus> Invoke(Tuple<string, EntryMetadata>[] files)
             {
                 // A null listing throws here instead of producing a status. A listing that failed
@@ -280,7 +311,7 @@ namespace b.i
                         info = default(FileInformation);
                         // Only the last name segment is kept, because a listing entry holds a bare
                         // name, not a path.
-                        info.FileName = WelsaRen.Config.nameFromPath(this.@this.coreClient.Model.VFS.GetMountNormalizedPath(path));
+                        info.FileName = WelsaRen.Config.nameFromPath(this.@this.coreClient.Model.dds.GetMountNormalizedPath(path));
                         info.Attributes = FileAttributes.Directory | FileAttributes.NotContentIndexed;
                         // The access time is the current local time on every listing, not a stored
                         // value.
@@ -351,7 +382,7 @@ namespace b.i
                 // The root ("" or "/") always skips the cache and is listed fresh on every call.
                 // Any other folder goes through the listing cache, keyed by the cleaned name, so a
                 // repeat request within the expiry window reuses the earlier array.
-                Task<Tuple<string, EntryMetadata>[]> task = (object.Equals(fileName, "") || object.Equals(fileName, "/")) ? FSharpAsync.StartImmediateAsTask<Tuple<string, EntryMetadata>[]>(FSharp.Control.AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(((WelsaRen.Dependencies.IFileSystem)this.@this.coreClient.Model.VFS).EnumerateEntries(fileName, (FSharpOption<int>)null, (FSharpOption<string>)null, (FSharpOption<string>)null, (FSharpOption<bool>)null, (FSharpOption<bool>)null)), (FSharpOption<CancellationToken>)null) : CacheExtensions.GetOrCreateAsync<Tuple<string, EntryMetadata>[]>((IMemoryCache)this.@this.cacheListProvider, (object)fileName, new Func<ICacheEntry, Task<Tuple<string, EntryMetadata>[]>>(new CachedListing(this.@this, fileName).Invoke));
+                Task<Tuple<string, EntryMetadata>[]> task = (object.Equals(fileName, "") || object.Equals(fileName, "/")) ? FSharpAsync.StartImmediateAsTask<Tuple<string, EntryMetadata>[]>(FSharp.Control.AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(((WelsaRen.Dependencies.IFileSystem)this.@this.coreClient.Model.dds).EnumerateEntries(fileName, (FSharpOption<int>)null, (FSharpOption<string>)null, (FSharpOption<string>)null, (FSharpOption<bool>)null, (FSharpOption<bool>)null)), (FSharpOption<CancellationToken>)null) : CacheExtensions.GetOrCreateAsync<Tuple<string, EntryMetadata>[]>((IMemoryCache)this.@this.cacheListProvider, (object)fileName, new Func<ICacheEntry, Task<Tuple<string, EntryMetadata>[]>>(new CachedListing(this.@this, fileName).Invoke));
                 FSharpAsync<Tuple<string, EntryMetadata>[]> computation = FSharpAsync.AwaitTask<Tuple<string, EntryMetadata>[]>(task);
                 // Entries are appended to the caller's list and not returned, so the list is
                 // filled only after this async has run.

@@ -1,11 +1,11 @@
 using System;
 using Service;
-using ServiceHelper;
+using static ServiceHelper;
 using DokanNet;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
-using WelsaRen.Dependencies;
-using WelsaRen.Streams;
+using static WelsaRen.Dependencies;
+using static WelsaRen.Streams;
 
 namespace b.i
 {
@@ -297,6 +297,12 @@ namespace b.i
             public QuickFileService @this;
             public string fileName;
 
+            internal CheckFileExistsOperation(QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
+
             /// <summary>
             /// The fields have no constructor and must be assigned before Invoke; fileName is
             /// passed to the VFS as it stands.
@@ -307,7 +313,7 @@ namespace b.i
                 // the VFS, so the pair is never (true, true).
                 var fileExists = dExists
                     ? ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<bool>(FalseResultOperation.Instance)
-                    : ((IFileSystem)@this.coreClient.Model.VFS).FileExists(fileName);
+                    : ((IFileSystem)@this.coreClient.Model.dds).FileExists(fileName);
                 var toPair = new ExistsPairContinuation(dExists);
                 return AsyncPrimitives.MakeAsync<Tuple<bool, bool>>(new ExistsBindContinuation(fileExists, toPair));
             }
@@ -413,6 +419,12 @@ namespace b.i
             public QuickFileService @this;
             public string fileName;
 
+            internal CheckDirectoryExistsOperation(QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
+
             /// <summary>
             /// The fields are assigned by the caller after construction, as in
             /// CheckFileExistsOperation.
@@ -423,7 +435,7 @@ namespace b.i
                 // lookup is skipped and reported as false.
                 var directoryExists = fExists
                     ? ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<bool>(FalseBoolOperation.Instance)
-                    : ((IFileSystem)@this.coreClient.Model.VFS).DirectoryExists(fileName);
+                    : ((IFileSystem)@this.coreClient.Model.dds).DirectoryExists(fileName);
                 var toPair = new DirectoryPairContinuation(fExists);
                 return AsyncPrimitives.MakeAsync<Tuple<bool, bool>>(new DirectoryBindContinuation(directoryExists, toPair));
             }

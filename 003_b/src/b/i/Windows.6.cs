@@ -3,8 +3,8 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using DokanNet;
-using WelsaRen.CoreTypes;
-using WelsaRen.Dependencies;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.Dependencies;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -56,11 +56,11 @@ namespace b.i
                 // the binder, which builds the final pair.
                 if (looksLikeDirectory)
                 {
-                    FSharpAsync<bool> directoryExists = ((IFileSystem)@this.coreClient.Model.VFS).DirectoryExists(fileName);
+                    FSharpAsync<bool> directoryExists = ((IFileSystem)@this.coreClient.Model.dds).DirectoryExists(fileName);
                     FSharpFunc<bool, FSharpAsync<Tuple<bool, bool>>> directoryBinder = new CheckFileExistsOperation(@this, fileName);
                     return AsyncPrimitives.MakeAsync<Tuple<bool, bool>>(new ExistsRebindContinuation(directoryExists, directoryBinder));
                 }
-                FSharpAsync<bool> fileExists = ((IFileSystem)@this.coreClient.Model.VFS).FileExists(fileName);
+                FSharpAsync<bool> fileExists = ((IFileSystem)@this.coreClient.Model.dds).FileExists(fileName);
                 FSharpFunc<bool, FSharpAsync<Tuple<bool, bool>>> fileBinder = new CheckDirectoryExistsOperation(@this, fileName);
                 return AsyncPrimitives.MakeAsync<Tuple<bool, bool>>(new DirectoryRebindContinuation(fileExists, fileBinder));
             }
@@ -151,6 +151,12 @@ namespace b.i
         {
             public QuickFileService @this;
             public string fileName;
+
+            internal ExistenceTaskFactory(QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
 
             internal Task<Tuple<bool, bool>> Invoke(ICacheEntry entry)
             {
@@ -250,7 +256,7 @@ namespace b.i
                 // Shorter than the 15 seconds used for the existence pair, so sizes and times are
                 // refreshed more often than the file/folder answer.
                 entry.SlidingExpiration = TimeSpan.FromSeconds(10d);
-                FSharpAsync<FileMetaData> metadata = ((IFileSystem)@this.coreClient.Model.VFS).GetFileMetadata(fileName);
+                FSharpAsync<FileMetaData> metadata = ((IFileSystem)@this.coreClient.Model.dds).GetFileMetadata(fileName);
                 FSharpFunc<FileMetaData, FSharpAsync<FileMetaData>> binder = MetadataReturner.Instance;
                 return AsyncPrimitives.MakeAsync<FileMetaData>(new MetadataBindAsync(metadata, binder));
             }
@@ -334,6 +340,12 @@ namespace b.i
             public QuickFileService @this;
             public string fileName;
 
+            internal MetadataTaskFactory(QuickFileService @this, string fileName)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+            }
+
             internal Task<FileMetaData> Invoke(ICacheEntry entry)
             {
                 FSharpAsync<FileMetaData> fetch = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<FileMetaData>(
@@ -387,6 +399,13 @@ namespace b.i
             public IDokanFileInfo info;
             public string fileName;
 
+            internal FileInfoBuilder(QuickFileService @this, IDokanFileInfo info, string fileName)
+            {
+                this.@this = @this;
+                this.info = info;
+                this.fileName = fileName;
+            }
+
             public override FSharpAsync<FSharpOption<FileInformation>> Invoke(FileMetaData fInfo)
             {
                 // Returns None before touching info, so a null result leaves the Dokan context as
@@ -402,7 +421,7 @@ namespace b.i
                 FileInformation fileInformation = default(FileInformation);
                 // The display name comes from the mount-normalized path rather than the raw path
                 // Dokan passed in.
-                fileInformation.FileName = WelsaRen.Config.nameFromPath(model.VFS.GetMountNormalizedPath(fileName));
+                fileInformation.FileName = WelsaRen.Config.nameFromPath(model.dds.GetMountNormalizedPath(fileName));
                 // No Directory or ReadOnly flag is set.
                 fileInformation.Attributes = FileAttributes.NotContentIndexed | FileAttributes.Archive;
                 // Local time of this call, so it changes on every lookup and is not read from the
@@ -463,6 +482,13 @@ namespace b.i
             public QuickFileService @this;
             public IDokanFileInfo info;
             public string fileName;
+
+            internal ExistenceToFileInfoBinder(QuickFileService @this, IDokanFileInfo info, string fileName)
+            {
+                this.@this = @this;
+                this.info = info;
+                this.fileName = fileName;
+            }
         }
     }
 }

@@ -3,19 +3,19 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Caching.Memory;
 using System.IO;
 using DokanNet;
-using WelsaRen.CoreTypes;
-using WelsaRen.Dependencies;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.Dependencies;
 using Shared;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Collections;
+using Service;
 using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
 using static Microsoft.FSharp.Core.LanguagePrimitives;
 
 namespace b.i {
   internal static partial class Windows
   {
-    [global::System.Serializable]
     internal sealed partial class ExistenceToFileInfoBinder : FSharpFunc<Tuple<bool, bool>, FSharpAsync<FSharpOption<FileInformation>>>
     {
       /// <summary>
@@ -37,7 +37,7 @@ namespace b.i {
           CoreModel model = @this.coreClient.Model;
           // The name is derived from the mount-normalized path, not from the raw fileName passed
           // in.
-          @base.FileName = WelsaRen.Config.nameFromPath(model.VFS.GetMountNormalizedPath(fileName));
+          @base.FileName = WelsaRen.Config.nameFromPath(model.dds.GetMountNormalizedPath(fileName));
           // NotContentIndexed keeps the directory out of Windows content indexing.
           @base.Attributes = global::System.IO.FileAttributes.Directory | global::System.IO.FileAttributes.NotContentIndexed;
           FileInformation fileInformation2 = @base;
@@ -128,6 +128,13 @@ namespace b.i {
       public string oldName;
       public string newName;
 
+      internal RemoveOldAndNewEntries(QuickFileService @this, string oldName, string newName)
+      {
+        this.@this = @this;
+        this.oldName = oldName;
+        this.newName = newName;
+      }
+
       public override FSharpAsync<NtStatus> Invoke(Unit _arg29)
       {
         // Both paths and their parents are dropped from the cache only after MoveFile has
@@ -174,7 +181,7 @@ namespace b.i {
         string value = ServiceHelper.fileNameCleaner(@this.coreClient.Model, oldName);
         string value2 = ServiceHelper.fileNameCleaner(@this.coreClient.Model, newName);
         // MoveFile is reached through the IFileSystem interface on the VFS.
-        FSharpAsync<Unit> computation = ((IFileSystem)@this.coreClient.Model.VFS).MoveFile(value, value2);
+        FSharpAsync<Unit> computation = ((IFileSystem)@this.coreClient.Model.dds).MoveFile(value, value2);
         FSharpFunc<Unit, FSharpAsync<NtStatus>> @object = new RemoveOldAndNewEntries(@this, value, value2);
         return AsyncPrimitives.MakeAsync<NtStatus>(new MoveFileBindAsync(computation, @object));
       }

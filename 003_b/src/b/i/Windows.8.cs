@@ -1,7 +1,7 @@
 using System;
 using DokanNet;
-using WelsaRen.Dependencies;
-using WelsaRen.Streams;
+using static WelsaRen.Dependencies;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Service;
@@ -106,7 +106,7 @@ namespace b.i
                     // the returned async is run.
                     return AsyncPrimitives.MakeAsync<FSharpOption<int>>(new StreamBindAsync(openStream, continuation));
                 }
-                openStream = ((IFileSystem)this.@this.coreClient.Model.VFS).OpenFile(cleanedName);
+                openStream = ((IFileSystem)this.@this.coreClient.Model.dds).OpenFile(cleanedName);
                 continuation = new ReadFromOffset(buffer, offset);
                 return AsyncPrimitives.MakeAsync<FSharpOption<int>>(new BindStreamContinuation2(openStream, continuation));
             }
@@ -134,6 +134,13 @@ namespace b.i
             public QuickFileService @this;
             public FSharpRef<FSharpOption<IStream>> rentedStream;
             public string fileName;
+
+            internal ReleaseStreamAndRemove(QuickFileService @this, FSharpRef<FSharpOption<IStream>> rentedStream, string fileName)
+            {
+                this.@this = @this;
+                this.rentedStream = rentedStream;
+                this.fileName = fileName;
+            }
 
             /// <summary>
             /// The ref is cleared only after the stream has been handed back to the context. While
@@ -172,6 +179,14 @@ namespace b.i
             public string fileName;
             public ServiceHelper.Context context;
 
+            internal ReturnStreamOperation(QuickFileService @this, FSharpRef<FSharpOption<IStream>> rentedStream, string fileName, ServiceHelper.Context context)
+            {
+                this.@this = @this;
+                this.rentedStream = rentedStream;
+                this.fileName = fileName;
+                this.context = context;
+            }
+
             public override FSharpAsync<NtStatus> Invoke(Unit unitVar)
             {
                 // Value requires the ref to be Some. FlushStreamOperation stores the stream before
@@ -207,6 +222,16 @@ namespace b.i
             public string fileName;
             public ServiceHelper.Context context;
             public IStream rStream;
+
+            internal SetLengthOperation(QuickFileService @this, long length, FSharpRef<FSharpOption<IStream>> rentedStream, string fileName, ServiceHelper.Context context, IStream rStream)
+            {
+                this.@this = @this;
+                this.length = length;
+                this.rentedStream = rentedStream;
+                this.fileName = fileName;
+                this.context = context;
+                this.rStream = rStream;
+            }
 
             /// <summary>
             /// The length is set on the rented stream only after the flush has finished. Then the
@@ -244,6 +269,15 @@ namespace b.i
             public FSharpRef<FSharpOption<IStream>> rentedStream;
             public string fileName;
             public ServiceHelper.Context context;
+
+            internal FlushStreamOperation(QuickFileService @this, long length, FSharpRef<FSharpOption<IStream>> rentedStream, string fileName, ServiceHelper.Context context)
+            {
+                this.@this = @this;
+                this.length = length;
+                this.rentedStream = rentedStream;
+                this.fileName = fileName;
+                this.context = context;
+            }
 
             /// <summary>
             /// The rented stream goes into the shared ref before any I/O. If the flush or the
@@ -298,6 +332,13 @@ namespace b.i
             public string fileName;
             public IStream s;
 
+            internal CloseAndRemove(QuickFileService @this, string fileName, IStream s)
+            {
+                this.@this = @this;
+                this.fileName = fileName;
+                this.s = s;
+            }
+
             /// <summary>
             /// This stream was opened only for this request. It is disposed here, unlike a rented
             /// stream, which is returned to its context instead.
@@ -332,6 +373,13 @@ namespace b.i
             public QuickFileService @this;
             public long length;
             public string fileName;
+
+            internal SetLengthOnStream(QuickFileService @this, long length, string fileName)
+            {
+                this.@this = @this;
+                this.length = length;
+                this.fileName = fileName;
+            }
 
             /// <summary>
             /// This path is used when the handle has no context. The steps run as open, set length,
@@ -388,7 +436,7 @@ namespace b.i
                     continuation = new FlushStreamOperation(this.@this, length, rentedStream, cleanedName, context);
                     return AsyncPrimitives.MakeAsync<NtStatus>(new RentStreamBinding(openStream, continuation));
                 }
-                openStream = ((IFileSystem)this.@this.coreClient.Model.VFS).OpenFile(cleanedName);
+                openStream = ((IFileSystem)this.@this.coreClient.Model.dds).OpenFile(cleanedName);
                 continuation = new SetLengthOnStream(this.@this, length, cleanedName);
                 return AsyncPrimitives.MakeAsync<NtStatus>(new OpenStreamBinding(openStream, continuation));
             }
@@ -414,6 +462,13 @@ namespace b.i
             public QuickFileService @this;
             public FSharpRef<FSharpOption<IStream>> rentedStream;
             public string fileName;
+
+            internal ReleaseAndRemoveFile(QuickFileService @this, FSharpRef<FSharpOption<IStream>> rentedStream, string fileName)
+            {
+                this.@this = @this;
+                this.rentedStream = rentedStream;
+                this.fileName = fileName;
+            }
 
             /// <summary>
             /// This is the same release-then-remove order as ReleaseStreamAndRemove, but it ends

@@ -2,8 +2,8 @@ namespace b.i;
 
 using System;
 using DokanNet;
-using WelsaRen.Dependencies;
-using WelsaRen.Streams;
+using static WelsaRen.Dependencies;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Service;
@@ -54,7 +54,7 @@ internal static partial class Windows {
             }
             // With no held context, the file is opened here and disposed after the write. This
             // branch always yields true.
-            return Chain(((IFileSystem)@this.coreClient.Model.VFS).OpenFile(cleanedName), stream => {
+            return Chain(((IFileSystem)@this.coreClient.Model.dds).OpenFile(cleanedName), stream => {
                 stream.Position = offset;
                 return Chain(stream.WriteAsync(buffer), _ => {
                     stream.Dispose();

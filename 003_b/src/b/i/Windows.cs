@@ -4,14 +4,13 @@ using System.IO;
 using System.Runtime.InteropServices;
 using DokanNet;
 using DokanNet.Native;
-using WelsaRen.Dependencies;
+using static WelsaRen.Dependencies;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared;
 using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
-using static Microsoft.FSharp.Core.PrintfModule;
 
 namespace b.i
 {
@@ -73,7 +72,7 @@ namespace b.i
       /// </summary>
       internal static void Invoke(DOKAN_OPTIONS options)
       {
-        options.Options = DokanNet.DokanOptions.DisableOplocks;
+        options.Options = default(DokanNet.DokanOptions);
         options.MountPoint = "T";
         // Callbacks may run on several threads at once, so the handlers they reach must tolerate
         // concurrent calls.
@@ -211,6 +210,12 @@ namespace b.i
       public Service.QuickFileService @this;
       public string fileName;
 
+      internal FileExistsAfterDirCheck(Service.QuickFileService @this, string fileName)
+      {
+        this.@this = @this;
+        this.fileName = fileName;
+      }
+
       public override Microsoft.FSharp.Control.FSharpAsync<Tuple<bool, bool>> Invoke(bool dExists)
       {
         FSharpAsync<bool> computation;
@@ -221,7 +226,7 @@ namespace b.i
         }
         else
         {
-          computation = ((IFileSystem)this.@this.coreClient.Model.VFS).FileExists(fileName);
+          computation = ((IFileSystem)this.@this.coreClient.Model.dds).FileExists(fileName);
         }
         FSharpAsync<bool> computation2 = computation;
         FSharpFunc<bool, Microsoft.FSharp.Control.FSharpAsync<Tuple<bool, bool>>> binder = new DirectoryExistsBinder(dExists);
@@ -349,6 +354,12 @@ namespace b.i
       public Service.QuickFileService @this;
       public string fileName;
 
+      internal DirectoryExistsAfterFileCheck(Service.QuickFileService @this, string fileName)
+      {
+        this.@this = @this;
+        this.fileName = fileName;
+      }
+
       public override Microsoft.FSharp.Control.FSharpAsync<Tuple<bool, bool>> Invoke(bool fExists)
       {
         FSharpAsync<bool> computation;
@@ -359,7 +370,7 @@ namespace b.i
         }
         else
         {
-          computation = ((IFileSystem)this.@this.coreClient.Model.VFS).DirectoryExists(fileName);
+          computation = ((IFileSystem)this.@this.coreClient.Model.dds).DirectoryExists(fileName);
         }
         FSharpAsync<bool> computation2 = computation;
         FSharpFunc<bool, Microsoft.FSharp.Control.FSharpAsync<Tuple<bool, bool>>> binder = new FileExistsBinder(fExists);
@@ -403,6 +414,13 @@ namespace b.i
       public string fileName;
       public ICacheEntry entry;
 
+      internal PathExistenceChecker(Service.QuickFileService @this, string fileName, ICacheEntry entry)
+      {
+        this.@this = @this;
+        this.fileName = fileName;
+        this.entry = entry;
+      }
+
       public override Microsoft.FSharp.Control.FSharpAsync<Tuple<bool, bool>> Invoke(Unit unitVar)
       {
         // Successful lookups stay cached while they are read at least every 15 seconds. The error
@@ -425,11 +443,11 @@ namespace b.i
         // still runs if the first is false.
         if (looksLikeFile)
         {
-          computation = ((IFileSystem)this.@this.coreClient.Model.VFS).FileExists(fileName);
+          computation = ((IFileSystem)this.@this.coreClient.Model.dds).FileExists(fileName);
           binder = new DirectoryExistsAfterFileCheck(this.@this, fileName);
           return AsyncPrimitives.MakeAsync(new BindFileExistence(computation, binder));
         }
-        computation = ((IFileSystem)this.@this.coreClient.Model.VFS).DirectoryExists(fileName);
+        computation = ((IFileSystem)this.@this.coreClient.Model.dds).DirectoryExists(fileName);
         binder = new FileExistsAfterDirCheck(this.@this, fileName);
         return AsyncPrimitives.MakeAsync(new BindDirectoryCheck(computation, binder));
       }
