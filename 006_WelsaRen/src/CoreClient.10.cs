@@ -3,14 +3,16 @@ using System.Collections.Generic;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Thoth.Json.Net;
-using CoreModel = CoreTypes.CoreModel;
-using CoreMsg = CoreTypes.CoreMsg;
-using IPCTypes = CoreTypes.IPCTypes;
+using CoreModel = WelsaRen.CoreTypes.CoreModel;
+using CoreMsg = WelsaRen.CoreTypes.CoreMsg;
+using IPCTypes = WelsaRen.CoreTypes.IPCTypes;
+using AsyncBuilder = Microsoft.FSharp.Control.FSharpAsyncBuilder;
 
 namespace WelsaRen
 {
     public static partial class CoreClient
     {
+#if false // the rest of CoreClient.9's ContinuationRunner, left out with the 006 client proxy (see CoreClient.cs getLength)
         [Serializable]
         internal sealed partial class StartAction : FSharpFunc<Tuple<FSharpFunc<Unit, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
         {
@@ -41,6 +43,7 @@ namespace WelsaRen
                 return null;
             }
         }
+#endif
 
         private static FSharpAsync<Unit> LogIn(this IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel)
         {
@@ -155,6 +158,7 @@ namespace WelsaRen
             }
         }
 
+#if false // the 006 client proxy's event logger, left out with the proxy: it calls the server API (CoreTypes.API), not yet written
         [Serializable]
         internal sealed class EventSender : FSharpFunc<Shared.EventType, Unit>
         {
@@ -183,6 +187,7 @@ namespace WelsaRen
                 return null;
             }
         }
+#endif
 
         [Serializable]
         public class AsyncBoxer

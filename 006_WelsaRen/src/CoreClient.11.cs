@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using FSharp.Control;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -14,7 +14,7 @@ namespace WelsaRen
 {
     public static partial class CoreClient
     {
-        internal sealed partial class BroadcastModelChange : FSharpFunc<Tuple<CoreModel, CoreModel, CoreMsg>, Unit>
+        internal sealed partial class OnMsgAction : FSharpFunc<Tuple<CoreModel, CoreModel, CoreMsg>, Unit>
         {
             public override Unit Invoke(Tuple<CoreModel, CoreModel, CoreMsg> tupledArg)
             {
@@ -186,7 +186,7 @@ namespace WelsaRen
                 // that is not in the model's peer map makes the lookup throw before any remote
                 // call is made.
                 string peerId = propertyName.Substring("Peer:".Length);
-                Peer peer = coreClient.Model.peers[peerId];
+                Peer peer = coreClient.Model.ddg[peerId];
                 FSharpAsync<object> call;
                 // Function names are matched exactly and are case-sensitive. An unknown name
                 // throws MatchFailureException, which the caller receives as a failed call.
@@ -194,24 +194,24 @@ namespace WelsaRen
                 {
                     // The ListEntries arguments decode as a 7-tuple (int, int, string, string,
                     // string, bool, bool); the JSON must match this shape exactly.
-                    call = AsyncBoxer.Box<Tuple<string, EntryMetadata>[]>(peer.remote.listEntries.Invoke(decodeArgs<Tuple<int, int, string, string, string, bool, bool>>(args, args)));
+                    call = AsyncBoxer.Box<Tuple<string, EntryMetadata>[]>(peer.Api.ListEntries.Invoke(decodeArgs<Tuple<int, int, string, string, string, bool, bool>>(args, args)));
                 }
                 else if (string.Equals(funcName, "GetEntryInfo"))
                 {
-                    call = AsyncBoxer.Box<FSharpOption<EntryMetadata>>(peer.remote.getEntryInfo.Invoke(decodeArgs<string>(args, args)));
+                    call = AsyncBoxer.Box<FSharpOption<EntryMetadata>>(peer.Api.GetEntryInfo.Invoke(decodeArgs<string>(args, args)));
                 }
                 else if (string.Equals(funcName, "PathOperations"))
                 {
-                    call = AsyncBoxer.Box<bool>(peer.remote.pathOperations.Invoke(decodeArgs<PeerPathOperations>(args, args)));
+                    call = AsyncBoxer.Box<bool>(peer.Api.PathOperations.Invoke(decodeArgs<PeerPathOperations>(args, args)));
                 }
                 else if (string.Equals(funcName, "SharePath"))
                 {
-                    call = AsyncBoxer.Box<Tuple<string, Guid, FSharpList<ShareMember>>>(peer.remote.sharePath.Invoke(decodeArgs<string>(args, args)));
+                    call = AsyncBoxer.Box<Tuple<string, Guid, FSharpList<ShareMember>>>(peer.Api.SharePath.Invoke(decodeArgs<string>(args, args)));
                 }
                 else if (string.Equals(funcName, "Ping"))
                 {
                     // Ping takes no arguments, so the args string is ignored here.
-                    call = AsyncBoxer.Box<Unit>(peer.remote.ping.Invoke(default(Unit)));
+                    call = AsyncBoxer.Box<Unit>(peer.Api.Ping.Invoke(default(Unit)));
                 }
                 else
                 {
@@ -259,22 +259,22 @@ namespace WelsaRen
             {
                 // The storage functions are called synchronously here, before the async is built.
                 // Only the already-computed result is wrapped.
-                StringStorage storage = coreClient.Model.externals.stringStorage;
+                StringStorage storage = coreClient.Model.ddl.Storage;
                 object result;
                 if (string.Equals(funcName, "Get"))
                 {
-                    result = storage.get.Invoke(decodeArgs<string>(args, args));
+                    result = storage.Get.Invoke(decodeArgs<string>(args, args));
                 }
                 else if (string.Equals(funcName, "Set"))
                 {
                     Tuple<string, string> pair = decodeArgs<Tuple<string, string>>(args, args);
                     // Set decodes a (key, value) pair and passes both values to the curried setter
                     // in one call.
-                    result = FSharpFunc<string, string>.InvokeFast<Unit>(storage.set, pair.Item1, pair.Item2);
+                    result = FSharpFunc<string, string>.InvokeFast<Unit>(storage.Set, pair.Item1, pair.Item2);
                 }
                 else if (string.Equals(funcName, "Clear"))
                 {
-                    result = storage.clear.Invoke(default(Unit));
+                    result = storage.Clear.Invoke(default(Unit));
                 }
                 else
                 {

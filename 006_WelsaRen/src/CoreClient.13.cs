@@ -16,7 +16,7 @@ namespace WelsaRen
         {
             var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
             var body = builder.Delay(new le(stream, streamHandler, msg));
-            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => cmu(streamHandler, exn)));
+            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortStreamB(streamHandler, exn)));
         }
 
         // Writes the payload (without its tag byte) to the stream, then acknowledges with a single zero byte.
@@ -29,7 +29,7 @@ namespace WelsaRen
                 builder.Bind(stream.WriteAsync(msg.Slice(1)), fn<Unit, FSharpAsync<Unit>>(_written =>
                     builder.Bind(FSharpAsync.Ignore(streamHandler.Send(new byte[] { 0 })), fn<Unit, FSharpAsync<Unit>>(_sent =>
                         builder.Zero()))))));
-            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => cmv(streamHandler, exn)));
+            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortStreamC(streamHandler, exn)));
         }
 
         // Called once a buffer has been sent.

@@ -269,7 +269,7 @@ namespace WelsaRen
         [DebuggerNonUserCode]
         internal mm(WelsaRen.CoreClient.IPCHandler streamHandler) => this.streamHandler = streamHandler;
 
-        public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn) => FSharpOption<FSharpAsync<Unit>>.Some(WelsaRen.CoreClient.cmw(streamHandler, exn));
+        public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn) => FSharpOption<FSharpAsync<Unit>>.Some(WelsaRen.CoreClient.reportReadError(streamHandler, exn));
     }
 
     [Serializable]

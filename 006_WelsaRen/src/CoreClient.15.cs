@@ -5,10 +5,10 @@ namespace WelsaRen
     using System.Collections.Generic;
     using System.IO;
     using System.Threading;
-    using CoreTypes.IPCTypes;
+    using static CoreTypes.IPCTypes;
     using Microsoft.FSharp.Control;
     using Microsoft.FSharp.Core;
-    using Streams;
+    using static Streams;
     using Thoth.Json.Net;
 
     public static partial class CoreClient
@@ -87,6 +87,6 @@ namespace WelsaRen
         /// Any exception from the computation is passed to cmx in place of propagating.
         /// </summary>
         internal static FSharpAsync<Unit> reconnectOnFailure(FSharpAsync<Unit> computation) =>
-            ExtraTopLevelOperators.DefaultAsyncBuilder.TryWith(computation, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => cmx(exn)));
+            ExtraTopLevelOperators.DefaultAsyncBuilder.TryWith(computation, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => logReturnError(exn)));
     }
 }

@@ -70,7 +70,7 @@ namespace WelsaRen {
 				var name = Config.nameFromPath(coreClient.Model.dds.GetMountNormalizedPath(path));
 				var fmt = "%s*%b*%i*%s*%s*%i";
 				FSharpFunc<string,FSharpFunc<bool,FSharpFunc<long,FSharpFunc<string,FSharpFunc<string,FSharpFunc<long,string>>>>>> format =
-					PrintfModule.PrintFormatToString(new PrintfFormat<FSharpFunc<string,FSharpFunc<bool,FSharpFunc<long,FSharpFunc<string,FSharpFunc<string,FSharpFunc<long,string>>>>>>,Unit,string,string,Tuple<string,bool,long,string,string,long>>(fmt));
+					ExtraTopLevelOperators.PrintFormatToString(new PrintfFormat<FSharpFunc<string,FSharpFunc<bool,FSharpFunc<long,FSharpFunc<string,FSharpFunc<string,FSharpFunc<long,string>>>>>>,Unit,string,string,Tuple<string,bool,long,string,string,long>>(fmt));
 				entries[i] = format.Invoke(path).Invoke(isFolder).Invoke(dateTime.Ticks).Invoke(parent).Invoke(name).Invoke(size);
 			}
 
@@ -91,7 +91,7 @@ namespace WelsaRen {
 
 			FSharpAsync<string> getFile =
 				asyncBuilder.Bind(
-					coreClient.Model.dds.RetrieveFile(path),
+					coreClient.Model.dds.OpenFile(path),
 					FuncConvert.FromFunc<Streams.IStream, FSharpAsync<string>>(stream => {
 						FileStream tempFile = File.Create(tempFilePath);
 						return asyncBuilder.Bind(

@@ -38,7 +38,7 @@ namespace WelsaRen
             return await ResultForEntry(coreClient, path, await isFolder);
         }
 
-        static Task<string> EmptyResult()
+        static Task<string> EmptyResultTask()
         {
             return Task.FromResult("");
         }

@@ -1,7 +1,7 @@
 using System.IO;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using static Microsoft.FSharp.Core.ExtraTopLevelOperators;
 
 namespace WelsaRen;

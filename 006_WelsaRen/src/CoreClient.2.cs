@@ -7,8 +7,8 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
 using FSharp.Control;
 using Shared;
-using CoreTypes;
-using CoreTypes.IPCTypes;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.CoreTypes.IPCTypes;
 
 
 namespace WelsaRen;
@@ -47,13 +47,14 @@ public static partial class CoreClient
         var vals = streamIds.Values;
         // Every open stream handler is closed before the dictionary is cleared, because after
         // Clear the handlers can no longer be reached to close them.
-        Microsoft.FSharp.Collections.SeqModule.Iterate(FuncConvert.FromAction<IPCHandler>(x => x.closeHandler()), vals);
+        Microsoft.FSharp.Collections.SeqModule.Iterate(FuncConvert.FromAction<IPCHandler>(x => x.Dispose()), vals);
         streamIds.Clear();
         sequenceIds.Clear();
         Console.WriteLine("Error: {0}", e.Message);
         await Task.CompletedTask;
     }
 
+#if false // another version of the IPC server (Library.Eto.cs ServerLoop is the one built); it reads members no file has (IPCHandler.exceptionHandler, CoreClientListenHandlers, Path.SignIn)
     /// Listens for connections from browser proxies in the background and passes every message
     /// received from a client on to the message handler.
     public static void listenForProxies(
@@ -99,4 +100,5 @@ public static partial class CoreClient
             });
         }});
     }
+#endif
 }

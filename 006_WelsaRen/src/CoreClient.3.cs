@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Dependencies;
+using static WelsaRen.Dependencies;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Core.OptimizedClosures;
+using static Microsoft.FSharp.Core.OptimizedClosures;
 using Shared;
-using Streams;
+using static WelsaRen.Streams;
 using Thoth.Json.Net;
 
 namespace WelsaRen
@@ -73,7 +73,7 @@ namespace WelsaRen
 				for (FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>> tailOrNull = fSharpList.TailOrNull; tailOrNull != null; tailOrNull = fSharpList.TailOrNull)
 				{
 					FSharpFunc<FSharpFunc<Msg, Unit>, Unit> headOrDefault = fSharpList.HeadOrDefault;
-					cly<Msg>(inbox, headOrDefault);
+					dispatchSub<Msg>(inbox, headOrDefault);
 					fSharpList = tailOrNull;
 				}
 				// The step is delayed, so nothing in the loop runs until the mailbox starts this
@@ -94,6 +94,16 @@ namespace WelsaRen
 			public FSharpRef<Model> model;
 
 			public FSharpMailboxProcessor<Msg> inbox;
+
+			[DebuggerNonUserCode]
+			internal CoreClientInstance(FSharpFunc<Model, Unit> dispose, FSharpEvent<Tuple<Model, Model, Msg>> msgEvents, FSharpEvent<Tuple<Model, Exception>> errorEvents, FSharpRef<Model> model, FSharpMailboxProcessor<Msg> inbox)
+			{
+				this.dispose = dispose;
+				this.msgEvents = msgEvents;
+				this.errorEvents = errorEvents;
+				this.model = model;
+				this.inbox = inbox;
+			}
 
 			Model CoreTypes.ICoreClient<Model, Msg>.Model
 			{
@@ -140,6 +150,7 @@ namespace WelsaRen
 			}
 		}
 
+#if false // the 006 client proxy's stream, left out with the proxy (see CoreClient.cs getLength)
 		/// <summary>
 		/// Stream whose operations are carried out over inter-process calls through the handler.
 		/// Each operation is wrapped in Delay, so no call is made until the returned async is run,
@@ -170,6 +181,7 @@ namespace WelsaRen
 				return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>)new er(this, buffer));
 			}
 		}
+#endif
 
 		[Serializable]
 		internal sealed class ReturnInt : FSharpFunc<AsyncActivation<int>, AsyncReturn>
@@ -255,6 +267,20 @@ namespace WelsaRen
 				this.propertyName = propertyName;
 				this.funcName = funcName;
 				this.arg = arg;
+			}
+
+			/// <summary>
+			/// Registers the callbacks under the call's id, then sends the call (its argument as
+			/// JSON) without waiting; the answer reaches the callbacks when it is received.
+			/// </summary>
+			public override Unit Invoke(Tuple<FSharpFunc<R, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>> tupledArg)
+			{
+				registerCallback<R>(callbackDictionary, callBackId, tupledArg.Item1, tupledArg.Item2, null);
+				string args = Encode.Auto.toString<A>(4, arg, null, FSharpOption<ExtraCoders>.Some(Config.extra), null);
+				CoreTypes.IPCTypes.IPCClientMessage call = CoreTypes.IPCTypes.IPCClientMessage.NewCallFunc(propertyName, funcName, args, callBackId);
+				byte[] data = System.Text.Encoding.Default.GetBytes(Encode.Auto.toString<CoreTypes.IPCTypes.IPCClientMessage>(4, call, null, FSharpOption<ExtraCoders>.Some(Config.extra), null));
+				FSharpAsync.Start(FSharpAsync.Ignore<bool>(handler.Send(data)), null);
+				return null;
 			}
 		}
 
@@ -520,6 +546,7 @@ namespace WelsaRen
 			}
 		}
 
+#if false // the rest of BindUnit is CoreClient.4's fg, out of the build with the 006 client proxy's file system
 		[Serializable]
 		internal sealed partial class BindUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
 		{
@@ -529,5 +556,6 @@ namespace WelsaRen
 			[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 			public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 		}
+#endif
 	}
 }

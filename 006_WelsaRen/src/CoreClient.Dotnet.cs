@@ -7,8 +7,8 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Reflection;
 
-using Client = CoreTypes.ICoreClient<CoreTypes.CoreModel, CoreTypes.CoreMsg>;
-using IPCClientMessage = CoreTypes.IPCTypes.IPCClientMessage;
+using Client = WelsaRen.CoreTypes.ICoreClient<WelsaRen.CoreTypes.CoreModel, WelsaRen.CoreTypes.CoreMsg>;
+using IPCClientMessage = WelsaRen.CoreTypes.IPCTypes.IPCClientMessage;
 using EntrySequence = FSharp.Control.IAsyncEnumerable<System.Tuple<string, Shared.EntryMetadata>>;
 using SequenceCache = System.Collections.Generic.Dictionary<System.Guid, System.Tuple<int, FSharp.Control.IAsyncEnumerable<System.Tuple<string, Shared.EntryMetadata>>>>;
 
@@ -25,7 +25,7 @@ namespace WelsaRen
                 {
                     var format = new PrintfFormat<FSharpFunc<object, Unit>, TextWriter, Unit, Unit, object>("FuncRes: %A");
                     PrintfModule.PrintFormatLineToTextWriter(Console.Out, format).Invoke(res);
-                    return sendStreamResult(streamHandlerCreator, cHandler, streamIds, callBackId, res);
+                    return sendFunctionResult(streamHandlerCreator, cHandler, streamIds, callBackId, res);
                 }))));
         }
 
@@ -160,7 +160,7 @@ namespace WelsaRen
                 var call = (IPCClientMessage.CallFunc)ipcMsg;
                 Guid callBackId = call._callBackId;
                 FSharpAsync<Unit> evaluation = messageEvaluator(coreClient, streamHandlerCreator, cHandler, sequenceIds, streamIds, call._propertyName, call._funcName, callBackId, call._args);
-                return builder.TryWith(evaluation, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => cmy(cHandler, callBackId, exn)));
+                return builder.TryWith(evaluation, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => FSharpAsync.AwaitTask(cleanUpIPCHandler(cHandler, callBackId, exn))));
             }
             return builder.Zero();
         }

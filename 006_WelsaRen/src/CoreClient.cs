@@ -8,9 +8,9 @@ using Shared;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Thoth.Json.Net;
-using Shared.Client;
-using CoreTypes;
-using Streams;
+using static Shared.Client;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Control;
 
 namespace WelsaRen
@@ -42,13 +42,14 @@ namespace WelsaRen
             // The current model is held in a shared cell so the loop and the returned client see
             // the same state.
             FSharpRef<Model> currModel = new FSharpRef<Model>(initialModel);
-            FSharpFunc<FSharpMailboxProcessor<Msg>, FSharpAsync<Unit>> loop = new el<Model, Msg>(update, scanner, error, subs, currModel);
+            FSharpFunc<FSharpMailboxProcessor<Msg>, FSharpAsync<Unit>> loop = new StartLoop<Model, Msg>(update, scanner, error, subs, currModel);
             // The mailbox starts right away, so messages posted after this call are handled in
             // order by one loop.
             FSharpMailboxProcessor<Msg> msg = FSharpMailboxProcessor<Msg>.Start(loop, null);
-            return new em<Model, Msg>(dispose, scanner, error, currModel, msg);
+            return new CoreClientInstance<Model, Msg>(dispose, scanner, error, currModel, msg);
         }
 
+#if false // the 006 client proxy (createCoreClientProxy below, its IPCStream, CoreClient.4-.6/.8/.9) stays out: another version of 002 App.createCoreClientProxy, and its answer handler (.9 ReceivedDataHandler) is missing
         [DebuggerNonUserCode]
         internal static long getLength(IPCStream @this, Unit unit)
         {
@@ -97,37 +98,40 @@ namespace WelsaRen
             t = FSharpAsync.RunSynchronously(computation, null, null);
             @this.handler.Dispose();
         }
+#endif
 
         [DebuggerNonUserCode]
         internal static void registerCallback<R>(Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid callBackId, FSharpFunc<R, Unit> s, FSharpFunc<Exception, Unit> e, Unit unitVar0)
         {
             // Add throws if the id is already pending, so each call needs a fresh id.
-            callbackDictionary.Add(callBackId, new Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>(new es<R>(s, e), e));
+            callbackDictionary.Add(callBackId, new Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>(new DecodeCallback<R>(s, e), e));
         }
 
-        internal static FSharpAsync<R> invokeRemote<A, R>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid callBackId, string propertyName, string funcName, A arg)
+        internal static FSharpAsync<R> cmk<A, R>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid callBackId, string propertyName, string funcName, A arg)
         {
-            return FSharpAsync.FromContinuations<R>(new et<A, R>(handler, callbackDictionary, callBackId, propertyName, funcName, arg));
+            return FSharpAsync.FromContinuations<R>(new CallSharedBody<A, R>(handler, callbackDictionary, callBackId, propertyName, funcName, arg));
         }
 
         internal static FSharp.Control.IAsyncEnumerable<Tuple<string, EntryMetadata>> listEntries(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, FSharpOption<string> sortby, FSharpOption<bool> recursive, string path, FSharpOption<int> pageSize, FSharpOption<bool> isAsc, FSharpOption<string> filter, Guid contextId, int currentPage)
         {
-            return AsyncSeqExtensions.asyncSeq.Delay<Tuple<string, EntryMetadata>>(new hx(handler, callbackDictionary, sortby, recursive, path, pageSize, isAsc, filter, contextId, currentPage));
+            return EnumerateEntries(handler, callbackDictionary, sortby, recursive, path, pageSize, isAsc, filter, contextId, currentPage);
         }
 
         internal static TResult callStorage<TArg, TResult>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, string name, TArg arg)
         {
             // Each storage call gets a new id, so calls running at the same time never share a
             // callback entry.
-            FSharpAsync<TResult> computation = invokeRemote<TArg, TResult>(handler, callbackDictionary, Guid.NewGuid(), "Storage", name, arg);
+            FSharpAsync<TResult> computation = cmk<TArg, TResult>(handler, callbackDictionary, Guid.NewGuid(), "Storage", name, arg);
             // This blocks the calling thread until the backend replies or rejects the call.
             return FSharpAsync.RunSynchronously(computation, null, null);
         }
 
+#if false // left out with the 006 client proxy (see getLength above)
         internal static FSharpFunc<TArg, FSharpAsync<TResult>> peerCall<TArg, TResult>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, PeerId peerId, string name)
         {
             return new im<TArg, TResult>(handler, callbackDictionary, peerId, name);
         }
+#endif
 
         [DebuggerNonUserCode]
         internal static void resolveCallback(Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, string res, Guid callBackId, Unit unitVar0)
@@ -144,6 +148,7 @@ namespace WelsaRen
             }
         }
 
+#if false // left out with the 006 client proxy (see getLength above)
         [DebuggerNonUserCode]
         internal static void resolveStreamCallback(FSharpFunc<Guid, IPCHandler> streamHandlerCreator, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid id, Guid callBackId, Unit unitVar0)
         {
@@ -158,6 +163,7 @@ namespace WelsaRen
                 s.Invoke(stream);
             }
         }
+#endif
 
         [DebuggerNonUserCode]
         internal static void rejectCallback(Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, string err, Guid callBackId, Unit unitVar0)
@@ -183,6 +189,7 @@ namespace WelsaRen
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
 
+#if false // left out with the 006 client proxy (see getLength above)
         public static ICoreClient<CoreModel, CoreMsg> createCoreClientProxy(FSharpFunc<CoreTypes.StringStorage, CoreTypes.Dependencies> depencdencyBuilder, IPCHandler handler, FSharpFunc<Guid, IPCHandler> streamHandlerCreator)
         {
             // JSON checking is turned on before any message is decoded in this client.
@@ -232,8 +239,9 @@ namespace WelsaRen
             CoreState.logEvent = new jk(clientProxy);
             return clientProxy;
         }
+#endif
 
-        internal static T decodeJson<T>(string args, string msg)
+        internal static T decodeArgs<T>(string args, string msg)
         {
             FSharpOption<CaseStrategy> caseStrategy = null;
             FSharpOption<ExtraCoders> extra = FSharpOption<ExtraCoders>.Some(Config.extra);

@@ -16,7 +16,7 @@ namespace WelsaRen
         /// stay in step with the tag passed to the base constructor.
         /// </summary>
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 7, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 7, 0)]
         public FSharpFunc<global::WelsaRen.CoreTypes.CoreModel, global::System.Tuple<global::WelsaRen.CoreTypes.CoreModel, FSharpList<global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.CoreTypes.CoreMsg, Unit>, Unit>>>> Item
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -50,7 +50,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 8, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 8, 0)]
         public string Item
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -90,7 +90,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 9, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 9, 0)]
         public global::Shared.LoginModel Item1
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -103,7 +103,7 @@ namespace WelsaRen
         /// The failure callback takes no argument. It cannot report why the login failed.
         /// </summary>
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 9, 1)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 9, 1)]
         public FSharpFunc<Unit, Unit> onFail
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -117,7 +117,7 @@ namespace WelsaRen
         /// what that string holds.
         /// </summary>
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 9, 2)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 9, 2)]
         public FSharpFunc<string, Unit> onSuccess
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -151,7 +151,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 12, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 12, 0)]
         public bool Item
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -191,7 +191,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 13, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 13, 0)]
         public Guid Item1
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -201,7 +201,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 13, 1)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 13, 1)]
         public string Item2
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -211,7 +211,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 13, 2)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 13, 2)]
         public FSharpList<global::Shared.ShareMember> Item3
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -245,7 +245,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 15, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 15, 0)]
         public string peer
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -281,7 +281,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 16, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 16, 0)]
         public int auxStartIndex
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -291,7 +291,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 16, 1)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 16, 1)]
         public string peerId
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get
@@ -323,7 +323,7 @@ namespace WelsaRen
         }
 
         [global::System.Diagnostics.DebuggerNonUserCode]
-        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 17, 0)]
+        [global::Microsoft.FSharp.Core.CompilationMapping(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 17, 0)]
         public Guid shareId
         {
           [global::System.Diagnostics.DebuggerNonUserCode] get

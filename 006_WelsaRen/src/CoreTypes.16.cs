@@ -309,6 +309,7 @@ namespace WelsaRen
             [Serializable]
             [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
             [System.Diagnostics.DebuggerDisplay("{__DebugDisplay(),nq}")]
+            [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.SumType)]
             public abstract partial class IPCServerMessage
             {
                 /// <summary>
@@ -316,6 +317,7 @@ namespace WelsaRen
                 /// FuncError. The Is* properties test these numbers, so the order of cases must not
                 /// change.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 0)]
                 public static IPCServerMessage NewInitialModel(CoreTypes.IPCTypes.CoreModelIPCData item) => new IPCServerMessage.InitialModel(item);
 
                 [System.Diagnostics.DebuggerNonUserCode]
@@ -326,6 +328,7 @@ namespace WelsaRen
                 /// An event carries the full snapshot alongside the CoreMsg that produced it, so a
                 /// client can take over the state without replaying earlier events.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 1)]
                 public static IPCServerMessage NewEvents(CoreTypes.IPCTypes.CoreModelIPCData item1, CoreMsg item2) => new IPCServerMessage.Events(item1, item2);
 
                 [System.Diagnostics.DebuggerNonUserCode]
@@ -336,6 +339,7 @@ namespace WelsaRen
                 /// The callback id ties a result to the client call that asked for it. The result
                 /// and error are plain strings.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 2)]
                 public static IPCServerMessage NewFuncSuccess(Guid _callBackId, string _res) => new IPCServerMessage.FuncSuccess(_callBackId, _res);
 
                 [System.Diagnostics.DebuggerNonUserCode]
@@ -346,12 +350,14 @@ namespace WelsaRen
                 /// Instead of an inline result, this reply gives a stream id under which the data
                 /// will follow.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 3)]
                 public static IPCServerMessage NewFuncSuccessStream(Guid _callBackId, Guid _streamId) => new IPCServerMessage.FuncSuccessStream(_callBackId, _streamId);
 
                 [System.Diagnostics.DebuggerNonUserCode]
                 [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
                 public bool IsFuncSuccessStream => Tag == 3;
 
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.UnionCase, 4)]
                 public static IPCServerMessage NewFuncError(Guid _callBackId, string _err) => new IPCServerMessage.FuncError(_callBackId, _err);
 
                 [System.Diagnostics.DebuggerNonUserCode]

@@ -27,6 +27,7 @@ namespace WelsaRen
                         this.item = item;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
                     public CoreModelIPCData Item
                     {
                         get
@@ -53,6 +54,7 @@ namespace WelsaRen
                         this.item2 = item2;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
                     public CoreModelIPCData Item1
                     {
                         get
@@ -61,6 +63,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 1, 1)]
                     public CoreMsg Item2
                     {
                         get
@@ -87,6 +90,7 @@ namespace WelsaRen
                         this._res = _res;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 2, 0)]
                     public Guid callBackId
                     {
                         get
@@ -95,6 +99,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 2, 1)]
                     public string? res
                     {
                         get
@@ -121,6 +126,7 @@ namespace WelsaRen
                         this._streamId = _streamId;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 3, 0)]
                     public Guid callBackId
                     {
                         get
@@ -129,6 +135,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 3, 1)]
                     public Guid streamId
                     {
                         get
@@ -154,6 +161,7 @@ namespace WelsaRen
                         this._err = _err;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
                     public Guid callBackId
                     {
                         get
@@ -162,6 +170,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 4, 1)]
                     public string? err
                     {
                         get
@@ -173,6 +182,7 @@ namespace WelsaRen
             }
             [Serializable]
             [DebuggerDisplay("{__DebugDisplay(),nq}")]
+            [CompilationMapping(SourceConstructFlags.SumType)]
             public abstract partial class IPCClientMessage
             {
                 #pragma warning disable 1591
@@ -188,6 +198,14 @@ namespace WelsaRen
                 [Serializable]
                 internal class _Ping : IPCClientMessage
                 {
+                }
+
+                /// <summary>The case numbers by name (the union's cases for F# reflection, as Thoth reads them).</summary>
+                public static class Tags
+                {
+                    public const int Dispatch = 0;
+                    public const int CallFunc = 1;
+                    public const int Ping = 2;
                 }
                 
                 /// <summary>
@@ -278,6 +296,7 @@ namespace WelsaRen
                         this.item = item;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
                     public CoreMsg Item
                     {
                         get
@@ -308,6 +327,7 @@ namespace WelsaRen
                         this._callBackId = _callBackId;
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
                     public string propertyName
                     {
                         get
@@ -316,6 +336,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 1, 1)]
                     public string funcName
                     {
                         get
@@ -324,6 +345,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 1, 2)]
                     public string? args
                     {
                         get
@@ -332,6 +354,7 @@ namespace WelsaRen
                         }
                     }
 
+                    [CompilationMapping(SourceConstructFlags.Field, 1, 3)]
                     public Guid callBackId
                     {
                         get

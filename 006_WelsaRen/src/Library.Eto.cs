@@ -32,7 +32,7 @@ namespace WelsaRen
             // Delay makes each run of the loop start fresh, and each receive is delayed the same
             // way, so no message is read before the loop runs it.
             return builder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
-                builder.While(jq.cnw,
+                builder.While(AlwaysTrue.Instance,
                     builder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(__ =>
                         builder.Bind<ReadOnlyMemory<byte>, Unit>(
                             cHandler.Receive(CancellationToken.None),
@@ -54,7 +54,7 @@ namespace WelsaRen
             // gets this client's id and its per-client sequence and stream tables.
             return ExtraTopLevelOperators.DefaultAsyncBuilder.TryWith(computation,
                 FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn =>
-                    cmz(clients, newClientId, sequenceIds, streamIds, exn)));
+                    FSharpAsync.AwaitTask(wholeProgramErrorHandler(clients, newClientId, sequenceIds, streamIds, exn))));
         }
 
         static FSharpAsync<Unit> acceptClient(CoreTypes.ICoreClient<CoreTypes.CoreModel, CoreTypes.CoreMsg> coreClient,
@@ -104,7 +104,7 @@ namespace WelsaRen
             internal void Invoke(){
                 // The event subscription is made once, before accepting, so models produced later
                 // can reach every handler in clients.
-                CommonExtensions.AddToObservable<Tuple<CoreTypes.CoreModel, CoreTypes.CoreModel, CoreTypes.CoreMsg>>(coreClient.Events, new jp(clients));
+                CommonExtensions.AddToObservable<Tuple<CoreTypes.CoreModel, CoreTypes.CoreModel, CoreTypes.CoreMsg>>(coreClient.Events, new OnMsgAction(clients));
                 Console.WriteLine("Starting server");
                 try
                 {

@@ -35,7 +35,7 @@ namespace WelsaRen {
       }
     }
     [global::System.Serializable]
-    internal sealed class PartialWriteToTempFile : global::Microsoft.FSharp.Core.FSharpFunc<global::Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> {
+    internal sealed class PartialWriteToTempFile : global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> {
       public long rLocation;
       public long rLength;
       public string tempFilePath;
@@ -45,7 +45,7 @@ namespace WelsaRen {
         this.rLength = rLength;
         this.tempFilePath = tempFilePath;
       }
-      public override global::Microsoft.FSharp.Control.FSharpAsync<string> Invoke(global::Streams.IStream stream) {
+      public override global::Microsoft.FSharp.Control.FSharpAsync<string> Invoke(global::WelsaRen.Streams.IStream stream) {
         global::System.IO.FileStream tempFile = global::System.IO.File.Create(tempFilePath);
         stream.Position = rLocation;
         byte[] data = new byte[(int)rLength];
@@ -57,16 +57,16 @@ namespace WelsaRen {
     [global::System.Serializable]
     internal sealed class OpenThenPartialWriteBind : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<string>, global::Microsoft.FSharp.Control.AsyncReturn> {
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::Microsoft.FSharp.Control.FSharpAsync<global::Streams.IStream> computation;
+      public global::Microsoft.FSharp.Control.FSharpAsync<global::WelsaRen.Streams.IStream> computation;
       [global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-      public global::Microsoft.FSharp.Core.FSharpFunc<global::Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> binder;
+      public global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> binder;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-      internal OpenThenPartialWriteBind(global::Microsoft.FSharp.Control.FSharpAsync<global::Streams.IStream> computation, global::Microsoft.FSharp.Core.FSharpFunc<global::Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> binder) {
+      internal OpenThenPartialWriteBind(global::Microsoft.FSharp.Control.FSharpAsync<global::WelsaRen.Streams.IStream> computation, global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> binder) {
         this.computation = computation;
         this.binder = binder;
       }
       public override global::Microsoft.FSharp.Control.AsyncReturn Invoke(global::Microsoft.FSharp.Control.AsyncActivation<string> ctxt) {
-        return global::Microsoft.FSharp.Control.AsyncPrimitives.Bind<string, global::Streams.IStream>(ctxt, computation, binder);
+        return global::Microsoft.FSharp.Control.AsyncPrimitives.Bind<string, global::WelsaRen.Streams.IStream>(ctxt, computation, binder);
       }
     }
     [global::System.Serializable]
@@ -81,12 +81,12 @@ namespace WelsaRen {
     }
     [global::System.Serializable]
     internal sealed class MethodDispatcher : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<string>> {
-      public global::Microsoft.FSharp.Core.FSharpFunc<global::CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner;
-      public global::CoreTypes.ICoreClient<global::CoreTypes.CoreModel, global::CoreTypes.CoreMsg> coreClient;
+      public global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner;
+      public global::WelsaRen.CoreTypes.ICoreClient<global::WelsaRen.CoreTypes.CoreModel, global::WelsaRen.CoreTypes.CoreMsg> coreClient;
       public string method;
       public string[] args;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-      internal MethodDispatcher(global::Microsoft.FSharp.Core.FSharpFunc<global::CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner, global::CoreTypes.ICoreClient<global::CoreTypes.CoreModel, global::CoreTypes.CoreMsg> coreClient, string method, string[] args) {
+      internal MethodDispatcher(global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner, global::WelsaRen.CoreTypes.ICoreClient<global::WelsaRen.CoreTypes.CoreModel, global::WelsaRen.CoreTypes.CoreMsg> coreClient, string method, string[] args) {
         this.fileNameCleaner = fileNameCleaner;
         this.coreClient = coreClient;
         this.method = method;
@@ -106,8 +106,8 @@ namespace WelsaRen {
         if (string.Equals(method, "WriteToFile")) {
           string destination = args[1];
           string path = fileNameCleaner.Invoke(coreClient.Model).Invoke(args[0]);
-          global::Microsoft.FSharp.Control.FSharpAsync<global::Streams.IStream> openFile = coreClient.Model.dds.OpenFile(path);
-          global::Microsoft.FSharp.Core.FSharpFunc<global::Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> onOpen = new global::WelsaRen.CoreClient.ox(destination, path);
+          global::Microsoft.FSharp.Control.FSharpAsync<global::WelsaRen.Streams.IStream> openFile = coreClient.Model.dds.OpenFile(path);
+          global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> onOpen = new global::WelsaRen.CoreClient.ox(destination, path);
           return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<string>(new global::WelsaRen.CoreClient.oy(openFile, onOpen));
         }
         if (string.Equals(method, "GetItem")) {
@@ -142,8 +142,8 @@ namespace WelsaRen {
           long length = long.Parse(args[2]);
           string tempFilePath = args[3];
           string path = fileNameCleaner.Invoke(coreClient.Model).Invoke(remotePath);
-          global::Microsoft.FSharp.Control.FSharpAsync<global::Streams.IStream> openFile = coreClient.Model.dds.OpenFile(path);
-          global::Microsoft.FSharp.Core.FSharpFunc<global::Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> onOpen = new global::WelsaRen.CoreClient.PartialWriteToTempFile(location, length, tempFilePath);
+          global::Microsoft.FSharp.Control.FSharpAsync<global::WelsaRen.Streams.IStream> openFile = coreClient.Model.dds.OpenFile(path);
+          global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Control.FSharpAsync<string>> onOpen = new global::WelsaRen.CoreClient.PartialWriteToTempFile(location, length, tempFilePath);
           return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<string>(new global::WelsaRen.CoreClient.OpenThenPartialWriteBind(openFile, onOpen));
         }
         return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<string>(global::WelsaRen.CoreClient.EmptyResult.Instance);
@@ -183,12 +183,12 @@ namespace WelsaRen {
     }
     [global::System.Serializable]
     internal sealed class rg : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<string>> {
-      public global::Microsoft.FSharp.Core.FSharpFunc<global::CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner;
-      public global::CoreTypes.ICoreClient<global::CoreTypes.CoreModel, global::CoreTypes.CoreMsg> coreClient;
+      public global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner;
+      public global::WelsaRen.CoreTypes.ICoreClient<global::WelsaRen.CoreTypes.CoreModel, global::WelsaRen.CoreTypes.CoreMsg> coreClient;
       public string method;
       public string[] args;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-      internal rg(global::Microsoft.FSharp.Core.FSharpFunc<global::CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner, global::CoreTypes.ICoreClient<global::CoreTypes.CoreModel, global::CoreTypes.CoreMsg> coreClient, string method, string[] args) {
+      internal rg(global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.CoreTypes.CoreModel, global::Microsoft.FSharp.Core.FSharpFunc<string, string>> fileNameCleaner, global::WelsaRen.CoreTypes.ICoreClient<global::WelsaRen.CoreTypes.CoreModel, global::WelsaRen.CoreTypes.CoreMsg> coreClient, string method, string[] args) {
         this.fileNameCleaner = fileNameCleaner;
         this.coreClient = coreClient;
         this.method = method;
