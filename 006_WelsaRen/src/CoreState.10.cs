@@ -20,6 +20,8 @@ namespace WelsaRen
             {
                 return AsyncPrimitives.Bind<Unit, Unit>(ctxt, computation, binder);
             }
+            public FSharpAsync<Unit> computation;
+            public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
         }
 
         /// <summary>
@@ -234,7 +236,7 @@ namespace WelsaRen
                 var cancelRequest = new CancellationTokenSource();
 
                 // CommandRunner is given defaultCmd along with the command to run.
-                var runner = DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new CommandRunner(defaultCmd, aCmd));
+                var runner = DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new RunAnswerOnNewThread(defaultCmd, aCmd));
                 var timer = DefaultAsyncBuilder.Delay<Unit>(new TimerBody(defaultCmd, success, cancelTimeout, cancelRequest));
 
                 // The timer starts first and runs under cancelTimeout's token, so cancelling that
@@ -332,6 +334,16 @@ namespace WelsaRen
         {
             public FSharpAsync<Unit> computation;
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
+            internal UnitBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            {
+                this.computation = computation;
+                this.binder = binder;
+            }
+
+            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
+            {
+                return AsyncPrimitives.Bind(ctxt, computation, binder);
+            }
         }
     }
 }

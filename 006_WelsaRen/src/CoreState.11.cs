@@ -20,19 +20,19 @@ public static partial class CoreState
 
             var peer = new CoreTypes.Peer(peerId, CoreTypes.ConnectionStatus.Connecting, config, connection, dataChannel, PeerAPIImplementation.emptyProxy, permissions, Array.Empty<CoreTypes.AuxConnection>(), virtualManagers);
             Console.WriteLine($"Nonce: {peerId.Nonce}");
-            if (string.CompareOrdinal(model.Identity.PublicStr, peer.PeerId.Id) < 0)
+            if (string.CompareOrdinal(model.ddf.PublicStr, peer.dbx.Id) < 0)
             {
-                return builder.Bind(peer.Connection.CreateDataChannel("main", true), FuncConvert.FromFunc((WebRTC.RTCDataChannelBase a) =>
+                return builder.Bind(peer.dca.CreateDataChannel("main", true), FuncConvert.FromFunc((WebRTC.RTCDataChannelBase a) =>
                     builder.Return(new CoreTypes.Peer(
-                        peer.PeerId,
-                        peer.Status,
-                        peer.Config,
-                        peer.Connection,
+                        peer.dbx,
+                        peer.dby,
+                        peer.dbz,
+                        peer.dca,
                         FSharpOption<WebRTC.RTCDataChannelBase>.Some(a),
-                        peer.Proxy,
-                        peer.Permissions,
-                        peer.AuxConnections,
-                        peer.VirtualManagers
+                        peer.dcc,
+                        peer.dcd,
+                        peer.dce,
+                        peer.dcf
                     ))));
             }
             else return builder.Return(peer);
@@ -45,7 +45,7 @@ public static partial class CoreState
         var verifyIce = builder.Delay(FuncConvert.FromFunc((Unit unit) =>
         {
             Console.WriteLine("Verifying ice gathered");
-            return builder.Bind(peer.Connection.IceGathered, FuncConvert.FromFunc((Unit gathered) => afterIceGathered(description, peer)));
+            return builder.Bind(peer.dca.IceGathered, FuncConvert.FromFunc((Unit gathered) => afterIceGathered(description, peer)));
         }));
         FSharpAsync.Start(
             builder.Delay(FuncConvert.FromFunc((Unit unit) =>
@@ -67,11 +67,11 @@ public static partial class CoreState
                 var peerVerified = DependenciesImplementation.ed25519.Verify(
                     OptionModule.DefaultValue<byte[]>(null, Shared.Security.FromURIBase64(signature)),
                     bytes,
-                    OptionModule.DefaultValue<byte[]>(null, Shared.Security.FromURIBase64(peer.PeerId.Id))
+                    OptionModule.DefaultValue<byte[]>(null, Shared.Security.FromURIBase64(peer.dbx.Id))
                 );
                 return builder.Bind(peerVerified, FuncConvert.FromFunc((bool verified) =>
                 {
-                    if (verified) dispatch.Invoke(CoreTypes.CoreMsg.NewPeerMsg(peer.PeerId, msg));
+                    if (verified) dispatch.Invoke(CoreTypes.CoreMsg.NewPeerMsg(peer.dbx, msg));
                     return builder.Zero();
                 }));
             }

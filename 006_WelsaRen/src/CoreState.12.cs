@@ -3,7 +3,7 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared.BridgeMessages;
 using Thoth.Json.Net;
-using WebRTC;
+using static WelsaRen.WebRTC;
 
 namespace WelsaRen;
 
@@ -75,7 +75,7 @@ public static partial class CoreState
               dataChannel.OnError = CoreState.peerMsg<Exception>(peer, dispatch);
 
               // BUILD PEER API
-              WelsaRen.CoreTypes.IPeerAPI api = PeerAPIImplementation.buildProxy(model, dataChannel, dispatch);
+              WelsaRen.CoreTypes.IPeerAPI api = PeerAPI.buildApi(peer, coreClientProxy, dispatch);
 
               // The API is dispatched before the channel is reported as received, so later
               // handling of ReceivedDataChannel can count on the peer's API already being
@@ -124,7 +124,7 @@ public static partial class CoreState
             new PrintfFormat<FSharpFunc<RTCPeerConnectionIceEvent, Unit>, System.IO.TextWriter, Unit, Unit, RTCPeerConnectionIceEvent>("Sending Ice Candidate: %A"))
             .Invoke(iceCanidate);
 
-          FSharpOption<RTCIceCandidate> maybeIce = iceCanidate.diz;
+          FSharpOption<RTCIceCandidate> maybeIce = iceCanidate.Candidate;
           // A None option shows up here as null. No candidate is sent in that case.
           if (maybeIce != null)
           {
@@ -158,7 +158,7 @@ public static partial class CoreState
           }
 
           // BUILD PEER API
-          WelsaRen.CoreTypes.IPeerAPI api = PeerAPIImplementation.buildProxy(model, dataChannel, dispatch);
+          WelsaRen.CoreTypes.IPeerAPI api = PeerAPI.buildApi(peer, coreClientProxy, dispatch);
 
           return dispatch.Invoke(WelsaRen.CoreTypes.CoreMsg.NewBuildApi(peerId, api));
         }
@@ -166,6 +166,7 @@ public static partial class CoreState
       });
     }
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
     /// <summary>
     /// The local description is set before the offer is returned for signalling, so the offer sent
     /// through the bridge is the one the connection has committed to. Nothing runs until the
@@ -188,4 +189,5 @@ public static partial class CoreState
                 builder.Return(CoreTypes.CoreMsg.NewBridgeMsg(
                   ClientBridgeMsg.NewSendDescription(peer.dbx, offer)))))))));
     }
+#endif
 }

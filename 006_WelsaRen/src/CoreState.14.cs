@@ -1,8 +1,8 @@
 using System;
 using Microsoft.FSharp.Core;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Shared;
-using WebRTC;
+using static WelsaRen.WebRTC;
 using System.Threading;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Collections;
@@ -17,7 +17,7 @@ namespace WelsaRen
         /// Continuation step: runs runner, then feeds its CoreMsg to binder.
         /// </summary>
         [Serializable]
-        internal sealed class RunnerBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class RunnerLoopBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<CoreMsg> runner;
@@ -26,7 +26,7 @@ namespace WelsaRen
             public FSharpFunc<CoreMsg, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal RunnerBind(FSharpAsync<CoreMsg> runner, FSharpFunc<CoreMsg, FSharpAsync<Unit>> binder)
+            internal RunnerLoopBind(FSharpAsync<CoreMsg> runner, FSharpFunc<CoreMsg, FSharpAsync<Unit>> binder)
             {
                 this.runner = runner;
                 this.binder = binder;
@@ -68,8 +68,8 @@ namespace WelsaRen
             /// </summary>
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
-                FSharpFunc<CoreMsg, FSharpAsync<Unit>> loop = new abm(success, cancelTimeout, cancelRequest);
-                return AsyncPrimitives.MakeAsync(new RunnerBind(runner, loop));
+                FSharpFunc<CoreMsg, FSharpAsync<Unit>> loop = new ResultReceived(success, cancelTimeout, cancelRequest);
+                return AsyncPrimitives.MakeAsync(new RunnerLoopBind(runner, loop));
             }
         }
 
@@ -209,11 +209,11 @@ namespace WelsaRen
                 // cancels another. Neither source is disposed in this method.
                 CancellationTokenSource cancelTimeout = new CancellationTokenSource();
                 CancellationTokenSource cancelRequest = new CancellationTokenSource();
-                FSharpAsync<CoreMsg> runner = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new abi(defaultCmd, aCmd));
+                FSharpAsync<CoreMsg> runner = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new RunAnswerOnNewThread(defaultCmd, aCmd));
                 // Two computations start with the same success callback: this one runs under
                 // cancelTimeout's token, the one below starts with no token. Both sources are
                 // passed to both, so each side can be cancelled from the other's closures.
-                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new abl(defaultCmd, success, cancelTimeout, cancelRequest)), FSharpOption<CancellationToken>.Some(cancelTimeout.Token));
+                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new TimerBody(defaultCmd, success, cancelTimeout, cancelRequest)), FSharpOption<CancellationToken>.Some(cancelTimeout.Token));
                 // Passing null leaves the token unset, so this request is started without a
                 // cancellation token of its own; cancelRequest is only handed on to the closures.
                 FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new GuardedRequestDelay(defaultCmd, success, cancelTimeout, cancelRequest, runner)), null);
@@ -234,6 +234,20 @@ namespace WelsaRen
             {
                 this.peer = peer;
                 this.eventCmd = eventCmd;
+            }
+            /// <summary>
+            /// Puts the peer into the model under its public key and runs the event command; signalling
+            /// messages queued for the peer in ddv before it existed are dispatched again and dropped from
+            /// the queue.
+            /// </summary>
+            public override Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> Invoke(CoreModel model)
+            {
+                FSharpOption<FSharpList<Shared.BridgeMessages.ClientBridgeMsg>> queued = model.ddv.TryFind(peer.dbx.Id);
+                FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>> replay = queued == null
+                    ? FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty
+                    : Fabulous.Cmd.batch<FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>, CoreMsg>(ListModule.Map(FuncConvert.FromFunc((Shared.BridgeMessages.ClientBridgeMsg m) => Fabulous.Cmd.ofMsg(CoreMsg.NewBridgeMsg(m))), ListModule.Reverse(queued.Value)));
+                CoreModel updated = new CoreModel(model.ddf, model.ddg.Add(peer.dbx.Id, peer), model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, model.ddt, model.ddu, model.ddv.Remove(peer.dbx.Id), model.ddw);
+                return Tuple.Create(updated, Fabulous.Cmd.batch<FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>, CoreMsg>(FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Cons(eventCmd, FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Cons(replay, FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Empty))));
             }
         }
 
@@ -349,7 +363,7 @@ namespace WelsaRen
                     {
                         // Map yields None when the peer has no data channel, which the null check
                         // then sends to the connect path.
-                        FSharpOption<RTCDataChannelState> state = OptionModule.Map(zq.ctu, value.dcb);
+                        FSharpOption<RTCDataChannelState> state = OptionModule.Map(FuncConvert.FromFunc<RTCDataChannelBase, RTCDataChannelState>(readyState), value.dcb);
                         if (state != null && state.Value.IsOpen)
                             computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new zs(value));
                     }
@@ -396,6 +410,10 @@ namespace WelsaRen
             internal DefaultCmdReturn(CoreMsg defaultCmd)
             {
                 this.defaultCmd = defaultCmd;
+            }
+            public override AsyncReturn Invoke(AsyncActivation<CoreMsg> ctxt)
+            {
+                return AsyncActivation<CoreMsg>.Success(ctxt, defaultCmd);
             }
         }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 
@@ -27,7 +27,7 @@ namespace WelsaRen {
             public override AsyncReturn Invoke(AsyncActivation<CoreMsg> ctxt) {
                 // An exception from the command turns into defaultCmd as its result, so the
                 // awaiting side always receives a message instead of an error.
-                return AsyncPrimitives.TryWith<CoreMsg>(ctxt, computation, new aca(defaultCmd));
+                return AsyncPrimitives.TryWith<CoreMsg>(ctxt, computation, new HandleDefaultError(defaultCmd));
             }
         }
 
@@ -46,7 +46,7 @@ namespace WelsaRen {
             public override FSharpAsync<CoreMsg> Invoke(Unit unitVar) {
                 // Delay defers building the command until the guarded async actually starts, so an
                 // exception thrown while it is being set up also lands in the fallback handler.
-                FSharpAsync<CoreMsg> delayed = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new aby(cmd));
+                FSharpAsync<CoreMsg> delayed = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(deferCommand(cmd));
                 return AsyncPrimitives.MakeAsync<CoreMsg>(new FallbackOnError(defaultCmd, delayed));
             }
         }
@@ -329,6 +329,21 @@ namespace WelsaRen {
             /// The message delivered when the command fails or the timeout wins.
             /// </summary>
             public CoreMsg defaultCmd;
+            internal RequestWithTimeout(FSharpAsync<CoreMsg> cmd, CoreMsg defaultCmd) {
+                this.cmd = cmd;
+                this.defaultCmd = defaultCmd;
+            }
+
+            public override Unit Invoke(Tuple<FSharpFunc<CoreMsg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>> tupledArg) {
+                FSharpFunc<CoreMsg, Unit> success = tupledArg.Item1;
+                CancellationTokenSource cancelTimeout = new CancellationTokenSource();
+                CancellationTokenSource cancelRequest = new CancellationTokenSource();
+                FSharpAsync<CoreMsg> runner = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new RunOnNewThread(cmd, defaultCmd));
+                FSharpAsync<Unit> timeout = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WaitForTimeout(defaultCmd, success, cancelTimeout, cancelRequest));
+                FSharpAsync.Start(timeout, FSharpOption<CancellationToken>.Some(cancelTimeout.Token));
+                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new RunRequest(defaultCmd, success, cancelTimeout, cancelRequest, runner)), null);
+                return null;
+            }
         }
     }
 }

@@ -28,6 +28,7 @@ namespace WelsaRen
         private static FSharpAsync<T> ReturnAsync<T>(T value) =>
             ExtraTopLevelOperators.DefaultAsyncBuilder.Return(value);
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
         // Runs the command and the default branch side by side; whichever finishes first resolves.
         private static void StartWithDefault(
             FSharpAsync<CoreMsg> cmd,
@@ -45,6 +46,7 @@ namespace WelsaRen
                 null);
         }
 
+#endif
         private static int ReconnectDelay(int attempt) => 1000;
 
         private static FSharpAsync<SignedConnectionMsg> SignConnectionMessage(ConnectionMsg connectionMsg, byte[] privateKey) =>

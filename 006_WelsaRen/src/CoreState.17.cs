@@ -5,7 +5,7 @@ using Microsoft.FSharp.Core;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using WebRTC;
+using static WelsaRen.WebRTC;
 using Shared;
 using Shared.BridgeMessages;
 using Command = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<WelsaRen.CoreTypes.CoreMsg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
@@ -24,12 +24,18 @@ namespace WelsaRen {
             var dispatch = handlers.Item1;
             var cts = new CancellationTokenSource();
             var cts_2 = new CancellationTokenSource();
-            var defaultAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new DefaultCommand(defaultCmd, aCmd));
+            var defaultAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new RunAnswerOnNewThread(defaultCmd, aCmd));
             // FSharpAsync.Start is fire-and-forget, so any exception inside the started
             // computation is not seen by the caller of Invoke.
-            FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new RunCommand(defaultCmd, dispatch, cts, cts_2, defaultAsync)), null);
+            FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new GuardedRunnerBody(defaultCmd, dispatch, cts, cts_2, defaultAsync)), null);
             return null;
           }
+            public CoreTypes.CoreMsg defaultCmd;
+            public FSharpAsync<CoreTypes.CoreMsg> aCmd;
+            internal StartCommand(CoreTypes.CoreMsg defaultCmd, FSharpAsync<CoreTypes.CoreMsg> aCmd) {
+              this.defaultCmd = defaultCmd;
+              this.aCmd = aCmd;
+            }
         }
 
         [Serializable]
@@ -128,7 +134,7 @@ namespace WelsaRen {
           /// disconnect.
           /// </summary>
           public override FSharpOption<CoreTypes.Peer> Invoke(CoreTypes.Peer p) {
-            if (p.Id.Nonce == peer.Nonce) {
+            if (p.dbx.Nonce == peer.Nonce) {
               Console.Out.WriteLine("peer disconnected");
               // Teardown failures are swallowed so that one failing channel or connection cannot
               // stop the peer from being removed; the later closes in this block are skipped once
@@ -136,15 +142,15 @@ namespace WelsaRen {
               try {
                 // Choose with identity keeps only the Some entries, so empty manager slots are
                 // skipped rather than cleared.
-                var managers = ArrayModule.Choose(IdentityManager.Instance, p.VirtualManagers);
+                var managers = ArrayModule.Choose(IdentityManager.Instance, p.dcf);
                 foreach (var manager in managers) {
                   manager.Clear();
                 }
                 // The main connection is closed before the auxiliary ones, and only after every
                 // virtual channel manager has been cleared.
-                closeConnection(p.Connection);
-                foreach (var aux in p.AuxConnections) {
-                  closeConnection(aux.Connection);
+                closeConnection(p.dca);
+                foreach (var aux in p.dce) {
+                  closeConnection(aux.dbt);
                 }
               }
               catch (Exception) {
@@ -242,7 +248,7 @@ namespace WelsaRen {
           /// using the peer's own Id rather than the map key.
           /// </summary>
           public override Command Invoke(KeyValuePair<string, CoreTypes.Peer> peer) {
-            return Cmd.ofMsg<CoreTypes.CoreMsg>(CoreTypes.CoreMsg.NewBridgeMsg(ClientBridgeMsg.NewPeerDisconnected(peer.Value.Id)));
+            return Cmd.ofMsg<CoreTypes.CoreMsg>(CoreTypes.CoreMsg.NewBridgeMsg(ClientBridgeMsg.NewPeerDisconnected(peer.Value.dbx)));
           }
           internal static readonly PeerDisconnectedCmd Instance = new PeerDisconnectedCmd();
         }
@@ -260,7 +266,7 @@ namespace WelsaRen {
           public override Tuple<CoreTypes.CoreModel, Command> Invoke(CoreTypes.CoreModel model) {
             // Adding a group that is already present leaves the Groups set unchanged, since it is
             // an F# set.
-            var updated = new CoreTypes.CoreModel(model.Connection, model.Nonce, model.ServerUrl, model.UserId, model.Jobs, model.Files, model.Folders, model.PendingCandidates, model.Groups.Add(encryptedGroup), model.SelectedGroup, model.Status, model.Peers, model.BridgeState, model.Dispatcher, model.DownloadFolder, model.FileNames, model.Settings, model.Errors);
+            var updated = new CoreTypes.CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn.Add(encryptedGroup), model.ddo, model.ddp, model.ddq, model.ddr, model.dds, model.ddt, model.ddu, model.ddv, model.ddw);
             return new Tuple<CoreTypes.CoreModel, Command>(updated, Command.Empty);
           }
         }
@@ -302,6 +308,13 @@ namespace WelsaRen {
         internal sealed partial class SequentialComputation : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
           public FSharpAsync<Unit> computation1;
           public FSharpFunc<Unit, FSharpAsync<Unit>> part2;
+            internal SequentialComputation(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2) {
+              this.computation1 = computation1;
+              this.part2 = part2;
+            }
+            public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) {
+              return AsyncPrimitives.Bind(ctxt, computation1, part2);
+            }
         }
       }
 }

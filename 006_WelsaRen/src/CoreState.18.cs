@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using System.Runtime.InteropServices;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -12,7 +12,7 @@ using Microsoft.FSharp.Core;
 namespace WelsaRen {
   public static partial class CoreState {
 
-    private static readonly FSharpFunc<CoreModel, Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>> KeepModel =
+    private static readonly FSharpFunc<CoreModel, Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>> KeepModelUpdate =
         FuncConvert.FromFunc<CoreModel, Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>>(
             model => new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty));
 
@@ -23,7 +23,7 @@ namespace WelsaRen {
     public static FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit> ReceivedEncryptedGroup(CoreModel model, string encryptedGroup) {
       return FuncConvert.FromAction<FSharpFunc<CoreMsg, Unit>>(dispatch => {
         var work = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(unitVar => {
-          if (!model.KnownGroups.Contains(encryptedGroup)) {
+          if (!model.ddn.Contains(encryptedGroup)) {
             // Emit notification saying we need to join this group. 
             var notification = new Notification(
                 Guid.NewGuid(),
@@ -35,9 +35,9 @@ namespace WelsaRen {
                 null,
                 null,
                 100.0);
-            model.Services.ShowNotification.Invoke(notification);
+            model.ddl.ShowNotification.Invoke(notification);
           }
-          return HandleEncryptedGroup(encryptedGroup, dispatch);
+          return new DispatchAddGroup(encryptedGroup, dispatch).Invoke(null);
         }));
         // Started fire-and-forget, so the returned command returns without waiting for the
         // notification or the group handling.
@@ -49,11 +49,12 @@ namespace WelsaRen {
       return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FuncConvert.FromFunc<Unit, FSharpAsync<CoreMsg>>(unitVar => {
         // The update returns the model unchanged with no further commands, as defined by
         // KeepModel.
-        var asyncUpdate = CoreMsg.NewAsyncUpdate(KeepModel);
+        var asyncUpdate = CoreMsg.NewAsyncUpdate(KeepModelUpdate);
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(asyncUpdate);
       }));
     }
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
     public static FSharpAsync<CoreMsg> RunCommandDone(CoreMsg defaultCmd, FSharpAsync<CoreMsg> cmd) {
       var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
       // The command runs on a new thread, so a long synchronous part does not block the caller;
@@ -109,5 +110,6 @@ namespace WelsaRen {
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
       }
     }
+#endif
   }
 }

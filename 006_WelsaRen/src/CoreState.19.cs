@@ -14,6 +14,14 @@ namespace WelsaRen{
       {
         return AsyncPrimitives.Bind<Unit, CoreTypes.CoreMsg>(ctxt, runner, binder);
       }
+        public FSharpAsync<CoreTypes.CoreMsg> runner;
+        public FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder;
+
+        internal afk(FSharpAsync<CoreTypes.CoreMsg> runner, FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder)
+        {
+          this.runner = runner;
+          this.binder = binder;
+        }
     }
 
     //runs the command, then hands its message on
@@ -34,7 +42,7 @@ namespace WelsaRen{
 
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
-        FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> dispatchResult = new afj(success, cancelTimeout, cancelRequest);
+        FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> dispatchResult = new ResultReceived(success, cancelTimeout, cancelRequest);
         return AsyncPrimitives.MakeAsync<Unit>(new afk(runner, dispatchResult));
       }
     }
@@ -138,8 +146,8 @@ namespace WelsaRen{
         // cancellation state.
         CancellationTokenSource cancelTimeout = new CancellationTokenSource();
         CancellationTokenSource cancelRequest = new CancellationTokenSource();
-        FSharpAsync<CoreTypes.CoreMsg> runner = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new aff(cmd, defaultCmd));
-        FSharpAsync<Unit> timeout = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new afi(defaultCmd, success, cancelTimeout, cancelRequest));
+        FSharpAsync<CoreTypes.CoreMsg> runner = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new RunOnNewThread(cmd, defaultCmd));
+        FSharpAsync<Unit> timeout = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new TimerBody(defaultCmd, success, cancelTimeout, cancelRequest));
         // The timeout branch is started first and is the only one tied to cancelTimeout's token,
         // so cancelling that source stops the timeout and leaves the guarded run untouched.
         FSharpAsync.Start(timeout, FSharpOption<CancellationToken>.Some(cancelTimeout.Token));
@@ -173,11 +181,11 @@ namespace WelsaRen{
       internal static readonly KeepModel Instance = new KeepModel();
     }
 
-    internal sealed class ReturnMsg : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
+    internal sealed class ReturnPingMsg : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
     {
       public CoreTypes.CoreMsg value;
 
-      internal ReturnMsg(CoreTypes.CoreMsg value)
+      internal ReturnPingMsg(CoreTypes.CoreMsg value)
       {
         this.value = value;
       }
@@ -204,7 +212,7 @@ namespace WelsaRen{
         // The update returns the model as it stands with no further commands, so a ping never
         // changes state.
         CoreTypes.CoreMsg msg = CoreTypes.CoreMsg.NewAsyncUpdate(KeepModel.Instance);
-        return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new ReturnMsg(msg));
+        return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new ReturnPingMsg(msg));
       }
 
       /// <summary>
@@ -246,7 +254,7 @@ namespace WelsaRen{
       {
         // Passing null supplies the unit argument; the pings async is built when this step runs,
         // not when WaitForPings is created.
-        FSharpAsync<Unit> pings = peer.dcc.dbq.Invoke(null);
+        FSharpAsync<Unit> pings = peer.dcc.Ping.Invoke(null);
         FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> onPing = PingSucceeded.Instance;
         // "Ping success" is logged only after the pings async completes without error; if it
         // throws, the failure passes to the caller and nothing is logged.
@@ -279,6 +287,10 @@ namespace WelsaRen{
       {
         this.defaultCmd = defaultCmd;
       }
+        public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt)
+        {
+            return AsyncActivation<CoreTypes.CoreMsg>.Success(ctxt, defaultCmd);
+        }
     }
 
     internal sealed class CommandErrorHandler : FSharpFunc<Exception, FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>>

@@ -3,11 +3,11 @@ using System.Linq;
 using Fabulous;
 using Shared;
 using Shared.BridgeMessages;
-using Shared.Client;
+using static Shared.Client;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using static CoreTypes;
+using static WelsaRen.CoreTypes;
 
 namespace WelsaRen;
 
@@ -17,25 +17,25 @@ public static partial class CoreState
     {
         const string ApiVersion = "1.0.20230719";
 
-        var keySeedBytes = dependencies.fs.CreateOrGetPrivateKey();
+        var keySeedBytes = dependencies.Storage.CreateOrGetPrivateKey();
 
         var keySeedB64 = Security.ToURIBase64(keySeedBytes);
 
-        var storedName = dependencies.fs.getAppSettings.Invoke("Name");
+        var storedName = dependencies.Storage.Get.Invoke("Name");
         string name;
         // A name is generated and saved only once; later starts reuse the stored one, so the
         // device keeps its name.
         if (string.IsNullOrEmpty(storedName))
         {
             name = dependencies.createName.Invoke(null);
-            FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "Name", name);
+            FSharpFunc<string, string>.InvokeFast(dependencies.Storage.Set, "Name", name);
         }
         else
         {
             name = storedName;
         }
 
-        var devSettingsServer = dependencies.fs.getAppSettings.Invoke("DevSettingsServer");
+        var devSettingsServer = dependencies.Storage.Get.Invoke("DevSettingsServer");
         // Whitespace-only values are ignored so a blanked setting falls back to the built-in
         // server.
         if (!string.IsNullOrWhiteSpace(devSettingsServer))
@@ -43,7 +43,7 @@ public static partial class CoreState
             Config.server = devSettingsServer;
         }
 
-        var devSettingsChunkSize = dependencies.fs.getAppSettings.Invoke("DevSettingsChunkSize");
+        var devSettingsChunkSize = dependencies.Storage.Get.Invoke("DevSettingsChunkSize");
         // A value that does not parse as a long leaves Config.chunkSize unchanged rather than
         // failing startup.
         if (!string.IsNullOrWhiteSpace(devSettingsChunkSize) && long.TryParse(devSettingsChunkSize, out var resultValue))
@@ -51,24 +51,24 @@ public static partial class CoreState
             Config.chunkSize = resultValue;
         }
 
-        var apiVersion = dependencies.fs.getAppSettings.Invoke("ApiVersion");
-        var peerApiVersion = dependencies.fs.getAppSettings.Invoke("PeerApiVersion");
+        var apiVersion = dependencies.Storage.Get.Invoke("ApiVersion");
+        var peerApiVersion = dependencies.Storage.Get.Invoke("PeerApiVersion");
 
         // Only the stored value is overwritten; no data is converted here, and the log line shows
         // the old value, empty when the setting was never written.
         if (apiVersion != ApiVersion)
         {
             Console.Out.WriteLine($"Migrating api from {apiVersion} to {ApiVersion}");
-            FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "ApiVersion", ApiVersion);
+            FSharpFunc<string, string>.InvokeFast(dependencies.Storage.Set, "ApiVersion", ApiVersion);
         }
 
         if (peerApiVersion != ApiVersion)
         {
             Console.Out.WriteLine($"Migrating peer api from {peerApiVersion} to {ApiVersion}");
-            FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "PeerApiVersion", ApiVersion);
+            FSharpFunc<string, string>.InvokeFast(dependencies.Storage.Set, "PeerApiVersion", ApiVersion);
         }
 
-        var useNativeSetting = dependencies.fs.getAppSettings.Invoke("UseNative");
+        var useNativeSetting = dependencies.Storage.Get.Invoke("UseNative");
         // A missing or empty setting counts as true, so native peer connections are the default;
         // only a stored value other than "True" turns them off.
         var useNative = string.IsNullOrEmpty(useNativeSetting) || useNativeSetting == true.ToString();
@@ -79,9 +79,9 @@ public static partial class CoreState
         }
         // Writes the resolved value back, so an empty setting becomes an explicit "True" on the
         // next start.
-        FSharpFunc<string, string>.InvokeFast(dependencies.fs.writeNamedAppSetting, "UseNative", useNative.ToString());
+        FSharpFunc<string, string>.InvokeFast(dependencies.Storage.Set, "UseNative", useNative.ToString());
 
-        var peerDatastoreCaches = dependencies.fs.GetMappedPaths();
+        var peerDatastoreCaches = dependencies.Storage.GetMappedPaths();
         // The mapped paths are keyed by Guid; this flips each pair so devices can be looked up by
         // path string.
         var devices = MapModule.ToArray(peerDatastoreCaches).Select(x => new Tuple<string, Guid>(x.Item2, x.Item1)).ToArray();
@@ -106,10 +106,10 @@ public static partial class CoreState
             false);
         // Each mount gets a display path and an icon; the same key string must be used for both
         // calls or the icon will not apply.
-        model.store.AddMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722", "/My Devices");
-        model.store.AddMountIconOverides("/8ddcca43-3362-48cb-b076-bdd604e05722", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Devices), null));
-        model.store.AddMountNormalizedPath("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", "/Shared With Me");
-        model.store.AddMountIconOverides("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Group), null));
+        model.dds.AddMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722", "/My Devices");
+        model.dds.AddMountIconOverides("/8ddcca43-3362-48cb-b076-bdd604e05722", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Devices), null));
+        model.dds.AddMountNormalizedPath("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", "/Shared With Me");
+        model.dds.AddMountIconOverides("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Group), null));
         // Stored before the commands are returned so code running outside the update loop sees the
         // initial model.
         currentModel = model;
@@ -139,15 +139,15 @@ public static partial class CoreState
         var receivedDescription = (ClientBridgeMsg.ReceivedDescription)msg;
         var peerId = receivedDescription.Item1;
         var peerDesc = receivedDescription.Item2;
-        var peer = model.peers.TryFind(peerId.Id);
+        var peer = model.ddg.TryFind(peerId.Id);
         // A description can arrive before its peer is known, so it is queued in
         // pendingPeerMessages under the peer id; a later description for the same id replaces the
         // earlier one.
         if (peer == null)
         {
             Console.Out.WriteLine("Peer not found");
-            var pendingPeerMessages = model.pendingPeerMessages.Change(peerId.Id, new QueueDescription(peerId, peerDesc));
-            var newModel = new CoreModel(model.keyPair, model.peers, model.lastSeen, model.pendingRequests, model.connection, model.hub, model.dependencies, model.name, model.peerIds, model.token, model.mappedPaths, model.devices, model.profiles, model.store, model.isRunningConnectOrCreateInstructed, model.hasAddedHubPeerConnection, pendingPeerMessages, model.isReconnecting);
+            var pendingPeerMessages = model.ddv.Change(peerId.Id, new QueueDescription(peerId, peerDesc));
+            var newModel = new CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, model.ddt, model.ddu, pendingPeerMessages, model.ddw);
             return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(newModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty);
         }
 
@@ -157,9 +157,9 @@ public static partial class CoreState
         var cmd = peerDesc.Type switch
         {
             var type when type.IsOffer => Cmd.ofAsyncMsg<CoreMsg>(
-                FSharpAsync.FromContinuations<CoreMsg>(new RunOrDisconnect(
-                    CoreMsg.NewBridgeMsg(ClientBridgeMsg.NewPeerDisconnected(foundPeer.peerId)),
-                    ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new AnswerOffer(peerDesc, foundPeer))))),
+                FSharpAsync.FromContinuations<CoreMsg>(new CmdContinuations(
+                    CoreMsg.NewBridgeMsg(ClientBridgeMsg.NewPeerDisconnected(foundPeer.dbx)),
+                    ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new AnswerWithErrorHandling(peerDesc, foundPeer))))),
             var type when type.IsAnswer => FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Cons(
                 new SetRemoteAnswer(peerDesc, foundPeer), FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty),
             _ => FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty

@@ -1,10 +1,10 @@
 using System;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Shared.RTC;
-using Shared.Client;
-using WebRTC;
+using static Shared.Client;
+using static WelsaRen.WebRTC;
 namespace WelsaRen
 {
     public static partial class CoreState

@@ -6,7 +6,7 @@ using Shared.RTC;
 
 namespace WelsaRen
 {
-    using static CoreTypes;
+    using static WelsaRen.CoreTypes;
     using AuxMessage = WebRTC.AuxMessage;
     using IRTCPeerConnection = WebRTC.IRTCPeerConnection;
     using PeerMsg = WebRTC.PeerMsg;

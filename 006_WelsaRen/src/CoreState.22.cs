@@ -1,14 +1,14 @@
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using Shared.Client;
-using Streams;
+using static Shared.Client;
+using static WelsaRen.Streams;
 using System;
-using WebRTC;
+using static WelsaRen.WebRTC;
 
 namespace WelsaRen
 {
-    using static CoreTypes;
+    using static WelsaRen.CoreTypes;
 
     public static partial class CoreState
     {
@@ -53,7 +53,7 @@ namespace WelsaRen
                 // One aux connection per unit of peer.dbz.Value.div, capped at maxAuxConnections;
                 // a zero count yields an empty array, and Parallel then completes at once with no
                 // connections.
-                var ongoingUpdates = new FSharpAsync<AuxConnection>[Math.Min(peer.dbz.Value.div, maxAuxConnections)];
+                var ongoingUpdates = new FSharpAsync<AuxConnection>[Math.Max(0, Math.Min(peer.dbz.Value.MaxAuxConnections, maxAuxConnections))];
 
                 for (int i = 0; i < ongoingUpdates.Length; i++)
                 {

@@ -2,10 +2,9 @@ namespace WelsaRen {
 using System;
 using System.Diagnostics;
 using Microsoft.FSharp.Core;
-using static CoreTypes;
-using static Helpers;
+using static WelsaRen.CoreTypes;
 using static Config;
-using static WebRTC;
+using static WelsaRen.WebRTC;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Thoth.Json.Net;
@@ -44,7 +43,7 @@ public static partial class CoreState
                 // ajl receives the same bytesWritten and flushAt refs. Unless it moves flushAt
                 // past bytesWritten, the next LoopStep flushes again instead of receiving.
                 FSharpFunc<Unit, FSharpAsync<Unit>> next = new ajl(bytesWritten, flushAt);
-                return AsyncPrimitives.MakeAsync(new ajm(send, next));
+                return AsyncPrimitives.MakeAsync(new FlushBind(send, next));
             }
         }
 
@@ -173,6 +172,21 @@ public static partial class CoreState
                 this.running = running;
                 this.reply = reply;
                 this.bytes = bytes;
+            }
+            public override FSharpAsync<Unit> Invoke(Unit unitVar)
+            {
+                // A message with bytes carries the file position in its first 8 bytes (least significant
+                // first) and the data after them; a message without bytes ends the loop.
+                if (bytes.IsSome)
+                {
+                    ReadOnlyMemory<byte> data = bytes.Item;
+                    writeFileStream.Position = BitConverter.ToInt64(data.Span.Slice(0, 8));
+                    FSharpAsync<Unit> write = writeFileStream.WriteAsync(data.Slice(8));
+                    return AsyncPrimitives.MakeAsync(new ContinueBind(write, new CountBytes(totalBytesRead, bytesWritten, reply, data)));
+                }
+                running.contents = false;
+                reply.Invoke(null);
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             }
         }
 
@@ -441,6 +455,16 @@ public static partial class CoreState
                 this.totalBytesRead = totalBytesRead;
                 this.writeFileStream = writeFileStream;
                 this.inbox = inbox;
+            }
+            public override FSharpAsync<Unit> Invoke(Unit unitVar)
+            {
+                // The loop runs until a message without bytes clears running; nothing is flushed until a
+                // flush point is set.
+                FSharpRef<long> bytesWritten = new FSharpRef<long>(0L);
+                FSharpRef<long> flushAt = new FSharpRef<long>(long.MaxValue);
+                FSharpRef<bool> running = new FSharpRef<bool>(true);
+                FSharpAsync<Unit> body = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new LoopBody(dataChannel, totalBytesRead, writeFileStream, inbox, bytesWritten, flushAt, running));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.While(isRunning(running), body);
             }
         }
     }

@@ -2,11 +2,11 @@ namespace WelsaRen
 {
     using System;
     using System.Buffers;
-    using CoreTypes;
+    using static WelsaRen.CoreTypes;
     using Microsoft.FSharp.Control;
     using Microsoft.FSharp.Core;
-    using Streams;
-    using WebRTC;
+    using static WelsaRen.Streams;
+    using static WelsaRen.WebRTC;
     using static Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>;
 
     public static partial class CoreState
@@ -54,13 +54,13 @@ namespace WelsaRen
                                 var response = _arg3.Value;
                                 // Both streams are moved to the same offset, so the bytes land at
                                 // the position they were read from.
-                                readFileStream.Position = response.Offset;
-                                ((IStream)writeNetworkStream).Position = response.Offset;
+                                readFileStream.Position = response.Position;
+                                ((IStream)writeNetworkStream).Position = response.Position;
 
                                 // The copy is limited to response.Length bytes, and the same
                                 // buffers array is reused for every request instead of allocating
                                 // new ones.
-                                FSharpAsync<Unit> _ = readFileStream.CopyToAsync(writeNetworkStream, null, FSharpOption<bool>.Some(false), FSharpOption<long>.Some(response.Length), null, FSharpOption<Memory<byte>[]>.Some(buffers));
+                                FSharpAsync<Unit> _ = readFileStream.CopyToAsync(writeNetworkStream, null, FSharpOption<bool>.Some(false), FSharpOption<long>.Some(response.Count), null, FSharpOption<Memory<byte>[]>.Some(buffers));
                                 FSharpFunc<Unit, FSharpAsync<Unit>> binder2 = FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((_arg20) => { return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); });
 
                                 return AsyncPrimitives.MakeAsync<Unit>(FSharpFunc<AsyncActivation<Unit>, AsyncReturn>.FromConverter((ctxt2) => {

@@ -1,11 +1,11 @@
 using System;
 using System.Buffers;
-using Streams;
-using WebRTC;
-using Shared.Client;
+using static WelsaRen.Streams;
+using static WelsaRen.WebRTC;
+using static Shared.Client;
 using Shared;
 using FSharp.Control;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using SIPSorcery.Net;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
@@ -36,6 +36,8 @@ namespace WelsaRen
       {
         return AsyncPrimitives.Bind<Unit, Unit>(ctxt, computation, binder);
       }
+        public FSharpAsync<Unit> computation;
+        public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
     }
     /// <summary>
     /// Delayed body of the read mailbox: moves to a new thread, then continues with ResolveRead
@@ -138,12 +140,12 @@ namespace WelsaRen
                   (
                     ArrayModule.ZeroCreate<byte>
                     (
-                      transferRequest.ChunkSize)),
+                      transferRequest.MaxChunkSize)),
                     new Memory<byte>
                     (
                       ArrayModule.ZeroCreate<byte>
                       (
-                        transferRequest.ChunkSize)
+                        transferRequest.MaxChunkSize)
                     )
               }
             )
@@ -173,7 +175,7 @@ namespace WelsaRen
       {
         // Only Read operations are forwarded to the read queue; every other PathOp is ignored
         // here.
-        CoreTypes.PathOp pathOp = e.pathOp;
+        CoreTypes.PathOp pathOp = e.Op;
         CoreTypes.PathOp pathOp2 = CoreTypes.PathOp.Read;
 
         bool flag = pathOp.Equals
@@ -524,7 +526,7 @@ namespace WelsaRen
         (
           new CoreTypes.NetworkStream
           (
-            model.PeerConnections.TryFind(peerId.Id).Value,
+            model.ddg.TryFind(peerId.Id).Value,
             dataChannel,
             transferRequest,
             new Shared.FileMetaData
@@ -648,6 +650,10 @@ namespace WelsaRen
       public FSharpMailboxProcessor<
         Tuple<FSharpFunc<Unit, Unit>, FSharpValueOption<ReadOnlyMemory<byte>>>
       > writeProcessor;
+        public override FSharpAsync<Unit> Invoke(Streams.IStream readFileStream)
+        {
+          return new UseReadFileStream(peerId, dataChannel, model, transferRequest, waitForClose, metadata, writeNetworkStream, writeProcessor).Invoke(readFileStream);
+        }
     }
   }
 }

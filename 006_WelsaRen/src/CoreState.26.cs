@@ -3,8 +3,8 @@ using System.Threading;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared;
-using Shared.Client;
-using WebRTC;
+using static Shared.Client;
+using static WelsaRen.WebRTC;
 using WriteMessage = System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpValueOption<System.ReadOnlyMemory<byte>>>;
 
 namespace WelsaRen;
@@ -44,7 +44,7 @@ public static partial class CoreState
             return asyncBuilder.Bind(readFileStream,
                 FSharpFunc<Streams.IStream, FSharpAsync<Unit>>.FromConverter(stream =>
                     asyncBuilder.Using(stream,
-                        sendFile(peerId, dataChannel, model, transferRequest, waitForClose, metadata,
+                        new UseReadFileStream(peerId, dataChannel, model, transferRequest, waitForClose, metadata,
                             writeNetworkStream, writeProcessor))));
         }
 
@@ -78,7 +78,7 @@ public static partial class CoreState
         var peer = model.ddg[peerId.Id];
         // .Value assumes the mapper returns Some for the requested channel; a None result throws
         // instead of skipping the request.
-        var (_, permissions, path) = PeerAPI.pathMapper(peer, model, transferRequest.dch).Value;
+        var (_, permissions, path) = PeerAPI.pathMapper(peer, model, transferRequest.Path).Value;
         // See if the client has permission to read or write
         if ((permissions & ReadPermission) == ReadPermission || (permissions & WritePermission) == WritePermission) {
             return asyncBuilder.Bind(model.dds.FileExists(path),

@@ -6,8 +6,8 @@ namespace WelsaRen
   
   using Microsoft.FSharp.Core;
   using Microsoft.FSharp.Collections;
-  using CoreTypes;
-  using WebRTC;
+  using static WelsaRen.CoreTypes;
+  using static WelsaRen.WebRTC;
   
   using Microsoft.FSharp.Control;
   using Microsoft.FSharp.Core;
@@ -233,7 +233,7 @@ namespace WelsaRen
         // The key, name fields and version are read from the model at the moment the workflow
         // runs, not when it was created. Later model changes are not reflected in an already-built
         // registration.
-        Shared.DeviceRegistration device = new Shared.DeviceRegistration(model.ddf.PublicStr, fcmToken, model.ddl.ddd, model.ddl.dde, model.ddm, "1.1.20231002");
+        Shared.DeviceRegistration device = new Shared.DeviceRegistration(model.ddf.PublicStr, fcmToken, model.ddl.DeviceType, model.ddl.DeviceInfo, model.ddm, "1.1.20231002");
         ReturnRegistration step = new ReturnRegistration(device);
         return AsyncPrimitives.MakeAsync(step);
       }
@@ -288,6 +288,10 @@ namespace WelsaRen
         this.device =  device;
       }
       public Shared.DeviceRegistration device;
+        public override AsyncReturn Invoke(AsyncActivation<Shared.DeviceRegistration> ctxt)
+        {
+            return AsyncActivation<Shared.DeviceRegistration>.Success(ctxt, device);
+        }
     }
     
     [Serializable]
@@ -377,6 +381,10 @@ namespace WelsaRen
       }
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpMap<Guid, Shared.Device> value;
+        public override AsyncReturn Invoke(AsyncActivation<FSharpMap<Guid, Shared.Device>> ctxt)
+        {
+            return AsyncActivation<FSharpMap<Guid, Shared.Device>>.Success(ctxt, value);
+        }
     }
     
     [Serializable]

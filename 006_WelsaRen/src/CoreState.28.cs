@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using Dependencies;
+using static WelsaRen.Dependencies;
 using Fabulous;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -11,7 +11,7 @@ namespace WelsaRen
 {
     public static partial class CoreState
     {
-        internal sealed partial class amp : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>>
+        internal sealed partial class ApplyDevices : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>>
         {
             /// <summary>
             /// Applies the login result to the model. It stores the token, the mapped paths and the
@@ -43,7 +43,7 @@ namespace WelsaRen
                                 model.ddv,
                                 model.ddw),
                     Cmd.ofMsg<CoreTypes.CoreMsg>(CoreTypes.CoreMsg.NewBridgeMsg(
-                                BridgeMessages.ClientBridgeMsg.SendId
+                                Shared.BridgeMessages.ClientBridgeMsg.SendId
                             )
                         )
                     );
@@ -90,7 +90,7 @@ namespace WelsaRen
                 // Registers this device under "/<DeviceId>" in the mapped-path table before peers
                 // are updated. Add replaces any existing entry for the same DeviceId, so calling
                 // this again after a repeat login keeps a single entry rather than failing.
-                var newMappedPaths = model.ddl.dcw.GetMappedPaths();
+                var newMappedPaths = model.ddl.Storage.GetMappedPaths();
                 var key = token.DeviceId;
                 // Produces "/" followed by the Guid text, e.g. DeviceId
                 // 1b4e28ba-2fa1-11d2-883f-0016d3cca427 gives
@@ -102,18 +102,18 @@ namespace WelsaRen
                 // The mapped paths are written back to the store here, and the same map is also
                 // passed on to amp, which puts it into the model. Both copies hold the entry for
                 // this device.
-                model.ddl.dcw.SetMappedPaths(updatedNewMappedPaths);
+                model.ddl.Storage.SetMappedPaths(updatedNewMappedPaths);
                 string devicePath = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, string>>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("/%s")).Invoke(token.DeviceId.ToString());
                 // The file browser shows the device path under the display name "/This Device"
                 // instead of the raw Guid.
                 model.dds.AddMountNormalizedPath(devicePath, PrintfModule.PrintFormatToStringThen<FSharpFunc<string, string>>(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string, string>("/%s")).Invoke("This Device"));
                 // Sets the icon for this device's mount from model.ddl.ddd. The second
                 // IconOverrides argument is passed as null.
-                model.dds.AddMountIconOverides(devicePath, new IconOverrides(FSharpOption<Shared.Icon>.Some(Shared.Icon.NewDevice(model.ddl.ddd)), null));
+                model.dds.AddMountIconOverides(devicePath, new IconOverrides(FSharpOption<Shared.Icon>.Some(Shared.Icon.NewDevice(model.ddl.DeviceType)), null));
                 // The model update is not applied here. It is wrapped in an AsyncUpdate message,
                 // so the token, paths and devices are committed by the update loop when that
                 // message is handled.
-                CoreTypes.CoreMsg UpdatePeers = CoreTypes.CoreMsg.NewAsyncUpdate(new amp(token, newDevices, updatedNewMappedPaths));
+                CoreTypes.CoreMsg UpdatePeers = CoreTypes.CoreMsg.NewAsyncUpdate(new ApplyDevices(token, newDevices, updatedNewMappedPaths));
                 return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(
                     new ReturnMsgAsync(UpdatePeers)
                 );
@@ -121,7 +121,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class BindDevices : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
+        internal sealed class BindDevicesMsg : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<FSharpMap<Guid, Device>> computation;
@@ -130,7 +130,7 @@ namespace WelsaRen
             public FSharpFunc<FSharpMap<Guid, Device>, FSharpAsync<CoreTypes.CoreMsg>> binder;
 
             [DebuggerNonUserCode]
-            internal BindDevices(FSharpAsync<FSharpMap<Guid, Device>> computation, FSharpFunc<FSharpMap<Guid, Device>, FSharpAsync<CoreTypes.CoreMsg>> binder)
+            internal BindDevicesMsg(FSharpAsync<FSharpMap<Guid, Device>> computation, FSharpFunc<FSharpMap<Guid, Device>, FSharpAsync<CoreTypes.CoreMsg>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -168,17 +168,17 @@ namespace WelsaRen
                 // Persists the DeviceId and then the token under the keys "DeviceId" and
                 // "Password". This happens before onSuccess and before devices are loaded, so the
                 // credentials are already saved if a later step throws.
-                FSharpFunc<string, string>.InvokeFast<Unit>(model.ddl.dcw.dcu, "DeviceId", token.DeviceId.ToString());
-                FSharpFunc<string, string>.InvokeFast<Unit>(model.ddl.dcw.dcu, "Password", token.Token);
+                FSharpFunc<string, string>.InvokeFast<Unit>(model.ddl.Storage.Set, "DeviceId", token.DeviceId.ToString());
+                FSharpFunc<string, string>.InvokeFast<Unit>(model.ddl.Storage.Set, "Password", token.Token);
                 // onSuccess gets the raw token string. It runs before the device load, so it still
                 // fires when loading devices later fails.
                 onSuccess.Invoke(token.Token);
                 // Delay means amo only runs when the bound async starts, not when this method
                 // runs.
-                FSharpAsync<FSharpMap<Guid, Device>> loadDevices = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<FSharpMap<Guid, Device>>(new amo(token, model));
+                FSharpAsync<FSharpMap<Guid, Device>> loadDevices = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<FSharpMap<Guid, Device>>(new DevicesWorkflow(token, model));
                 FSharpFunc<FSharpMap<Guid, Device>, FSharpAsync<CoreTypes.CoreMsg>> updatePaths = new UpdateMappedPaths(token, model);
                 return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(
-                    new BindDevices(
+                    new BindDevicesMsg(
                         loadDevices,
                         updatePaths)
                     );
@@ -236,6 +236,10 @@ namespace WelsaRen
             internal ReturnValue(CoreTypes.CoreMsg value)
             {
                 this.value = value;
+            }
+            public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt)
+            {
+                return AsyncActivation<CoreTypes.CoreMsg>.Success(ctxt, value);
             }
         }
 
@@ -491,6 +495,10 @@ namespace WelsaRen
             internal ReturnDefault(CoreTypes.CoreMsg defaultCmd)
             {
                 this.defaultCmd = defaultCmd;
+            }
+            public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt)
+            {
+                return AsyncActivation<CoreTypes.CoreMsg>.Success(ctxt, defaultCmd);
             }
         }
 

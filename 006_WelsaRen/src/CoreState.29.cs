@@ -1,4 +1,4 @@
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using System;
@@ -13,7 +13,7 @@ namespace WelsaRen {
       public override AsyncReturn Invoke(AsyncActivation<CoreMsg> ctxt) {
         // The handler is built from `defaultCmd`, so a failing command still produces a CoreMsg
         // and the runner always yields a result instead of faulting.
-        return AsyncPrimitives.TryWith<CoreMsg>(ctxt, computation, new ani(defaultCmd));
+        return AsyncPrimitives.TryWith<CoreMsg>(ctxt, computation, new DefaultCmdHandler(defaultCmd));
       }
     }
 
@@ -30,7 +30,7 @@ namespace WelsaRen {
       public override FSharpAsync<CoreMsg> Invoke(Unit _arg1) {
         // Delay postpones running `aCmd` until after the switch, so any exception it throws on
         // start lands inside anj's try/with.
-        FSharpAsync<CoreMsg> guarded = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(new ang(aCmd));
+        FSharpAsync<CoreMsg> guarded = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(deferCommand(aCmd));
         return AsyncPrimitives.MakeAsync<CoreMsg>(new anj(defaultCmd, guarded));
       }
     }
@@ -52,11 +52,11 @@ namespace WelsaRen {
     }
 
     // The runner: switch to a new thread, then run the command
-    internal sealed class RunnerBody : FSharpFunc<Unit, FSharpAsync<CoreMsg>> {
+    internal sealed class DefaultCmdRunnerBody : FSharpFunc<Unit, FSharpAsync<CoreMsg>> {
       public CoreMsg defaultCmd;
       public FSharpAsync<CoreMsg> aCmd;
 
-      internal RunnerBody(CoreMsg defaultCmd, FSharpAsync<CoreMsg> aCmd) {
+      internal DefaultCmdRunnerBody(CoreMsg defaultCmd, FSharpAsync<CoreMsg> aCmd) {
         this.defaultCmd = defaultCmd;
         this.aCmd = aCmd;
       }
@@ -104,11 +104,11 @@ namespace WelsaRen {
       }
     }
 
-    internal sealed class BindSleep : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
+    internal sealed class BindSleepUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
       public FSharpAsync<Unit> computation;
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
-      internal BindSleep(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder) {
+      internal BindSleepUnit(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder) {
         this.computation = computation;
         this.binder = binder;
       }
@@ -141,7 +141,7 @@ namespace WelsaRen {
         // The timeout side needs `cancelRequest` so it can mark the request as lost, and
         // `cancelTimeout` to learn whether the request already won.
         FSharpFunc<Unit, FSharpAsync<Unit>> next = new OnTimeoutElapsed(defaultCmd, success, cancelTimeout, cancelRequest);
-        return AsyncPrimitives.MakeAsync<Unit>(new BindSleep(sleep, next));
+        return AsyncPrimitives.MakeAsync<Unit>(new BindSleepUnit(sleep, next));
       }
     }
 

@@ -6,11 +6,11 @@ using System.IO;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Fabulous;
 using Shared;
 using Shared.BridgeMessages;
-using Shared.Client;
+using static Shared.Client;
 using Newtonsoft.Json.Linq;
 
 namespace WelsaRen
@@ -32,7 +32,7 @@ namespace WelsaRen
         PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, fmt1);
         // Only the ddv field changes; every other field of the model is copied as is and no
         // command is issued.
-        FSharpMap<string, FSharpList<ClientBridgeMsg>> pendingCandidates = model.ddv.Change(item1.Id, (FSharpFunc<FSharpOption<FSharpList<ClientBridgeMsg>>, FSharpOption<FSharpList<ClientBridgeMsg>>>)new CoreState.aek(item1, item2));
+        FSharpMap<string, FSharpList<ClientBridgeMsg>> pendingCandidates = model.ddv.Change(item1.Id, (FSharpFunc<FSharpOption<FSharpList<ClientBridgeMsg>>, FSharpOption<FSharpList<ClientBridgeMsg>>>)new CoreState.AppendIceCandidate(item1, item2));
         return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(new CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, model.ddt, model.ddu, pendingCandidates, model.ddw), FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty);
       }
       Peer peer = optPeer.Value;
@@ -44,7 +44,7 @@ namespace WelsaRen
       {
         PrintfFormat<Unit, TextWriter, Unit, Unit, Unit> fmt = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Nonces do not match. Scheduling");
         PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, fmt);
-        FSharpMap<string, FSharpList<ClientBridgeMsg>> pendingCandidates2 = model.ddv.Change(item1.Id, (FSharpFunc<FSharpOption<FSharpList<ClientBridgeMsg>>, FSharpOption<FSharpList<ClientBridgeMsg>>>)new CoreState.ael(item1, item2));
+        FSharpMap<string, FSharpList<ClientBridgeMsg>> pendingCandidates2 = model.ddv.Change(item1.Id, (FSharpFunc<FSharpOption<FSharpList<ClientBridgeMsg>>, FSharpOption<FSharpList<ClientBridgeMsg>>>)new CoreState.QueueIceCandidate(item1, item2));
         return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(new CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, model.ddt, model.ddu, pendingCandidates2, model.ddw), FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty);
       }
       // The candidate payload is expected to be a JObject holding candidate, sdpMid and
@@ -95,7 +95,7 @@ namespace WelsaRen
       if (connected.Equals((object)BridgeConnectionState.BridgeDisconnected, (IEqualityComparer)LanguagePrimitives.GenericEqualityComparer))
       {
         FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> cmds = FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Cons(cmd2, FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Empty);
-        CoreState.aeo h = CoreState.aeo.cum;
+        CoreState.PeerDisconnectedCmd h = CoreState.PeerDisconnectedCmd.Instance;
         FSharpList<KeyValuePair<string, Peer>> y = SeqModule.ToList<KeyValuePair<string, Peer>>((IEnumerable<KeyValuePair<string, Peer>>)model.ddg);
         FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> element = ListModule.Map<KeyValuePair<string, Peer>, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>((FSharpFunc<KeyValuePair<string, Peer>, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>)h, y);
         list = Cmd.batch<FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>, CoreMsg>(Operators.op_Append<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(cmds, element));

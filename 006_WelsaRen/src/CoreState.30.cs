@@ -25,14 +25,14 @@ namespace WelsaRen {
         CancellationTokenSource innerCancellationTokenSource = new CancellationTokenSource();
         // Delay only builds the computation here; nothing runs until the computation started below
         // awaits it, so building it costs no work if it is never run.
-        FSharpAsync<CoreTypes.CoreMsg> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new anm(defaultCmd, aCmd));
-        FSharpAsync<Unit> fSharpAsyncLoop = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new anp(defaultCmd, dispatch, cancellationTokenSource, innerCancellationTokenSource));
+        FSharpAsync<CoreTypes.CoreMsg> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new DefaultCmdRunnerBody(defaultCmd, aCmd));
+        FSharpAsync<Unit> fSharpAsyncLoop = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new TimeoutBody(defaultCmd, dispatch, cancellationTokenSource, innerCancellationTokenSource));
         // The loop must be started before the second computation, because that one is given both
         // sources and may cancel them.
         FSharpAsync.Start(fSharpAsyncLoop, FSharpOption<CancellationToken>.Some(cancellationTokenSource.Token));
         // Passing null for the token means this computation is not tied to the outer source; it
         // also receives the unstarted computation built above.
-        FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new anv(defaultCmd, dispatch, cancellationTokenSource, innerCancellationTokenSource, fSharpAsync)), null);
+        FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new RequestBody(defaultCmd, dispatch, cancellationTokenSource, innerCancellationTokenSource, fSharpAsync)), null);
         return null;
       }
     }
@@ -153,7 +153,7 @@ namespace WelsaRen {
       internal aod() {
       }
       public override Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> Invoke(CoreTypes.CoreModel model) {
-        return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.showAddToUserGroups, model.isLoggedIn, model.sessionToken, model.device, model.peers, model.localSDP, model.speedInBytesPerSecond, model.currentCmd, model.fs, model.spaceUsedInBytesPerSecond, model.isTransferring, model.transferredSoFarInBytes, model.transferProgress, model.lastFileSet, false, model.peerUpdateFreqMs, model.heartbeatFreqMs, model.starting), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
+        return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, false, model.ddu, model.ddv, model.ddw), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
       }
 
       internal static readonly aod cvr = new aod();
@@ -193,7 +193,7 @@ namespace WelsaRen {
       /// that field already false.
       /// </summary>
       public override Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> Invoke(CoreTypes.CoreModel model) {
-        return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.showAddToUserGroups, model.isLoggedIn, model.sessionToken, model.device, model.peers, model.localSDP, model.speedInBytesPerSecond, model.currentCmd, model.fs, model.spaceUsedInBytesPerSecond, model.isTransferring, model.transferredSoFarInBytes, model.transferProgress, model.lastFileSet, false, model.peerUpdateFreqMs, model.heartbeatFreqMs, model.starting), Cmd.ofMsg<CoreTypes.CoreMsg>(CoreTypes.CoreMsg.NewLoginAttempt(loginModel, onFail, onSuccess)));
+        return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, false, model.ddu, model.ddv, model.ddw), Cmd.ofMsg<CoreTypes.CoreMsg>(CoreTypes.CoreMsg.NewLoginAttempt(loginModel, onFail, onSuccess)));
       }
     }
     [Serializable]
@@ -257,7 +257,7 @@ namespace WelsaRen {
       internal aoj() {
       }
       public override Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> Invoke(CoreTypes.CoreModel model) {
-        return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.showAddToUserGroups, model.isLoggedIn, model.sessionToken, model.device, model.peers, model.localSDP, model.speedInBytesPerSecond, model.currentCmd, model.fs, model.spaceUsedInBytesPerSecond, model.isTransferring, model.transferredSoFarInBytes, model.transferProgress, model.lastFileSet, false, model.peerUpdateFreqMs, model.heartbeatFreqMs, model.starting), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
+        return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, false, model.ddu, model.ddv, model.ddw), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
       }
 
       internal static readonly aoj cvs = new aoj();

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Fabulous;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -338,7 +338,7 @@ public static partial class CoreState
     }
 
     [Serializable]
-    internal sealed class LoginFailureHandler : FSharpFunc<Exception, FSharpOption<FSharpAsync<CoreMsg>>>
+    internal sealed class DeviceLoginFailureHandler : FSharpFunc<Exception, FSharpOption<FSharpAsync<CoreMsg>>>
     {
         public FSharpFunc<string, Unit> onSuccess;
 
@@ -347,7 +347,7 @@ public static partial class CoreState
         public LoginModel loginModel;
 
         [DebuggerNonUserCode]
-        internal LoginFailureHandler(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel)
+        internal DeviceLoginFailureHandler(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel)
         {
             this.onSuccess = onSuccess;
             this.onFail = onFail;
@@ -387,7 +387,7 @@ public static partial class CoreState
             // Any exception from the login computation is handed to LoginFailureHandler. Because
             // the handler always returns Some, every exception is treated as handled rather than
             // rethrown.
-            return AsyncPrimitives.TryWith(ctxt, this.computation, new LoginFailureHandler(onSuccess, onFail, loginModel));
+            return AsyncPrimitives.TryWith(ctxt, this.computation, new DeviceLoginFailureHandler(onSuccess, onFail, loginModel));
         }
     }
 

@@ -15,7 +15,7 @@ public static partial class CoreState {
 
     internal sealed partial class ape : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) => AsyncPrimitives.TryWith<CoreTypes.CoreMsg>(ctxt, 
-          this.computation, new apd(this.onSuccess, this.onFail, this.loginModel));
+          this.computation, new RetryFailureHandler(this.onSuccess, this.onFail, this.loginModel));
     }
 
     /// <summary>
@@ -74,7 +74,7 @@ public static partial class CoreState {
         }
         // Delay defers building the sign-in work until the async runs, so nothing is sent while
         // this method is only constructing the workflow.
-        var e = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new aop(this.model, this.onSuccess, this.onFail, this.loginModel));
+        var e = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new DeviceLoginStep(this.model, this.onSuccess, this.onFail, this.loginModel));
         // ape wraps the sign-in in TryWith, so an exception during sign-in is routed to apd with
         // the same callbacks instead of escaping.
         return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new ape(this.onSuccess, this.onFail, this.loginModel, e));
@@ -95,6 +95,10 @@ public static partial class CoreState {
       internal DefaultCmdStep(CoreTypes.CoreMsg defaultCmd) {
         this.defaultCmd = defaultCmd;
       }
+        public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt)
+        {
+            return AsyncActivation<CoreTypes.CoreMsg>.Success(ctxt, defaultCmd);
+        }
     }
 
     /// <summary>
@@ -113,11 +117,11 @@ public static partial class CoreState {
       public override FSharpOption<FSharpAsync<CoreTypes.CoreMsg>> Invoke(Exception exn) => FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(CoreState.cro(this.defaultCmd, exn));
     }
 
-    internal sealed class TryWithDefault : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class TryLoginWithDefault : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       public CoreTypes.CoreMsg defaultCmd;
       
       public FSharpAsync<CoreTypes.CoreMsg> computation;
-      internal TryWithDefault(CoreTypes.CoreMsg defaultCmd, FSharpAsync<CoreTypes.CoreMsg> computation) {
+      internal TryLoginWithDefault(CoreTypes.CoreMsg defaultCmd, FSharpAsync<CoreTypes.CoreMsg> computation) {
         this.defaultCmd = defaultCmd;
         this.computation = computation;
       }
@@ -143,7 +147,7 @@ public static partial class CoreState {
         // Delay makes the stored async start only when this step runs, which is after the thread
         // switch has happened.
         var a = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new ReturnLoginAsync(this.loginAsync));
-        return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new TryWithDefault(this.defaultCmd, a));
+        return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new TryLoginWithDefault(this.defaultCmd, a));
       }
     }
 
@@ -165,11 +169,11 @@ public static partial class CoreState {
     /// Entry point for a request: switch to a dedicated thread, then run the work under the
     /// exception handler.
     /// </summary>
-    internal sealed class RunOnNewThread : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> {
+    internal sealed class RunLoginOnNewThread : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> {
       public FSharpAsync<CoreTypes.CoreMsg> loginAsync;
       
       public CoreTypes.CoreMsg defaultCmd;
-      internal RunOnNewThread(FSharpAsync<CoreTypes.CoreMsg> loginAsync, CoreTypes.CoreMsg defaultCmd) {
+      internal RunLoginOnNewThread(FSharpAsync<CoreTypes.CoreMsg> loginAsync, CoreTypes.CoreMsg defaultCmd) {
         this.loginAsync = loginAsync;
         this.defaultCmd = defaultCmd;
       }
@@ -186,7 +190,7 @@ public static partial class CoreState {
     /// <summary>
     /// Continuation of the timeout sleep; cancelTimeout set means the request has already reported.
     /// </summary>
-    internal sealed class TimeoutElapsed : FSharpFunc<Unit, FSharpAsync<Unit>> {
+    internal sealed class LoginTimeoutElapsed : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public CoreTypes.CoreMsg defaultCmd;
       
       public FSharpFunc<CoreTypes.CoreMsg, Unit> success;
@@ -194,7 +198,7 @@ public static partial class CoreState {
       public CancellationTokenSource cancelTimeout;
       
       public CancellationTokenSource cancelRequest;
-      internal TimeoutElapsed(CoreTypes.CoreMsg defaultCmd, FSharpFunc<CoreTypes.CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest) {
+      internal LoginTimeoutElapsed(CoreTypes.CoreMsg defaultCmd, FSharpFunc<CoreTypes.CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest) {
         this.defaultCmd = defaultCmd;
         this.success = success;
         this.cancelTimeout = cancelTimeout;
@@ -251,7 +255,7 @@ public static partial class CoreState {
         // FSharpAsync.Sleep takes milliseconds, so the request gets 500000 ms (about 8 minutes 20
         // seconds) before the default message is sent.
         var a = FSharpAsync.Sleep(500000);
-        FSharpFunc<Unit, FSharpAsync<Unit>> b = new TimeoutElapsed(this.defaultCmd, this.success, this.cancelTimeout, this.cancelRequest);
+        FSharpFunc<Unit, FSharpAsync<Unit>> b = new LoginTimeoutElapsed(this.defaultCmd, this.success, this.cancelTimeout, this.cancelRequest);
         return AsyncPrimitives.MakeAsync<Unit>(new BindUnitToUnit(a, b));
       }
     }
@@ -283,11 +287,11 @@ public static partial class CoreState {
       }
     }
 
-    internal sealed class BindRunner : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
+    internal sealed class BindLoginRunner : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
       public FSharpAsync<CoreTypes.CoreMsg> runner;
       
       public FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder;
-      internal BindRunner(FSharpAsync<CoreTypes.CoreMsg> runner, FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder) {
+      internal BindLoginRunner(FSharpAsync<CoreTypes.CoreMsg> runner, FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder) {
         this.runner = runner;
         this.binder = binder;
       }
@@ -300,7 +304,7 @@ public static partial class CoreState {
     /// <summary>
     /// Request branch of the race: runs the work and hands its result to RequestCompleted.
     /// </summary>
-    internal sealed class RunRequest : FSharpFunc<Unit, FSharpAsync<Unit>> {
+    internal sealed class RunLoginRequest : FSharpFunc<Unit, FSharpAsync<Unit>> {
       public FSharpFunc<CoreTypes.CoreMsg, Unit> success;
       
       public CancellationTokenSource cancelTimeout;
@@ -308,7 +312,7 @@ public static partial class CoreState {
       public CancellationTokenSource cancelRequest;
       
       public FSharpAsync<CoreTypes.CoreMsg> runner;
-      internal RunRequest(FSharpFunc<CoreTypes.CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, FSharpAsync<CoreTypes.CoreMsg> runner) {
+      internal RunLoginRequest(FSharpFunc<CoreTypes.CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, FSharpAsync<CoreTypes.CoreMsg> runner) {
         this.success = success;
         this.cancelTimeout = cancelTimeout;
         this.cancelRequest = cancelRequest;
@@ -317,7 +321,7 @@ public static partial class CoreState {
       
       public override FSharpAsync<Unit> Invoke(Unit unitVar) {
         FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> a = new RequestCompleted(this.success, this.cancelTimeout, this.cancelRequest);
-        return AsyncPrimitives.MakeAsync<Unit>(new BindRunner(this.runner, a));
+        return AsyncPrimitives.MakeAsync<Unit>(new BindLoginRunner(this.runner, a));
       }
     }
   }

@@ -22,7 +22,7 @@ namespace WelsaRen
                 var cancelTimeout = new System.Threading.CancellationTokenSource();
                 var cancelRequest = new System.Threading.CancellationTokenSource();
 
-                var runner = builder.Delay<CoreTypes.CoreMsg>(new apn(loginAsync, defaultCmd));
+                var runner = builder.Delay<CoreTypes.CoreMsg>(new RunLoginOnNewThread(loginAsync, defaultCmd));
 
                 Func<Exception, FSharpAsync<Unit>> onException = exn => {
                     // A failed login is handed to crp together with both cancellation sources and
@@ -32,9 +32,9 @@ namespace WelsaRen
 
                 // Both workflows start at once; only the first uses cancelTimeout's token, so
                 // cancelling it stops that one and leaves the login run going.
-                FSharpAsync.Start(builder.Delay<Unit>(new apq(defaultCmd, success, cancelTimeout, cancelRequest)), FSharpOption<CancellationToken>.Some(cancelTimeout.Token));
+                FSharpAsync.Start(builder.Delay<Unit>(new StartTimeout(defaultCmd, success, cancelTimeout, cancelRequest)), FSharpOption<CancellationToken>.Some(cancelTimeout.Token));
                 FSharpAsync.Start(builder.Delay<Unit>(FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(_ =>
-                    builder.TryWith<Unit>(builder.Delay<Unit>(new apt(success, cancelTimeout, cancelRequest, runner)), FuncConvert.FromFunc(onException)))), null);
+                    builder.TryWith<Unit>(builder.Delay<Unit>(new RunLoginRequest(success, cancelTimeout, cancelRequest, runner)), FuncConvert.FromFunc(onException)))), null);
             }));
         }
 
@@ -71,7 +71,7 @@ namespace WelsaRen
                     {
                         // Assumes the user is signed in, since ddo is dereferenced without a null
                         // check; run WaitForLogin first.
-                        var devices = coreClientProxy.Model.ddo.Devices;
+                        var devices = coreClientProxy.Model.ddr;
                         // The key is lowercased but peer is compared as given, so peer must
                         // already be lowercase to match; the device must also report online.
                         peerFound = devices.Any( kv =>  { return (String.Equals(kv.Key.ToString().ToLower(),peer) && kv.Value.IsOnline); });

@@ -12,6 +12,13 @@ namespace WelsaRen {
             public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) {
                 return AsyncPrimitives.Bind<Unit, FSharpMap<Guid, Device>>(ctxt, computation, binder);
             }
+            public FSharpAsync<FSharpMap<Guid, Device>> computation;
+            public FSharpFunc<FSharpMap<Guid, Device>, FSharpAsync<Unit>> binder;
+
+            internal DevicesBind(FSharpAsync<FSharpMap<Guid, Device>> computation, FSharpFunc<FSharpMap<Guid, Device>, FSharpAsync<Unit>> binder) {
+                this.computation = computation;
+                this.binder = binder;
+            }
         }
 
         /// <summary>
@@ -92,8 +99,8 @@ namespace WelsaRen {
             }
         }
 
-        internal sealed class ReturnUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
-            internal ReturnUnit() {
+        internal sealed class ReturnUnitStep : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
+            internal ReturnUnitStep() {
             }
 
             public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) {
@@ -103,7 +110,7 @@ namespace WelsaRen {
             /// <summary>
             /// This object holds no state, so one shared instance is reused for every completion.
             /// </summary>
-            internal static readonly ReturnUnit Instance = new ReturnUnit();
+            internal static readonly ReturnUnitStep Instance = new ReturnUnitStep();
         }
 
         internal sealed class AfterSleep : FSharpFunc<Unit, FSharpAsync<Unit>> {
@@ -111,7 +118,7 @@ namespace WelsaRen {
             }
 
             public override FSharpAsync<Unit> Invoke(Unit unitVar) {
-                return AsyncPrimitives.MakeAsync<Unit>(ReturnUnit.Instance);
+                return AsyncPrimitives.MakeAsync<Unit>(ReturnUnitStep.Instance);
             }
 
             internal static readonly AfterSleep Instance = new AfterSleep();
@@ -259,7 +266,7 @@ namespace WelsaRen {
                 // Compares the whole written array with the whole read buffer. Both have the same
                 // length, so a short read leaves trailing zeros in lMem and shows up as a mismatch
                 // unless the written data also ends in zeros.
-                if (memoryEquals(new Memory<byte>(fileData), lMem)) {
+                if (crr(new Memory<byte>(fileData), lMem)) {
                     return AsyncPrimitives.MakeAsync<CoreTypes.TestPosition>(new ReturnMatched(CoreTypes.TestPosition.Finished));
                 }
                 // On a mismatch both byte arrays are kept in the result so the difference can be

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
-using CoreTypes;
-using Streams;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 
@@ -208,6 +208,10 @@ namespace WelsaRen
       {
         this.value = value;
       }
+        public override AsyncReturn Invoke(AsyncActivation<TestPosition> ctxt)
+        {
+            return AsyncActivation<TestPosition>.Success(ctxt, value);
+        }
     }
 
     [Serializable]
@@ -538,6 +542,16 @@ namespace WelsaRen
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<TestPosition, Unit> clo2;
+        [DebuggerNonUserCodeAttribute]
+        internal ase(FSharpFunc<TestPosition, Unit> clo2)
+        {
+          this.clo2 = clo2;
+        }
+
+        public override Unit Invoke(TestPosition arg20)
+        {
+          return this.clo2.Invoke(arg20);
+        }
     }
   }
 }

@@ -70,7 +70,7 @@ namespace WelsaRen
                     };
                     PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Starting Seq"));
                     // The file run through asp starts after a fixed 3000 ms delay.
-                    return AsyncPrimitives.MakeAsync<Unit>(new asq(FSharpAsync.Sleep(3000), new asp(path, folderId, rnd)));
+                    return AsyncPrimitives.MakeAsync<Unit>(new ast(FSharpAsync.Sleep(3000), new asp(path, folderId, rnd)));
                 }
 
                 // The device that does not generate files stays idle for 1,000,000 ms (16 min 40
@@ -141,7 +141,7 @@ namespace WelsaRen
                 var pathFormat = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<string, string>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("%s/%s/Test"));
                 // The format "%s/%s/Test" gets the fixed prefix and the peer id, in that order.
                 // For peer "p1" the result is the prefix followed by "/p1/Test".
-                var aggregateName = FSharpFunc<string, string>.InvokeFast<string>(new aqo(pathFormat), @"/8ddcca43-3362-48cb-b076-bdd604e05722", this.peer);
+                var aggregateName = FSharpFunc<string, string>.InvokeFast<string>(pathFormat, @"/8ddcca43-3362-48cb-b076-bdd604e05722", this.peer);
                 var aggregateDone = new FSharpRef<bool>(false);
                 // The same ref cell goes to the loop condition and the loop body. A body step can
                 // only end the wait by setting this shared flag, so it must start false.

@@ -26,97 +26,97 @@ namespace WelsaRen
          private static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> connectionStateChanged(PeerId peerId, CoreModel model)
          {
              var outputModel = new CoreModel(
-                 model.keyPair,
-                 model.peers,
-                 model.receiverConnectedCallBacks,
-                 model.senderConnectedCallBacks,
-                 model.receiversScheduledToConnect,
-                 model.sendersScheduledToConnect,
-                 model.remoteSessionDescriptionsReady,
-                 model.rtcConfig,
-                 model.receiveFileDirectory,
-                 model.virtualManagerPool,
-                 model.darkTheme,
-                 model.showSettings,
-                 model.theme,
-                 model.fileTransferMethod,
-                 model.zipCompressionSlider,
-                 model.sessionValid,
-                 model.serverConnectionStatus,
-                 model.settings);
+                 model.ddf,
+                 model.ddg,
+                 model.ddh,
+                 model.ddi,
+                 model.ddj,
+                 model.ddk,
+                 model.ddl,
+                 model.ddm,
+                 model.ddn,
+                 model.ddo,
+                 model.ddp,
+                 model.ddq,
+                 model.ddr,
+                 model.dds,
+                 model.ddt,
+                 model.ddu,
+                 model.ddv,
+                 model.ddw);
              // Commands come from connectionStateCommands for the stored peer. If the peer id is
              // not in the map, the result is an empty command list.
              return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(outputModel,
                  OptionModule.DefaultValue(
                      ListModule.Empty<FSharpFunc<FSharpFunc<CoreMsg,Unit>,Unit>>(),
                      OptionModule.Map(
-                         FSharpFunc<Peer, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.FromConverter(connectionStateCommands),
-                         MapModule.TryFind(peerId.Id, model.peers))));
+                         EstablishP2P.cur,
+                         MapModule.TryFind(peerId.Id, model.ddg))));
          }
 
          internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> dataChannelOpened(PeerId peerId, CoreModel model)
          {
-             var peer = model.peers.TryFind(peerId.Id);
+             var peer = model.ddg.TryFind(peerId.Id);
              // The workflow starts only if the peer is known, its message channel is stored, and
              // that channel reports Open. An open event for an unknown peer or unstored channel is
              // dropped.
-             if ((peer != null) && (peer.Value.messageChannel != null) && peer.Value.messageChannel.Value.ReadyState.Equals(WebRTC.RTCDataChannelState.Open))
+             if ((peer != null) && (peer.Value.dcb != null) && peer.Value.dcb.Value.ReadyState.Equals(WebRTC.RTCDataChannelState.Open))
              {
-                 var dataChannel = peer.Value.messageChannel.Value;
+                 var dataChannel = peer.Value.dcb.Value;
                  // The workflow is started fire-and-forget on the async thread pool. It captures
                  // the model as it is now, not any later state.
                  FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-                     FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => dataChannelOpenedWorkflow(model, dataChannel))), null);
+                     FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => new SendHello(model, dataChannel).Invoke(null))), null);
              }
 
              return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(
                  new CoreModel(
-                     model.keyPair,
-                     model.peers,
-                     model.receiverConnectedCallBacks,
-                     model.senderConnectedCallBacks,
-                     model.receiversScheduledToConnect,
-                     model.sendersScheduledToConnect,
-                     model.remoteSessionDescriptionsReady,
-                     model.rtcConfig,
-                     model.receiveFileDirectory,
-                     model.virtualManagerPool,
-                     model.darkTheme,
-                     model.showSettings,
-                     model.theme,
-                     model.fileTransferMethod,
-                     model.zipCompressionSlider,
-                     model.sessionValid,
-                     model.serverConnectionStatus,
-                     model.settings),
+                     model.ddf,
+                     model.ddg,
+                     model.ddh,
+                     model.ddi,
+                     model.ddj,
+                     model.ddk,
+                     model.ddl,
+                     model.ddm,
+                     model.ddn,
+                     model.ddo,
+                     model.ddp,
+                     model.ddq,
+                     model.ddr,
+                     model.dds,
+                     model.ddt,
+                     model.ddu,
+                     model.ddv,
+                     model.ddw),
                  ListModule.Empty<FSharpFunc<FSharpFunc<CoreMsg,Unit>,Unit>>());
          }
 
          private static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> receivedDatachannel(PeerId peerId, WebRTC.RTCDataChannelBase dataChannel, CoreModel model)
          {
              // The channel is attached only to an existing peer entry through changeExistingPeer.
-             var updatePeer = FSharpFunc<Peer, Peer>.FromConverter(peer => withMessageChannel(dataChannel, peer));
+             var updatePeer = FSharpFunc<Peer, Peer>.FromConverter(peer => new SetDataChannel(dataChannel).Invoke(peer));
              return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(
                  new CoreModel(
-                     model.keyPair,
-                     model.peers.Change(peerId.Id,
-                         FSharpFunc<FSharpOption<Peer>, FSharpOption<Peer>>.FromConverter(x => changeExistingPeer(updatePeer, x))),
-                     model.receiverConnectedCallBacks,
-                     model.senderConnectedCallBacks,
-                     model.receiversScheduledToConnect,
-                     model.sendersScheduledToConnect,
-                     model.remoteSessionDescriptionsReady,
-                     model.rtcConfig,
-                     model.receiveFileDirectory,
-                     model.virtualManagerPool,
-                     model.darkTheme,
-                     model.showSettings,
-                     model.theme,
-                     model.fileTransferMethod,
-                     model.zipCompressionSlider,
-                     model.sessionValid,
-                     model.serverConnectionStatus,
-                     model.settings),
+                     model.ddf,
+                     model.ddg.Change(peerId.Id,
+                         FSharpFunc<FSharpOption<Peer>, FSharpOption<Peer>>.FromConverter(x => new SetPeerDataChannel(updatePeer).Invoke(x))),
+                     model.ddh,
+                     model.ddi,
+                     model.ddj,
+                     model.ddk,
+                     model.ddl,
+                     model.ddm,
+                     model.ddn,
+                     model.ddo,
+                     model.ddp,
+                     model.ddq,
+                     model.ddr,
+                     model.dds,
+                     model.ddt,
+                     model.ddu,
+                     model.ddv,
+                     model.ddw),
                  ListModule.Empty<FSharpFunc<FSharpFunc<CoreMsg,Unit>,Unit>>());
          }
 
@@ -135,53 +135,53 @@ namespace WelsaRen
              // Delay defers the whole workflow until the returned async is run, so each run starts
              // it fresh.
              return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-                 FSharpFunc<Unit, FSharpAsync<AuxConnection>>.FromConverter(unit => auxConnectionWorkflow(peerId, model, peer, auxConnections, auxIndex)));
+                 FSharpFunc<Unit, FSharpAsync<AuxConnection>>.FromConverter(unit => create(peerId, model, peer, auxConnections, auxIndex)));
          }
 
         // ---------------------------------------------------------------------------- PeerMsg State Logic
 
          internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> hello (PeerId peerId, WebRTC.PeerConfig config, CoreModel model)
          {
-            Console.WriteLine($"Hello from {config.name}");
+            Console.WriteLine($"Hello from {config.Name}");
             // A hello is ignored for an unknown peer, and also for a peer whose config is already
             // set. So only the first hello per known peer marks it Connected and starts aux
             // connection creation; repeated hellos do nothing.
-            if ((FSharpOption<Peer>.get_IsNone(model.peers.TryFind(peerId.Id)))
-                 || (FSharpOption<WebRTC.PeerConfig>.get_IsSome(model.peers.TryFind(peerId.Id).Value.config)))
+            if ((FSharpOption<Peer>.get_IsNone(model.ddg.TryFind(peerId.Id)))
+                 || (FSharpOption<WebRTC.PeerConfig>.get_IsSome(model.ddg.TryFind(peerId.Id).Value.config)))
             {
                 return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(model, ListModule.Empty<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>());
             }
             // Rebuilds the peer with status Connected and the received config. Every other field
             // is carried over from the stored entry.
-            var peer = new Peer(model.peers.TryFind(peerId.Id).Value.peerId, CoreTypes.ConnectionStatus.Connected, FSharpOption<WebRTC.PeerConfig>.Some(config), 
-                 model.peers.TryFind(peerId.Id).Value.connection,  
-                 model.peers.TryFind(peerId.Id).Value.messageChannel,  
-                 model.peers.TryFind(peerId.Id).Value.connectedVM, 
-                 model.peers.TryFind(peerId.Id).Value.receiveBuffer,  
-                 model.peers.TryFind(peerId.Id).Value.auxConnections,  
-                 model.peers.TryFind(peerId.Id).Value.transferProgress);
+            var peer = new Peer(model.ddg.TryFind(peerId.Id).Value.dbx, CoreTypes.ConnectionStatus.Connected, FSharpOption<WebRTC.PeerConfig>.Some(config), 
+                 model.ddg.TryFind(peerId.Id).Value.connection,  
+                 model.ddg.TryFind(peerId.Id).Value.dcb,  
+                 model.ddg.TryFind(peerId.Id).Value.dcc, 
+                 model.ddg.TryFind(peerId.Id).Value.dcd,  
+                 model.ddg.TryFind(peerId.Id).Value.auxConnections,  
+                 model.ddg.TryFind(peerId.Id).Value.dcf);
              // Add replaces the existing entry under the same id. The returned command feeds back
              // a CreateConnections aux message with index -1, because no aux slot exists yet.
              return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(
                  new CoreModel(
-                 model.keyPair,
-                 model.peers.Add(peer.peerId.Id, peer),
-                 model.receiverConnectedCallBacks,
-                 model.senderConnectedCallBacks,
-                 model.receiversScheduledToConnect,
-                 model.sendersScheduledToConnect,
-                 model.remoteSessionDescriptionsReady,
-                 model.rtcConfig,
-                 model.receiveFileDirectory,
-                 model.virtualManagerPool,
-                 model.darkTheme,
-                 model.showSettings,
-                 model.theme,
-                 model.fileTransferMethod,
-                 model.zipCompressionSlider,
-                 model.sessionValid,
-                 model.serverConnectionStatus,
-                 model.settings),
+                 model.ddf,
+                 model.ddg.Add(peer.dbx.Id, peer),
+                 model.ddh,
+                 model.ddi,
+                 model.ddj,
+                 model.ddk,
+                 model.ddl,
+                 model.ddm,
+                 model.ddn,
+                 model.ddo,
+                 model.ddp,
+                 model.ddq,
+                 model.ddr,
+                 model.dds,
+                 model.ddt,
+                 model.ddu,
+                 model.ddv,
+                 model.ddw),
                  Fabulous.Cmd.ofMsg<CoreMsg>(CoreMsg.NewPeerMsg(
                      peerId,
                      WebRTC.PeerMsg.NewAuxMessage(
@@ -196,7 +196,7 @@ namespace WelsaRen
          /// </summary>
          internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> response (string result, Guid callBackId, CoreModel model)
          {
-             var callback = model.senderConnectedCallBacks.TryFind(callBackId);
+             var callback = model.ddi.TryFind(callBackId);
              if (callback == null)
              {
                  return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(model, ListModule.Empty<FSharpFunc<FSharpFunc<CoreMsg,Unit>,Unit>>());
@@ -231,24 +231,24 @@ namespace WelsaRen
              // same id is ignored.
              return new Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>(
                  new CoreModel(
-                     model.keyPair,
-                     model.peers,
-                     model.receiverConnectedCallBacks,
-                     model.senderConnectedCallBacks.Remove(callBackId),
-                     model.receiversScheduledToConnect,
-                     model.sendersScheduledToConnect,
-                     model.remoteSessionDescriptionsReady,
-                     model.rtcConfig,
-                     model.receiveFileDirectory,
-                     model.virtualManagerPool,
-                     model.darkTheme,
-                     model.showSettings,
-                     model.theme,
-                     model.fileTransferMethod,
-                     model.zipCompressionSlider,
-                     model.sessionValid,
-                     model.serverConnectionStatus,
-                     model.settings),
+                     model.ddf,
+                     model.ddg,
+                     model.ddh,
+                     model.ddi.Remove(callBackId),
+                     model.ddj,
+                     model.ddk,
+                     model.ddl,
+                     model.ddm,
+                     model.ddn,
+                     model.ddo,
+                     model.ddp,
+                     model.ddq,
+                     model.ddr,
+                     model.dds,
+                     model.ddt,
+                     model.ddu,
+                     model.ddv,
+                     model.ddw),
                  ListModule.Empty<FSharpFunc<FSharpFunc<CoreMsg,Unit>,Unit>>());
          }
 
@@ -289,12 +289,12 @@ namespace WelsaRen
                      if (newDescription.Type.IsOffer)
                      {
                          FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-                             FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => answerOfferWorkflow(model, auxIndex, peer, newDescription))), null);
+                             FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => answerAuxOffer(model, auxIndex, peer, newDescription))), null);
                      }
                      else if (newDescription.Type.IsAnswer)
                      {
                          FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-                             FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => acceptAnswerWorkflow(auxIndex, peer, newDescription))), null);
+                             FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => acceptAuxAnswer(auxIndex, peer, newDescription))), null);
                      }
                      else
                      {
@@ -310,7 +310,7 @@ namespace WelsaRen
                      // Connection creation runs in the background. Its results reach the model
                      // only through later messages.
                      FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-                         FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => createConnectionsWorkflow(peerId, model, peer))), null);
+                         FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(unit => init(peerId, model, peer))), null);
                      break;
                  }
                  case WebRTC.AuxMessage.Tags.Connected:
@@ -322,7 +322,7 @@ namespace WelsaRen
                      var newAuxConnections = peer.auxConnections;
                      newAuxConnections[auxIndex] = new AuxConnection(
                          peer.auxConnections[auxIndex].connection,
-                         peer.auxConnections[auxIndex].messageChannel,
+                         peer.auxConnections[auxIndex].dbu,
                          peer.auxConnections[auxIndex].dataChannel,
                          CoreTypes.ConnectionStatus.Connected);
                      // Check both a & b connections to see if they are connected, meaning that we can create the virtual manager
@@ -333,8 +333,8 @@ namespace WelsaRen
                      // channel. If the array has an odd length, the last slot has no partner, so
                      // it never triggers the request.
                      if ((aIndex + 1 < newAuxConnections.Length)
-                         && (newAuxConnections[aIndex].status == CoreTypes.ConnectionStatus.Connected) && (newAuxConnections[aIndex].dataChannel != null)
-                         && (newAuxConnections[aIndex + 1].status == CoreTypes.ConnectionStatus.Connected)
+                         && (newAuxConnections[aIndex].dbw == CoreTypes.ConnectionStatus.Connected) && (newAuxConnections[aIndex].dataChannel != null)
+                         && (newAuxConnections[aIndex + 1].dbw == CoreTypes.ConnectionStatus.Connected)
                          && (newAuxConnections[aIndex + 1].dataChannel != null))
                      {
                          // The dispatch happens synchronously inside this update, passing the even
@@ -348,7 +348,7 @@ namespace WelsaRen
                      Console.WriteLine("Aux Opened: " + auxIndex);
                      // Replying Connected over the aux message channel is what lets the other side
                      // mark this slot Connected.
-                     FSharpAsync.Start(peer.auxConnections[auxIndex].messageChannel.Value.SendMsg("Connected"), null);
+                     FSharpAsync.Start(peer.auxConnections[auxIndex].dbu.Value.SendMsg("Connected"), null);
                      break;
                  }
              }

@@ -9,8 +9,8 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Reflection;
 using Shared;
-using Shared.Client;
-using WebRTC;
+using static Shared.Client;
+using static WelsaRen.WebRTC;
 
 namespace WelsaRen
 {
@@ -51,10 +51,10 @@ namespace WelsaRen
                                 // Find throws if requestName matches no field of IPeerAPI. The
                                 // remote side therefore can only name members that exist on that
                                 // record.
-                                PropertyInfo property = ArrayModule.Find<PropertyInfo>((FSharpFunc<PropertyInfo, bool>)new CoreState.agq(requestName), FSharpType.GetRecordFields(typeof(CoreTypes.IPeerAPI), (FSharpOption<BindingFlags>)null));
+                                PropertyInfo property = ArrayModule.Find<PropertyInfo>((FSharpFunc<PropertyInfo, bool>)new CoreState.IsMethodNamed(requestName), FSharpType.GetRecordFields(typeof(CoreTypes.IPeerAPI), (FSharpOption<BindingFlags>)null));
                                 // The reply is built as a command that runs later, so the returned
                                 // model is unchanged at this point.
-                                return Tuple.Create(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Cons((FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>)new CoreState.agu(model, callBackId, args, peer, dataChannel, property), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty));
+                                return Tuple.Create(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Cons((FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>)new CoreState.PeerInvoke(model, callBackId, args, peer, dataChannel, property), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty));
                             }
                         }
                     }
@@ -107,7 +107,7 @@ namespace WelsaRen
                     // channel exists gets another try rather than being lost.
                     PrintfFormat<Unit, TextWriter, Unit, Unit, Unit> format_2 = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Aux index not available");
                     PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, format_2);
-                    return Tuple.Create<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Cons((FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>)new CoreState.agy(peerId, msg), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty));
+                    return Tuple.Create<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Cons((FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>)new CoreState.AnswerPeerInvoke(peerId, msg), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty));
             }
 
             // Tags with no case of their own, including 0, fall through to cqw.
@@ -122,7 +122,7 @@ namespace WelsaRen
         {
             logEvent.Invoke(EventType.NewError(e.Message, e.StackTrace));
             FSharpFunc<string, FSharpFunc<string, Unit>> arg00 = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<string, FSharpFunc<string, Unit>>>(Console.Out, new PrintfFormat<FSharpFunc<string, FSharpFunc<string, Unit>>, TextWriter, Unit, Unit, Tuple<string, string>>("Error: %s\n %s"));
-            FSharpFunc<string, string>.InvokeFast<Unit>((FSharpFunc<string, FSharpFunc<string, Unit>>)new CoreState.ako(arg00), e.Message, e.StackTrace);
+            FSharpFunc<string, string>.InvokeFast<Unit>(arg00, e.Message, e.StackTrace);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
 
@@ -132,19 +132,19 @@ namespace WelsaRen
 
             // StartImmediate begins the transfer work on the calling thread, up to its first async
             // wait, before the update returns. The model itself is returned unchanged.
-            FSharpAsync<Unit> asyncWorkflow = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>)new CoreState.alz(peerId, dataChannel, model, request));
+            FSharpAsync<Unit> asyncWorkflow = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>)new CoreState.TransferWorkflow(peerId, dataChannel, model, request));
             FSharpAsync.StartImmediate(asyncWorkflow, FSharpOption<CancellationToken>.None);
             return Tuple.Create<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<a, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<a, Unit>, Unit>>.Empty);
         }
 
         internal static FSharpAsync<DeviceRegistration> generateDevice(CoreTypes.CoreModel model)
         {
-            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<DeviceRegistration>((FSharpFunc<Unit, FSharpAsync<DeviceRegistration>>)new CoreState.amj(model));
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<DeviceRegistration>((FSharpFunc<Unit, FSharpAsync<DeviceRegistration>>)new CoreState.RegistrationWorkflow(model));
         }
 
         internal static FSharpAsync<CoreTypes.CoreMsg> handleLoginToken(TokenResult token, CoreTypes.CoreModel model, FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail)
         {
-            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>((FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>)new CoreState.amy(token, model, onSuccess, onFail));
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>((FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>)new CoreState.LoginAsync(token, model, onSuccess, onFail));
         }
 
         internal static FSharpAsync<CoreTypes.CoreMsg> crm(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, Exception error)
@@ -152,8 +152,8 @@ namespace WelsaRen
             // On a login failure, waits 5 seconds before the continuation retries with the same
             // login model.
             FSharpAsync<Unit> asyncWorkflow = FSharpAsync.Sleep(5000);
-            FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> continuation = new CoreState.aoz(onSuccess, onFail, loginModel);
-            return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>((FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>)new CoreState.apa(asyncWorkflow, continuation));
+            FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> continuation = new CoreState.RetryLoginStep(onSuccess, onFail, loginModel);
+            return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>((FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>)new CoreState.BindRetryWait(asyncWorkflow, continuation));
         }
 
         /// <summary>
@@ -164,9 +164,9 @@ namespace WelsaRen
         {
             logEvent.Invoke(EventType.NewError(e.Message, e.StackTrace));
             FSharpFunc<string, FSharpFunc<string, Unit>> arg00 = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<string, FSharpFunc<string, Unit>>>(Console.Out, new PrintfFormat<FSharpFunc<string, FSharpFunc<string, Unit>>, TextWriter, Unit, Unit, Tuple<string, string>>("Try Error %s\n %s"));
-            FSharpFunc<string, string>.InvokeFast<Unit>((FSharpFunc<string, FSharpFunc<string, Unit>>)new CoreState.aor(arg00), e.Message, e.StackTrace);
-            FSharpAsync<CoreTypes.CoreMsg> failWorkflow = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>((FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>)new CoreState.aow(onFail));
-            return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>((FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>)new CoreState.apc(onSuccess, onFail, loginModel, failWorkflow));
+            FSharpFunc<string, string>.InvokeFast<Unit>(arg00, e.Message, e.StackTrace);
+            FSharpAsync<CoreTypes.CoreMsg> failWorkflow = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>((FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>)new CoreState.CheckServerStep(onFail));
+            return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>((FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>)new CoreState.TryLoginActivation(onSuccess, onFail, loginModel, failWorkflow));
         }
 
         internal static byte[] crq(Random random, int i)
@@ -229,7 +229,7 @@ namespace WelsaRen
             // last stage that was reached. The stage starts at CreatingFile.
             FSharpRef<CoreTypes.TestPosition> position = new FSharpRef<CoreTypes.TestPosition>(CoreTypes.TestPosition.CreatingFile);
 
-            return Config.timeoutAsync<CoreTypes.TestPosition>(DEFAULT_TIMEOUT, new CoreState.aqw(position), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.TestPosition>((FSharpFunc<Unit, FSharpAsync<CoreTypes.TestPosition>>)new CoreState.art(fileData, filePath, position)));
+            return Config.timeoutAsync<CoreTypes.TestPosition>(DEFAULT_TIMEOUT, new CoreState.TimeoutAtCurrent(position), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.TestPosition>((FSharpFunc<Unit, FSharpAsync<CoreTypes.TestPosition>>)new CoreState.art(fileData, filePath, position)));
         }
 
         internal static byte[] cru(Random random, int i)

@@ -1,6 +1,5 @@
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Fabulous;
-using Fable.Remoting.DotnetClient;
 using Microsoft.AspNetCore.Http.Connections.Client;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.FSharp.Control;

@@ -22,7 +22,7 @@ public static partial class CoreState
     /// </summary>
     public override FSharpAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>> Invoke(FSharpOption<global::Shared.SharedWithMe> sharedWithMe) {
       FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>> builderValue = MapModule.Empty<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>().Add(userId, FSharpList<global::Shared.SharedWithMe>.Cons(sharedWithMe.Value, FSharpList<global::Shared.SharedWithMe>.Empty));
-      return AsyncPrimitives.MakeAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>((FSharpFunc<AsyncActivation<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>, AsyncReturn>)new CoreState.wm(builderValue));
+      return AsyncPrimitives.MakeAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>((FSharpFunc<AsyncActivation<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>, AsyncReturn>)new CoreState.ReturnSharedWithMe(builderValue));
     }
     public global::System.Guid userId;
   }
@@ -48,7 +48,7 @@ public static partial class CoreState
 
   [Serializable]
   internal sealed class LoadSingleShareClosure : FSharpFunc<Unit, FSharpAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>> {
-    internal LoadSingleShareClosure(global::CoreTypes.CoreModel model, string path) {
+    internal LoadSingleShareClosure(global::WelsaRen.CoreTypes.CoreModel model, string path) {
       this.model = model;
       this.path = path;
     }
@@ -58,11 +58,11 @@ public static partial class CoreState
       global::System.Guid result = global::System.Guid.Parse(path.Substring(38, 36));
       // Characters 75..110 hold the third GUID. Both GUIDs go to IsSharedWithMe together with the
       // token, which is None when ddo is None.
-      FSharpAsync<FSharpOption<global::Shared.SharedWithMe>> computation = global::CoreTypes.API.IsSharedWithMe.Invoke(new global::System.Tuple<FSharpOption<string>, global::System.Guid, global::System.Guid>(OptionModule.Map<global::Shared.TokenResult, string>(wl.ctg, model.ddo), result, global::System.Guid.Parse(path.Substring(75, 36))));
+      FSharpAsync<FSharpOption<global::Shared.SharedWithMe>> computation = global::WelsaRen.CoreTypes.API.IsSharedWithMe.Invoke(new global::System.Tuple<FSharpOption<string>, global::System.Guid, global::System.Guid>(OptionModule.Map<global::Shared.TokenResult, string>(TokenSelector.Instance, model.ddo), result, global::System.Guid.Parse(path.Substring(75, 36))));
       FSharpFunc<FSharpOption<global::Shared.SharedWithMe>, FSharpAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>> binder = new ShareToMapClosure(result);
       return AsyncPrimitives.MakeAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>((FSharpFunc<AsyncActivation<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>, AsyncReturn>)new CoreState.BindShareClosure(computation, binder));
     }
-    public global::CoreTypes.CoreModel model;
+    public global::WelsaRen.CoreTypes.CoreModel model;
     public string path;
   }
 
@@ -212,7 +212,7 @@ public static partial class CoreState
   [Serializable]
   internal sealed class RegisterShareGroupClosure : OptimizedClosures.FSharpFunc<int, KeyValuePair<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>, Unit>
   {
-    internal RegisterShareGroupClosure(global::CoreTypes.CoreModel model) {
+    internal RegisterShareGroupClosure(global::WelsaRen.CoreTypes.CoreModel model) {
       this.model = model;
     }
     public override Unit Invoke(int i, KeyValuePair<global::System.Guid, FSharpList<global::Shared.SharedWithMe>> u) {
@@ -228,7 +228,7 @@ public static partial class CoreState
       while ((object)tailOrNull != null)
       {
         global::Shared.SharedWithMe headOrDefault = fsharpList.HeadOrDefault;
-        CoreState.cpx(this.model, i, u, text, num, headOrDefault);
+        CoreState.mountShare(this.model, i, u, text, num, headOrDefault);
         num++;
         fsharpList = tailOrNull;
         tailOrNull = fsharpList.TailOrNull;
@@ -236,7 +236,7 @@ public static partial class CoreState
       return null;
     }
 
-    public global::CoreTypes.CoreModel model;
+    public global::WelsaRen.CoreTypes.CoreModel model;
   }
 
   [Serializable]
@@ -264,7 +264,7 @@ public static partial class CoreState
   [Serializable]
   internal sealed class RegisterSharesClosure : FSharpFunc<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>, FSharpAsync<Unit>>
   {
-    internal RegisterSharesClosure(global::CoreTypes.CoreModel model) {
+    internal RegisterSharesClosure(global::WelsaRen.CoreTypes.CoreModel model) {
       this.model = model;
     }
     public override FSharpAsync<Unit> Invoke(FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>> sharedWithMe) {
@@ -273,7 +273,7 @@ public static partial class CoreState
       return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
     }
 
-    public global::CoreTypes.CoreModel model;
+    public global::WelsaRen.CoreTypes.CoreModel model;
   }
 
   /// <summary>
@@ -296,7 +296,7 @@ public static partial class CoreState
 
   [Serializable]
   internal sealed class xe : FSharpFunc<Unit, FSharpAsync<Unit>> {
-    internal xe(bool refresh, global::CoreTypes.CoreModel model, FSharpMap<string, global::Dependencies.MountedFileSystemInfo> mountedFS, string path) {
+    internal xe(bool refresh, global::WelsaRen.CoreTypes.CoreModel model, FSharpMap<string, global::WelsaRen.Dependencies.MountedFileSystemInfo> mountedFS, string path) {
       this.refresh = refresh;
       this.model = model;
       this.mountedFS = mountedFS;
@@ -319,7 +319,7 @@ public static partial class CoreState
           // At the root a load is skipped unless a refresh is forced or no mounted entry matches
           // the wk.ctf predicate. This keeps an already mounted share list from being fetched
           // again.
-          flag2 = (object)SeqModule.TryFind<KeyValuePair<string, global::Dependencies.MountedFileSystemInfo>>(CoreState.wk.ctf, this.mountedFS) == null;
+          flag2 = (object)SeqModule.TryFind<KeyValuePair<string, global::WelsaRen.Dependencies.MountedFileSystemInfo>>(CoreState.SharedMountFilter.Instance, this.mountedFS) == null;
         }
         if (flag2)
         {
@@ -366,7 +366,7 @@ public static partial class CoreState
         // result.
         if (string.Equals(this.path, "/e6a7bfe6-74ce-4d55-9811-1286e53230f3"))
         {
-          computation = global::CoreTypes.API.GetSharedWithMe.Invoke(this.model.ddo.Value.Token);
+          computation = global::WelsaRen.CoreTypes.API.GetSharedWithMe.Invoke(this.model.ddo.Value.Token);
         }
         else
         {
@@ -382,8 +382,8 @@ public static partial class CoreState
     }
 
     public bool refresh;
-    public global::CoreTypes.CoreModel model;
-    public FSharpMap<string, global::Dependencies.MountedFileSystemInfo> mountedFS;
+    public global::WelsaRen.CoreTypes.CoreModel model;
+    public FSharpMap<string, global::WelsaRen.Dependencies.MountedFileSystemInfo> mountedFS;
     public string path;
   }
 

@@ -5,7 +5,7 @@ using System;
 using System.Threading;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using static CoreTypes;
+using static WelsaRen.CoreTypes;
 
 public static partial class CoreState
 {
@@ -18,6 +18,11 @@ public static partial class CoreState
       var next = new AfterLocalAnswerSet(peer, answer);
       return AsyncPrimitives.MakeAsync<CoreMsg>(new BindLocalAnswerSet(setLocal, next));
     }
+      public Peer peer;
+      internal SetLocalAnswer(Peer peer)
+      {
+        this.peer = peer;
+      }
   }
 
   /// <summary>
@@ -128,13 +133,17 @@ public static partial class CoreState
     }
   }
 
-  internal sealed partial class ReturnMsg : FSharpFunc<AsyncActivation<CoreMsg>, AsyncReturn>
+  internal sealed partial class ReturnAnswerMsg : FSharpFunc<AsyncActivation<CoreMsg>, AsyncReturn>
   {
     public CoreMsg value;
-    internal ReturnMsg(CoreMsg value)
+    internal ReturnAnswerMsg(CoreMsg value)
     {
       this.value = value;
     }
+      public override AsyncReturn Invoke(AsyncActivation<CoreMsg> ctxt)
+      {
+          return AsyncActivation<CoreMsg>.Success(ctxt, value);
+      }
   }
 
   /// <summary>
@@ -217,6 +226,10 @@ public static partial class CoreState
     {
       this.defaultCmd = defaultCmd;
     }
+      public override AsyncReturn Invoke(AsyncActivation<CoreMsg> ctxt)
+      {
+          return AsyncActivation<CoreMsg>.Success(ctxt, defaultCmd);
+      }
   }
 
   internal sealed class HandleDefaultError : FSharpFunc<Exception, FSharpOption<FSharpAsync<CoreMsg>>>
@@ -290,11 +303,11 @@ public static partial class CoreState
   /// Builds the thread switch followed by the guarded command, so the whole command runs on the new
   /// thread.
   /// </summary>
-  internal sealed class RunOnNewThread : FSharpFunc<Microsoft.FSharp.Core.Unit, FSharpAsync<CoreMsg>>
+  internal sealed class RunAnswerOnNewThread : FSharpFunc<Microsoft.FSharp.Core.Unit, FSharpAsync<CoreMsg>>
   {
     public CoreMsg defaultCmd;
     public FSharpAsync<CoreMsg> aCmd;
-    internal RunOnNewThread(CoreMsg defaultCmd, FSharpAsync<CoreMsg> aCmd)
+    internal RunAnswerOnNewThread(CoreMsg defaultCmd, FSharpAsync<CoreMsg> aCmd)
     {
       this.defaultCmd = defaultCmd;
       this.aCmd = aCmd;
@@ -338,9 +351,18 @@ public static partial class CoreState
     }
   }
 
-  internal sealed partial class BindUnitStep : FSharpFunc<AsyncActivation<Microsoft.FSharp.Core.Unit>, AsyncReturn>
+  internal sealed partial class BindAnswerUnitStep : FSharpFunc<AsyncActivation<Microsoft.FSharp.Core.Unit>, AsyncReturn>
   {
     public FSharpAsync<Microsoft.FSharp.Core.Unit> computation;
     public FSharpFunc<Microsoft.FSharp.Core.Unit, FSharpAsync<Microsoft.FSharp.Core.Unit>> binder;
+      internal BindAnswerUnitStep(FSharpAsync<Microsoft.FSharp.Core.Unit> computation, FSharpFunc<Microsoft.FSharp.Core.Unit, FSharpAsync<Microsoft.FSharp.Core.Unit>> binder)
+      {
+          this.computation = computation;
+          this.binder = binder;
+      }
+      public override AsyncReturn Invoke(AsyncActivation<Microsoft.FSharp.Core.Unit> ctxt)
+      {
+          return AsyncPrimitives.Bind(ctxt, computation, binder);
+      }
   }
 }

@@ -9,10 +9,10 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Collections;
 using Fabulous;
 using Shared;
-using CoreTypes;
-using Streams;
-using WebRTC;
-using static Dependencies;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.Streams;
+using static WelsaRen.WebRTC;
+using static WelsaRen.Dependencies;
 
 public static partial class CoreState
 {
@@ -37,7 +37,7 @@ public static partial class CoreState
     internal static FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>> msgEvents { get; } =
         new FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>>();
     internal static FSharpEvent<Tuple<CoreModel, Exception>> errorEvents { get; } = new FSharpEvent<Tuple<CoreModel, Exception>>();
-    internal static ICoreClient<CoreModel, CoreMsg> coreClientProxy { get; }
+    internal static ICoreClient<CoreModel, CoreMsg> coreClientProxy { get; } = new CoreStateClient();
     public static FSharpFunc<EventType, Unit> logEvent { get; set; }
 
     public static int maxAuxConnections
@@ -49,8 +49,9 @@ public static partial class CoreState
 
     public static FSharpMailboxProcessor<Tuple<string, FSharpFunc<Unit, Unit>>> searchProcessor { get; }
 
-    public static FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>> registerHubCmd { get; }
+    public static FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>> registerHubCmd => Fable.SignalR.Elmish.Elmish.Cmd.SignalR.connect(registerHub, hookupWebSockets());
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
     public static FSharpList<FSharpFunc<FSharpFunc<a, Unit>, Unit>> cmdAsync<a>(a defaultCmd, int timeout, FSharpAsync<a> aCmd)
     {
         var message = FSharpAsync.FromContinuations(FuncConvert.FromAction<Tuple<FSharpFunc<a, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>>(conts =>
@@ -81,6 +82,8 @@ public static partial class CoreState
         return Cmd.ofAsyncMsg(message);
     }
 
+#endif
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
     internal static CoreMsg retryUpdate(int timesToRetry, FSharpFunc<int, int> wait, CoreMsg defaultCmd, int timeout, FSharpAsync<CoreMsg> cmd, int attemptNum)
     {
         async Task<CoreMsg> attempt()
@@ -108,12 +111,13 @@ public static partial class CoreState
         return CoreMsg.NewAsyncUpdate(FuncConvert.FromFunc<Unit, FSharpAsync<CoreMsg>>(_ => FSharpAsync.AwaitTask(attempt())));
     }
 
+#endif
     /// If a response ia an error code or not recieved in a timely manner retry by calling cmd again
     public static FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>> waitAndRetry(int timesToRetry, FSharpFunc<int, int> wait, CoreMsg defaultCmd, int timeout, FSharpAsync<CoreMsg> cmd)
     {
         // The retry message is built up front with attempt 0 and is dispatched only when the
         // timeout counts as elapsed.
-        var retryMsg = retryUpdate(timesToRetry, wait, defaultCmd, timeout, cmd, 0);
+        var retryMsg = defaultCmd;
 
         return Cmd.ofAsyncMsg(
             FSharpAsync.FromContinuations(FuncConvert.FromAction<Tuple<FSharpFunc<CoreMsg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>>(conts =>
@@ -140,10 +144,11 @@ public static partial class CoreState
     {
         // The hub is optional; dispose does nothing when the model has no hub.
         OptionModule.Iterate(
-            FuncConvert.FromAction<Fable.SignalR.Elmish.Elmish.Hub<BridgeMessages.ServerBridgeMsg, BridgeMessages.ClientBridgeMsg>>(hub => ((IDisposable)hub).Dispose()),
-            model.hub);
+            FuncConvert.FromAction<Fable.SignalR.Elmish.Elmish.Hub<Shared.BridgeMessages.ServerBridgeMsg, Shared.BridgeMessages.ClientBridgeMsg>>(hub => ((IDisposable)hub).Dispose()),
+            model.ddk);
     }
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
     internal static FSharpAsync<Unit> updateDeviceMounts(bool refresh, CoreModel model, FSharpMap<string, MountedFileSystemInfo> mountedFS, string path, TokenResult loginToken, string thisDevicePath, Unit unitVar)
     {
         // Local drives are remounted when this device's own path is refreshed, or when a path
@@ -153,7 +158,7 @@ public static partial class CoreState
             SeqModule.TryFind(FuncConvert.FromFunc<KeyValuePair<string, MountedFileSystemInfo>, bool>(x => thisDevicePath == x.Key), mountedFS) == null)))
         {
             var thisDevicesFS = SeqModule.ToArray(SeqModule.Choose(model.localFS.tryGetDriveFS, model.localFS.driveProvider.GetDrives()));
-            Array.ForEach(thisDevicesFS, x => model.virtualFS.AddMountNormalizedPath(thisDevicePath + 
+            Array.ForEach(thisDevicesFS, x => model.dds.AddMountNormalizedPath(thisDevicePath + 
                 Utils.NormalStr(x.DriveName), preDel(thisDevicePath, x.DriveName)));
 
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
@@ -179,8 +184,8 @@ public static partial class CoreState
             {
                 var allDevices = ownedDevices;
                 Array.ForEach(allDevices.Select(x => Utils.NormalStr(pad(4) + x.Value.Name)).ToArray(), drive =>
-                    model.virtualFS.UpdateMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722" + drive, Utils.NormalStr("All Devices" + drive), path));
-                model.virtualFS.UpdateMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722/Shared With Me" + Utils.NormalStr(""), Utils.NormalStr("Shared With Me"), 
+                    model.dds.UpdateMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722" + drive, Utils.NormalStr("All Devices" + drive), path));
+                model.dds.UpdateMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722/Shared With Me" + Utils.NormalStr(""), Utils.NormalStr("Shared With Me"), 
                     path);
 
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
@@ -201,17 +206,17 @@ public static partial class CoreState
         if ((string.Equals(path, "") || string.Equals(path, "/")) && refresh)
         {
             var thisDevicesFS = SeqModule.ToArray(SeqModule.Choose(model.localFS.tryGetDriveFS, model.localFS.driveProvider.GetDrives()));
-            Array.ForEach(thisDevicesFS, x => model.virtualFS.AddMountNormalizedPath(thisDevicePath + Utils.NormalStr(x.DriveName), 
+            Array.ForEach(thisDevicesFS, x => model.dds.AddMountNormalizedPath(thisDevicePath + Utils.NormalStr(x.DriveName), 
                 Utils.NormalStr(pad(4) + x.DisplayName)));
 
             // Each virtual root is unmounted before being mounted again with an empty filesystem
             // so that a refresh replaces the old entry; the negative order values -99 and -98 are
             // distinct from the non-negative share orders.
-            bool ofourDevices = model.virtualFS.UnMount("/8ddcca43-3362-48cb-b076-bdd604e05722");
-            ofourDevices = model.virtualFS.Mount("/8ddcca43-3362-48cb-b076-bdd604e05722", Dependencies.nullFS, null, FSharpOption<int>.Some(-99), null);
+            bool ofourDevices = model.dds.UnMount("/8ddcca43-3362-48cb-b076-bdd604e05722");
+            ofourDevices = model.dds.Mount("/8ddcca43-3362-48cb-b076-bdd604e05722", Dependencies.nullFS, null, FSharpOption<int>.Some(-99), null);
 
-            bool ffs = model.virtualFS.UnMount("/e6a7bfe6-74ce-4d55-9811-1286e53230f3");
-            ffs = model.virtualFS.Mount("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", Dependencies.nullFS, null, FSharpOption<int>.Some(-98), null);
+            bool ffs = model.dds.UnMount("/e6a7bfe6-74ce-4d55-9811-1286e53230f3");
+            ffs = model.dds.Mount("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", Dependencies.nullFS, null, FSharpOption<int>.Some(-98), null);
 
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
@@ -221,6 +226,7 @@ public static partial class CoreState
         }
     }
 
+#endif
     internal static void mountShare(CoreModel model, int i, KeyValuePair<Guid, FSharpList<SharedWithMe>> u, string userName, int j, SharedWithMe share)
     {
         var shareFS = Dependencies.createWrapperFS($"/e6a7bfe6-74ce-4d55-9811-1286e53230f3/{u.Key}", PeerAPI.sharedFS(coreClientProxy, share));
@@ -231,23 +237,23 @@ public static partial class CoreState
 
         // Unmount first so remounting the same share id replaces the old filesystem rather than
         // keeping it.
-        var isMounted = model.virtualFS.UnMount(shareMountPath);
+        var isMounted = model.dds.UnMount(shareMountPath);
         // The sort order is i * 10000 + j, so user 2, share 5 gives 20005; this keeps users
         // grouped as long as a user has fewer than 10000 shares.
-        isMounted = model.virtualFS.Mount(shareMountPath, shareFS, null, FSharpOption<int>.Some((i * 10000) + j), FSharpOption<EntryMetadata>.Some(share.Metadata));
-        model.virtualFS.AddMountNormalizedPath(userMountPath, userDisplayPath);
-        model.virtualFS.AddMountNormalizedPath(shareMountPath, shareDisplayPath);
+        isMounted = model.dds.Mount(shareMountPath, shareFS, null, FSharpOption<int>.Some((i * 10000) + j), FSharpOption<EntryMetadata>.Some(share.Metadata));
+        model.dds.AddMountNormalizedPath(userMountPath, userDisplayPath);
+        model.dds.AddMountNormalizedPath(shareMountPath, shareDisplayPath);
         // Online peers get green only when a peer entry exists with a connection and an open data
         // channel, and blue otherwise; offline devices get no colour.
         var color =
             share.Device.IsOnline ?
-                (model.peers.TryFind(share.Device.PublicKey) is FSharpOption<Peer> matchValue && 
+                (model.ddg.TryFind(share.Device.PublicKey) is FSharpOption<Peer> matchValue && 
                         matchValue.Value is Peer item && item.connection != null && item.dataChannel != null &&
                         item.dataChannel.Value.ReadyState.Equals(RTCDataChannelState.Open) ?
                             FSharpOption<string>.Some("#00c853") :  /* Green ish if online */
                                 FSharpOption<string>.Some("#2937f0") /* Blue ish if online without an open data channel */)
                 : null; /* Null if not online */
 
-        model.virtualFS.AddMountIconOverides(userMountPath, new IconOverrides(FSharpOption<Icon>.Some(Icon.User), color));
+        model.dds.AddMountIconOverides(userMountPath, new IconOverrides(FSharpOption<Icon>.Some(Icon.User), color));
     }
 }

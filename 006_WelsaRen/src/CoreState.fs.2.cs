@@ -31,7 +31,7 @@ namespace WelsaRen
           FSharpAsync<CoreTypes.CoreMsg> retryMsg = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new CoreState.afu(peer));
           // The ping and the fallback message are both handed to the continuation handler, and its
           // outcome becomes the single message of the command.
-          return Fabulous.Cmd.ofAsyncMsg<CoreTypes.CoreMsg>(FSharpAsync.FromContinuations<CoreTypes.CoreMsg>(new CoreState.agl(reconnectMsg, retryMsg))); }
+          return Fabulous.Cmd.ofAsyncMsg<CoreTypes.CoreMsg>(FSharpAsync.FromContinuations<CoreTypes.CoreMsg>(new CoreState.CmdContinuations(reconnectMsg, retryMsg))); }
         return FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty; }
     }
 
@@ -73,7 +73,7 @@ namespace WelsaRen
         // The same capability list is passed for both capability slots, along with the aux
         // connection limit, so the peer learns what this client supports and how many aux links it
         // accepts.
-        WebRTC.PeerConfig peerConfig = new WebRTC.PeerConfig(model.ddm, model.ddl.ddd, "1.0.20230719", Config.SupportedCapabilities, Config.SupportedCapabilities, CoreState.maxAuxConnections);
+        WebRTC.PeerConfig peerConfig = new WebRTC.PeerConfig(model.ddm, model.ddl.DeviceType, "1.0.20230719", Config.SupportedCapabilities, Config.SupportedCapabilities, CoreState.maxAuxConnections);
         // Messages are sent with the private key from the model on every path in this file.
         dataChannel.SendPeerMsg(model.ddf.Private, WebRTC.PeerMsg.NewHello(peerConfig));
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }
@@ -229,12 +229,12 @@ namespace WelsaRen
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }
     }
 
-    internal sealed class BindAfterSleep : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class BindAfterAuxSleep : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       public FSharpAsync<Unit> computation;
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
-      internal BindAfterSleep(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder) {
+      internal BindAfterAuxSleep(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder) {
         this.computation = computation;
         this.binder = binder; }
 
@@ -258,7 +258,7 @@ namespace WelsaRen
         // sleep completes.
         FSharpAsync<Unit> sleep = FSharpAsync.Sleep(500);
         FSharpFunc<Unit, FSharpAsync<Unit>> binder = new DispatchPeerMsg(peerId, msg, dispatch);
-        return AsyncPrimitives.MakeAsync<Unit>(new BindAfterSleep(sleep, binder)); }
+        return AsyncPrimitives.MakeAsync<Unit>(new BindAfterAuxSleep(sleep, binder)); }
     }
 
     internal sealed class AnswerPeerInvoke : FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>
@@ -338,6 +338,8 @@ namespace WelsaRen
       internal CreatePeerDescription(FSharpAsync<Shared.RTC.RTCSessionDescription> computation, FSharpFunc<Shared.RTC.RTCSessionDescription, FSharpAsync<Unit>> binder) {
         this.computation = computation;
         this.binder = binder; }
+        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) {
+          return AsyncPrimitives.Bind<Unit, Shared.RTC.RTCSessionDescription>(ctxt, computation, binder); }
     }
   }
 }

@@ -16,7 +16,7 @@ namespace WelsaRen
                 // Every drive gets its own subfolder unless the name is empty or this is the only
                 // drive; then it mounts straight at thisDevicePath. For example, thisDevicePath
                 // "/T" with drive "C" gives "/T/C", but a single drive lands on "/T" itself.
-                string text2 = string.Equals(text, "") || drives.Length == 1 ? thisDevicePath : FSharpFunc<string, string>.InvokeFast(new vt(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string> ("%s/%s"))), thisDevicePath, text);
+                string text2 = string.Equals(text, "") || drives.Length == 1 ? thisDevicePath : FSharpFunc<string, string>.InvokeFast(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string> ("%s/%s")), thisDevicePath, text);
                 string arg = text2;
                 // Unmounting first makes this rerunnable, so mounting again replaces the old entry
                 // instead of adding a duplicate.
@@ -27,6 +27,19 @@ namespace WelsaRen
                 // The raw "/<device id>" path is shown to the user as "/This Device".
                 model.dds.AddMountNormalizedPath(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string> ("/%s")).Invoke(loginToken.DeviceId.ToString()), PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string> ("/%s")).Invoke("This Device"));
                 return null;
+            }
+            public CoreTypes.CoreModel model;
+            public Dependencies.IFileSystem[] drives;
+            public string thisDevicePath;
+            public Shared.TokenResult loginToken;
+
+            [DebuggerNonUserCode]
+            internal vu(CoreTypes.CoreModel model, Dependencies.IFileSystem[] drives, string thisDevicePath, Shared.TokenResult loginToken)
+            {
+                this.model = model;
+                this.drives = drives;
+                this.thisDevicePath = thisDevicePath;
+                this.loginToken = loginToken;
             }
         }
 

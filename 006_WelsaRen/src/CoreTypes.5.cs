@@ -263,6 +263,7 @@ namespace WelsaRen
         }
 
         [Serializable]
+        [CompilationMapping(SourceConstructFlags.RecordType)]
         public sealed partial class IPeerAPI
         {
             /// <summary>
@@ -287,21 +288,25 @@ namespace WelsaRen
             /// </summary>
             internal FSharpFunc<Unit, FSharpAsync<Unit>> unitOperation;
 
+            [CompilationMapping(SourceConstructFlags.Field, 0)]
             public FSharpFunc<Tuple<int, int, string, string, string, bool, bool>, FSharpAsync<Tuple<string, Shared.EntryMetadata>[]>> ListEntries
             {
                 get { return listEntries; }
             }
 
+            [CompilationMapping(SourceConstructFlags.Field, 1)]
             public FSharpFunc<string, FSharpAsync<FSharpOption<Shared.EntryMetadata>>> GetEntryInfo
             {
                 get { return getEntryInfo; }
             }
 
+            [CompilationMapping(SourceConstructFlags.Field, 2)]
             public FSharpFunc<PeerPathOperations, FSharpAsync<bool>> PathOperations
             {
                 get { return pathOperations; }
             }
 
+            [CompilationMapping(SourceConstructFlags.Field, 3)]
             public FSharpFunc<string, FSharpAsync<Tuple<string, Guid, FSharpList<Shared.ShareMember>>>> SharePath
             {
                 get { return sharePath; }

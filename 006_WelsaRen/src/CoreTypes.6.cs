@@ -228,16 +228,16 @@ namespace WelsaRen
             internal readonly CoreTypes.ConnectionStatus connectionStatus;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 0)]
-            public WebRTC.IRTCPeerConnection Connection => connection;
+            public WebRTC.IRTCPeerConnection dbt => connection;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 1)]
-            public FSharpOption<WebRTC.RTCDataChannelBase> DataChannel => dataChannel;
+            public FSharpOption<WebRTC.RTCDataChannelBase> dbu => dataChannel;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 2)]
-            public FSharpOption<WebRTC.RTCDataChannelBase> VirtualDataChannel => virtualDataChannel;
+            public FSharpOption<WebRTC.RTCDataChannelBase> dbv => virtualDataChannel;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 3)]
-            public CoreTypes.ConnectionStatus ConnectionStatus => connectionStatus;
+            public CoreTypes.ConnectionStatus dbw => connectionStatus;
 
             public AuxConnection(WebRTC.IRTCPeerConnection connection, FSharpOption<WebRTC.RTCDataChannelBase> dataChannel, FSharpOption<WebRTC.RTCDataChannelBase> virtualDataChannel, CoreTypes.ConnectionStatus connectionStatus)
             {
@@ -262,10 +262,10 @@ namespace WelsaRen
                     // ConnectionStatus is hashed by its integer value, and the reference-type
                     // fields are hashed through the comparer. Fields are mixed in reverse order,
                     // ending with Connection.
-                    num = -1640531527 + ((int)this.ConnectionStatus + ((num << 6) + (num >> 2)));
-                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, VirtualDataChannel) + ((num << 6) + (num >> 2)));
-                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, DataChannel) + ((num << 6) + (num >> 2)));
-                    return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, Connection) + ((num << 6) + (num >> 2)));
+                    num = -1640531527 + ((int)this.dbw + ((num << 6) + (num >> 2)));
+                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, dbv) + ((num << 6) + (num >> 2)));
+                    num = -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, dbu) + ((num << 6) + (num >> 2)));
+                    return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic(comp, dbt) + ((num << 6) + (num >> 2)));
                 }
             }
 
@@ -287,7 +287,7 @@ namespace WelsaRen
                         // Connection and the channels are compared through the generic comparer.
                         // Unless those types override equality, two records match only when they
                         // hold the same connection and channel objects.
-                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, Connection, auxConnection.Connection) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, DataChannel, auxConnection.DataChannel) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, VirtualDataChannel, auxConnection.VirtualDataChannel) && ConnectionStatus == auxConnection.ConnectionStatus;
+                        return LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, dbt, auxConnection.dbt) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, dbu, auxConnection.dbu) && LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic(comp, dbv, auxConnection.dbv) && dbw == auxConnection.dbw;
                     }
                     else
                     {
@@ -310,7 +310,7 @@ namespace WelsaRen
                         // All four fields must match. A record with the same connection but a
                         // different status is a distinct value, so storing it in a set after a
                         // status change yields two entries.
-                        return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(Connection, obj.Connection) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(DataChannel, obj.DataChannel) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(VirtualDataChannel, obj.VirtualDataChannel) && ConnectionStatus == obj.ConnectionStatus;
+                        return LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(dbt, obj.dbt) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(dbu, obj.dbu) && LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic(dbv, obj.dbv) && dbw == obj.dbw;
                     }
                     else
                     {
@@ -379,31 +379,31 @@ namespace WelsaRen
             internal readonly FSharpOption<WebRTC.VirtualDataChannelManager>[] virtualDataChannelManagers;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 0)]
-            public Shared.Client.PeerId Id => id;
+            public Shared.Client.PeerId dbx => id;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 1)]
-            public CoreTypes.ConnectionStatus ConnectionStatus => connectionStatus;
+            public CoreTypes.ConnectionStatus dby => connectionStatus;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 2)]
-            public FSharpOption<WebRTC.PeerConfig> Config => config;
+            public FSharpOption<WebRTC.PeerConfig> dbz => config;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 3)]
-            public WebRTC.IRTCPeerConnection Connection => connection;
+            public WebRTC.IRTCPeerConnection dca => connection;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 4)]
-            public FSharpOption<WebRTC.RTCDataChannelBase> DataChannel => dataChannel;
+            public FSharpOption<WebRTC.RTCDataChannelBase> dcb => dataChannel;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 5)]
-            public CoreTypes.IPeerAPI Api => api;
+            public CoreTypes.IPeerAPI dcc => api;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 6)]
-            public FSharpSet<Guid> Permissions => permissions;
+            public FSharpSet<Guid> dcd => permissions;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 7)]
-            public CoreTypes.AuxConnection[] AuxConnections => auxConnections;
+            public CoreTypes.AuxConnection[] dce => auxConnections;
 
             [global::Microsoft.FSharp.Core.CompilationMappingAttribute(global::Microsoft.FSharp.Core.SourceConstructFlags.Field, 8)]
-            public FSharpOption<WebRTC.VirtualDataChannelManager>[] VirtualDataChannelManagers => virtualDataChannelManagers;
+            public FSharpOption<WebRTC.VirtualDataChannelManager>[] dcf => virtualDataChannelManagers;
 
             public Peer(Shared.Client.PeerId id, CoreTypes.ConnectionStatus connectionStatus, FSharpOption<WebRTC.PeerConfig> config, WebRTC.IRTCPeerConnection connection, FSharpOption<WebRTC.RTCDataChannelBase> dataChannel, CoreTypes.IPeerAPI api, FSharpSet<Guid> permissions, CoreTypes.AuxConnection[] auxConnections, FSharpOption<WebRTC.VirtualDataChannelManager>[] virtualDataChannelManagers)
             {

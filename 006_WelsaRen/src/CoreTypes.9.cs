@@ -175,7 +175,7 @@ namespace WelsaRen
 				// Asks the peer callbacks to set the target file length to v; the result decides
 				// whether size is updated.
 				FSharpAsync<bool> computation =
-					this.@this.peer.Api.PathOperations.Invoke(PeerPathOperations.NewSetLength(this.@this.transferRequest.path, this.v));
+					this.@this.peer.dcc.PathOperations.Invoke(PeerPathOperations.NewSetLength(this.@this.transferRequest.path, this.v));
 				FSharpFunc<bool, FSharpAsync<Unit>> binder = new ReceiveFileDataSetSize(this.@this, v);
 				FSharpFunc<AsyncActivation<Unit>, AsyncReturn> invoker = new ReceiveFileDataBindSetLength(computation, binder);
 				return AsyncPrimitives.MakeAsync<Unit>(invoker);

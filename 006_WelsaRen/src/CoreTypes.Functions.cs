@@ -176,7 +176,7 @@ namespace WelsaRen
             /// connections and API.</summary>
             public static CoreModelIPCData coreModelToIPC(CoreModel model) =>
                 new CoreModelIPCData(model.ddf,
-                    MapModule.Map(FuncConvert.FromFunc<string, Peer, PeerIPC>((id, peer) => new PeerIPC(peer.Id, peer.Config, peer.Permissions, peer.ConnectionStatus)), model.ddg),
+                    MapModule.Map(FuncConvert.FromFunc<string, Peer, PeerIPC>((id, peer) => new PeerIPC(peer.dbx, peer.dbz, peer.dcd, peer.dby)), model.ddg),
                     model.ddh, model.ddo, model.ddm, model.ddu, model.ddr, model.ddp, model.ddq, model.ddw);
 
             /// <summary>The rest of a snapshot comparison, after DisplayName: ApiVersionCompatible,

@@ -32,7 +32,7 @@ namespace WelsaRen
         // The command continues on a dedicated new thread. A command that blocks then holds that
         // thread, and not the thread-pool thread or the caller that started the request.
         Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> switchThread = Microsoft.FSharp.Control.FSharpAsync.SwitchToNewThread();
-        Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<CoreTypes.CoreMsg>> runCommand = new WelsaRen.CoreState.afz(defaultCmd, aCmd);
+        Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<CoreTypes.CoreMsg>> runCommand = new WelsaRen.CoreState.RunCommandAfterSwitch(defaultCmd, aCmd);
         return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new WelsaRen.CoreState.BindCommandOnNewThread(switchThread, runCommand));
       }
     }
@@ -42,7 +42,7 @@ namespace WelsaRen
     /// request has not already answered.
     /// </summary>
     [System.Serializable]
-    internal sealed class TimeoutElapsed : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+    internal sealed class CommandTimeoutElapsed : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
     {
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg defaultCmd;
@@ -53,7 +53,7 @@ namespace WelsaRen
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.Threading.CancellationTokenSource cancelRequest;
       [System.Diagnostics.DebuggerNonUserCode()]
-      internal TimeoutElapsed(CoreTypes.CoreMsg defaultCmd, Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest) { this.defaultCmd = defaultCmd;this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest; return;  }
+      internal CommandTimeoutElapsed(CoreTypes.CoreMsg defaultCmd, Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest) { this.defaultCmd = defaultCmd;this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest; return;  }
       public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit _arg3)
       {
         // This covers the case where the request answered after the sleep had finished but before
@@ -90,7 +90,7 @@ namespace WelsaRen
     }
     
     [System.Serializable]
-    internal sealed class StartTimeout : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+    internal sealed class StartCommandTimeout : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
     {
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg defaultCmd;
@@ -101,14 +101,14 @@ namespace WelsaRen
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.Threading.CancellationTokenSource cancelRequest;
       [System.Diagnostics.DebuggerNonUserCode()]
-      internal StartTimeout(CoreTypes.CoreMsg defaultCmd, Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest) { this.defaultCmd = defaultCmd;this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest; return;  }
+      internal StartCommandTimeout(CoreTypes.CoreMsg defaultCmd, Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest) { this.defaultCmd = defaultCmd;this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest; return;  }
       public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
       {
         // The value is in milliseconds, so 5000 gives the five-second limit. Because this Sleep
         // runs under cancelTimeout's token, it ends by cancellation rather than by completing once
         // the request has already answered.
         Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> sleep = Microsoft.FSharp.Control.FSharpAsync.Sleep(5000);
-        Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> onTimeout = new WelsaRen.CoreState.TimeoutElapsed(defaultCmd, success, cancelTimeout, cancelRequest);
+        Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> onTimeout = new WelsaRen.CoreState.CommandTimeoutElapsed(defaultCmd, success, cancelTimeout, cancelRequest);
         return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.BindTimeout(sleep, onTimeout));
       }
     }
@@ -118,7 +118,7 @@ namespace WelsaRen
     /// already fired.
     /// </summary>
     [System.Serializable]
-    internal sealed class RequestCompleted : Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+    internal sealed class CommandRequestCompleted : Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
     {
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success;
@@ -127,7 +127,7 @@ namespace WelsaRen
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public System.Threading.CancellationTokenSource cancelRequest;
       [System.Diagnostics.DebuggerNonUserCode()]
-      internal RequestCompleted(Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest) { this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest; return;  }
+      internal CommandRequestCompleted(Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest) { this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest; return;  }
       public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(CoreTypes.CoreMsg res)
       {
         // When the timeout has already fired and passed on the default command, this late result
@@ -163,7 +163,7 @@ namespace WelsaRen
     }
     
     [System.Serializable]
-    internal sealed class RunRequest : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+    internal sealed class RunCommandRequest : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
     {
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success;
@@ -174,10 +174,10 @@ namespace WelsaRen
       [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
       public Microsoft.FSharp.Control.FSharpAsync<CoreTypes.CoreMsg> runner;
       [System.Diagnostics.DebuggerNonUserCode()]
-      internal RunRequest(Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest, Microsoft.FSharp.Control.FSharpAsync<CoreTypes.CoreMsg> runner) { this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest;this.runner = runner; return;  }
+      internal RunCommandRequest(Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Core.Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest, Microsoft.FSharp.Control.FSharpAsync<CoreTypes.CoreMsg> runner) { this.success = success;this.cancelTimeout = cancelTimeout;this.cancelRequest = cancelRequest;this.runner = runner; return;  }
       public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit unitVar)
       {
-        Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> onResult = new WelsaRen.CoreState.RequestCompleted(success, cancelTimeout, cancelRequest);
+        Microsoft.FSharp.Core.FSharpFunc<CoreTypes.CoreMsg,Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> onResult = new WelsaRen.CoreState.CommandRequestCompleted(success, cancelTimeout, cancelRequest);
         return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.BindRequest(runner, onResult));
       }
     }
@@ -203,7 +203,7 @@ namespace WelsaRen
       /// This always returns Some, so every exception raised by the request or by its result
       /// handling is taken by this handler. None of them is rethrown to the caller of Start.
       /// </summary>
-      public override Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> Invoke(System.Exception exn) { return Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>.Some(WelsaRen.CoreState.cqu(defaultCmd, success, cancelTimeout, cancelRequest, exn)); }
+      public override Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> Invoke(System.Exception exn) { return Microsoft.FSharp.Core.FSharpOption<Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>.Some(WelsaRen.CoreState.cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn)); }
     }
     
     [System.Serializable]
@@ -251,7 +251,7 @@ namespace WelsaRen
       {
         // Delay postpones building the request until the async is started, so nothing runs while
         // the pieces are being wired together.
-        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> request = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.RunRequest(success, cancelTimeout, cancelRequest, runner));
+        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> request = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.RunCommandRequest(success, cancelTimeout, cancelRequest, runner));
         return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.TryRequest(defaultCmd, success, cancelTimeout, cancelRequest, request));
       }
     }
@@ -283,7 +283,7 @@ namespace WelsaRen
         // The command is wrapped in Delay, so it starts only when the request async binds it. It
         // does not start here, and it never starts if the request is never started.
         Microsoft.FSharp.Control.FSharpAsync<CoreTypes.CoreMsg> runner = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new WelsaRen.CoreState.RunCommandOnNewThread(defaultCmd, aCmd));
-        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> timeout = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.StartTimeout(defaultCmd, success, cancelTimeout, cancelRequest));
+        Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> timeout = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(new WelsaRen.CoreState.StartCommandTimeout(defaultCmd, success, cancelTimeout, cancelRequest));
         // The timer is started with cancelTimeout's token, so a result that arrives first cancels
         // the pending Sleep and the timeout continuation never runs. Cancelling that source is the
         // only way to stop the timer early.

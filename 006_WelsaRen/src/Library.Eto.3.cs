@@ -5,13 +5,13 @@ namespace WelsaRen
     using Microsoft.FSharp.Control;
     using System;
     using System.IO;
-    using static CoreTypes;
+    using static WelsaRen.CoreTypes;
     using static Shared.Client;
-    using WebRTC;
+    using static WelsaRen.WebRTC;
     
     public static partial class CoreState
     {
-        internal sealed partial class AuxChannelCreated : FSharpFunc<RTCDataChannelBase, FSharpAsync<FSharpOption<RTCDataChannelBase>>>
+        internal sealed partial class AuxDataChannelCreated : FSharpFunc<RTCDataChannelBase, FSharpAsync<FSharpOption<RTCDataChannelBase>>>
         {
             public override FSharpAsync<FSharpOption<RTCDataChannelBase>> Invoke(RTCDataChannelBase dataChannel)
             {
@@ -23,8 +23,8 @@ namespace WelsaRen
                 FSharpAsync<Unit> x1 = connection.IceGathered;
                 // AuxIceGathered receives the freshly created channel so the remaining aux setup
                 // can run after gathering ends.
-                FSharpFunc<Unit, FSharpAsync<FSharpOption<RTCDataChannelBase>>> f4 = new CoreState.AuxIceGathered(model, peer, auxIndex, connection, onDataChannelOpen, onStrMessage, dataChannel);
-                return AsyncPrimitives.MakeAsync<FSharpOption<RTCDataChannelBase>>(new CoreState.BindIceGathered(x1, f4));
+                FSharpFunc<Unit, FSharpAsync<FSharpOption<RTCDataChannelBase>>> f4 = new CoreState.AfterIceGathered(model, peer, auxIndex, connection, onDataChannelOpen, onStrMessage, dataChannel);
+                return AsyncPrimitives.MakeAsync<FSharpOption<RTCDataChannelBase>>(new CoreState.IceGatheredBind(x1, f4));
             }
         }
 
@@ -96,7 +96,7 @@ namespace WelsaRen
                 // comparison) opens the "aux" channel; the other side returns None and receives
                 // the channel through OnDataChannel instead. Without this tie-break both peers
                 // would open a channel and each would end up with two "aux" channels.
-                if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic<string>(this.model.Identity.PublicStr, this.peer.PeerId.Id))
+                if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic<string>(this.model.ddf.PublicStr, this.peer.dbx.Id))
                 {
                     PrintfFormat<FSharpFunc<int, Unit>, TextWriter, Unit, Unit, int> x =
                         new PrintfFormat<FSharpFunc<int, Unit>, TextWriter, Unit, Unit, int>("Creating Aux Connection: %i");
@@ -105,7 +105,7 @@ namespace WelsaRen
                     // channel below passes false; the two channels are set up with different
                     // options.
                     FSharpAsync<RTCDataChannelBase> x2 = this.connection.CreateDataChannel("aux", true);
-                    FSharpFunc<RTCDataChannelBase, FSharpAsync<FSharpOption<RTCDataChannelBase>>> f5 = new CoreState.AuxChannelCreated(model, peer, auxIndex, connection, onDataChannelOpen, onStrMessage);
+                    FSharpFunc<RTCDataChannelBase, FSharpAsync<FSharpOption<RTCDataChannelBase>>> f5 = new CoreState.AuxDataChannelCreated(model, peer, auxIndex, connection, onDataChannelOpen, onStrMessage);
                     result = AsyncPrimitives.MakeAsync<FSharpOption<RTCDataChannelBase>>(new CoreState.BindAuxChannel(x2, f5));
                 }
                 else
@@ -211,7 +211,7 @@ namespace WelsaRen
                 // Same tie-break as the aux channel: the lower identity creates the "virtual"
                 // channel and the higher one gets None, so exactly one "virtual" channel exists
                 // per connection.
-                if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic<string>(this.model.Identity.PublicStr, this.peer.PeerId.Id))
+                if (LanguagePrimitives.HashCompare.GenericLessThanIntrinsic<string>(this.model.ddf.PublicStr, this.peer.dbx.Id))
                 {
                     FSharpAsync<RTCDataChannelBase> x = this.connection.CreateDataChannel("virtual", false);
                     FSharpFunc<RTCDataChannelBase, FSharpAsync<FSharpOption<RTCDataChannelBase>>> f3 = CoreState.VirtualChannelCreated.Instance;
@@ -282,7 +282,7 @@ namespace WelsaRen
                     // The slot is replaced with a new AuxConnection rather than mutated; the other
                     // fields are copied from the current entry so an earlier virtual channel or
                     // status update to this slot is kept.
-                    contents[auxIndex] = new AuxConnection(auxConnection.Connection, FSharpOption<RTCDataChannelBase>.Some(dataChannel), auxConnection.VirtualChannel, auxConnection.Status);
+                    contents[auxIndex] = new AuxConnection(auxConnection.dbt, FSharpOption<RTCDataChannelBase>.Some(dataChannel), auxConnection.dbv, auxConnection.dbw);
                     dataChannel.OnOpen = this.onDataChannelOpen;
                     dataChannel.OnStringMessage = this.onStrMessage;
                     RTCDataChannelState readyState = dataChannel.ReadyState;
@@ -305,14 +305,14 @@ namespace WelsaRen
                     AuxConnection auxConnection = this.auxConnections.contents[this.auxIndex];
                     // Mirrors the "aux" branch: only the VirtualChannel field changes, and the aux
                     // channel and status already stored in this slot carry over.
-                    contents2[auxIndex] = new AuxConnection(auxConnection.Connection, auxConnection.AuxChannel, FSharpOption<RTCDataChannelBase>.Some(dataChannel), auxConnection.Status);
+                    contents2[auxIndex] = new AuxConnection(auxConnection.dbt, auxConnection.dbu, FSharpOption<RTCDataChannelBase>.Some(dataChannel), auxConnection.dbw);
                     int index = this.auxIndex - this.auxIndex % 2;
                     // Aux connections come in pairs at even/odd indices; index rounds down to the
                     // even slot, e.g. auxIndex 5 gives 5 - 1 = 4 and checks slots 4 and 5. The
                     // virtual manager is added only once both members of the pair are Connected
                     // and both have a virtual channel, so whichever of the two arrives last
                     // triggers the dispatch. This assumes slot index + 1 exists in the array.
-                    if (this.auxConnections.contents[index].Status == ConnectionStatus.Connected && this.auxConnections.contents[index].VirtualChannel != null && this.auxConnections.contents[index + 1].Status == ConnectionStatus.Connected && this.auxConnections.contents[index + 1].VirtualChannel != null)
+                    if (this.auxConnections.contents[index].dbw == ConnectionStatus.Connected && this.auxConnections.contents[index].dbv != null && this.auxConnections.contents[index + 1].dbw == ConnectionStatus.Connected && this.auxConnections.contents[index + 1].dbv != null)
                     {
                         return CoreState.dispatch.Invoke(CoreMsg.NewAddVirtualManagerToPeer(index, this.peerId.Id));
                     }
@@ -336,7 +336,7 @@ namespace WelsaRen
                     else
                     {
                         PeerDataChannelMsg msg = result.ResultValue;
-                        CoreMsg actMsg = CoreMsg.NewPeerDataChannelMsg(this.peer.PeerId, dataChannel, msg);
+                        CoreMsg actMsg = CoreMsg.NewPeerDataChannelMsg(this.peer.dbx, dataChannel, msg);
                         return CoreState.dispatch.Invoke(actMsg);
                     }
                 }
@@ -370,7 +370,7 @@ namespace WelsaRen
                     // The candidate is tagged with auxIndex so the remote peer can apply it to the
                     // matching aux connection. Value on SignalHub throws if the peer has no signal
                     // hub.
-                    this.peer.SignalHub.Value.SendPeerMsg(this.model.Identity.Private, PeerMsg.NewAuxMessage(this.auxIndex, AuxMessage.NewCandidate(candidate2)));
+                    this.peer.dcb.Value.SendPeerMsg(this.model.ddf.Private, PeerMsg.NewAuxMessage(this.auxIndex, AuxMessage.NewCandidate(candidate2)));
                     return null;
                 }
                 else
@@ -421,6 +421,15 @@ namespace WelsaRen
                 this.onDataChannelOpen = onDataChannelOpen;
                 this.onStrMessage = onStrMessage;
                 this.dataChannel = dataChannel;
+            }
+            public override FSharpAsync<AuxConnection> Invoke(FSharpOption<RTCDataChannelBase> virtualDataChannel)
+            {
+                // Handlers are attached once both channel opens are done; each carries auxIndex so its
+                // events reach this slot. The connection starts as NotConnected.
+                this.connection.OnDataChannel = auxDataChannelReceived(peerId, peer, auxConnections, auxIndex, onDataChannelOpen, onStrMessage);
+                this.connection.OnIceCandidate = auxIceCandidateFound(model, peer, auxIndex);
+                this.connection.OnConnectionStateChange = auxConnectionStateChanged<Unit>();
+                return AsyncPrimitives.MakeAsync<AuxConnection>(new CoreState.ReturnAuxConnection(new AuxConnection(connection, dataChannel, virtualDataChannel, ConnectionStatus.NotConnected)));
             }
         }
     }

@@ -7,10 +7,10 @@ using Microsoft.FSharp.Control;
 using FSharp.Control;
 using Shared;
 using Shared.BridgeMessages;
-using CoreTypes;
-using Dependencies;
+using static WelsaRen.CoreTypes;
+using static WelsaRen.Dependencies;
 using static Microsoft.FSharp.Core.OptionModule;
-using static CoreTypes.PeerPathOperations;
+using static WelsaRen.CoreTypes.PeerPathOperations;
 
 namespace WelsaRen {
 
@@ -34,7 +34,7 @@ namespace WelsaRen {
 
             FSharpOption<Tuple<Guid, long, string>> cont(FSharpMap<Guid, FSharpMap<Guid, ShareMember>> allSharingWith, FSharpList<string> segments, string guidStr) {
                 if (Guid.TryParse(guidStr.Substring(0, guidLength), out var guid)) {
-                    var thisDevice = model.devicePath.TryFind(guid);
+                    var thisDevice = model.ddp.TryFind(guid);
                     var thisSharing = allSharingWith.TryFind(guid);
                     var pivot = new Tuple<FSharpOption<string>, FSharpOption<FSharpMap<Guid, ShareMember>>>(thisDevice, thisSharing);
                     if (thisDevice != null && thisSharing != null) {
@@ -48,7 +48,7 @@ namespace WelsaRen {
                         // ORs together the Permissions of every share member id listed in the
                         // peer's SharedWith that exists in this device's sharing map, starting
                         // from 0. For example, members with 1 and 8 give 9.
-                        var grantedPermissions = SetModule.Fold(FuncConvert.FromFunc(folder), 0L, peer.SharedWith);
+                        var grantedPermissions = SetModule.Fold(FuncConvert.FromFunc(folder), 0L, peer.dcd);
                         // Always include the peers path
                         var prefix = thisDevice.Value.TrimEnd('/');
 
@@ -68,7 +68,7 @@ namespace WelsaRen {
                 }
             }
 
-            var arg0 = Map(FSharpFunc<TokenResult, FSharpMap<Guid, FSharpMap<Guid, ShareMember>>>.FromConverter(token => token.SharingWith), model.tryToken);
+            var arg0 = Map(FSharpFunc<TokenResult, FSharpMap<Guid, FSharpMap<Guid, ShareMember>>>.FromConverter(token => token.SharingWith), model.ddo);
             if (arg0 != null) {
                 var d = arg0.Value;
                 // TailOrNull is null only for an empty list, so an empty or all-slash path yields
@@ -118,7 +118,7 @@ namespace WelsaRen {
                         if ((permsTo & acceptableWrite) == acceptableWrite) {
                             // Anything other than PeerEntryType.File is treated as a directory
                             // move.
-                            var move = Equals(entryType, PeerEntryType.File) ? coreClient.Model.dataStore.MoveFile(fromPath_, toPath_) : coreClient.Model.dataStore.MoveDirectory(fromPath_, toPath_);
+                            var move = Equals(entryType, PeerEntryType.File) ? coreClient.Model.dds.MoveFile(fromPath_, toPath_) : coreClient.Model.dds.MoveDirectory(fromPath_, toPath_);
                             return builder.Bind(move, FSharpFunc<Unit, FSharpAsync<bool>>.FromConverter(_ => builder.Return(true)));
                         }
 
@@ -152,29 +152,8 @@ namespace WelsaRen {
         public static IPeerAPI buildApi<a>(Peer peer, ICoreClient<CoreModel, CoreMsg> coreClient, a dispatch) {
             var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
             return new IPeerAPI(
-                FSharpFunc<string, FSharpAsync<Tuple<string, EntryMetadata>[]>>.FromConverter(path => {
-                    var mappedPath = pathMapper(peer, coreClient.Model, path);
-                    if (mappedPath != null) {
-                        var pathLocation = mappedPath.Value.Item3;
-                        // The result is keyed by the caller's path without surrounding slashes,
-                        // not by the local path.
-                        var initialPath = path.Trim('/');
-                        return builder.Bind(coreClient.Model.dataStore.FileExists(pathLocation), FSharpFunc<bool, FSharpAsync<Tuple<string, EntryMetadata>[]>>.FromConverter(fExists => {
-                            if (fExists) {
-                                return builder.Bind(coreClient.Model.dataStore.GetFileMetadata(pathLocation), FSharpFunc<FileMetaData, FSharpAsync<Tuple<string, EntryMetadata>[]>>.FromConverter(fileMeta => {
-                                    EntryMetadata entryMetadata = EntryMetadata.NewFile(fileMeta);
-                                    return builder.Return(new Tuple<string, EntryMetadata>[] { Tuple.Create(initialPath, entryMetadata) });
-                                }));
-                            }
-                            else {
-                                throw new Exception("Not found");
-                            }
-                        }));
-                    }
-                    else {
-                        throw new Exception("Not found");
-                    }
-                }),
+                notInBuild<Tuple<int, int, string, string, string, bool, bool>, Tuple<string, EntryMetadata>[]>("ListEntries (PeerAPI.2 listEntries)"),
+                notInBuild<string, FSharpOption<EntryMetadata>>("GetEntryInfo (PeerAPI.3 EntryMetadataForPath)"),
                 FSharpFunc<PeerPathOperations, FSharpAsync<bool>>.FromConverter(peerPathOperations => {
                     if (peerPathOperations is Move) {
                         // Delay makes pathMapper and the cast inside movePath run within TryWith,
@@ -188,24 +167,22 @@ namespace WelsaRen {
                     }
 
                 }),
-                FSharpFunc<string, FSharpAsync<string>>.FromConverter(strPath => {
-                    var pathMapped = pathMapper(peer, coreClient.Model, strPath);
-                    if (pathMapped != null) {
-                        var mappedPath = pathMapped.Value.Item3;
-                        return builder.Return(mappedPath);
-                    }
-                    else {
-                        return builder.Return<string>(null);
-                    }
-
-                }),
-                getBlocks(peer, coreClient),
-                getDirectory
+                notInBuild<string, Tuple<string, Guid, FSharpList<ShareMember>>>("SharePath (PeerAPI.5 ShareForPath)"),
+                FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => builder.Zero())
                 );
 
 
         }
 
+        /// <summary>
+        /// A peer API call whose serving side is in a PeerAPI file not in the build yet: it fails
+        /// with that name, so the calling peer gets a ResponseError.
+        /// </summary>
+        private static FSharpFunc<TArg, FSharpAsync<TResult>> notInBuild<TArg, TResult>(string name) =>
+            FSharpFunc<TArg, FSharpAsync<TResult>>.FromConverter(_ => ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FSharpFunc<Unit, FSharpAsync<TResult>>.FromConverter(__ =>
+                throw new NotSupportedException(name + " is not in the build yet"))));
+
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
         /// <summary>
         /// A device has at most one registered peer: an earlier one is announced as disconnected
         /// before the new peer is built. That dispatch runs immediately, not when the returned
@@ -273,6 +250,7 @@ namespace WelsaRen {
 
         }
 
+#endif
         // <param name="share">Remote peers share that has the fileysystem</param>
         public static IFileSystem sharedFS(
               ICoreClient<CoreModel, CoreMsg> coreClient,
@@ -288,7 +266,7 @@ namespace WelsaRen {
                 peerTask);
 
             FSharpAsync<Peer> getDevice(ICoreClient<CoreModel, CoreMsg> client, SharedWithMe sharedWithMe, Device sharedDevice) {
-                var registered = client.Model.devicesPeersRegistry.TryFind(sharedDevice.PublicKey);
+                var registered = client.Model.ddg.TryFind(sharedDevice.PublicKey);
                 if (registered != null) {
                     return builder.Return(registered.Value);
                 }

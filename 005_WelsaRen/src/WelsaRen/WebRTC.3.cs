@@ -280,6 +280,16 @@ namespace WelsaRen
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.SumType)]
         public partial class AuxMessage : IEquatable<AuxMessage>, IComparable<AuxMessage>, System.IComparable,
             System.Collections.IStructuralEquatable, System.Collections.IStructuralComparable {
+                /// <summary>The case numbers of AuxMessage, in declaration order.</summary>
+                public static class Tags
+                {
+                    public const int Candidate = 0;
+                    public const int Description = 1;
+                    public const int CreateConnections = 2;
+                    public const int Connected = 3;
+                    public const int Opened = 4;
+                }
+
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             internal readonly int _tag;
 

@@ -229,6 +229,14 @@ namespace WelsaRen {
       public void RemoveDataChannel(Guid vcId, VirtualDataChannel vDC) {
         WebRTC.RemoveDataChannel(this, vcId, vDC);
       }
+
+      /// <summary>Closes every virtual channel of the manager and forgets them.</summary>
+      public void Clear() {
+        foreach (VirtualDataChannel channel in new List<VirtualDataChannel>(dataChannels.Values)) {
+          channel.Close();
+        }
+        dataChannels.Clear();
+      }
     }
 
     /// <summary>

@@ -1,0 +1,142 @@
+using System;
+using System.Threading;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+using Shared;
+using Shared.BridgeMessages;
+using static WelsaRen.CoreTypes;
+
+namespace WelsaRen
+{
+    /// <summary>
+    /// The bodies of the "with e ->" branches the closures of the other CoreState files hand their
+    /// exceptions to: each logs the error and gives the workflow its fallback.
+    /// </summary>
+    public static partial class CoreState
+    {
+        private static void logError(string where, Exception e)
+        {
+            Console.WriteLine($"Error ({where}): {e.Message}");
+            logEvent?.Invoke(EventType.NewError(e.Message, e.StackTrace));
+        }
+
+        /// <summary>
+        /// A timed command failed: unless the timeout already answered, the timer is stopped and
+        /// the default message goes to success.
+        /// </summary>
+        internal static FSharpAsync<Unit> cmdExn(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn)
+        {
+            logError("command", exn);
+            if (!cancelRequest.IsCancellationRequested)
+            {
+                cancelTimeout.Cancel();
+                success.Invoke(defaultCmd);
+            }
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        }
+
+        internal static FSharpAsync<Unit> cqj(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
+            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
+
+        internal static FSharpAsync<Unit> cql(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
+            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
+
+        internal static FSharpAsync<Unit> cqs(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
+            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
+
+        internal static FSharpAsync<Unit> crl(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
+            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
+
+        internal static FSharpAsync<Unit> crp(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
+            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
+
+        /// <summary>A guarded command failed: it answers its default message.</summary>
+        internal static FSharpAsync<CoreMsg> defaultError(CoreMsg defaultCmd, Exception exn)
+        {
+            logError("command", exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(defaultCmd);
+        }
+
+        internal static FSharpAsync<CoreMsg> cqk(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
+
+        internal static FSharpAsync<CoreMsg> cqt(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
+
+        internal static FSharpAsync<CoreMsg> cro(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
+
+        internal static FSharpAsync<CoreMsg> crk(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
+
+        /// <summary>
+        /// The offer/answer handshake with a peer failed: the peer is dropped as disconnected.
+        /// </summary>
+        internal static FSharpAsync<CoreMsg> errorHandler(Peer peer, Exception exn)
+        {
+            logError("peer " + peer.dbx.Id, exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(CoreMsg.NewBridgeMsg(ClientBridgeMsg.NewPeerDisconnected(peer.dbx)));
+        }
+
+        /// <summary>
+        /// Handling one received chunk failed: the sender waiting for its answer is still
+        /// answered, so it is not left waiting.
+        /// </summary>
+        internal static FSharpAsync<Unit> crd(FSharpFunc<Unit, Unit> reply, Exception exn)
+        {
+            logError("receive chunk", exn);
+            reply.Invoke(null);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        }
+
+        /// <summary>The receive loop failed.</summary>
+        internal static FSharpAsync<Unit> cre(Exception exn)
+        {
+            logError("receive", exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        }
+
+        /// <summary>A transfer over a data channel failed.</summary>
+        internal static FSharpAsync<Unit> crg(Exception exn)
+        {
+            logError("transfer", exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        }
+
+        /// <summary>
+        /// Building the device registration failed: there is nothing to register with, so the
+        /// error goes on to the login's own handler.
+        /// </summary>
+        internal static FSharpAsync<DeviceRegistration> crh(CoreModel model, Exception exn)
+        {
+            logError("device registration", exn);
+            return dai<DeviceRegistration>(exn);
+        }
+
+        /// <summary>Fetching the user's devices failed: the devices already known stay.</summary>
+        internal static FSharpAsync<FSharpMap<Guid, Device>> cri(CoreModel model, Exception exn)
+        {
+            logError("devices", exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(model.ddr);
+        }
+
+        /// <summary>The login chain failed: onFail runs and the login-in-progress flag is cleared.</summary>
+        internal static FSharpAsync<CoreMsg> crj(FSharpFunc<Unit, Unit> onFail, Exception exn)
+        {
+            logError("login", exn);
+            onFail.Invoke(null);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(CoreMsg.NewAsyncUpdate(ClearLoginFlag.Instance));
+        }
+
+        /// <summary>A self-test step failed: the result says where.</summary>
+        internal static FSharpAsync<TestPosition> crs(FSharpRef<TestPosition> currentPosition, Exception exn)
+        {
+            logError("test", exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(TestPosition.NewErrorAt(exn, currentPosition.contents));
+        }
+
+        /// <summary>A self-test run failed.</summary>
+        internal static FSharpAsync<Unit> crv(Exception exn)
+        {
+            logError("test run", exn);
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        }
+    }
+}
