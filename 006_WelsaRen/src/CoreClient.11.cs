@@ -194,24 +194,24 @@ namespace WelsaRen
                 {
                     // The ListEntries arguments decode as a 7-tuple (int, int, string, string,
                     // string, bool, bool); the JSON must match this shape exactly.
-                    call = AsyncBoxer.Box<Tuple<string, EntryMetadata>[]>(peer.Api.ListEntries.Invoke(decodeArgs<Tuple<int, int, string, string, string, bool, bool>>(args, args)));
+                    call = AsyncBoxer.Box<Tuple<string, EntryMetadata>[]>(peer.dcc.ListEntries.Invoke(decodeArgs<Tuple<int, int, string, string, string, bool, bool>>(args, args)));
                 }
                 else if (string.Equals(funcName, "GetEntryInfo"))
                 {
-                    call = AsyncBoxer.Box<FSharpOption<EntryMetadata>>(peer.Api.GetEntryInfo.Invoke(decodeArgs<string>(args, args)));
+                    call = AsyncBoxer.Box<FSharpOption<EntryMetadata>>(peer.dcc.GetEntryInfo.Invoke(decodeArgs<string>(args, args)));
                 }
                 else if (string.Equals(funcName, "PathOperations"))
                 {
-                    call = AsyncBoxer.Box<bool>(peer.Api.PathOperations.Invoke(decodeArgs<PeerPathOperations>(args, args)));
+                    call = AsyncBoxer.Box<bool>(peer.dcc.PathOperations.Invoke(decodeArgs<PeerPathOperations>(args, args)));
                 }
                 else if (string.Equals(funcName, "SharePath"))
                 {
-                    call = AsyncBoxer.Box<Tuple<string, Guid, FSharpList<ShareMember>>>(peer.Api.SharePath.Invoke(decodeArgs<string>(args, args)));
+                    call = AsyncBoxer.Box<Tuple<string, Guid, FSharpList<ShareMember>>>(peer.dcc.SharePath.Invoke(decodeArgs<string>(args, args)));
                 }
                 else if (string.Equals(funcName, "Ping"))
                 {
                     // Ping takes no arguments, so the args string is ignored here.
-                    call = AsyncBoxer.Box<Unit>(peer.Api.Ping.Invoke(default(Unit)));
+                    call = AsyncBoxer.Box<Unit>(peer.dcc.Ping.Invoke(default(Unit)));
                 }
                 else
                 {
