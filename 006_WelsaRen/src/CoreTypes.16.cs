@@ -15,6 +15,7 @@ namespace WelsaRen
             /// </summary>
             public sealed partial class PeerIPC : IEquatable<PeerIPC>, System.Collections.IStructuralEquatable, IComparable<PeerIPC>, IComparable, System.Collections.IStructuralComparable
             {
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 3)]
                 public ConnectionStatus ConnectionStatus => der;
 
                 /// <summary>
@@ -141,6 +142,7 @@ namespace WelsaRen
             /// Used by the IPC server to transform a CoreModel into suitable format for JSON serialization.
             /// </summary>
             [Serializable]
+            [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.RecordType)]
             public sealed class CoreModelIPCData : IEquatable<CoreModelIPCData>, System.Collections.IStructuralEquatable, IComparable<CoreModelIPCData>, IComparable, System.Collections.IStructuralComparable
             {
                 /// <summary>
@@ -148,23 +150,33 @@ namespace WelsaRen
                 /// holds F# immutable maps and options, so one instance can be shared between
                 /// serialization and comparison.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 0)]
                 public KeyPair Id { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 1)]
                 public Microsoft.FSharp.Collections.FSharpMap<string, PeerIPC> Peers { get; }
                 /// <summary>
                 /// Map of pending connection ids to DateTime values. Comparison and equality
                 /// include the timestamps, so a changed time makes two snapshots unequal.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 2)]
                 public Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime> PendingConnections { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 3)]
                 public Microsoft.FSharp.Core.FSharpOption<Shared.TokenResult> LoginToken { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 4)]
                 public string DisplayName { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 5)]
                 public Microsoft.FSharp.Core.FSharpOption<bool> ApiVersionCompatible { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 6)]
                 public Microsoft.FSharp.Collections.FSharpMap<Guid, Device> Devices { get; }
                 /// <summary>
                 /// MappedPaths and MappedShares are separate maps, one keyed by Guid and one by
                 /// string. Nothing here checks that they mirror each other.
                 /// </summary>
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 7)]
                 public Microsoft.FSharp.Collections.FSharpMap<Guid, string> MappedPaths { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 8)]
                 public Microsoft.FSharp.Collections.FSharpMap<string, Guid> MappedShares { get; }
+                [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Field, 9)]
                 public bool IdReceived { get; }
 
                 public CoreModelIPCData(KeyPair id, Microsoft.FSharp.Collections.FSharpMap<string, PeerIPC> peers, Microsoft.FSharp.Collections.FSharpMap<Guid, DateTime> pendingConnections, Microsoft.FSharp.Core.FSharpOption<Shared.TokenResult> loginToken, string displayName, Microsoft.FSharp.Core.FSharpOption<bool> apiVersionCompatible, Microsoft.FSharp.Collections.FSharpMap<Guid, Device> devices, Microsoft.FSharp.Collections.FSharpMap<Guid, string> mappedPaths, Microsoft.FSharp.Collections.FSharpMap<string, Guid> mappedShares, bool idReceived)

@@ -1,6 +1,8 @@
 // Stand-in for the program's back end: start-up, the users it knows and where it listens.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -15,6 +17,8 @@ namespace Server
     /// dotnet run --project stubs/Server -- --urls http://127.0.0.1:5000 --user alice:secret [--user bob:pw]
     /// Users come from each --user name:password and from the setting "users" (name:password
     /// pairs separated by commas or semicolons; e.g. --users a:1,b:2 or the variable users).
+    /// The service's update check gets the version of the setting "serviceVersion" (default
+    /// 1.1.20231010) at GET /service/version, and a zip of that version at GET /service/latest.zip.
     /// It listens where --urls says, http://127.0.0.1:5000 if nothing does, and prints one line
     /// when it is listening.
     /// </summary>
@@ -71,10 +75,25 @@ namespace Server
             WebApplication app = builder.Build();
             app.MapPost("/api/API/{method}", (string method, HttpRequest request) => Api.Handle(method, request, store));
             app.MapHub<BridgeHub>("/socket/bridge");
+            string serviceVersion = builder.Configuration["serviceVersion"] ?? "1.1.20231010";
+            app.MapGet("/service/version", () => Results.Json(serviceVersion));
+            app.MapGet("/service/latest.zip", () => Results.File(ServiceZip(serviceVersion), "application/zip", "latest.zip"));
             app.Lifetime.ApplicationStarted.Register(() =>
                 Console.WriteLine("Server listening on " + string.Join(" ", app.Urls) + " with users: " + string.Join(", ", store.UserNames)));
             app.Run();
             return 0;
+        }
+
+        /// <summary>The zip the update check downloads: one file, version.txt, holding the version.</summary>
+        static byte[] ServiceZip(string version)
+        {
+            MemoryStream zip = new MemoryStream();
+            using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (StreamWriter writer = new StreamWriter(archive.CreateEntry("version.txt").Open()))
+            {
+                writer.Write(version);
+            }
+            return zip.ToArray();
         }
     }
 }

@@ -10,22 +10,12 @@ using static WelsaRen.CoreTypes;
 namespace EtoApp.Tests;
 
 /// <summary>
-/// A core for the service's tests: a model whose VFS holds an in-memory file system at "/mem" (and,
-/// when a folder is given, that folder at "/local") and whose settings are a file of their own.
+/// A core client (createCoreClient, whose update keeps the model) for the service's tests: its VFS
+/// holds an in-memory file system at "/mem" (and, when a folder is given, that folder at "/local"),
+/// and its settings are a file of their own.
 /// </summary>
 static class ServiceTestCore
 {
-    sealed class Core : ICoreClient<CoreModel, CoreMsg>
-    {
-        public CoreModel Model { get; set; }
-        public IEvent<FSharpHandler<Tuple<CoreModel, CoreModel, CoreMsg>>, Tuple<CoreModel, CoreModel, CoreMsg>> Events => events.Publish;
-        public IEvent<FSharpHandler<Tuple<CoreModel, Exception>>, Tuple<CoreModel, Exception>> Error => errors.Publish;
-        public void Dispatch(CoreMsg msg) { }
-        public void Dispose() { }
-        internal readonly FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>> events = new();
-        readonly FSharpEvent<Tuple<CoreModel, Exception>> errors = new();
-    }
-
     public static ICoreClient<CoreModel, CoreMsg> Create(out StringStorage storage, string localFolder = null)
     {
         storage = createFileStringStorage(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
@@ -41,6 +31,9 @@ static class ServiceTestCore
             MapModule.Empty<Guid, Tuple<Type, FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>>(), BridgeConnectionState.InitialState, null, deps, "laptop",
             SetModule.Empty<string>(), null, MapModule.Empty<Guid, string>(), MapModule.Empty<string, Guid>(), MapModule.Empty<Guid, Device>(), vfs, false, null,
             MapModule.Empty<string, FSharpList<ClientBridgeMsg>>(), false);
-        return new Core { Model = model };
+        var noCmds = FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>.Empty;
+        return CoreClient.createCoreClient(deps, FuncConvert.FromFunc<CoreTypes.Dependencies, Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>>(_ => Tuple.Create(model, noCmds)),
+            FuncConvert.FromFunc<CoreMsg, CoreModel, Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>>((_, current) => Tuple.Create(current, noCmds)),
+            FuncConvert.FromAction<CoreModel>(_ => { }));
     }
 }

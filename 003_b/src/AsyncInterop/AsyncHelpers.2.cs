@@ -1,6 +1,6 @@
 using Cloudtoid.Interprocess;
 using WelsaRen;
-using WelsaRen.CoreTypes;
+using static WelsaRen.CoreTypes;
 using FSharp.Control;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -10,6 +10,7 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using Thoth.Json.Net;
+using Dependencies = WelsaRen.CoreTypes.Dependencies;
 
 namespace AsyncInterop {
   internal static partial class AsyncHelpers {
@@ -188,21 +189,21 @@ namespace AsyncInterop {
       /// </summary>
       public override FSharpAsync<object> Invoke(Unit unitVar) {
         string id = this.propertyName.Substring("Peer:".Length);
-        Peer peer = this.coreClient.Model.Peers[id];
+        Peer peer = this.coreClient.Model.ddg[id];
         FSharpAsync<object> arg20_0;
         if (string.Equals(this.funcName, "Ping")) {
           // Each branch decodes the JSON args into the exact type that the peer function expects.
           // A mismatch fails inside DecodeOrFail before the peer is contacted.
-          arg20_0 = Service.AsyncBoxer.Box<Unit>(peer.Api.Ping.Invoke(AsyncHelpers.DecodeOrFail<Unit>(this.args, this.args)));
+          arg20_0 = CoreClient.AsyncBoxer.Box<Unit>(peer.dcc.Ping.Invoke(AsyncHelpers.DecodeOrFail<Unit>(this.args, this.args)));
         }
         else if (string.Equals(this.funcName, "ListEntries")) {
-          arg20_0 = Service.AsyncBoxer.Box<Tuple<string, EntryMetadata>[]>(peer.Api.ListEntries.Invoke(AsyncHelpers.DecodeOrFail<Tuple<int, int, string, string, string, bool, bool>>(this.args, this.args)));
+          arg20_0 = CoreClient.AsyncBoxer.Box<Tuple<string, EntryMetadata>[]>(peer.dcc.ListEntries.Invoke(AsyncHelpers.DecodeOrFail<Tuple<int, int, string, string, string, bool, bool>>(this.args, this.args)));
         }
         else if (string.Equals(this.funcName, "GetEntryInfo")) {
-          arg20_0 = Service.AsyncBoxer.Box<FSharpOption<EntryMetadata>>(peer.Api.GetEntryInfo.Invoke(AsyncHelpers.DecodeOrFail<string>(this.args, this.args)));
+          arg20_0 = CoreClient.AsyncBoxer.Box<FSharpOption<EntryMetadata>>(peer.dcc.GetEntryInfo.Invoke(AsyncHelpers.DecodeOrFail<string>(this.args, this.args)));
         }
         else if (string.Equals(this.funcName, "PathOperations")) {
-          arg20_0 = Service.AsyncBoxer.Box<bool>(peer.Api.PathOperations.Invoke(AsyncHelpers.DecodeOrFail<PeerPathOperations>(this.args, this.args)));
+          arg20_0 = CoreClient.AsyncBoxer.Box<bool>(peer.dcc.PathOperations.Invoke(AsyncHelpers.DecodeOrFail<PeerPathOperations>(this.args, this.args)));
         }
         else {
           // Any name other than the five listed throws a match failure, which fails the whole
@@ -211,7 +212,7 @@ namespace AsyncInterop {
             throw new MatchFailureException("C:\\Users\\Galvilin\\source\\repos\\SAFEWelsaRen\\src\\Service\\Service.Windows\\..\\Service\\WelsaRenService.fs",
                                               406, 66);
           }
-          arg20_0 = Service.AsyncBoxer.Box<Tuple<string, System.Guid, FSharpList<ShareMember>>>(peer.Api.SharePath.Invoke(AsyncHelpers.DecodeOrFail<string>(this.args, this.args)));
+          arg20_0 = CoreClient.AsyncBoxer.Box<Tuple<string, System.Guid, FSharpList<ShareMember>>>(peer.dcc.SharePath.Invoke(AsyncHelpers.DecodeOrFail<string>(this.args, this.args)));
         }
         FSharpAsync<object> computation = arg20_0;
         FSharpFunc<object, FSharpAsync<object>> binder = AsyncHelpers.ReturnAsync.Instance;
@@ -253,7 +254,7 @@ namespace AsyncInterop {
       /// wrapped as an async.
       /// </summary>
       public override FSharpAsync<object> Invoke(Unit unitVar) {
-        StringStorage storage = this.coreClient.Model.Dependencies.Storage;
+        StringStorage storage = this.coreClient.Model.ddl.Storage;
         object res;
         if (string.Equals(this.funcName, "Get")) {
           res = storage.Get.Invoke(AsyncHelpers.DecodeOrFail<string>(args, args));

@@ -272,9 +272,9 @@ namespace AsyncInterop {
     }
     [global::System.Serializable]
     internal sealed class UnmountHandler : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventArgs, global::Microsoft.FSharp.Core.Unit> {
-      public global::Service.FQFS fqfs;
+      public global::Service.QuickFileService fqfs;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal UnmountHandler(global::Service.FQFS fqfs) {
+      internal UnmountHandler(global::Service.QuickFileService fqfs) {
         this.fqfs = fqfs;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.EventArgs _arg6) {

@@ -47,7 +47,7 @@ internal static partial class AsyncHelpers
             // the drive stays mounted and the workflow holds here. TimerKeepAliveComputation gets
             // the shared timer cell only after the wait ends.
             return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new BindComputation(
-                Microsoft.FSharp.Control.FSharpAsync.AwaitTask(Task.Delay(-1, Token)),
+                Microsoft.FSharp.Control.FSharpAsync.AwaitTask(Task.Delay(-1, ct)),
                 new TimerKeepAliveComputation(timer)));
         }
     }
