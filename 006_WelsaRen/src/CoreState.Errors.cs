@@ -18,7 +18,7 @@ namespace WelsaRen
         private static void logError(string where, Exception e)
         {
             Console.WriteLine($"Error ({where}): {e.Message}");
-            logEvent?.Invoke(EventType.NewError(e.Message, e.StackTrace));
+            logEvent.Invoke(EventType.NewError(e.Message, e.StackTrace));
         }
 
         /// <summary>

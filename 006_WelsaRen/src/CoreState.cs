@@ -38,7 +38,7 @@ public static partial class CoreState
         new FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>>();
     internal static FSharpEvent<Tuple<CoreModel, Exception>> errorEvents { get; } = new FSharpEvent<Tuple<CoreModel, Exception>>();
     internal static ICoreClient<CoreModel, CoreMsg> coreClientProxy { get; } = new CoreStateClient();
-    public static FSharpFunc<EventType, Unit> logEvent { get; set; }
+    public static FSharpFunc<EventType, Unit> logEvent { get; set; } = FuncConvert.FromAction<EventType>(e => Console.WriteLine("Event: " + e));
 
     public static int maxAuxConnections
     {

@@ -357,12 +357,19 @@ namespace WelsaRen {
     }
 
     [Serializable]
+    [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class PeerConfig : IEquatable<PeerConfig>, IStructuralEquatable, IComparable<PeerConfig>, IComparable, IStructuralComparable {
+      [CompilationMapping(SourceConstructFlags.Field, 0)]
       public string Name { get; }
+      [CompilationMapping(SourceConstructFlags.Field, 1)]
       public Shared.DeviceType DeviceType { get; }
+      [CompilationMapping(SourceConstructFlags.Field, 2)]
       public string PeerApiVersion { get; }
+      [CompilationMapping(SourceConstructFlags.Field, 3)]
       public long SupportedCapabilities { get; }
+      [CompilationMapping(SourceConstructFlags.Field, 4)]
       public long RequestedCapabilities { get; }
+      [CompilationMapping(SourceConstructFlags.Field, 5)]
       public int MaxAuxConnections { get; }
 
       public PeerConfig(string name, Shared.DeviceType deviceType, string peerApiVersion, long supportedCapabilities, long requestedCapabilities, int maxAuxConnections) {
