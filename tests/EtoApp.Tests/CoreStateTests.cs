@@ -44,7 +44,11 @@ public sealed class StandInServer : IDisposable
         process.ErrorDataReceived += (_, _) => { };
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
-        Assert.True(firstLine.Task.Wait(TimeSpan.FromSeconds(60)), "the stand-in server did not start");
+        if (!firstLine.Task.Wait(TimeSpan.FromSeconds(60)))
+        {
+            process.Kill(true);
+            Assert.Fail("the stand-in server did not start");
+        }
         // "Server listening on <url> with users: ..."
         Url = firstLine.Task.Result.Split(' ')[3];
     }
