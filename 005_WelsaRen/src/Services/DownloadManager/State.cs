@@ -61,7 +61,7 @@ namespace Services.DownloadManager
         public static Tuple<Types.Model, MsgCmd> init(Types.DownloadDependencies dependencies)
         {
             // Load json representing the downloads from local storage
-            var jsonOpt = dependencies.cln.Model.dej.ddu.ddr.Invoke(DownloadKey);
+            var jsonOpt = dependencies.core.Model.ddl.Storage.Get.Invoke(DownloadKey);
             // A missing stored value becomes an empty string, which fails to decode and falls
             // through to an empty model.
             var json = OptionModule.DefaultValue("", OptionModule.OfObj(jsonOpt));
@@ -78,14 +78,14 @@ namespace Services.DownloadManager
                     0);
 
             // Set up fs if there is one
-            var fsOpt = dependencies.cln.Model.dej.ddx.Invoke(dependencies.cln.Model.dej.ddu.ddr.Invoke("DownloadPath"));
+            var fsOpt = dependencies.core.Model.ddl.GetDriveFileSystem.Invoke(dependencies.core.Model.ddl.Storage.Get.Invoke("DownloadPath"));
             // The download folder is remounted at DownloadVFSPath only when a file system is
             // returned for the stored DownloadPath; UnMount first so Mount does not collide with
             // an earlier mount.
             if (fsOpt != null)
             {
-                dependencies.cln.Model.deq.UnMount(DownloadVFSPath);
-                dependencies.cln.Model.deq.Mount(DownloadVFSPath, Dependencies.createWrapperFS(DownloadVFSPath, fsOpt.Value), FSharpOption<bool>.Some(true), null, null);
+                dependencies.core.Model.dds.UnMount(DownloadVFSPath);
+                dependencies.core.Model.dds.Mount(DownloadVFSPath, Dependencies.createWrapperFS(DownloadVFSPath, fsOpt.Value), FSharpOption<bool>.Some(true), null, null);
             }
 
             // It is a rare scenario, but mark any downloads that were downloading
@@ -161,10 +161,10 @@ namespace Services.DownloadManager
                 // Any exception while checking or reading the source is turned into a message by
                 // ckt, so the command always yields a message for newDownloadId.
                 var aCmd = Delay(() => AsyncBuilder.TryWith(
-                    Delay(() => Bind(dependencies.cln.Model.deq.FileExists(copyFrom), fExists =>
+                    Delay(() => Bind(dependencies.core.Model.dds.FileExists(copyFrom), fExists =>
                         // If the file exists at the local path, then it is a local file not a remote one
                         fExists
-                            ? Bind(dependencies.cln.Model.deq.GetFileMetadata(copyFrom), metadata =>
+                            ? Bind(dependencies.core.Model.dds.GetFileMetadata(copyFrom), metadata =>
                                 AsyncBuilder.Return(Types.Msg.NewInfoGathered(newDownloadId, metadata.Size, false)))
                             : AsyncBuilder.Return(Types.Msg.NewErrorDownload(newDownloadId, new Exception("File does not exist"))))),
                     Fun<Exception, FSharpAsync<Types.Msg>>(exn => ckt(newDownloadId, exn))));
@@ -242,6 +242,42 @@ namespace Services.DownloadManager
                 Fun<Exception, FSharpAsync<Unit>>(exn => ckv(defaultCmd, success, cancelTimeout, cancelRequest, exn)))), null);
 
             return null;
+        }
+
+        /// <summary>
+        /// A failed look-up of a source becomes the error of that download.
+        /// </summary>
+        private static FSharpAsync<Types.Msg> ckt(Guid id, Exception exn) =>
+            AsyncBuilder.Return(Types.Msg.NewErrorDownload(id, exn));
+
+        /// <summary>
+        /// A look-up that throws past its own handler reports the fallback message, as a timeout
+        /// does.
+        /// </summary>
+        private static FSharpAsync<Types.Msg> cku(Types.Msg defaultCmd, Exception exn) =>
+            AsyncBuilder.Return(defaultCmd);
+
+        /// <summary>
+        /// A failure on the request side reports the fallback message, once, unless the timeout has
+        /// already reported.
+        /// </summary>
+        private static FSharpAsync<Unit> ckv(Types.Msg defaultCmd, FSharpFunc<Types.Msg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn)
+        {
+            if (!cancelRequest.IsCancellationRequested)
+            {
+                cancelTimeout.Cancel();
+                success.Invoke(defaultCmd);
+            }
+            return AsyncBuilder.Zero();
+        }
+
+        /// <summary>
+        /// A copy that throws marks its download as failed.
+        /// </summary>
+        private static FSharpAsync<Unit> clc(Guid id, FSharpFunc<Types.Msg, Unit> dispatch, Exception exn)
+        {
+            dispatch.Invoke(Types.Msg.NewErrorDownload(id, exn));
+            return AsyncBuilder.Zero();
         }
 
         internal static Tuple<Types.Model, MsgCmd> pauseDownload(Types.Msg msg, Types.Model model)
@@ -494,7 +530,7 @@ namespace Services.DownloadManager
             var startTime = DateTime.Now;
 
             var openFrom = download.clo is Types.FileSource.Path fromPath
-                ? dependencies.cln.Model.deq.OpenFile(fromPath.Item)
+                ? dependencies.core.Model.dds.OpenFile(fromPath.Item)
                 : Delay(() => AsyncBuilder.Return(((Types.FileSource.Stream)download.clo).Item));
 
             return Bind(openFrom, opened => AsyncBuilder.Using(opened, Fun<Streams.IStream, FSharpAsync<Unit>>(fileFrom =>
@@ -504,7 +540,7 @@ namespace Services.DownloadManager
                 fileFrom.Position = download.clt;
 
                 var openTo = download.clp is Types.FileSource.Path toPath
-                    ? Delay(() => openDestination(dependencies.cln.Model.deq, id, download, dispatch, toPath.Item))
+                    ? Delay(() => openDestination(dependencies.core.Model.dds, id, download, dispatch, toPath.Item))
                     : Delay(() => AsyncBuilder.Return(((Types.FileSource.Stream)download.clp).Item));
 
                 return Bind(openTo, created => AsyncBuilder.Using(created, Fun<Streams.IStream, FSharpAsync<Unit>>(fileTo =>
@@ -658,11 +694,11 @@ namespace Services.DownloadManager
                     break;
                 case Types.Msg.Tags.SaveDownloads:
                 {
-                    var fsOpt = dependencies.cln.Model.dej.ddx.Invoke(dependencies.cln.Model.dej.ddu.ddr.Invoke("DownloadPath"));
+                    var fsOpt = dependencies.core.Model.ddl.GetDriveFileSystem.Invoke(dependencies.core.Model.ddl.Storage.Get.Invoke("DownloadPath"));
                     if (fsOpt != null)
                     {
-                        dependencies.cln.Model.deq.UnMount(DownloadVFSPath);
-                        dependencies.cln.Model.deq.Mount(DownloadVFSPath, Dependencies.createWrapperFS(DownloadVFSPath, fsOpt.Value), FSharpOption<bool>.Some(true), null, null);
+                        dependencies.core.Model.dds.UnMount(DownloadVFSPath);
+                        dependencies.core.Model.dds.Mount(DownloadVFSPath, Dependencies.createWrapperFS(DownloadVFSPath, fsOpt.Value), FSharpOption<bool>.Some(true), null, null);
                     }
                     result = Tuple.Create(model, MsgCmd.Empty);
                     break;
@@ -694,7 +730,7 @@ namespace Services.DownloadManager
                 }
                 case Types.Msg.Tags.SaveDownloadsDefault:
                     // Unmounts first, then reloads the whole state from storage as init does.
-                    dependencies.cln.Model.deq.UnMount(DownloadVFSPath);
+                    dependencies.core.Model.dds.UnMount(DownloadVFSPath);
                     result = init(dependencies);
                     break;
                 case Types.Msg.Tags.AddDownload:
@@ -723,7 +759,7 @@ namespace Services.DownloadManager
 
                 // Saving runs after every message, so storage always reflects the latest model. A
                 // failure here is logged and the update result is still returned.
-                dependencies.cln.Model.dej.ddu.dds.Invoke(DownloadKey).Invoke(json);
+                dependencies.core.Model.ddl.Storage.Set.Invoke(DownloadKey).Invoke(json);
             }
             catch (Exception ex)
             {

@@ -6,6 +6,7 @@ namespace Services.DownloadManager {
   public static class Types {
     /// The DownloadState type is an enum of possible states of an instance of
     /// the DownloadModel.
+    [CompilationMapping(SourceConstructFlags.SumType)]
     public class DownloadState : IEquatable<DownloadState>, System.Collections.IStructuralEquatable, IComparable<DownloadState>, IComparable, System.Collections.IStructuralComparable {
       /// <summary>
       /// The tag drives IsX, the switch in Equals and GetHashCode, and the sort order in CompareTo.
@@ -19,26 +20,42 @@ namespace Services.DownloadManager {
       /// Creates a separate instance on every call. Two results with the same three values are
       /// equal but not the same reference.
       /// </summary>
+      [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
       public static DownloadState NewDownloading(DateTime item1, Guid item2, long item3) => new Downloading(item1, item2, item3);
       public bool IsDownloading => this.Tag == 0;
       internal static readonly DownloadState _unique_Paused = new DownloadState(1);
+      [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
       public static DownloadState Paused => _unique_Paused;
       public bool IsPaused => this.Tag == 1;
       internal static readonly DownloadState _unique_Cancelled = new DownloadState(2);
+      [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
       public static DownloadState Cancelled => _unique_Cancelled;
       public bool IsCancelled => this.Tag == 2;
       internal static readonly DownloadState _unique_Error = new DownloadState(3);
+      [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
       public static DownloadState Error => _unique_Error;
       public bool IsError => this.Tag == 3;
       internal static readonly DownloadState _unique_Completed = new DownloadState(4);
+      [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
       public static DownloadState Completed => _unique_Completed;
       public bool IsCompleted => this.Tag == 4;
       internal static readonly DownloadState _unique_Queued = new DownloadState(5);
+      [CompilationMapping(SourceConstructFlags.UnionCase, 5)]
       public static DownloadState Queued => _unique_Queued;
       public bool IsQueued => this.Tag == 5;
       internal static readonly DownloadState _unique_GatheringInfo = new DownloadState(6);
+      [CompilationMapping(SourceConstructFlags.UnionCase, 6)]
       public static DownloadState GatheringInfo => _unique_GatheringInfo;
       public bool IsGatheringInfo => this.Tag == 6;
+      public static class Tags {
+        public const int Downloading = 0;
+        public const int Paused = 1;
+        public const int Cancelled = 2;
+        public const int Error = 3;
+        public const int Completed = 4;
+        public const int Queued = 5;
+        public const int GatheringInfo = 6;
+      }
       public int Tag => this._tag;
 
       public override string ToString() {
@@ -213,8 +230,11 @@ namespace Services.DownloadManager {
           this.item3 = item3;
         }
 
+        [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
         public DateTime Item1 => this.item1;
+        [CompilationMapping(SourceConstructFlags.Field, 0, 1)]
         public Guid Item2 => this.item2;
+        [CompilationMapping(SourceConstructFlags.Field, 0, 2)]
         public long Item3 => this.item3;
       }
     }
@@ -222,16 +242,23 @@ namespace Services.DownloadManager {
     /// File sources can come from:
     /// - a file path
     /// - a stream, such as one from a network peer
+    [CompilationMapping(SourceConstructFlags.SumType)]
     public abstract class FileSource : IEquatable<FileSource>, System.Collections.IStructuralEquatable {
       /// <summary>
       /// The internal constructor limits subclasses to this assembly, which the casts in
       /// GetHashCode and Equals rely on.
       /// </summary>
       internal FileSource() { }
+      [CompilationMapping(SourceConstructFlags.UnionCase, 0)]
       public static FileSource NewPath(string item) => new Path(item);
       public bool IsPath => this is Path;
+      [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
       public static FileSource NewStream(WelsaRen.Streams.IStream item) => new Stream(item);
       public bool IsStream => this is Stream;
+      public static class Tags {
+        public const int Path = 0;
+        public const int Stream = 1;
+      }
       public int Tag => this switch {
         Stream _ => 1,
         _ => 0
@@ -303,6 +330,7 @@ namespace Services.DownloadManager {
         internal Path(string item) {
           this.item = item;
         }
+        [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
         public string Item => this.item;
       }
 
@@ -312,6 +340,7 @@ namespace Services.DownloadManager {
         internal Stream(WelsaRen.Streams.IStream item) {
           this.item = item;
         }
+        [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
         public WelsaRen.Streams.IStream Item => this.item;
       }
     }
@@ -368,35 +397,45 @@ namespace Services.DownloadManager {
 
     /// The DownloadModel is a store of information about a download from
     /// the time it was created to the time the download was completed.
+    [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class DownloadModel : IEquatable<DownloadModel>, System.Collections.IStructuralEquatable {
-      internal FileSource copyFrom;
-      internal FileSource copyTo;
-      internal bool isCopyFromNative;
-      internal bool isCopyToNative;
-      internal string name;
-      internal long bytesCopied;
-      internal long totalBytes;
-      internal DateTime added;
-      internal DownloadState state;
-      public FileSource CopyFrom => copyFrom;
-      public FileSource CopyTo => copyTo;
-      public bool IsCopyFromNative => isCopyFromNative;
-      public bool IsCopyToNative => isCopyToNative;
-      public string Name => name;
-      public long BytesCopied => bytesCopied;
-      public long TotalBytes => totalBytes;
-      public DateTime Added => added;
-      public DownloadState State => state;
+      internal FileSource clo;
+      internal FileSource clp;
+      internal bool clq;
+      internal bool clr;
+      internal string cls;
+      internal long clt;
+      internal long clu;
+      internal DateTime clv;
+      internal DownloadState clw;
+      [CompilationMapping(SourceConstructFlags.Field, 0)]
+      public FileSource CopyFrom => clo;
+      [CompilationMapping(SourceConstructFlags.Field, 1)]
+      public FileSource CopyTo => clp;
+      [CompilationMapping(SourceConstructFlags.Field, 2)]
+      public bool IsCopyFromNative => clq;
+      [CompilationMapping(SourceConstructFlags.Field, 3)]
+      public bool IsCopyToNative => clr;
+      [CompilationMapping(SourceConstructFlags.Field, 4)]
+      public string Name => cls;
+      [CompilationMapping(SourceConstructFlags.Field, 5)]
+      public long BytesCopied => clt;
+      [CompilationMapping(SourceConstructFlags.Field, 6)]
+      public long TotalBytes => clu;
+      [CompilationMapping(SourceConstructFlags.Field, 7)]
+      public DateTime Added => clv;
+      [CompilationMapping(SourceConstructFlags.Field, 8)]
+      public DownloadState State => clw;
       public DownloadModel(FileSource copyFrom, FileSource copyTo, bool isCopyFromNative, bool isCopyToNative, string name, long bytesCopied, long totalBytes, DateTime added, DownloadState state) {
-        this.copyFrom = copyFrom;
-        this.copyTo = copyTo;
-        this.isCopyFromNative = isCopyFromNative;
-        this.isCopyToNative = isCopyToNative;
-        this.name = name;
-        this.bytesCopied = bytesCopied;
-        this.totalBytes = totalBytes;
-        this.added = added;
-        this.state = state;
+        this.clo = copyFrom;
+        this.clp = copyTo;
+        this.clq = isCopyFromNative;
+        this.clr = isCopyToNative;
+        this.cls = name;
+        this.clt = bytesCopied;
+        this.clu = totalBytes;
+        this.clv = added;
+        this.clw = state;
       }
 
       public override string ToString() {
@@ -412,15 +451,15 @@ namespace Services.DownloadManager {
           int combinedHash = 0;
           // state, copyTo and copyFrom are hashed through IStructuralEquatable without a null
           // check, so each must be non-null before hashing. A null name hashes as 0.
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)state).GetHashCode(comp);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, added);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((int)totalBytes ^ (int)(totalBytes >> 32));
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((int)bytesCopied ^ (int)(bytesCopied >> 32));
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + (name == null ? 0 : name.GetHashCode());
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + (isCopyToNative ? 1 : 0);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + (isCopyFromNative ? 1 : 0);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)copyTo).GetHashCode(comp);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)copyFrom).GetHashCode(comp);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)clw).GetHashCode(comp);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp, clv);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((int)clu ^ (int)(clu >> 32));
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((int)clt ^ (int)(clt >> 32));
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + (cls == null ? 0 : cls.GetHashCode());
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + (clr ? 1 : 0);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + (clq ? 1 : 0);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)clp).GetHashCode(comp);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)clo).GetHashCode(comp);
           return combinedHash;
         } else return 0;
       }
@@ -435,19 +474,19 @@ namespace Services.DownloadManager {
       public bool Equals(object obj, System.Collections.IEqualityComparer comp) {
         if (this != null) {
           if (obj is DownloadModel that) {
-            FileSource thisCopyFrom = copyFrom, thatCopyFrom = that.copyFrom;
+            FileSource thisCopyFrom = clo, thatCopyFrom = that.clo;
             // Calls Equals on copyFrom directly, so copyFrom, copyTo and state must be non-null on
             // this side. A null on the other side only makes the result false.
             if (thisCopyFrom.Equals(thatCopyFrom, comp)) {
-              FileSource thisCopyTo = copyTo, thatCopyTo = that.copyTo;
+              FileSource thisCopyTo = clp, thatCopyTo = that.clp;
               if (thisCopyTo.Equals(thatCopyTo, comp)) {
-                if (isCopyFromNative == that.isCopyFromNative) {
-                  if (isCopyToNative == that.isCopyToNative) {
-                    if (string.Equals(name, that.name)) {
-                      if (bytesCopied == that.bytesCopied) {
-                        if (totalBytes == that.totalBytes) {
-                          if (added.Equals(that.added)) {
-                            DownloadState thisState = state, thatState = that.state;
+                if (clq == that.clq) {
+                  if (clr == that.clr) {
+                    if (string.Equals(cls, that.cls)) {
+                      if (clt == that.clt) {
+                        if (clu == that.clu) {
+                          if (clv.Equals(that.clv)) {
+                            DownloadState thisState = clw, thatState = that.clw;
                             return thisState.Equals(thatState, comp);
                           } else return false;
                         } else return false;
@@ -466,15 +505,15 @@ namespace Services.DownloadManager {
           if (!(obj is null)) {
             // Same field order and same null rules as the comparer overload, but using default
             // equality for each field.
-            if ((copyFrom).Equals(obj.copyFrom))
-              if ((copyTo).Equals(obj.copyTo))
-                if (isCopyFromNative == obj.isCopyFromNative)
-                  if (isCopyToNative == obj.isCopyToNative)
-                    if (string.Equals(name, obj.name))
-                      if (bytesCopied == obj.bytesCopied)
-                        if (totalBytes == obj.totalBytes)
-                          if (added.Equals(obj.added))
-                              return state.Equals(obj.state);
+            if ((clo).Equals(obj.clo))
+              if ((clp).Equals(obj.clp))
+                if (clq == obj.clq)
+                  if (clr == obj.clr)
+                    if (string.Equals(cls, obj.cls))
+                      if (clt == obj.clt)
+                        if (clu == obj.clu)
+                          if (clv.Equals(obj.clv))
+                              return clw.Equals(obj.clw);
                           else return false;
                         else return false;
                       else return false;
@@ -496,37 +535,43 @@ namespace Services.DownloadManager {
 
     /// As its name suggests, the Model type represents the state of all
     /// of the active downloads.
+    [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class Model : IEquatable<Model>, System.Collections.IStructuralEquatable {
       /// <summary>
       /// The Guid keys are also meant to appear in copyToMap, copyFromMap and downloadStack.
       /// Nothing in this type keeps those collections consistent, so whatever code builds the Model
       /// must.
       /// </summary>
-      internal FSharpMap<Guid, DownloadModel> downloads;
-      internal FSharpMap<string, Guid> copyToMap;
-      internal FSharpMap<string, Guid> copyFromMap;
+      internal FSharpMap<Guid, DownloadModel> clx;
+      internal FSharpMap<string, Guid> cly;
+      internal FSharpMap<string, Guid> clz;
       /// <summary>
       /// Equality compares this list in order, so two models with the same Guids in a different
       /// order are not equal.
       /// </summary>
-      internal FSharpList<Guid> downloadStack;
+      internal FSharpList<Guid> cma;
       /// <summary>
       /// A plain int with no range check here. The description ties it to the limit on parallel
       /// downloads.
       /// </summary>
-      internal int concurrentDownloads;
-      public FSharpMap<Guid, DownloadModel> Downloads => downloads;
-      public FSharpMap<string, Guid> CopyToMap => copyToMap;
-      public FSharpMap<string, Guid> CopyFromMap => copyFromMap;
-      public FSharpList<Guid> DownloadStack => downloadStack;
-      public int ConcurrentDownloads => concurrentDownloads;
+      internal int cmb;
+      [CompilationMapping(SourceConstructFlags.Field, 0)]
+      public FSharpMap<Guid, DownloadModel> Downloads => clx;
+      [CompilationMapping(SourceConstructFlags.Field, 1)]
+      public FSharpMap<string, Guid> CopyToMap => cly;
+      [CompilationMapping(SourceConstructFlags.Field, 2)]
+      public FSharpMap<string, Guid> CopyFromMap => clz;
+      [CompilationMapping(SourceConstructFlags.Field, 3)]
+      public FSharpList<Guid> DownloadStack => cma;
+      [CompilationMapping(SourceConstructFlags.Field, 4)]
+      public int ConcurrentDownloads => cmb;
 
       public Model(FSharpMap<Guid, DownloadModel> downloads, FSharpMap<string, Guid> copyToMap, FSharpMap<string, Guid> copyFromMap, FSharpList<Guid> downloadStack, int concurrentDownloads) {
-        this.downloads = downloads;
-        this.copyToMap = copyToMap;
-        this.copyFromMap = copyFromMap;
-        this.downloadStack = downloadStack;
-        this.concurrentDownloads = concurrentDownloads;
+        this.clx = downloads;
+        this.cly = copyToMap;
+        this.clz = copyFromMap;
+        this.cma = downloadStack;
+        this.cmb = concurrentDownloads;
       }
 
       public override string ToString() {
@@ -538,11 +583,11 @@ namespace Services.DownloadManager {
           int combinedHash = 0;
           // Mixes concurrentDownloads first and downloads last, the reverse of the order Equals
           // checks them in. Only the consistency between the two matters.
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + this.concurrentDownloads;
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)downloadStack).GetHashCode(comp);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, copyFromMap);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, copyToMap);
-          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpMap<Guid, DownloadModel>>(comp, downloads);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + this.cmb;
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + ((System.Collections.IStructuralEquatable)cma).GetHashCode(comp);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, clz);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, cly);
+          combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FSharpMap<Guid, DownloadModel>>(comp, clx);
           return combinedHash;
         } else return 0;
       }
@@ -554,12 +599,12 @@ namespace Services.DownloadManager {
         if (this != null) {
           if (obj is Model that) {
             // The maps are compared by content using F# structural equality, key by key.
-            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpMap<Guid, DownloadModel>>(comp, downloads, that.downloads)) {
-              if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, copyToMap, that.copyToMap)) {
-                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, copyFromMap, that.copyFromMap)) {
-                  FSharpList<Guid> thisDownloadStack = downloadStack, thatDownloadStack = that.downloadStack;
+            if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpMap<Guid, DownloadModel>>(comp, clx, that.clx)) {
+              if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, cly, that.cly)) {
+                if (LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FSharpMap<string, Guid>>(comp, clz, that.clz)) {
+                  FSharpList<Guid> thisDownloadStack = cma, thatDownloadStack = that.cma;
                   if (thisDownloadStack.Equals(thatDownloadStack, comp)) {
-                    return concurrentDownloads == that.concurrentDownloads;
+                    return cmb == that.cmb;
                   } else return false;
                 } else return false;
               } else return false;
@@ -571,11 +616,11 @@ namespace Services.DownloadManager {
       public bool Equals(Model obj) {
         if (this != null) {
           if (!(obj is null)) {
-            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpMap<Guid, DownloadModel>>(downloads, obj.downloads))
-              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpMap<string, Guid>>(copyToMap, obj.copyToMap))
-                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpMap<string, Guid>>(copyFromMap, obj.copyFromMap))
-                  if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpList<Guid>>(downloadStack, obj.downloadStack))
-                      return concurrentDownloads == obj.concurrentDownloads;
+            if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpMap<Guid, DownloadModel>>(clx, obj.clx))
+              if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpMap<string, Guid>>(cly, obj.cly))
+                if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpMap<string, Guid>>(clz, obj.clz))
+                  if (LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FSharpList<Guid>>(cma, obj.cma))
+                      return cmb == obj.cmb;
                   else return false;
                 else return false;
               else return false;
@@ -625,17 +670,30 @@ namespace Services.DownloadManager {
       public static Msg NewStartDownload(Guid item) => new StartDownload(item);
       public bool IsStartDownload => this.Tag == 7;
       /// <summary>
-      /// UpdateNFS takes tag 8, so UpdateCopyTo uses 9 even though it is declared after
+      /// SaveDownloads takes tag 8, so UpdateCopyTo uses 9 even though it is declared after
       /// StartDownload (7). The tags must match the switch cases in GetHashCode and Equals.
       /// </summary>
-      internal static readonly Msg _unique_UpdateNFS = new Msg(8);
-      public static Msg UpdateNFS => _unique_UpdateNFS;
-      public bool IsUpdateNFS => this.Tag == 8;
+      internal static readonly Msg _unique_SaveDownloads = new Msg(8);
+      public static Msg SaveDownloads => _unique_SaveDownloads;
+      public bool IsSaveDownloads => this.Tag == 8;
       public static Msg NewUpdateCopyTo(Guid item1, string item2) => new UpdateCopyTo(item1, item2);
       public bool IsUpdateCopyTo => this.Tag == 9;
-      internal static readonly Msg _unique_LogOut = new Msg(10);
-      public static Msg LogOut => _unique_LogOut;
-      public bool IsLogOut => this.Tag == 10;
+      internal static readonly Msg _unique_SaveDownloadsDefault = new Msg(10);
+      public static Msg SaveDownloadsDefault => _unique_SaveDownloadsDefault;
+      public bool IsSaveDownloadsDefault => this.Tag == 10;
+      public static class Tags {
+        public const int AddDownload = 0;
+        public const int AddDownloadDefault = 1;
+        public const int PauseDownload = 2;
+        public const int ErrorDownload = 3;
+        public const int ResumeDownload = 4;
+        public const int BytesCopied = 5;
+        public const int InfoGathered = 6;
+        public const int StartDownload = 7;
+        public const int SaveDownloads = 8;
+        public const int UpdateCopyTo = 9;
+        public const int SaveDownloadsDefault = 10;
+      }
       public int Tag => this._tag;
       public override string ToString() {
         return ExtraTopLevelOperators.PrintFormatToString<FSharpFunc<Msg, string>>(new PrintfFormat<FSharpFunc<Msg, string>, Unit, string, string, Msg>("%+A")).Invoke(this);
@@ -713,7 +771,7 @@ namespace Services.DownloadManager {
               combinedHash = -1640531527 + ((combinedHash << 6) + (combinedHash >> 2)) + LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Guid>(comp, c.item1);
               return combinedHash;
             }
-            // Reached only by the payloadless UpdateNFS and LogOut, which hash to their tag.
+            // Reached only by the payloadless SaveDownloads and SaveDownloadsDefault, which hash to their tag.
             default: return myTag;
           }
         } else return 0;
@@ -788,7 +846,7 @@ namespace Services.DownloadManager {
                     return string.Equals(c.item2, d.item2);
                   } else return false;
                 }
-                // Equal tags without a payload, UpdateNFS or LogOut, are always equal.
+                // Equal tags without a payload, SaveDownloads or SaveDownloadsDefault, are always equal.
                 default: return true;
               }
             } else return false;
