@@ -12,7 +12,7 @@ namespace WelsaRen
 {
     public static partial class CoreClient
     {
-#if false // the rest of CoreClient.9's ContinuationRunner, left out with the 006 client proxy (see CoreClient.cs getLength)
+#if OTHER_VERSION // the rest of CoreClient.9's ContinuationRunner, left out with the 006 client proxy (see CoreClient.cs getLength)
         [Serializable]
         internal sealed partial class StartAction : FSharpFunc<Tuple<FSharpFunc<Unit, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
         {
@@ -158,7 +158,7 @@ namespace WelsaRen
             }
         }
 
-#if false // the 006 client proxy's event logger, left out with the proxy: it calls the server API (CoreTypes.API), not yet written
+#if OTHER_VERSION // the 006 client proxy's event logger, left out with the proxy: it calls the server API (CoreTypes.API), not yet written
         [Serializable]
         internal sealed class EventSender : FSharpFunc<Shared.EventType, Unit>
         {

@@ -54,7 +54,7 @@ public static partial class CoreClient
         await Task.CompletedTask;
     }
 
-#if false // another version of the IPC server (Library.Eto.cs ServerLoop is the one built); it reads members no file has (IPCHandler.exceptionHandler, CoreClientListenHandlers, Path.SignIn)
+#if OTHER_VERSION // another version of the IPC server (Library.Eto.cs ServerLoop is the one built); it reads members no file has (IPCHandler.exceptionHandler, CoreClientListenHandlers, Path.SignIn)
     /// Listens for connections from browser proxies in the background and passes every message
     /// received from a client on to the message handler.
     public static void listenForProxies(

@@ -150,7 +150,7 @@ namespace WelsaRen
 			}
 		}
 
-#if false // the 006 client proxy's stream, left out with the proxy (see CoreClient.cs getLength)
+#if OTHER_VERSION // the 006 client proxy's stream, left out with the proxy (see CoreClient.cs getLength)
 		/// <summary>
 		/// Stream whose operations are carried out over inter-process calls through the handler.
 		/// Each operation is wrapped in Delay, so no call is made until the returned async is run,
@@ -546,7 +546,7 @@ namespace WelsaRen
 			}
 		}
 
-#if false // the rest of BindUnit is CoreClient.4's fg, out of the build with the 006 client proxy's file system
+#if OTHER_VERSION // the rest of BindUnit is CoreClient.4's fg, out of the build with the 006 client proxy's file system
 		[Serializable]
 		internal sealed partial class BindUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
 		{

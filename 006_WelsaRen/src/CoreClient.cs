@@ -49,7 +49,7 @@ namespace WelsaRen
             return new CoreClientInstance<Model, Msg>(dispose, scanner, error, currModel, msg);
         }
 
-#if false // the 006 client proxy (createCoreClientProxy below, its IPCStream, CoreClient.4-.6/.8/.9) stays out: another version of 002 App.createCoreClientProxy, and its answer handler (.9 ReceivedDataHandler) is missing
+#if OTHER_VERSION // the 006 client proxy (createCoreClientProxy below, its IPCStream, CoreClient.4-.6/.8/.9) stays out: another version of 002 App.createCoreClientProxy, and its answer handler (.9 ReceivedDataHandler) is missing
         [DebuggerNonUserCode]
         internal static long getLength(IPCStream @this, Unit unit)
         {
@@ -126,7 +126,7 @@ namespace WelsaRen
             return FSharpAsync.RunSynchronously(computation, null, null);
         }
 
-#if false // left out with the 006 client proxy (see getLength above)
+#if OTHER_VERSION // left out with the 006 client proxy (see getLength above)
         internal static FSharpFunc<TArg, FSharpAsync<TResult>> peerCall<TArg, TResult>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, PeerId peerId, string name)
         {
             return new im<TArg, TResult>(handler, callbackDictionary, peerId, name);
@@ -148,7 +148,7 @@ namespace WelsaRen
             }
         }
 
-#if false // left out with the 006 client proxy (see getLength above)
+#if OTHER_VERSION // left out with the 006 client proxy (see getLength above)
         [DebuggerNonUserCode]
         internal static void resolveStreamCallback(FSharpFunc<Guid, IPCHandler> streamHandlerCreator, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid id, Guid callBackId, Unit unitVar0)
         {
@@ -189,7 +189,7 @@ namespace WelsaRen
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
 
-#if false // left out with the 006 client proxy (see getLength above)
+#if OTHER_VERSION // left out with the 006 client proxy (see getLength above)
         public static ICoreClient<CoreModel, CoreMsg> createCoreClientProxy(FSharpFunc<CoreTypes.StringStorage, CoreTypes.Dependencies> depencdencyBuilder, IPCHandler handler, FSharpFunc<Guid, IPCHandler> streamHandlerCreator)
         {
             // JSON checking is turned on before any message is decoded in this client.
