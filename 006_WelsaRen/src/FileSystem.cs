@@ -140,7 +140,7 @@ namespace WelsaRen
       });
 
       /// <summary>The folder's own name ("C" for "C:\"), or "" for a root such as "/".</summary>
-      string Dependencies.IFileSystem.Name() => root.TrimEnd('/', '\\').Split('/', '\\').Last().TrimEnd(':');
+      string Dependencies.IFileSystem.Name() => (root ?? "").TrimEnd('/', '\\').Split('/', '\\').Last().TrimEnd(':');
 
       string Dependencies.IFileSystem.NativePath() => root;
 

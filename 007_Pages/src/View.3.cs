@@ -1,4 +1,5 @@
 using Fabulous;
+using Library.Eto;
 using Microsoft.FSharp.Core;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 
@@ -8,7 +9,7 @@ public static partial class View
     {
         // The icon is loaded in the theme's foreground colour, so it is rebuilt whenever this
         // entry is built.
-        Eto.Drawing.Image image = FSharpFunc<string, Shared.Icon>.InvokeFast(Helper.uiDependencies.loadIcon, Helper.currentTheme.foreground.ToHex(true), icon);
+        Eto.Drawing.Image image = FSharpFunc<string, Shared.Icon>.InvokeFast(Helper.uiDependencies.jrx, Helper.currentTheme.jqd.ToHex(true), icon);
 
         var imageView = CreateWidget<Fabulous.Eto.IImageView>(Fabulous.Eto.ImageView.WidgetKey)
             .WithScalar(Fabulous.Eto.ImageView.Image.WithValue(image))

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using Fabulous;
 using Fabulous.Eto;
+using Library.Eto;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
@@ -179,7 +180,7 @@ public static partial class View
         var headerContent = Single(headerItem);
 
         // Account entries
-        var loginContent = Helper.coreClient.Model.LoginToken != null
+        var loginContent = Helper.coreClient.Model.ddo != null
             ? exy(model, null)
             : new Content<Types.Msg>(Widgets.Empty);
 

@@ -13,6 +13,8 @@ using DownloadClient = WelsaRen.CoreTypes.ICoreClient<Services.DownloadManager.T
 
 namespace EtoApp.Tests;
 
+using Types = Services.DownloadManager.Types;
+
 /// <summary>
 /// The download client as the program makes it: createCoreClient with the app's init, update and
 /// dispose closures, over a core whose model holds the settings storage and a VFS. Sources are in

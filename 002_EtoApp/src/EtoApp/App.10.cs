@@ -12,8 +12,15 @@ namespace EtoApp
             /// <summary>
             /// True only for an _Daemon instance; every case other than Tests reports Tag 0.
             /// </summary>
+            public static class Tags
+            {
+                public const int Daemon = 0;
+                public const int Tests = 1;
+            }
+
             public bool IsDaemon => this is _Daemon;
 
+            [CompilationMapping(SourceConstructFlags.UnionCase, 1)]
             [Argu.ArguAttributes.AltCommandLine("-t")]
             public static Args NewTests(string item)
             {
@@ -152,6 +159,7 @@ namespace EtoApp
                     this.item = item;
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
                 public string Item => item;
             }
         }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Cloudtoid.Interprocess;
-using WelsaRen.Dependencies;
-using WelsaRen.Streams;
+using static WelsaRen.Dependencies;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Cloudtoid.Interprocess;
-using WelsaRen.Dependencies;
+using static WelsaRen.Dependencies;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
 using CallbackDictionary = System.Collections.Generic.Dictionary<System.Guid, System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>>>;

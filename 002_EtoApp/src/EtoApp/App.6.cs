@@ -6,8 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 using Cloudtoid.Interprocess;
-using WelsaRen.Dependencies;
-using WelsaRen.Streams;
+using static WelsaRen.Dependencies;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -172,7 +172,7 @@ public static partial class App
     [CompilationMapping(SourceConstructFlags.Closure)]
     [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     [SpecialName]
-    internal sealed class PublishingFileSystem : IMountableFileSystem
+    internal sealed partial class PublishingFileSystem : IMountableFileSystem
     {
         public IPublisher pClient;
 

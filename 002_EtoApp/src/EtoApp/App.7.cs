@@ -1,6 +1,7 @@
 using Cloudtoid.Interprocess;
 using Eto.Forms;
-using WelsaRen.CoreTypes;
+using static WelsaRen.CoreTypes;
+using Notification = WelsaRen.CoreTypes.Notification;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -22,10 +23,10 @@ namespace EtoApp
             /// </summary>
             public IPublisher pClient;
             public Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary;
-            public StorageCallFactory Context;
+            public GetStringFunc Context;
             public NestedSpecializer<T> Source;
 
-            internal RequestInvoker(IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, StorageCallFactory context, NestedSpecializer<T> source)
+            internal RequestInvoker(IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, GetStringFunc context, NestedSpecializer<T> source)
             {
                 this.pClient = pClient;
                 this.callbackDictionary = callbackDictionary;
@@ -41,7 +42,7 @@ namespace EtoApp
             {
                 // The request is sent through the outer factory's publisher and callback
                 // dictionary, not through the fields held on this instance.
-                StorageCallFactory outer = Source.OuterFactory;
+                GetStringFunc outer = Source.OuterFactory;
                 return CallStorageSync<T, TReturn>(outer.pClient, outer.callbackDictionary, name, arg);
             }
         }
@@ -169,7 +170,7 @@ namespace EtoApp
                 // The path is normalized against the mount through the current core model, read
                 // from the ref at call time, so a client swapped into the ref later is picked up
                 // without rebuilding this handler.
-                string normalizedPath = coreClient.contents.Model.VFS.GetMountNormalizedPath(path);
+                string normalizedPath = coreClient.contents.Model.dds.GetMountNormalizedPath(path);
                 var format = PrintfModule.PrintFormatToStringThen(
                     new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("%s%s"));
                 // Core paths use '/', so it is swapped for the local separator only on platforms

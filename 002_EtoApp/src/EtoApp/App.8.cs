@@ -240,6 +240,16 @@ namespace EtoApp
 
             public FSharpRef<CoreModel> model;
 
+            internal CoreClient2(FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>> msgEvents, FSharpEvent<Tuple<CoreModel, Exception>> errorEvents, Cloudtoid.Interprocess.ISubscriber sServer, Cloudtoid.Interprocess.IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, FSharpRef<CoreModel> model)
+            {
+                this.msgEvents = msgEvents;
+                this.errorEvents = errorEvents;
+                this.sServer = sServer;
+                this.pClient = pClient;
+                this.callbackDictionary = callbackDictionary;
+                this.model = model;
+            }
+
             CoreModel ICoreClient<CoreModel, CoreMsg>.Model => this.model.contents;
 
             IEvent<FSharpHandler<Tuple<CoreModel, CoreModel, CoreMsg>>, Tuple<CoreModel, CoreModel, CoreMsg>> ICoreClient<CoreModel, CoreMsg>.Events => this.msgEvents.Publish;
@@ -345,7 +355,7 @@ namespace EtoApp
                 { 
                     // The login token is optional: events are still sent without a token when no
                     // one is logged in. The result is ignored and errors are not reported.
-                    FSharpAsync<Unit> computation = FSharpAsync.Ignore<FSharpResult<Unit, Exception>>(WelsaRen.CoreTypes.__n17e9fcdfba04efb1d7860d39<Unit>(WelsaRen.CoreTypes.API.Event.Invoke(new Tuple<FSharpOption<string>, EventType>(OptionModule.Map<TokenResult, string>(TokenSelector.Selector, coreClientProxy.Model.LoginToken), @event))));
+                    FSharpAsync<Unit> computation = FSharpAsync.Ignore<FSharpResult<Unit, Exception>>(WelsaRen.CoreTypes.dah<Unit>(WelsaRen.CoreTypes.API.Event.Invoke(new Tuple<FSharpOption<string>, EventType>(OptionModule.Map<TokenResult, string>(TokenSelector.Selector, coreClientProxy.Model.ddo), @event))));
 
                     // Logging runs in the background so that the caller does not wait on the
                     // network call.

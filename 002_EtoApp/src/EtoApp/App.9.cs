@@ -506,6 +506,7 @@ public static partial class App
         [AltCommandLine(new[] { "-d" })]
         public static Args Daemon
         {
+            [AltCommandLine(new[] { "-d" })]
             get { return Args._unique_Daemon; }
         }
 

@@ -18,6 +18,7 @@ using Microsoft.FSharp.Core;
 using Shared;
 using static WelsaRen.CoreTypes;
 using Path = System.IO.Path;
+using Icon = Eto.Drawing.Icon;
 
 namespace EtoApp;
 
@@ -27,7 +28,7 @@ public static partial class App
     /// Wires the Elmish-style init, update and view handlers below into one Fabulous.Eto program.
     /// Its argument is the core client, the download manager client and the UI dependencies.
     /// </summary>
-    public static Program<Tuple<ICoreClient<CoreModel, CoreMsg>, ICoreClient<Services.DownloadManager.Types.Model, Services.DownloadManager.Types.Msg>, UIDependencies.UIDependencies>, Types.Model,
+    public static Fabulous.Program<Tuple<ICoreClient<CoreModel, CoreMsg>, ICoreClient<Services.DownloadManager.Types.Model, Services.DownloadManager.Types.Msg>, UIDependencies.UIDependencies>, Types.Model,
         Types.Msg, IApplication> program { get; } =
         Fabulous.Eto.Program
             .statefulWithCmdMsg(InitHandler.Instance, UpdateHandler.Instance, ViewHandler.Instance);
@@ -39,7 +40,7 @@ public static partial class App
 
     public static Lazy<Image> icon { get; } = new Lazy<Image>((Func<Image>)(() => IconFactory.Instance.Invoke(null)));
 
-    public static UIDependencies.UIDependencies uiDependencies => Handlers.iz.mf;
+    public static UIDependencies.UIDependencies uiDependencies => Handlers.ProgramSetup.Dependencies;
 
     /// <summary>
     /// Wraps one request as an F# async through FromContinuations. PublishRequest receives the

@@ -54,7 +54,7 @@ namespace EtoApp
     /// through model or callbackDictionary are visible to every iteration and to any other holder
     /// of the same objects.
     /// </summary>
-    internal sealed class MessageLoopBody : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed partial class MessageLoopBody : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public FSharpEvent<Tuple<WelsaRen.CoreTypes.CoreModel, WelsaRen.CoreTypes.CoreModel, WelsaRen.CoreTypes.CoreMsg>> msgEvents;
             public Cloudtoid.Interprocess.ISubscriber sServer;

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using Cloudtoid.Interprocess;
-using WelsaRen.Dependencies;
-using WelsaRen.Streams;
+using static WelsaRen.Dependencies;
+using static WelsaRen.Streams;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using CallbackDictionary = System.Collections.Generic.Dictionary<System.Guid, System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>>>;

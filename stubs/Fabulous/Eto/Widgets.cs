@@ -40,6 +40,12 @@ namespace Fabulous.Eto
         public static readonly EventDefinition<Forms.Control, Forms.MouseEventArgs> MouseDown = Define.Event<Forms.Control, Forms.MouseEventArgs>("Control.MouseDown", (c, h) => c.MouseDown += h);
         public static readonly EventDefinition<Forms.Control, Forms.MouseEventArgs> MouseEnter = Define.Event<Forms.Control, Forms.MouseEventArgs>("Control.MouseEnter", (c, h) => c.MouseEnter += h);
         public static readonly EventDefinition<Forms.Control, Forms.MouseEventArgs> MouseLeave = Define.Event<Forms.Control, Forms.MouseEventArgs>("Control.MouseLeave", (c, h) => c.MouseLeave += h);
+        public static readonly WidgetAttributeDefinition Cursor = Define.Child<Forms.Control, Forms.Cursor>("Control.Cursor", (c, v) => c.Cursor = v);
+    }
+
+    public static partial class CommonControl
+    {
+        public static readonly WidgetAttributeDefinition Font = Define.Child<Forms.CommonControl, Drawing.Font>("CommonControl.Font", (c, v) => c.Font = v);
     }
 
     public static partial class TextControl
@@ -74,6 +80,7 @@ namespace Fabulous.Eto
     public static partial class LinkButton
     {
         public static readonly int WidgetKey = Define.Widget("LinkButton", () => new Forms.LinkButton());
+        public static readonly EventDefinition<Forms.LinkButton, EventArgs> Click = Define.Event<Forms.LinkButton, EventArgs>("LinkButton.Click", (c, h) => c.Click += h);
     }
 
     public static partial class RadioButton
@@ -92,6 +99,9 @@ namespace Fabulous.Eto
     public static partial class PasswordBox
     {
         public static readonly int WidgetKey = Define.Widget("PasswordBox", () => new Forms.PasswordBox());
+        public static readonly SmallScalarAttributeDefinition<bool> ReadOnly = Define.Bool<Forms.PasswordBox>("PasswordBox.ReadOnly", (c, v) => c.ReadOnly = v);
+        public static readonly SmallScalarAttributeDefinition<int> MaxLength = Define.Int<Forms.PasswordBox>("PasswordBox.MaxLength", (c, v) => c.MaxLength = v);
+        public static readonly SimpleScalarAttributeDefinition<char> PasswordChar = Define.Property<Forms.PasswordBox, char>("PasswordBox.PasswordChar", (c, v) => c.PasswordChar = v);
     }
 
     public static partial class ListControl
@@ -213,6 +223,13 @@ namespace Fabulous.Eto
         public static readonly SmallScalarAttributeDefinition<int> Panel1MinimumSize = Define.Int<Forms.Splitter>("Splitter.Panel1MinimumSize", (c, v) => c.Panel1MinimumSize = v);
         public static readonly WidgetAttributeDefinition Panel1 = Define.Child<Forms.Splitter, Forms.Control>("Splitter.Panel1", (c, child) => c.Panel1 = child);
         public static readonly WidgetAttributeDefinition Panel2 = Define.Child<Forms.Splitter, Forms.Control>("Splitter.Panel2", (c, child) => c.Panel2 = child);
+        public static readonly SimpleScalarAttributeDefinition<Forms.Orientation> Orientation = Define.Property<Forms.Splitter, Forms.Orientation>("Splitter.Orientation", (c, v) => c.Orientation = v);
+        public static readonly SimpleScalarAttributeDefinition<double> RelativePosition = Define.Property<Forms.Splitter, double>("Splitter.RelativePosition", (c, v) => c.RelativePosition = v);
+        public static readonly SmallScalarAttributeDefinition<int> SplitterWidth = Define.Int<Forms.Splitter>("Splitter.SplitterWidth", (c, v) => c.SplitterWidth = v);
+        public static readonly SmallScalarAttributeDefinition<int> Panel2MinimumSize = Define.Int<Forms.Splitter>("Splitter.Panel2MinimumSize", (c, v) => c.Panel2MinimumSize = v);
+        public static readonly EventDefinition<Forms.Splitter, Forms.SplitterPositionChangingEventArgs> PositionChanging = Define.Event<Forms.Splitter, Forms.SplitterPositionChangingEventArgs>("Splitter.PositionChanging", (c, h) => c.PositionChanging += h);
+        public static readonly EventDefinition<Forms.Splitter, EventArgs> PositionChangeStarted = Define.Event<Forms.Splitter, EventArgs>("Splitter.PositionChangeStarted", (c, h) => c.PositionChangeStarted += h);
+        public static readonly EventDefinition<Forms.Splitter, EventArgs> PositionChangeCompleted = Define.Event<Forms.Splitter, EventArgs>("Splitter.PositionChangeCompleted", (c, h) => c.PositionChangeCompleted += h);
 
         public static readonly SimpleScalarAttributeDefinition<ValueEventData<int, EventArgs>> PositionWithEvent =
             Define.ValueEvent<Forms.Splitter, int>("Splitter.PositionWithEvent", c => c.Position, (c, v) => c.Position = v, (c, h) => c.PositionChanged += h);

@@ -4,7 +4,7 @@ using Fabulous.Eto;
 using Fabulous.StackAllocatedCollections;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
-using Types;
+using static Pages.Login.Types;
 using Attrs = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 
 namespace Pages.Login

@@ -2,9 +2,9 @@ using System;
 using Fabulous;
 using Fabulous.Eto;
 using Fabulous.StackAllocatedCollections;
-using Helpers;
+using Library.Eto;
 using Microsoft.FSharp.Core;
-using Types;
+using static Pages.Login.Types;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using AttributesBundle = System.ValueTuple<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Microsoft.FSharp.Core.FSharpValueOption<Fabulous.WidgetAttribute[]>, Microsoft.FSharp.Core.FSharpValueOption<Fabulous.WidgetCollectionAttribute[]>>;
 
@@ -85,7 +85,7 @@ namespace Pages.Login
 
             // On Linux the button keeps its default text colour. Everywhere else the text is white
             // on the theme accent colour.
-            if (Helper.coreClient.Model.Dependencies.DeviceType == Shared.DeviceType.Linux)
+            if (Helper.coreClient.Model.ddl.DeviceType == Shared.DeviceType.Linux)
             {
                 button1 = parameter;
             }

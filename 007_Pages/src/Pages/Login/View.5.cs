@@ -36,9 +36,9 @@ namespace Pages.Login {
             innerScalars = aid.fxw.Invoke(Eto.Forms.HorizontalAlignment.Left).Invoke(innerScalars);
             var innerStack = new CollectionBuilder<a, IStackLayout, IControl>(Fabulous.Eto.StackLayout.WidgetKey, innerScalars, Fabulous.Eto.StackLayout.Items);
 
-            float scaling = Helper.coreClient.Model.Dependencies.DeviceType == DeviceType.Mobile ? 1f : 1f;
+            float scaling = Helper.coreClient.Model.ddl.DeviceType is DeviceType.Android or DeviceType.IOS ? 1f : 1f;
             // pushTop is 20 on mobile and 0 elsewhere, and it reaches only the paint handler.
-            float pushTop = Helper.coreClient.Model.Dependencies.DeviceType == DeviceType.Mobile ? 20f : 0f;
+            float pushTop = Helper.coreClient.Model.ddl.DeviceType is DeviceType.Android or DeviceType.IOS ? 20f : 0f;
 
             // Width is the negated first item of Helper.loginSize minus 2, so an item of -400
             // gives 398; height is fixed at 250, and both are then multiplied by scaling.

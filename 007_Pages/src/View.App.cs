@@ -1,0 +1,99 @@
+using System;
+using Fabulous;
+using Fabulous.Eto;
+using Library.Eto;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
+using Widgets = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
+
+public static partial class View
+{
+    /// <summary>
+    /// The application and its window: the Login page's form while the url is Login, otherwise
+    /// the shell (the sidebar and the page's content) in a form titled after the page. A page
+    /// added later gets its content here.
+    /// </summary>
+    public static WidgetBuilder<Types.Msg, IApplication> view(Types.Model model)
+    {
+        WidgetBuilder<Types.Msg, IForm> form;
+        if (model.fvl.Equals(Urls.Global.Url.Login))
+        {
+            Tuple<string, FSharpList<WidgetBuilder<Types.Msg, IButtonMenuItem>>, FSharpList<WidgetBuilder<Types.Msg, IButtonToolItem>>, WidgetBuilder<Types.Msg, IForm>> page =
+                Pages.Login.View.view<Types.Msg, WidgetBuilder<Types.Msg, IButtonMenuItem>, WidgetBuilder<Types.Msg, IButtonToolItem>>(model.Login, LoginMsgMapper.Instance);
+            form = page.Item4.AddScalar(Window.Title.WithValue(page.Item1));
+        }
+        else
+        {
+            // The page's content goes in the scrollable; no page but Login is built yet.
+            var content = new WidgetBuilder<Types.Msg, IScrollable>(Scrollable.WidgetKey,
+                (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.ValueNone, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+            WidgetBuilder<Types.Msg, IControl> shell = BuildMainView(model, content, null);
+            form = new WidgetBuilder<Types.Msg, IForm>(Form.WidgetKey,
+                    (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Panel.Content.WithValue(shell.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone))
+                .AddScalar(Window.Title.WithValue(Microsoft.FSharp.Reflection.FSharpValue.GetUnionFields(model.fvl, typeof(Urls.Global.Url), null).Item1.Name));
+        }
+        return new WidgetBuilder<Types.Msg, IApplication>(Application.WidgetKey,
+            (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Application.MainForm.WithValue(form.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+    }
+
+    /// <summary>The sidebar entries shown once signed in: the files of the user's devices.</summary>
+    internal static Content<Types.Msg> exy(Types.Model model, Unit unitVar) =>
+        new Content<Types.Msg>(Widgets.NewOne(BuildIconItem(Shared.Icon.Devices, "Files", Urls.Global.Url.Files,
+            model.fvl.Equals(Urls.Global.Url.Files, LanguagePrimitives.GenericEqualityComparer)).Compile()));
+
+    /// <summary>A Login page message as an app message.</summary>
+    internal sealed class LoginMsgMapper : FSharpFunc<Pages.Login.Types.Msg, Types.Msg>
+    {
+        internal static readonly LoginMsgMapper Instance = new LoginMsgMapper();
+
+        internal LoginMsgMapper()
+        {
+        }
+
+        public override Types.Msg Invoke(Pages.Login.Types.Msg msg) => Types.Msg.NewLoginMsg(msg);
+    }
+
+    /// <summary>A click on a sidebar entry shows its page.</summary>
+    internal sealed class OpenUrlHandler2 : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
+    {
+        public Urls.Global.Url url;
+
+        internal OpenUrlHandler2(Urls.Global.Url url)
+        {
+            this.url = url;
+        }
+
+        public override object Invoke(Eto.Forms.Control control, Eto.Forms.MouseEventArgs args) => Types.Msg.NewUrlChanged(url);
+    }
+
+    /// <summary>The first half of the title, in the theme's text colour.</summary>
+    internal sealed class TechLabelLoadHandler2 : OptimizedClosures.FSharpFunc<Eto.Forms.Control, EventArgs, object>
+    {
+        public Types.Model model;
+
+        internal TechLabelLoadHandler2(Types.Model model)
+        {
+            this.model = model;
+        }
+
+        public override object Invoke(Eto.Forms.Control control, EventArgs args)
+        {
+            ((Eto.Forms.Label)control).TextColor = Helper.currentTheme.TextColor;
+            return null;
+        }
+    }
+
+    /// <summary>The second half of the title: the view gives it its own colour, so loading it sends nothing.</summary>
+    internal sealed class MineLabelLoadHandler2 : OptimizedClosures.FSharpFunc<Eto.Forms.Control, EventArgs, object>
+    {
+        public Types.Model model;
+
+        internal MineLabelLoadHandler2(Types.Model model)
+        {
+            this.model = model;
+        }
+
+        public override object Invoke(Eto.Forms.Control control, EventArgs args) => null;
+    }
+}

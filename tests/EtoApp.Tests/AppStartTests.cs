@@ -1,0 +1,272 @@
+using System.Diagnostics;
+using System.Text;
+using Eto.Forms;
+using Microsoft.FSharp.Core;
+using Xunit;
+
+namespace EtoApp.Tests;
+
+[CollectionDefinition("ui", DisableParallelization = true)]
+public class UiCollection
+{
+}
+
+/// <summary>
+/// The stand-in server (alice:secret) for the whole class, and the settings file of the core that
+/// the UI runs in its own process when no service answers, pointing it at that server.
+/// </summary>
+public sealed class UiServer : IDisposable
+{
+    readonly StandInServer server = new StandInServer();
+    readonly string settingsFile;
+    readonly string savedSettings;
+
+    public UiServer()
+    {
+        // A service left listening on "tmsl" in this process (ServiceTests' server runner never
+        // stops) would answer the UI; a new connection queue file leaves it behind, so the UI
+        // runs its core itself as it does when no service runs.
+        foreach (string dir in new[] { "/dev/shm", Path.GetTempPath() })
+            if (Directory.Exists(Path.Combine(dir, "cloudtoid-interprocess")))
+                File.Delete(Path.Combine(dir, "cloudtoid-interprocess", "tmsl.qu"));
+        // On Linux the core reads /etc/<the program's name>/settings.json; the name is the one the
+        // program gives itself in its usage line.
+        string usage = AppRun.Output(() => App.runApp(new[] { "--help" }, AppRun.Never, AppRun.NeverApp));
+        string name = usage.Substring(usage.IndexOf("USAGE: ") + 7).Split(' ')[0];
+        settingsFile = Path.Combine("/etc", name, "settings.json");
+        savedSettings = File.Exists(settingsFile) ? File.ReadAllText(settingsFile) : null;
+        Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
+    }
+
+    /// <summary>Settings of a first start (a sign-in stores its token there), pointing at the server.</summary>
+    public void FreshSettings() => File.WriteAllText(settingsFile, "{ \"DevSettingsServer\": \"" + server.Url + "\" }");
+
+    public void Dispose()
+    {
+        if (savedSettings == null)
+            File.Delete(settingsFile);
+        else
+            File.WriteAllText(settingsFile, savedSettings);
+        server.Dispose();
+    }
+}
+
+/// <summary>The program run as Main runs it, on a thread of its own, and driven on its UI thread.</summary>
+sealed class AppRun : IDisposable
+{
+    public static readonly FSharpFunc<string[], int> Never = FuncConvert.FromFunc<string[], int>(_ => throw new Exception("the service was started"));
+    public static readonly FSharpFunc<Unit, int> NeverApp = FuncConvert.FromFunc<Unit, int>(_ => throw new Exception("the UI was started"));
+
+    static readonly object ConsoleLock = new object();
+    readonly Thread thread;
+    Exception failure;
+    readonly StringBuilder console = new StringBuilder();
+    readonly TextWriter originalOut = Console.Out;
+
+    /// <summary>What the action prints.</summary>
+    public static string Output(Action action)
+    {
+        lock (ConsoleLock)
+        {
+            TextWriter original = Console.Out;
+            var text = new StringWriter();
+            Console.SetOut(text);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+            return text.ToString();
+        }
+    }
+
+    public AppRun(UiServer server)
+    {
+        server.FreshSettings();
+        Console.SetOut(new Tee(console, originalOut));
+        Eto.Platform.AllowReinitialize = true;
+        // The platform is one for the process; this thread reads the app's Application through it.
+        Eto.Platform.Initialize(Eto.Platform.Detect);
+        Application before = Application.Instance;
+        thread = new Thread(() =>
+        {
+            try
+            {
+                App.runApp(Array.Empty<string>(), Never, App.AppProgram.Instance);
+            }
+            catch (Exception e)
+            {
+                failure = e;
+            }
+        }) { IsBackground = true };
+        thread.Start();
+        // The UI waits 5 s for the service before it runs the core itself.
+        WaitFor(() => failure == null ? Application.Instance != before && Printed.Contains("[form shown] Login") : throw new Exception("the program failed", failure), 30);
+    }
+
+    public string Printed
+    {
+        get
+        {
+            lock (console)
+                return console.ToString();
+        }
+    }
+
+    public Form Form => Application.Instance?.MainForm;
+
+    /// <summary>Runs on the UI thread; a loop that died fails the test instead of blocking it.</summary>
+    public T On<T>(Func<T> read)
+    {
+        Task<T> task = Application.Instance.InvokeAsync(read);
+        Assert.True(task.Wait(TimeSpan.FromSeconds(20)), failure?.ToString() ?? "the UI thread did not answer");
+        return task.Result;
+    }
+
+    public void On(Action action) => On(() => { action(); return 0; });
+
+    /// <summary>Types the email and the password in the Login form and clicks Sign In.</summary>
+    public void SignIn(string email, string password) => On(() =>
+    {
+        List<Control> controls = Form.Children.ToList();
+        controls.OfType<TextBox>().Single().Text = email;
+        controls.OfType<PasswordBox>().Single().Text = password;
+        controls.OfType<Button>().Single(b => b.Text == "Sign In").PerformClick();
+    });
+
+    public static void WaitFor(Func<bool> condition, int seconds = 20)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(seconds), "timed out");
+            Thread.Sleep(50);
+        }
+    }
+
+    public void Dispose()
+    {
+        On(() => Application.Instance.Quit());
+        thread.Join(TimeSpan.FromSeconds(10));
+        Console.SetOut(originalOut);
+    }
+
+    sealed class Tee : TextWriter
+    {
+        readonly StringBuilder text;
+        readonly TextWriter other;
+
+        public Tee(StringBuilder text, TextWriter other)
+        {
+            this.text = text;
+            this.other = other;
+        }
+
+        public override Encoding Encoding => Encoding.UTF8;
+
+        public override void Write(char value)
+        {
+            lock (text)
+                text.Append(value);
+            other.Write(value);
+        }
+
+        public override void Write(string value)
+        {
+            lock (text)
+                text.Append(value);
+            other.Write(value);
+        }
+    }
+}
+
+/// <summary>
+/// The program's start (App.runApp with the UI of App.AppProgram) on the headless Eto platform,
+/// signing in against the stand-in server through the core the UI runs itself.
+/// </summary>
+[Collection("ui")]
+public class AppStartTests : IClassFixture<UiServer>
+{
+    readonly UiServer server;
+
+    public AppStartTests(UiServer server)
+    {
+        this.server = server;
+    }
+
+    [Fact]
+    public void TheUiStartsOnTheLoginForm()
+    {
+        using var app = new AppRun(server);
+
+        Assert.Contains("[form shown] Login", app.Printed);
+        Assert.Equal(1, app.On(() => app.Form.Children.OfType<Button>().Count(b => b.Text == "Sign In")));
+    }
+
+    [Fact]
+    public void SigningInShowsTheShellWithTheSignedInEntries()
+    {
+        using var app = new AppRun(server);
+
+        app.SignIn("alice", "secret");
+
+        AppRun.WaitFor(() => app.On(() => app.Form.Title) == "Files");
+        AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<Label>().Any(l => l.Text == "Files")));
+        Assert.True(Library.Eto.Helper.coreClient.Model.ddo != null);
+        Assert.Contains("Downloads", app.On(() => app.Form.Children.OfType<Label>().Select(l => l.Text).ToList()));
+    }
+
+    [Fact]
+    public void AWrongPasswordShowsTheFailureAndStaysOnLogin()
+    {
+        using var app = new AppRun(server);
+
+        app.SignIn("alice", "wrong");
+
+        AppRun.WaitFor(() => app.Printed.Contains("[message box] Sign in failed"));
+        Assert.Equal("Login", app.On(() => app.Form.Title));
+        // The form is back: the password can be typed again.
+        Assert.True(app.On(() => app.Form.Children.OfType<PasswordBox>().Single().Enabled));
+    }
+
+    [Fact]
+    public void AnEmptyEmailIsRefused()
+    {
+        using var app = new AppRun(server);
+
+        app.SignIn("", "secret");
+
+        AppRun.WaitFor(() => app.Printed.Contains("[message box] Please enter your email."));
+        Thread.Sleep(500);
+        Assert.Equal("Login", app.On(() => app.Form.Title));
+        Assert.Null(Library.Eto.Helper.coreClient.Model.ddo);
+    }
+}
+
+/// <summary>Where runApp sends its arguments: "-d" to the service with all of them, a bad one nowhere.</summary>
+public class RunAppTests
+{
+    [Fact]
+    public void DashDGoesToTheServiceWithTheArguments()
+    {
+        string[] given = null;
+        var daemon = FuncConvert.FromFunc<string[], int>(args => { given = args; return 7; });
+
+        Assert.Equal(7, App.runApp(new[] { "-d" }, daemon, AppRun.NeverApp));
+        Assert.Equal(new[] { "-d" }, given);
+    }
+
+    [Fact]
+    public void ABadArgumentPrintsTheUsageAndStartsNothing()
+    {
+        int result = -1;
+        string printed = AppRun.Output(() => result = App.runApp(new[] { "--bogus" }, AppRun.Never, AppRun.NeverApp));
+
+        Assert.Equal(0, result);
+        Assert.Contains("unrecognized argument: '--bogus'", printed);
+        Assert.Contains("-d", printed);
+    }
+}
