@@ -183,18 +183,6 @@ namespace EtoApp.Wpf
             }
         }
 
-        internal sealed partial class IconImageFunction : OptimizedClosures.FSharpFunc<string, Shared.Icon, Eto.Drawing.Image>
-        {
-            public Dictionary<string, Eto.Drawing.Bitmap> iconDict;
-            public Eto.Drawing.Font font;
-
-            internal IconImageFunction(Dictionary<string, Eto.Drawing.Bitmap> iconDict, Eto.Drawing.Font font)
-            {
-                this.iconDict = iconDict;
-                this.font = font;
-            }
-        }
-
         internal sealed class ThemeSwitcher
         {
             public WelsaRen.CoreTypes.ICoreClient<WelsaRen.CoreTypes.CoreModel, WelsaRen.CoreTypes.CoreMsg> client;
