@@ -244,6 +244,19 @@ public class AppStartTests : IClassFixture<UiServer>
         Assert.Equal("Login", app.On(() => app.Form.Title));
         Assert.Null(Library.Eto.Helper.coreClient.Model.ddo);
     }
+    [Fact]
+    public void TheSignUpLinkAsksForThePasswordAgain()
+    {
+        using var app = new AppRun(server);
+
+        // LinkButton has no PerformClick: its Click is raised as a click raises it.
+        app.On(() => typeof(LinkButton).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(app.Form.Children.OfType<LinkButton>().Single(l => l.Text.StartsWith("Don't have an account")), new object[] { EventArgs.Empty }));
+
+        AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<PasswordBox>().Count()) == 2);
+        Assert.Contains("Password again", app.On(() => app.Form.Children.OfType<Label>().Select(l => l.Text).ToList()));
+        Assert.Empty(app.On(() => app.Form.Children.OfType<LinkButton>().ToList()));
+    }
 }
 
 /// <summary>Where runApp sends its arguments: "-d" to the service with all of them, a bad one nowhere.</summary>

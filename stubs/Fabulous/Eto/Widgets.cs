@@ -188,19 +188,39 @@ namespace Fabulous.Eto
         /// <summary>The same as VerticalContentAlignment (StackLayout has no VerticalAlignment of its own).</summary>
         public static readonly SimpleScalarAttributeDefinition<Forms.VerticalAlignment> VerticalAlignment = VerticalContentAlignment;
 
+        /// <summary>The layout each item was put in, so a new control of the item goes in through the layout.</summary>
+        internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Forms.StackLayoutItem, Forms.StackLayout> LayoutOf =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Forms.StackLayoutItem, Forms.StackLayout>();
+
         /// <summary>Items: StackLayoutItem widgets (a bare control is wrapped in a new item).</summary>
         public static readonly WidgetCollectionAttributeDefinition Items = Define.Items<Forms.StackLayout, object>("StackLayout.Items", (c, items) =>
         {
             c.Items.Clear();
             foreach (object item in items)
-                c.Items.Add(item as Forms.StackLayoutItem ?? new Forms.StackLayoutItem((Forms.Control)item));
+            {
+                var layoutItem = item as Forms.StackLayoutItem ?? new Forms.StackLayoutItem((Forms.Control)item);
+                c.Items.Add(layoutItem);
+                LayoutOf.AddOrUpdate(layoutItem, c);
+            }
         });
     }
 
     public static partial class StackLayoutItem
     {
         public static readonly int WidgetKey = Define.Widget("StackLayoutItem", () => new Forms.StackLayoutItem());
-        public static readonly WidgetAttributeDefinition Control = Define.Child<Forms.StackLayoutItem, Forms.Control>("StackLayoutItem.Control", (c, child) => c.Control = child);
+        /// <summary>An item already in a layout is taken out and put back, so the layout owns its new control.</summary>
+        public static readonly WidgetAttributeDefinition Control = Define.Child<Forms.StackLayoutItem, Forms.Control>("StackLayoutItem.Control", (c, child) =>
+        {
+            int index = StackLayout.LayoutOf.TryGetValue(c, out Forms.StackLayout layout) ? layout.Items.IndexOf(c) : -1;
+            if (index < 0)
+            {
+                c.Control = child;
+                return;
+            }
+            layout.Items.RemoveAt(index);
+            c.Control = child;
+            layout.Items.Insert(index, c);
+        });
         public static readonly WidgetAttributeDefinition View = Control;
         public static readonly SmallScalarAttributeDefinition<bool> Expand = Define.Bool<Forms.StackLayoutItem>("StackLayoutItem.Expand", (c, v) => c.Expand = v);
 
