@@ -23,12 +23,10 @@ public sealed class UiServer : IDisposable
 
     public UiServer()
     {
-        // A service left listening on "tmsl" in this process (ServiceTests' server runner never
-        // stops) would answer the UI; a new connection queue file leaves it behind, so the UI
-        // runs its core itself as it does when no service runs.
-        foreach (string dir in new[] { "/dev/shm", Path.GetTempPath() })
-            if (Directory.Exists(Path.Combine(dir, "cloudtoid-interprocess")))
-                File.Delete(Path.Combine(dir, "cloudtoid-interprocess", "tmsl.qu"));
+        // A service left listening on "tmsl" in this process (the server runners of the service's
+        // tests never stop) would answer the UI; the UI here runs its core itself, as it does
+        // when no service runs.
+        NewConnectionQueue();
         // On Linux the core reads /etc/<the program's name>/settings.json; the name is the one the
         // program gives itself in its usage line.
         string usage = AppRun.Output(() => App.runApp(new[] { "--help" }, AppRun.Never, AppRun.NeverApp));
@@ -36,6 +34,14 @@ public sealed class UiServer : IDisposable
         settingsFile = Path.Combine("/etc", name, "settings.json");
         savedSettings = File.Exists(settingsFile) ? File.ReadAllText(settingsFile) : null;
         Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
+    }
+
+    /// <summary>A new connection queue file ("tmsl"): a server runner already reading the old one no longer sees new clients.</summary>
+    public static void NewConnectionQueue()
+    {
+        foreach (string dir in new[] { "/dev/shm", Path.GetTempPath() })
+            if (Directory.Exists(Path.Combine(dir, "cloudtoid-interprocess")))
+                File.Delete(Path.Combine(dir, "cloudtoid-interprocess", "tmsl.qu"));
     }
 
     /// <summary>Settings of a first start (a sign-in stores its token there), pointing at the server.</summary>
@@ -256,6 +262,28 @@ public class AppStartTests : IClassFixture<UiServer>
         AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<PasswordBox>().Count()) == 2);
         Assert.Contains("Password again", app.On(() => app.Form.Children.OfType<Label>().Select(l => l.Text).ToList()));
         Assert.Empty(app.On(() => app.Form.Children.OfType<LinkButton>().ToList()));
+    }
+}
+
+/// <summary>The UI's core client when a service answers on the queues (its server runner over a core of its own).</summary>
+[Collection("ui")]
+public class ServiceClientTests
+{
+    [Fact]
+    public void TheUiUsesTheServicesCoreAndReadsItsSettings()
+    {
+        UiServer.NewConnectionQueue();
+        var core = ServiceTestCore.Create(out WelsaRen.CoreTypes.StringStorage storage);
+        FSharpFunc<string, string>.InvokeFast(storage.Set, "Name", "desk");
+        Task.Run(new AsyncInterop.AsyncHelpers.ServerRunner(new Service.WelsaRenService(null), core).Invoke);
+
+        var client = App.createCoreClientProxy(App.DriveMountPoint.Instance);
+
+        Assert.Equal(core.Model.ddm, client.Model.ddm);
+        Assert.Equal("desk", client.Model.ddl.Storage.Get.Invoke("Name"));
+        // An unset setting comes back as null, so the stored theme falls back to Light.
+        Assert.Null(client.Model.ddl.Storage.Get.Invoke("Theme"));
+        Assert.Equal(WelsaRen.CoreTypes.Theme.Light, client.Model.ddl.Storage.GetTheme());
     }
 }
 

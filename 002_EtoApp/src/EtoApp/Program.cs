@@ -156,6 +156,10 @@ public static partial class App
             // any other value is assumed to already be an R and is cast directly. A value of
             // another type makes the cast throw InvalidCastException instead of reaching
             // errorHandler.
+            // The JSON null (an unset setting, a unit) is the null value, which a string decoder
+            // does not give.
+            if (value is "null")
+                return successHandler.Invoke(default(R));
             if (value is string json)
             {
                 // The decoder is built with WelsaRen.Config.extra so that types needing custom
