@@ -75,7 +75,7 @@ public static partial class CoreState
               dataChannel.OnError = CoreState.peerMsg<Exception>(peer, dispatch);
 
               // BUILD PEER API
-              WelsaRen.CoreTypes.IPeerAPI api = PeerAPI.buildApi(peer, coreClientProxy, dispatch);
+              WelsaRen.CoreTypes.IPeerAPI api = PeerAPIImplementation.buildProxy(model, dataChannel, dispatch);
 
               // The API is dispatched before the channel is reported as received, so later
               // handling of ReceivedDataChannel can count on the peer's API already being
@@ -158,7 +158,7 @@ public static partial class CoreState
           }
 
           // BUILD PEER API
-          WelsaRen.CoreTypes.IPeerAPI api = PeerAPI.buildApi(peer, coreClientProxy, dispatch);
+          WelsaRen.CoreTypes.IPeerAPI api = PeerAPIImplementation.buildProxy(model, dataChannel, dispatch);
 
           return dispatch.Invoke(WelsaRen.CoreTypes.CoreMsg.NewBuildApi(peerId, api));
         }

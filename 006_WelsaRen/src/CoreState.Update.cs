@@ -38,6 +38,7 @@ namespace WelsaRen
         {
             Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> next = updateModel(msg, model);
             currentModel = next.Item1;
+            msgEvents.Trigger(Tuple.Create(model, next.Item1, msg));
             return next;
         }
 

@@ -9,7 +9,7 @@ namespace WelsaRen
     using Peer = CoreTypes.Peer;
     using CoreModel = CoreTypes.CoreModel;
     using CoreMsg = CoreTypes.CoreMsg;
-    using CoreClient = CoreTypes.ICoreClient<CoreTypes.CoreModel, CoreTypes.CoreMsg>;
+    using ICoreClient = CoreTypes.ICoreClient<CoreTypes.CoreModel, CoreTypes.CoreMsg>;
     using PeerPathOperations = CoreTypes.PeerPathOperations;
     using PeerEntryType = CoreTypes.PeerEntryType;
     using ShareMember = Shared.ShareMember;
@@ -39,7 +39,7 @@ namespace WelsaRen
                 FuncConvert.FromFunc<Unit, FSharpAsync<T>>(_ => FSharpAsync.AwaitTask(start())));
         }
 
-        private static async Task<bool> performOpAsync(Peer peer, CoreClient coreClient, PeerPathOperations pathOp)
+        private static async Task<bool> performOpAsync(Peer peer, ICoreClient coreClient, PeerPathOperations pathOp)
         {
             try
             {
@@ -125,9 +125,9 @@ namespace WelsaRen
                             var exists = await startAsTask(coreClient.Model.dds.FileExists(mappedPath));
                             if (exists)
                             {
-                                // SetFileLength is called without awaiting anything. The method
-                                // reports true as soon as the call returns.
-                                coreClient.Model.dds.SetFileLength(mappedPath, setLength._length);
+                                // SetFileLength is awaited, so the method reports true once the
+                                // length is set.
+                                await startAsTask(coreClient.Model.dds.SetFileLength(mappedPath, setLength._length));
                                 return true;
                             }
                             else
@@ -155,12 +155,12 @@ namespace WelsaRen
             }
         }
 
-        private static FSharpAsync<bool> performOp(Peer peer, CoreClient coreClient, PeerPathOperations pathOp)
+        private static FSharpAsync<bool> performOp(Peer peer, ICoreClient coreClient, PeerPathOperations pathOp)
         {
             return deferred(() => performOpAsync(peer, coreClient, pathOp));
         }
 
-        public static FSharpOption<FSharpFunc<PeerPathOperations, FSharpAsync<bool>>> performPathOperations(Peer peer, FSharpOption<CoreClient> coreClient)
+        public static FSharpOption<FSharpFunc<PeerPathOperations, FSharpAsync<bool>>> performPathOperations(Peer peer, FSharpOption<ICoreClient> coreClient)
         {
             // With no core client, no operation handler is offered, and the result is None.
             if (coreClient == null)
@@ -172,7 +172,7 @@ namespace WelsaRen
                 FuncConvert.FromFunc<PeerPathOperations, FSharpAsync<bool>>(pathOp => performOp(peer, client, pathOp)));
         }
 
-        private static async Task<Tuple<string, Guid, FSharpList<ShareMember>>> addMappedPathAsync(CoreClient coreClient, string path, Guid share, Tuple<string, FSharpList<ShareMember>> shareInfo)
+        private static async Task<Tuple<string, Guid, FSharpList<ShareMember>>> addMappedPathAsync(ICoreClient coreClient, string path, Guid share, Tuple<string, FSharpList<ShareMember>> shareInfo)
         {
             var name = shareInfo.Item1;
             var members = shareInfo.Item2;
@@ -188,7 +188,7 @@ namespace WelsaRen
             return Tuple.Create(name, share, members);
         }
 
-        private static FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>> addMappedPath(CoreClient coreClient, string path, Guid share, Tuple<string, FSharpList<ShareMember>> shareInfo)
+        private static FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>> addMappedPath(ICoreClient coreClient, string path, Guid share, Tuple<string, FSharpList<ShareMember>> shareInfo)
         {
             return deferred(() => addMappedPathAsync(coreClient, path, share, shareInfo));
         }

@@ -1,5 +1,5 @@
 using System;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared;
@@ -30,13 +30,13 @@ public static partial class PeerAPI
                     ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(waitStep(attempts)));
                 var connect = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FuncConvert.FromFunc<Unit, FSharpAsync<Peer>>(lookup =>
                 {
-                    var s = coreClient.Model.Peers.TryFind(device.PublicKey);
+                    var s = coreClient.Model.ddg.TryFind(device.PublicKey);
                     if (s != null)
                     {
                         // A peer that is still connecting gets no second request. The code waits
                         // up to 15000 ms for it to finish, and ignoreTimeout is passed as the
                         // action for that wait.
-                        if (s.Value.Status == ConnectionStatus.Connecting)
+                        if (s.Value.dby == ConnectionStatus.Connecting)
                         {
                             Console.WriteLine("Peer in the process of connecting, waiting for config");
                             // wait until it is connected, with a certain timeout
@@ -49,8 +49,8 @@ public static partial class PeerAPI
                         // A connected peer is returned at once only if its data channel exists and
                         // is Open. Otherwise the code falls through and requests a fresh
                         // connection.
-                        if (s.Value.Status == ConnectionStatus.Connected && s.Value.DataChannel != null &&
-                            s.Value.DataChannel.Value.ReadyState == WebRTC.RTCDataChannelState.Open)
+                        if (s.Value.dby == ConnectionStatus.Connected && s.Value.dcb != null &&
+                            s.Value.dcb.Value.ReadyState == WebRTC.RTCDataChannelState.Open)
                         {
                             return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(s.Value);
                         }
@@ -70,7 +70,7 @@ public static partial class PeerAPI
                             coreClient.Dispatch(CoreMsg.NewRemovePendingConnection(share.ShareId));
                             // The indexer is used here rather than TryFind, so this step expects
                             // peerConnected to have confirmed that the peer is in the model.
-                            Peer peer = coreClient.Model.Peers[device.PublicKey];
+                            Peer peer = coreClient.Model.ddg[device.PublicKey];
                             return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(peer);
                         }));
                 }));
@@ -95,7 +95,7 @@ public static partial class PeerAPI
     private static FSharpAsync<bool> isFileOnPeer(FSharpAsync<Peer> peerTask, string path)
     {
         return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(peerTask, FuncConvert.FromFunc<Peer, FSharpAsync<bool>>(peer =>
-            ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(peer.Api.GetMetadata.Invoke(path),
+            ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(peer.dcc.GetEntryInfo.Invoke(path),
                 FuncConvert.FromFunc<FSharpOption<EntryMetadata>, FSharpAsync<bool>>(info =>
                     ExtraTopLevelOperators.DefaultAsyncBuilder.Return(info != null && info.Value.IsFile)))));
     }

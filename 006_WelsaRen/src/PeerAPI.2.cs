@@ -2,7 +2,7 @@ using System;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
 using FSharp.Control;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Shared;
 
 namespace WelsaRen

@@ -642,6 +642,7 @@ namespace WelsaRen
             }
         }
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
         [global::System.Serializable]
         internal sealed partial class avz : FSharpFunc<Unit, FSharpAsync<bool>>
         {
@@ -650,5 +651,6 @@ namespace WelsaRen
             {
             }
         }
+#endif
     }
 }

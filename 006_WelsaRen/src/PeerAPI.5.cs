@@ -5,7 +5,8 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Collections;
 using Shared;
-using WelsaRen.CoreTypes;
+using static WelsaRen.CoreTypes;
+using BridgeMessages = Shared.BridgeMessages;
 
 namespace WelsaRen
 {
@@ -341,7 +342,7 @@ namespace WelsaRen
                     {
                         // The connection event records the time the attempt began and the time
                         // this message arrived, so both ends of the connect are logged.
-                        PeerAPI.cxn(this.coreClient, EventType.NewConnectToDevice(this.device, this.beginOn, FSharpOption<DateTime>.Some(DateTime.Now)));
+                        PeerAPI.addEvent(this.coreClient, EventType.NewConnectToDevice(this.device, this.beginOn, FSharpOption<DateTime>.Some(DateTime.Now)));
                         // Returning Some ends the wait on the first matching message; None keeps
                         // it listening.
                         return FSharpOption<Unit>.Some(null);

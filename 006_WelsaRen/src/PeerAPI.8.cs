@@ -1,19 +1,21 @@
 using System;
 using System.Diagnostics;
-using CoreTypes;
+using static WelsaRen.CoreTypes;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Shared;
-using Streams;
+using static WelsaRen.Streams;
 using Thoth.Json.Net;
-using WebRTC;
+using static WelsaRen.WebRTC;
 
 namespace WelsaRen {
   public static partial class PeerAPI {
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
     internal sealed partial class AuxConnectionFilter : FSharpFunc<AuxConnection, bool> {
       internal static readonly PeerAPI.AuxConnectionFilter Instance = new PeerAPI.AuxConnectionFilter();
     }
+#endif
 
     [System.Serializable]
     internal sealed class ConnectionIsMissing : FSharpFunc<FSharpOption<VirtualDataChannelManager>, bool> {
@@ -36,7 +38,7 @@ namespace WelsaRen {
 
       public override bool Invoke(Unit unitVar) {
         // True also for an empty connections array, since ForAll holds vacuously.
-        return ArrayModule.ForAll<FSharpOption<VirtualDataChannelManager>>(PeerAPI.ConnectionIsMissing.Instance, peer.connections);
+        return ArrayModule.ForAll<FSharpOption<VirtualDataChannelManager>>(PeerAPI.ConnectionIsMissing.Instance, peer.dcf);
       }
     }
 
@@ -318,7 +320,7 @@ namespace WelsaRen {
       public override FSharpAsync<IStream> Invoke(Unit unitVar) {
         // Choose with the identity keeps only the Some entries, so empty connection slots are
         // dropped and indices in connections no longer match peer.connections.
-        VirtualDataChannelManager[] connections = ArrayModule.Choose<FSharpOption<VirtualDataChannelManager>, VirtualDataChannelManager>(PeerAPI.IdentityConnection.Instance, peer.connections);
+        VirtualDataChannelManager[] connections = ArrayModule.Choose<FSharpOption<VirtualDataChannelManager>, VirtualDataChannelManager>(PeerAPI.IdentityConnection.Instance, peer.dcf);
         IStream[] streams = ArrayModule.MapIndexed<VirtualDataChannelManager, IStream>(new PeerAPI.MakeConnectionStream(peer, m, request), connections);
         IStream stream;
         // A single connection is used directly, skipping the MultiStream wrapper; with zero
@@ -328,7 +330,7 @@ namespace WelsaRen {
         } else {
           // The chunk size comes from the request so the split across streams matches the size the
           // sender uses for each chunk.
-          stream = new MultiStream(streams, FSharpOption<int>.Some(request.chunkSize));
+          stream = new MultiStream(streams, FSharpOption<int>.Some(request.MaxChunkSize));
         }
         // The buffer holds 64 chunks of Config.chunkSize; the product is taken as a long and cast
         // to int, so a chunk size above about 32 MiB overflows the int.
@@ -338,11 +340,11 @@ namespace WelsaRen {
     }
 
     [System.Serializable]
-    internal sealed class ReturnComputation : FSharpFunc<Unit, FSharpAsync<IStream>> {
+    internal sealed class ReturnStreamComputation : FSharpFunc<Unit, FSharpAsync<IStream>> {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<IStream> computation2;
 
-      internal ReturnComputation(FSharpAsync<IStream> computation2) {
+      internal ReturnStreamComputation(FSharpAsync<IStream> computation2) {
         this.computation2 = computation2;
       }
 

@@ -152,35 +152,15 @@ namespace WelsaRen {
         public static IPeerAPI buildApi<a>(Peer peer, ICoreClient<CoreModel, CoreMsg> coreClient, a dispatch) {
             var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
             return new IPeerAPI(
-                notInBuild<Tuple<int, int, string, string, string, bool, bool>, Tuple<string, EntryMetadata>[]>("ListEntries (PeerAPI.2 listEntries)"),
-                notInBuild<string, FSharpOption<EntryMetadata>>("GetEntryInfo (PeerAPI.3 EntryMetadataForPath)"),
-                FSharpFunc<PeerPathOperations, FSharpAsync<bool>>.FromConverter(peerPathOperations => {
-                    if (peerPathOperations is Move) {
-                        // Delay makes pathMapper and the cast inside movePath run within TryWith,
-                        // so their exceptions become false as well.
-                        return builder.TryWith(
-                            builder.Delay(FSharpFunc<Unit, FSharpAsync<bool>>.FromConverter(_ => movePath(peer, coreClient, peerPathOperations))),
-                            FSharpFunc<Exception, FSharpAsync<bool>>.FromConverter(moveFailed));
-                    }
-                    else {
-                        return builder.Return(false);
-                    }
-
-                }),
-                notInBuild<string, Tuple<string, Guid, FSharpList<ShareMember>>>("SharePath (PeerAPI.5 ShareForPath)"),
+                listEntries(peer, coreClient),
+                new EntryMetadataForPath(peer, coreClient),
+                performPathOperations(peer, FSharpOption<ICoreClient<CoreModel, CoreMsg>>.Some(coreClient)).Value,
+                new ShareForPath(peer, coreClient),
                 FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => builder.Zero())
                 );
 
 
         }
-
-        /// <summary>
-        /// A peer API call whose serving side is in a PeerAPI file not in the build yet: it fails
-        /// with that name, so the calling peer gets a ResponseError.
-        /// </summary>
-        private static FSharpFunc<TArg, FSharpAsync<TResult>> notInBuild<TArg, TResult>(string name) =>
-            FSharpFunc<TArg, FSharpAsync<TResult>>.FromConverter(_ => ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(FSharpFunc<Unit, FSharpAsync<TResult>>.FromConverter(__ =>
-                throw new NotSupportedException(name + " is not in the build yet"))));
 
 #if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
         /// <summary>
@@ -260,11 +240,12 @@ namespace WelsaRen {
             var device = share.Device;
             // Delayed so the registry is looked up each time the peer is awaited, not once when
             // the file system is created.
-            var peerTask = builder.Delay(FSharpFunc<Unit, FSharpAsync<Peer>>.FromConverter(_ => getDevice(coreClient, share, device)));
+            var peerTask = builder.Delay(FSharpFunc<Unit, FSharpAsync<Peer>>.FromConverter(_ => tryGetConnection(coreClient, share, device)));
             return new FileSystem(
                 share,
                 peerTask);
 
+#if OTHER_VERSION // another version of this code, kept out of the build (README: files out of the build)
             FSharpAsync<Peer> getDevice(ICoreClient<CoreModel, CoreMsg> client, SharedWithMe sharedWithMe, Device sharedDevice) {
                 var registered = client.Model.ddg.TryFind(sharedDevice.PublicKey);
                 if (registered != null) {
@@ -275,6 +256,7 @@ namespace WelsaRen {
                     return null;
                 }
             }
+#endif
 
         }
 
