@@ -362,24 +362,11 @@ namespace WelsaRen
 
         // ------------------------------------------------------------------ aux connections
 
-        internal static FSharpFunc<Unit, Unit> auxDataChannelOpened(PeerId peerId, int auxIndex) =>
-            FSharpFunc<Unit, Unit>.FromConverter(_ =>
-            {
-                Console.WriteLine($"Aux data channel opened: {auxIndex}");
-                return null;
-            });
+        /// <summary>An aux channel opened: reported as Opened (CoreState.20 afterClientConnectHandlerM).</summary>
+        internal static FSharpFunc<Unit, Unit> auxDataChannelOpened(PeerId peerId, int auxIndex) => afterClientConnectHandlerM(peerId, auxIndex);
 
-        /// <summary>Text on an aux channel is a signed PeerMsg of the peer, like the main channel's.</summary>
-        internal static FSharpFunc<string, Unit> auxStrMessageReceived(PeerId peerId, int auxIndex) =>
-            FSharpFunc<string, Unit>.FromConverter(message =>
-            {
-                FSharpOption<Peer> peer = currentModel?.ddg.TryFind(peerId.Id);
-                if (peer != null)
-                {
-                    FSharpAsync.Start(onNewMessage(peer.Value, dispatch, message), null);
-                }
-                return null;
-            });
+        /// <summary>The peer's "Connected" on an aux channel (CoreState.20 afterDataChannelM).</summary>
+        internal static FSharpFunc<string, Unit> auxStrMessageReceived(PeerId peerId, int auxIndex) => afterDataChannelM(peerId, auxIndex);
 
         internal static FSharpAsync<FSharpOption<RTCDataChannelBase>> openAuxDataChannel(CoreModel model, Peer peer, int auxIndex, IRTCPeerConnection connection, FSharpFunc<Unit, Unit> onDataChannelOpen, FSharpFunc<string, Unit> onStrMessage) =>
             ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new CreateAuxChannel(model, peer, auxIndex, connection, onDataChannelOpen, onStrMessage));
@@ -395,9 +382,12 @@ namespace WelsaRen
 
         internal static FSharpFunc<T, Unit> auxConnectionStateChanged<T>() => LogAuxStateChanged<T>.Instance;
 
-        /// <summary>The aux answer is sent to the peer over the main channel.</summary>
+        /// <summary>
+        /// The aux answer is set as the aux connection's local description, then sent to the peer
+        /// over the main channel (CoreState.fs.2 SetLocalDesc, SendAuxDescription).
+        /// </summary>
         internal static FSharpAsync<Unit> onAuxAnswer(CoreModel model, int auxIndex, Peer peer, RTCSessionDescription answer) =>
-            ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new SendAuxDescription(model, auxIndex, peer, answer));
+            new SetLocalDesc(model, auxIndex, peer).Invoke(answer);
 
         internal static FSharpAsync<Unit> onAuxAnswerError(Exception exn)
         {

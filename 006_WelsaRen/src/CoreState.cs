@@ -43,7 +43,7 @@ public static partial class CoreState
     public static int maxAuxConnections
     {
         get;
-    } = -1;
+    } = 4;
     
     internal static AppDomain appDomain { get; }
 

@@ -127,11 +127,20 @@ namespace Server
             }
         }
 
-        /// <summary>The shares a user owns: share id → member id → member.</summary>
+        /// <summary>
+        /// The shares a user owns: share id → member id → member. Each of the user's devices is
+        /// one of them too, under its device id, with the user as its member with every right:
+        /// the client maps a device id to the device's own files ("My Devices") and checks a
+        /// request's rights in this map as it does for a share.
+        /// </summary>
         private FSharpMap<Guid, FSharpMap<Guid, ShareMember>> SharingWith(Guid userId)
         {
-            return MapModule.OfSeq(shares.Values.Where(s => s.OwnerId == userId).Select(s =>
-                Tuple.Create(s.Id, MapModule.OfSeq(s.Members.Select(m => Tuple.Create(m.Member.Id, m))))));
+            UserRecord user = users[userId];
+            ShareMember owner = new ShareMember(new Member(user.Id, user.Name, MemberType.User), OwnerPermissions);
+            IEnumerable<Tuple<Guid, FSharpMap<Guid, ShareMember>>> ownDevices = devices.Values.Where(d => d.UserId == userId).Select(d =>
+                Tuple.Create(d.Id, MapModule.OfSeq(new[] { Tuple.Create(user.Id, owner) })));
+            return MapModule.OfSeq(ownDevices.Concat(shares.Values.Where(s => s.OwnerId == userId).Select(s =>
+                Tuple.Create(s.Id, MapModule.OfSeq(s.Members.Select(m => Tuple.Create(m.Member.Id, m)))))));
         }
 
         public FSharpMap<Guid, Device> GetDevicesForUser(string token, FSharpOption<Guid> userId, FSharpList<Guid> deviceIds)

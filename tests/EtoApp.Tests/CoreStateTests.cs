@@ -66,7 +66,7 @@ public sealed class StandInServer : IDisposable
 /// stand-in server: login, the checks before it, the plain model changes, and two devices of one
 /// user meeting through the bridge hub and greeting each other over WebRTC.
 /// </summary>
-public class CoreStateTests : IClassFixture<StandInServer>, IDisposable
+public partial class CoreStateTests : IClassFixture<StandInServer>, IDisposable
 {
     static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
 
@@ -84,6 +84,10 @@ public class CoreStateTests : IClassFixture<StandInServer>, IDisposable
         foreach (Core client in clients)
         {
             client.Dispose();
+        }
+        foreach (dynamic device in devices)
+        {
+            device.Dispose();
         }
         foreach (string dir in dirs)
         {
@@ -105,54 +109,14 @@ public class CoreStateTests : IClassFixture<StandInServer>, IDisposable
     /// </summary>
     Core Start(string name, string serverUrl = null, Action<CoreTypes.StringStorage> settings = null)
     {
-        string dir = TempDir();
-        string drive = Path.Combine(dir, "drive");
-        Directory.CreateDirectory(drive);
-        File.WriteAllText(Path.Combine(drive, "a.txt"), "hello");
-        CoreTypes.StringStorage storage = CoreTypes.createFileStringStorage(Path.Combine(dir, "settings.json"));
-        FSharpFunc<string, string>.InvokeFast(storage.Set, "DevSettingsServer", serverUrl ?? server.Url);
-        storage.SetDrives(SetModule.Singleton(drive));
-        settings?.Invoke(storage);
-        var dependencies = new CoreTypes.Dependencies(
-            storage,
-            FuncConvert.FromFunc<Unit, string>(_ => name),
-            FuncConvert.FromFunc<CoreTypes.Notification, Unit>(_ => null),
-            FuncConvert.FromFunc<string, FSharpOption<Dependencies.IFileSystem>>(path => FSharpOption<Dependencies.IFileSystem>.Some(FileSystem.FS(path, FuncConvert.FromFunc<Unit, Unit>(_ => null)))),
-            FuncConvert.FromFunc<Unit, string>(_ => ""),
-            FuncConvert.FromFunc<string, Unit>(_ => null),
-            FuncConvert.FromFunc<string, bool>(_ => false),
-            DeviceType.Linux,
-            "test device");
-        Core client = CoreClient.createCoreClient(
-            dependencies,
-            FuncConvert.FromFunc<CoreTypes.Dependencies, Tuple<CoreModel, Cmd>>(CoreState.init),
-            FuncConvert.FromFunc<CoreMsg, FSharpFunc<CoreModel, Tuple<CoreModel, Cmd>>>(msg => FuncConvert.FromFunc<CoreModel, Tuple<CoreModel, Cmd>>(model => CoreState.update(msg, model))),
-            FuncConvert.FromAction<CoreModel>(CoreState.dispose));
+        Core client = PeerDevice.StartCore(TempDir(), serverUrl ?? server.Url, name, settings);
         clients.Add(client);
-        // The device's key pair is derived by a start-up command.
-        Until(() => client.Model.ddf.PublicStr != "", "the key pair");
         return client;
     }
 
-    static void Until(Func<bool> condition, string what)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(clock.Elapsed < Wait, "timed out waiting for " + what);
-            Thread.Sleep(50);
-        }
-    }
+    static void Until(Func<bool> condition, string what) => PeerDevice.Until(condition, what);
 
-    /// <summary>Dispatches a login and returns what reached onSuccess (the token) or onFail (null).</summary>
-    static Task<string> LogIn(Core client, string user, string password)
-    {
-        var done = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
-        client.Dispatch(CoreMsg.NewLoginAttempt(new LoginModel(user, password),
-            FuncConvert.FromFunc<Unit, Unit>(_ => { done.TrySetResult(null); return null; }),
-            FuncConvert.FromFunc<string, Unit>(token => { done.TrySetResult(token); return null; })));
-        return done.Task;
-    }
+    static Task<string> LogIn(Core client, string user, string password) => PeerDevice.LogIn(client, user, password);
 
     [Fact]
     public void LoginRegistersTheDeviceListsTheDevicesAndMountsThisDevice()
