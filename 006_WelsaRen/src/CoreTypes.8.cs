@@ -72,6 +72,12 @@ namespace WelsaRen
                 this.send = binary
                     ? FuncConvert.FromFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>(chunk => dc.SendAsync(chunk))
                     : FuncConvert.FromFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>(chunk => dc.SendMsg(Convert.ToBase64String(chunk.Span)));
+                // A serving stream given no handlers only sends (the file's data to the peer):
+                // it leaves the channel's messages to the stream that handles them.
+                if (serving && onOpRequest == null && onWrite == null)
+                {
+                    return;
+                }
                 dc.OnStringMessage = FuncConvert.FromAction<string>(msg =>
                 {
                     if (msg.StartsWith("!"))

@@ -172,6 +172,7 @@ namespace WelsaRen
                                         // resolveStream again. Resolution happens only on read,
                                         // write or resize.
                                         this.resolvedStream = FSharpOption<IStream>.Some(stream);
+                                        stream.Position = this.position;
 
                                         return stream.SetLengthAsync(v);
                                     }))
@@ -185,10 +186,12 @@ namespace WelsaRen
             /// <remarks>Returns our saved position.</remarks>
             public override long Position
             {
-                // Reports the locally kept position, whether or not the stream has been resolved.
-                get => this.position;
-                // Updates only the local field. The resolved stream, if any, is not touched.
-                set => this.position = value;
+                // Reports the locally kept position until the stream is resolved, then the
+                // resolved stream's.
+                get => this.resolvedStream is null ? this.position : this.resolvedStream.Value.Position;
+                // Kept locally, and moves the resolved stream when there is one; a stream resolved
+                // later starts at the kept position.
+                set { this.position = value; if (!(this.resolvedStream is null)) { this.resolvedStream.Value.Position = value; } }
             }
 
             /// <summary>Reads the underlying stream at its position up to the length of the input buffer.</summary>
@@ -207,6 +210,7 @@ namespace WelsaRen
                                 FuncConvert.FromFunc((IStream stream) =>
                                     {
                                         this.resolvedStream = FSharpOption<IStream>.Some(stream);
+                                        stream.Position = this.position;
 
                                         return stream.ReadAsync(buffer);
                                     }))
@@ -228,6 +232,7 @@ namespace WelsaRen
                                 FuncConvert.FromFunc((IStream stream) =>
                                     {
                                         this.resolvedStream = FSharpOption<IStream>.Some(stream);
+                                        stream.Position = this.position;
 
                                         return stream.WriteAsync(buffer);
                                     }))

@@ -281,5 +281,17 @@ public partial class CoreStateTests
         Assert.Equal("None", (string)first.Info(there + "/docs/none.txt"));
     }
 
+    [Fact]
+    public void ADeviceReadsAFileOfSeveralChunksOfAnotherDeviceByteForByte()
+    {
+        var (first, second) = Pair();
+        // Five 16 KiB chunks and a part of a sixth.
+        byte[] data = new byte[5 * 16384 + 1234];
+        new Random(7).NextBytes(data);
+        File.WriteAllBytes(Path.Combine((string)second.Drive, "big.bin"), data);
+
+        Assert.Equal(data, (byte[])first.Read(PeerDevice.MyDevices + "/" + (string)second.DeviceId + "/big.bin"));
+    }
+
     readonly List<dynamic> devices = new List<dynamic>();
 }

@@ -202,6 +202,15 @@ namespace WelsaRen {
           }
           return null;
         });
+        // Binary messages carry their channel's 16-byte GUID before the data.
+        inDC.OnBinaryMessage = FSharpFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>.FromConverter(data => {
+          VirtualDataChannel channel;
+          if (data.Length >= 16 && dataChannels.TryGetValue(new Guid(data.Span.Slice(0, 16)), out channel)) {
+            return channel.OnBinaryMessage.Invoke(data.Slice(16));
+          }
+          Console.WriteLine("Error: Virtual Datachannel not found");
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+        });
       }
 
       /// <summary>
@@ -241,7 +250,7 @@ namespace WelsaRen {
 
     /// <summary>
     /// One channel of a VirtualDataChannelManager. It shares the manager's outgoing channel and
-    /// that channel's queue; text goes out framed with its GUID, bytes go out as they are.
+    /// that channel's queue; text goes out framed with its GUID, bytes after its GUID.
     /// </summary>
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public class VirtualDataChannel : RTCDataChannelBase {
@@ -263,8 +272,12 @@ namespace WelsaRen {
         return manager.managerOutDC.SendAsync(guid.ToString() + VirtaulMessageSelectorContstants.Message + msg);
       }
 
+      /// <summary>Bytes go out after the channel's GUID (16 bytes), which the remote manager routes by.</summary>
       public override FSharpAsync<Unit> SendAsync(ReadOnlyMemory<byte> p0) {
-        return manager.managerOutDC.SendAsync(p0);
+        byte[] framed = new byte[16 + p0.Length];
+        guid.TryWriteBytes(framed);
+        p0.Span.CopyTo(new Span<byte>(framed, 16, p0.Length));
+        return manager.managerOutDC.SendAsync(new ReadOnlyMemory<byte>(framed));
       }
 
       /// <summary>
