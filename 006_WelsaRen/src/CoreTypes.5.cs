@@ -149,16 +149,19 @@ namespace WelsaRen
                     this._pathTo = _pathTo;
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 0, 0)]
                 public PeerEntryType entryType
                 {
                     get { return _entryType; }
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 0, 1)]
                 public string pathFrom
                 {
                     get { return _pathFrom; }
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 0, 2)]
                 public string pathTo
                 {
                     get { return _pathTo; }
@@ -177,11 +180,13 @@ namespace WelsaRen
                     this._pathTo = _pathTo;
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 1, 0)]
                 public string pathFrom
                 {
                     get { return _pathFrom; }
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 1, 1)]
                 public string pathTo
                 {
                     get { return _pathTo; }
@@ -200,11 +205,13 @@ namespace WelsaRen
                     this._path = _path;
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 2, 0)]
                 public PeerEntryType entryType
                 {
                     get { return _entryType; }
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 2, 1)]
                 public string path
                 {
                     get { return _path; }
@@ -223,11 +230,13 @@ namespace WelsaRen
                     this._path = _path;
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 3, 0)]
                 public PeerEntryType entryType
                 {
                     get { return _entryType; }
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 3, 1)]
                 public string path
                 {
                     get { return _path; }
@@ -250,11 +259,13 @@ namespace WelsaRen
                     this._length = _length;
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
                 public string path
                 {
                     get { return _path; }
                 }
 
+                [CompilationMapping(SourceConstructFlags.Field, 4, 1)]
                 public long length
                 {
                     get { return _length; }

@@ -81,7 +81,15 @@ public sealed class PeerDevice : IDisposable
         return done.Task;
     }
 
-    static T Run<T>(FSharpAsync<T> work) => FSharpAsync.RunSynchronously(work, (int)Wait.TotalMilliseconds, null);
+    static T Run<T>(FSharpAsync<T> work)
+    {
+        Task<T> task = FSharpAsync.StartAsTask(work, null, null);
+        if (!task.Wait(Wait))
+        {
+            throw new TimeoutException("timed out waiting for the device");
+        }
+        return task.Result;
+    }
 
     readonly string dir;
     readonly Core core;
@@ -291,6 +299,43 @@ public partial class CoreStateTests
         File.WriteAllBytes(Path.Combine((string)second.Drive, "big.bin"), data);
 
         Assert.Equal(data, (byte[])first.Read(PeerDevice.MyDevices + "/" + (string)second.DeviceId + "/big.bin"));
+    }
+
+    [Fact]
+    public void AnotherDevicesCreateIsRefusedWithoutThePermissionBitAndDoneWithIt()
+    {
+        var (first, second) = Pair();
+        Directory.CreateDirectory(Path.Combine((string)second.Drive, "docs"));
+        string docs = "/" + (string)second.DeviceId + "/docs";
+        Guid firstDevice = Guid.Parse((string)first.DeviceId);
+        Guid readOnly = Guid.NewGuid(), creatable = Guid.NewGuid();
+        second.MapShare(readOnly, docs, firstDevice, 1L);
+        second.MapShare(creatable, docs, firstDevice, 4L);
+        string secondKey = second.PublicKey;
+
+        Assert.False((bool)first.CreateFileOn(secondKey, "/" + readOnly + "/new.txt"));
+        Assert.False(File.Exists(Path.Combine((string)second.Drive, "docs", "new.txt")));
+        Assert.True((bool)first.CreateFileOn(secondKey, "/" + creatable + "/new.txt"));
+        Assert.True(File.Exists(Path.Combine((string)second.Drive, "docs", "new.txt")));
+    }
+
+    [Fact]
+    public void ADeviceSharesAPathOfAnotherDeviceWhichThenAnswersForTheShare()
+    {
+        var (first, second) = Pair();
+        Directory.CreateDirectory(Path.Combine((string)second.Drive, "docs"));
+        File.WriteAllText(Path.Combine((string)second.Drive, "docs", "b.txt"), "bee");
+        string secondKey = second.PublicKey;
+        string docs = "/" + (string)second.DeviceId + "/docs";
+
+        string[] share = first.ShareOn(secondKey, docs);
+        Assert.Equal("docs", share[0]);
+        Assert.Equal("alice:31", share[2]);
+        Guid shareId = Guid.Parse(share[1]);
+        Assert.Equal(new[] { "docs", "alice:31" }, (string[])first.ServerShare(shareId));
+        Assert.Equal(new[] { "/b.txt|3" }, (string[])first.ListOn(secondKey, "/" + shareId));
+        // Shared again, the path answers with the share it has.
+        Assert.Equal(share, (string[])first.ShareOn(secondKey, docs));
     }
 
     readonly List<dynamic> devices = new List<dynamic>();
