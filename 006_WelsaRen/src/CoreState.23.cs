@@ -176,10 +176,18 @@ public static partial class CoreState
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
                 // A message with bytes carries the file position in its first 8 bytes (least significant
-                // first) and the data after them; a message without bytes ends the loop.
+                // first) and the data after them; a message without bytes ends the loop. A message of
+                // the 8 bytes alone is the peer's flush: how many bytes it has written since the last
+                // one, the count at which LoopStep flushes and answers.
                 if (bytes.IsSome)
                 {
                     ReadOnlyMemory<byte> data = bytes.Item;
+                    if (data.Length == 8)
+                    {
+                        flushAt.contents = BitConverter.ToInt64(data.Span);
+                        reply.Invoke(null);
+                        return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+                    }
                     writeFileStream.Position = BitConverter.ToInt64(data.Span.Slice(0, 8));
                     FSharpAsync<Unit> write = writeFileStream.WriteAsync(data.Slice(8));
                     return AsyncPrimitives.MakeAsync(new ContinueBind(write, new CountBytes(totalBytesRead, bytesWritten, reply, data)));

@@ -230,6 +230,19 @@ namespace WelsaRen
                 this._tag = _tag;
             }
 
+            public static class Tags
+            {
+                public const int CreatingFile = 0;
+                public const int FileExists = 1;
+                public const int OpeningFile = 2;
+                public const int CopyDataToFile = 3;
+                public const int CopyFileToData = 4;
+                public const int MemoryDifferent = 5;
+                public const int TimeoutAt = 6;
+                public const int ErrorAt = 7;
+                public const int Finished = 8;
+            }
+
             public static TestPosition CreatingFile => _unique_CreatingFile;
 
             public bool IsCreatingFile => Tag == 0;

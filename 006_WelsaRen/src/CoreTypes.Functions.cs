@@ -147,6 +147,10 @@ namespace WelsaRen
 
         internal sealed partial class ReadResponseHandler<T>
         {
+            /// <summary>
+            /// The channel hands chunks on as they come, each on its own thread, so the counters
+            /// are changed under a lock.
+            /// </summary>
             public override Unit Invoke(T sender, Tuple<FSharpFunc<Unit, Unit>, ReadOnlyMemory<byte>> chunk)
             {
                 ReadOnlySpan<byte> data = chunk.Item2.Span;
@@ -157,12 +161,20 @@ namespace WelsaRen
                     int offset = (int)(chunkPosition - lockedPosition);
                     length = Math.Max(0, Math.Min(data.Length - 8, count - offset));
                     data.Slice(8, length).CopyTo(buffer.Span.Slice(offset));
-                    totalDownloaded.contents += length;
                 }
                 chunk.Item1.Invoke(null);
-                if ((totalDownloaded.contents >= count || length == 0) && successCalled.contents == 0)
+                bool finished;
+                lock (totalDownloaded)
                 {
-                    successCalled.contents = 1;
+                    totalDownloaded.contents += length;
+                    finished = (totalDownloaded.contents >= count || length == 0) && successCalled.contents == 0;
+                    if (finished)
+                    {
+                        successCalled.contents = 1;
+                    }
+                }
+                if (finished)
+                {
                     removeHandler.Invoke(null);
                     success.Invoke(null);
                 }

@@ -34,8 +34,9 @@ namespace WelsaRen {
     static FSharpFunc<T, TResult> fn<T, TResult>(Converter<T, TResult> f) =>
       FSharpFunc<T, TResult>.FromConverter(f);
 
-    static FSharpAsync<T> delay<T>(Func<FSharpAsync<T>> body) =>
-      builder.Delay(fn<Unit, FSharpAsync<T>>(unitVar => body()));
+    /// <summary>Runs body when the async starts, one at a time: the stores are plain dictionaries.</summary>
+    FSharpAsync<T> delay<T>(Func<FSharpAsync<T>> body) =>
+      builder.Delay(fn<Unit, FSharpAsync<T>>(unitVar => { lock (fileStore) { return body(); } }));
 
     static FSharpAsync<T> ret<T>(T value) => builder.Return(value);
 

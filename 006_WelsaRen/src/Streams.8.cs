@@ -27,11 +27,13 @@ namespace WelsaRen
             public override long Position { get => this.position; set => this.position = value; }
             public override FSharpAsync<int> ReadAsync(Memory<byte> buffer)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(FSharpFunc<Unit, FSharpAsync<int>>.FromConverter((unitVar) => ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(readMemory(this, buffer, null))));
+                // Streams opened on one file share its buckets, and a write may replace one: the
+                // buckets are read, written and resized one stream at a time.
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(FSharpFunc<Unit, FSharpAsync<int>>.FromConverter((unitVar) => { lock (buckets) { return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(readMemory(this, buffer, null)); } }));
             }
             public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((unitVar) => { writeMemory(this, buffer, null); return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((unitVar) => { lock (buckets) { writeMemory(this, buffer, null); } return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }));
             }
             /// <summary>
             /// The buckets belong to the store that handed them out, so closing keeps them.
@@ -133,7 +135,7 @@ namespace WelsaRen
             }
             public override FSharpAsync<Unit> SetLengthAsync(long v)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((unitVar) => { SetLength(v); return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter((unitVar) => { lock (buckets) { SetLength(v); } return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); }));
             }
         }
         [Serializable]

@@ -97,18 +97,11 @@ public sealed class PeerDevice : IDisposable
     /// <summary>Its local drive, shown as "/This Device".</summary>
     public string Drive { get; }
 
-    /// <param name="chunkSize">The setting DevSettingsChunkSize, or null.</param>
-    public PeerDevice(string serverUrl, string name, string chunkSize)
+    public PeerDevice(string serverUrl, string name)
     {
         dir = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N"));
         Drive = Path.Combine(dir, "drive");
-        core = StartCore(dir, serverUrl, name, storage =>
-        {
-            if (chunkSize != null)
-            {
-                FSharpFunc<string, string>.InvokeFast(storage.Set, "DevSettingsChunkSize", chunkSize);
-            }
-        });
+        core = StartCore(dir, serverUrl, name);
     }
 
     public string PublicKey => core.Model.ddf.PublicStr;
@@ -241,10 +234,10 @@ sealed class DeviceContext : AssemblyLoadContext
         return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
     }
 
-    public static dynamic NewDevice(string serverUrl, string name, string chunkSize = null)
+    public static dynamic NewDevice(string serverUrl, string name)
     {
         Assembly tests = new DeviceContext().LoadFromAssemblyPath(typeof(PeerDevice).Assembly.Location);
-        return Activator.CreateInstance(tests.GetType(typeof(PeerDevice).FullName), serverUrl, name, chunkSize);
+        return Activator.CreateInstance(tests.GetType(typeof(PeerDevice).FullName), serverUrl, name);
     }
 }
 
@@ -255,11 +248,11 @@ sealed class DeviceContext : AssemblyLoadContext
 /// </summary>
 public partial class CoreStateTests
 {
-    (dynamic first, dynamic second) Pair(string chunkSize = null)
+    (dynamic first, dynamic second) Pair()
     {
-        dynamic first = DeviceContext.NewDevice(server.Url, "first", chunkSize);
+        dynamic first = DeviceContext.NewDevice(server.Url, "first");
         devices.Add(first);
-        dynamic second = DeviceContext.NewDevice(server.Url, "second", chunkSize);
+        dynamic second = DeviceContext.NewDevice(server.Url, "second");
         devices.Add(second);
         first.LogIn("alice", "secret");
         second.LogIn("alice", "secret");
@@ -336,6 +329,53 @@ public partial class CoreStateTests
         Assert.Equal(new[] { "/b.txt|3" }, (string[])first.ListOn(secondKey, "/" + shareId));
         // Shared again, the path answers with the share it has.
         Assert.Equal(share, (string[])first.ShareOn(secondKey, docs));
+    }
+
+    [Fact]
+    public void RunTestsWritesReadsBackAndComparesTheTestFilesOnThePeer()
+    {
+        // RunTests prints where each of its ten test files got to.
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(new TeeWriter(console, output)));
+        try
+        {
+            var (first, second) = Pair();
+            first.RunTests((string)second.DeviceId);
+            second.RunTests((string)first.DeviceId);
+            string[] results() => output.ToString().Split('\n').Where(line => line.StartsWith("Test file ")).ToArray();
+            PeerDevice.Until(() => results().Length == 10, "the ten test files");
+            Assert.All(results(), line => Assert.EndsWith(": Finished", line.TrimEnd()));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+    }
+
+    sealed class TeeWriter : TextWriter
+    {
+        readonly TextWriter first, second;
+
+        public TeeWriter(TextWriter first, TextWriter second)
+        {
+            this.first = first;
+            this.second = second;
+        }
+
+        public override System.Text.Encoding Encoding => first.Encoding;
+
+        public override void Write(char value)
+        {
+            first.Write(value);
+            second.Write(value);
+        }
+
+        public override void Write(string value)
+        {
+            first.Write(value);
+            second.Write(value);
+        }
     }
 
     readonly List<dynamic> devices = new List<dynamic>();

@@ -183,14 +183,15 @@ namespace WelsaRen {
     public class VirtualDataChannelManager {
       internal RTCDataChannelBase managerInDC;
       internal RTCDataChannelBase managerOutDC;
-      internal Dictionary<Guid, VirtualDataChannel> dataChannels;
+      /// <summary>Concurrent: channels are made, looked up and removed by transfers running at once.</summary>
+      internal IDictionary<Guid, VirtualDataChannel> dataChannels;
       internal FSharpFunc<RTCDataChannelBase, Unit> onDataChannel;
 
       public VirtualDataChannelManager(RTCDataChannelBase inDC, RTCDataChannelBase outDC) {
         FSharpRef<VirtualDataChannelManager> self = new FSharpRef<VirtualDataChannelManager>(null);
         managerInDC = inDC;
         managerOutDC = outDC;
-        dataChannels = new Dictionary<Guid, VirtualDataChannel>();
+        dataChannels = new System.Collections.Concurrent.ConcurrentDictionary<Guid, VirtualDataChannel>();
         onDataChannel = FSharpFunc<RTCDataChannelBase, Unit>.FromConverter(channel => null);
         self.contents = this;
         inDC.OnStringMessage = FSharpFunc<string, Unit>.FromConverter(msg => {
@@ -249,8 +250,8 @@ namespace WelsaRen {
     }
 
     /// <summary>
-    /// One channel of a VirtualDataChannelManager. It shares the manager's outgoing channel and
-    /// that channel's queue; text goes out framed with its GUID, bytes after its GUID.
+    /// One channel of a VirtualDataChannelManager. It shares the manager's outgoing channel; text
+    /// goes out framed with its GUID, bytes after its GUID.
     /// </summary>
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public class VirtualDataChannel : RTCDataChannelBase {
@@ -258,8 +259,12 @@ namespace WelsaRen {
       internal string label;
       internal Guid guid;
 
+      /// <summary>
+      /// Its sends are queued on a queue of its own: closing a channel disposes its queue, and
+      /// the manager's channel (with its connection's queue) outlives each virtual channel.
+      /// </summary>
       public VirtualDataChannel(VirtualDataChannelManager manager, string label, Guid guid)
-        : base(manager.managerOutDC.Processor) {
+        : base(FSharpMailboxProcessor<Tuple<FSharpAsyncReplyChannel<FSharpChoice<Unit, Exception>>, FSharpAsync<Unit>>>.Start(WebRTCImplementation.AgentBody.Instance, null)) {
         this.manager = manager;
         this.label = label;
         this.guid = guid;
