@@ -378,5 +378,59 @@ public partial class CoreStateTests
         }
     }
 
+    /// <summary>
+    /// What another device may do to this device's shares (File-Management-Helper, the move in
+    /// PeerAPI.movePath): each path operation is refused when any permission bit it needs is
+    /// missing from the share, and done with all of them. A share here maps the device's own
+    /// drive, and the asking device is one of its members.
+    /// </summary>
+    [Fact]
+    public void APathOperationWithoutANeededPermissionBitIsRefusedAndOneWithThemIsDone()
+    {
+        Core client = Start("laptop");
+        Assert.NotNull(LogIn(client, "alice", "secret").Result);
+        Until(() => client.Model.ddo != null && !client.Model.ddt, "the token");
+        string root = "/" + client.Model.ddo.Value.DeviceId;
+        client.Dispatch(CoreMsg.UpdateMYFS);
+        Until(() => client.Model.dds.MountedFileSystems().ContainsKey(root), "the local drive");
+        string drive = client.Model.ddl.Storage.GetDrives().MinimumElement;
+        Guid member = Guid.NewGuid();
+        var peer = new CoreTypes.Peer(new Shared.Client.PeerId("other", Guid.NewGuid(), null), CoreTypes.ConnectionStatus.Connected, null, null, null,
+            PeerAPIImplementation.emptyProxy, SetModule.Singleton(member), Array.Empty<CoreTypes.AuxConnection>(), Array.Empty<FSharpOption<WebRTC.VirtualDataChannelManager>>());
+        FSharpFunc<CoreTypes.PeerPathOperations, FSharpAsync<bool>> operate = PeerAPI.performPathOperations(peer, FSharpOption<Core>.Some(client)).Value;
+        Guid share(long permissions)
+        {
+            Guid id = Guid.NewGuid();
+            client.Dispatch(CoreMsg.NewAddMappedPath(id, root, FSharpList<ShareMember>.Cons(new ShareMember(new Member(member, "", MemberType.Device), permissions), FSharpList<ShareMember>.Empty)));
+            Until(() => client.Model.ddp.ContainsKey(id), "the share");
+            return id;
+        }
+        string local(string name) => Path.Combine(drive, name);
+        // Each case: the bits the operation needs, the operation on a share, and whether it was done.
+        var cases = new (long bits, Func<Guid, CoreTypes.PeerPathOperations> op, Func<bool> done)[]
+        {
+            (4L, id => CoreTypes.PeerPathOperations.NewCreate(CoreTypes.PeerEntryType.File, $"/{id}/new.txt"), () => File.Exists(local("new.txt"))),
+            (8L, id => CoreTypes.PeerPathOperations.NewDelete(CoreTypes.PeerEntryType.File, $"/{id}/old.txt"), () => !File.Exists(local("old.txt"))),
+            (2L, id => CoreTypes.PeerPathOperations.NewSetLength($"/{id}/a.txt", 2L), () => new FileInfo(local("a.txt")).Length == 2),
+            (1L | 2L | 4L, id => CoreTypes.PeerPathOperations.NewCopy($"/{id}/a.txt", $"/{id}/copy.txt"), () => File.Exists(local("copy.txt"))),
+            (1L | 2L | 4L | 8L, id => CoreTypes.PeerPathOperations.NewMove(CoreTypes.PeerEntryType.File, $"/{id}/moved.txt", $"/{id}/there.txt"), () => File.Exists(local("there.txt"))),
+        };
+        File.WriteAllText(local("old.txt"), "old");
+        File.WriteAllText(local("moved.txt"), "moved");
+        foreach (var (bits, op, done) in cases)
+        {
+            for (long bit = 1; bit <= 16; bit <<= 1)
+            {
+                if ((bits & bit) != 0)
+                {
+                    Assert.False(FSharpAsync.RunSynchronously(operate.Invoke(op(share(31L & ~bit))), null, null), op(Guid.Empty) + " without bit " + bit);
+                    Assert.False(done(), op(Guid.Empty) + " was done without bit " + bit);
+                }
+            }
+            Assert.True(FSharpAsync.RunSynchronously(operate.Invoke(op(share(bits))), null, null), op(Guid.Empty) + " with its bits");
+            Assert.True(done(), op(Guid.Empty) + " was not done");
+        }
+    }
+
     readonly List<dynamic> devices = new List<dynamic>();
 }
