@@ -183,14 +183,15 @@ namespace WelsaRen {
     public class VirtualDataChannelManager {
       internal RTCDataChannelBase managerInDC;
       internal RTCDataChannelBase managerOutDC;
-      internal Dictionary<Guid, VirtualDataChannel> dataChannels;
+      /// <summary>Concurrent: channels are made, looked up and removed by transfers running at once.</summary>
+      internal IDictionary<Guid, VirtualDataChannel> dataChannels;
       internal FSharpFunc<RTCDataChannelBase, Unit> onDataChannel;
 
       public VirtualDataChannelManager(RTCDataChannelBase inDC, RTCDataChannelBase outDC) {
         FSharpRef<VirtualDataChannelManager> self = new FSharpRef<VirtualDataChannelManager>(null);
         managerInDC = inDC;
         managerOutDC = outDC;
-        dataChannels = new Dictionary<Guid, VirtualDataChannel>();
+        dataChannels = new System.Collections.Concurrent.ConcurrentDictionary<Guid, VirtualDataChannel>();
         onDataChannel = FSharpFunc<RTCDataChannelBase, Unit>.FromConverter(channel => null);
         self.contents = this;
         inDC.OnStringMessage = FSharpFunc<string, Unit>.FromConverter(msg => {
@@ -201,6 +202,15 @@ namespace WelsaRen {
             Console.WriteLine("Error: Virtual Datachannel message without an id");
           }
           return null;
+        });
+        // Binary messages carry their channel's 16-byte GUID before the data.
+        inDC.OnBinaryMessage = FSharpFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>.FromConverter(data => {
+          VirtualDataChannel channel;
+          if (data.Length >= 16 && dataChannels.TryGetValue(new Guid(data.Span.Slice(0, 16)), out channel)) {
+            return channel.OnBinaryMessage.Invoke(data.Slice(16));
+          }
+          Console.WriteLine("Error: Virtual Datachannel not found");
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         });
       }
 
@@ -240,8 +250,8 @@ namespace WelsaRen {
     }
 
     /// <summary>
-    /// One channel of a VirtualDataChannelManager. It shares the manager's outgoing channel and
-    /// that channel's queue; text goes out framed with its GUID, bytes go out as they are.
+    /// One channel of a VirtualDataChannelManager. It shares the manager's outgoing channel; text
+    /// goes out framed with its GUID, bytes after its GUID.
     /// </summary>
     [CompilationMapping(SourceConstructFlags.ObjectType)]
     public class VirtualDataChannel : RTCDataChannelBase {
@@ -249,8 +259,12 @@ namespace WelsaRen {
       internal string label;
       internal Guid guid;
 
+      /// <summary>
+      /// Its sends are queued on a queue of its own: closing a channel disposes its queue, and
+      /// the manager's channel (with its connection's queue) outlives each virtual channel.
+      /// </summary>
       public VirtualDataChannel(VirtualDataChannelManager manager, string label, Guid guid)
-        : base(manager.managerOutDC.Processor) {
+        : base(FSharpMailboxProcessor<Tuple<FSharpAsyncReplyChannel<FSharpChoice<Unit, Exception>>, FSharpAsync<Unit>>>.Start(WebRTCImplementation.AgentBody.Instance, null)) {
         this.manager = manager;
         this.label = label;
         this.guid = guid;
@@ -263,8 +277,12 @@ namespace WelsaRen {
         return manager.managerOutDC.SendAsync(guid.ToString() + VirtaulMessageSelectorContstants.Message + msg);
       }
 
+      /// <summary>Bytes go out after the channel's GUID (16 bytes), which the remote manager routes by.</summary>
       public override FSharpAsync<Unit> SendAsync(ReadOnlyMemory<byte> p0) {
-        return manager.managerOutDC.SendAsync(p0);
+        byte[] framed = new byte[16 + p0.Length];
+        guid.TryWriteBytes(framed);
+        p0.Span.CopyTo(new Span<byte>(framed, 16, p0.Length));
+        return manager.managerOutDC.SendAsync(new ReadOnlyMemory<byte>(framed));
       }
 
       /// <summary>
