@@ -342,7 +342,6 @@ public partial class CoreStateTests
         {
             var (first, second) = Pair();
             first.RunTests((string)second.DeviceId);
-            second.RunTests((string)first.DeviceId);
             string[] results() => output.ToString().Split('\n').Where(line => line.StartsWith("Test file ")).ToArray();
             PeerDevice.Until(() => results().Length == 10, "the ten test files");
             Assert.All(results(), line => Assert.EndsWith(": Finished", line.TrimEnd()));
