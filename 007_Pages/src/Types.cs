@@ -87,10 +87,14 @@ public static class Types
     [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class Model : FSharpShape
     {
-        public Model(Urls.Global.Url fvl, Pages.Login.Types.Model login)
+        public Model(Urls.Global.Url fvl, Pages.Login.Types.Model login,
+            Pages.Downloads.Types.Model downloads,
+            Pages.Settings.Types.Model settings)
         {
             this.fvl = fvl;
             Login = login;
+            Downloads = downloads;
+            Settings = settings;
         }
 
         [CompilationMapping(SourceConstructFlags.Field, 0)]
@@ -98,6 +102,14 @@ public static class Types
 
         [CompilationMapping(SourceConstructFlags.Field, 1)]
         public Pages.Login.Types.Model Login { get; }
+
+        /// <summary>The Downloads page's model.</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 2)]
+        public Pages.Downloads.Types.Model Downloads { get; }
+
+        /// <summary>The Settings page's model; null until the page is first shown.</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 3)]
+        public Pages.Settings.Types.Model Settings { get; }
     }
 
     /// <summary>
@@ -114,6 +126,8 @@ public static class Types
             public const int UrlChanged = 0;
             public const int LoginMsg = 1;
             public const int CoreChanged = 2;
+            public const int DownloadsMsg = 3;
+            public const int SettingsMsg = 4;
         }
 
         internal Msg(int tag)
@@ -131,6 +145,12 @@ public static class Types
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
         public static Msg CoreChanged { get; } = new _CoreChanged();
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
+        public static Msg NewDownloadsMsg(Pages.Downloads.Types.Msg item) => new DownloadsMsg(item);
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
+        public static Msg NewSettingsMsg(Pages.Settings.Types.Msg item) => new SettingsMsg(item);
 
         [Serializable]
         public sealed class UrlChanged : Msg
@@ -162,6 +182,30 @@ public static class Types
             internal _CoreChanged() : base(Tags.CoreChanged)
             {
             }
+        }
+
+        [Serializable]
+        public sealed class DownloadsMsg : Msg
+        {
+            internal DownloadsMsg(Pages.Downloads.Types.Msg item) : base(Tags.DownloadsMsg)
+            {
+                Item = item;
+            }
+
+            [CompilationMapping(SourceConstructFlags.Field, 3, 0)]
+            public Pages.Downloads.Types.Msg Item { get; }
+        }
+
+        [Serializable]
+        public sealed class SettingsMsg : Msg
+        {
+            internal SettingsMsg(Pages.Settings.Types.Msg item) : base(Tags.SettingsMsg)
+            {
+                Item = item;
+            }
+
+            [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
+            public Pages.Settings.Types.Msg Item { get; }
         }
     }
 }

@@ -25,9 +25,9 @@ public static partial class View
         }
         else
         {
-            // The page's content goes in the scrollable; no page but Login is built yet.
+            // The page's content goes in the scrollable.
             var content = new WidgetBuilder<Types.Msg, IScrollable>(Scrollable.WidgetKey,
-                (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.ValueNone, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+                (Scalars.empty(), PageContent(model), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
             WidgetBuilder<Types.Msg, IControl> shell = BuildMainView(model, content, null);
             form = new WidgetBuilder<Types.Msg, IForm>(Form.WidgetKey,
                     (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Panel.Content.WithValue(shell.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone))
@@ -35,6 +35,16 @@ public static partial class View
         }
         return new WidgetBuilder<Types.Msg, IApplication>(Application.WidgetKey,
             (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Application.MainForm.WithValue(form.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+    }
+
+    /// <summary>The content of the page shown, for the shell's scrollable; none for a page not built yet.</summary>
+    private static FSharpValueOption<WidgetAttribute[]> PageContent(Types.Model model)
+    {
+        if (model.fvl.Equals(Urls.Global.Url.Downloads))
+            return FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Scrollable.Content.WithValue(Pages.Downloads.View.view(model.Downloads, State.DownloadsMsgOf.Instance).Compile()) });
+        if (model.fvl.Equals(Urls.Global.Url.Settings))
+            return FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Scrollable.Content.WithValue(Pages.Settings.View.view(model.Settings, State.SettingsMsgOf.Instance).Compile()) });
+        return FSharpValueOption<WidgetAttribute[]>.ValueNone;
     }
 
     /// <summary>The sidebar entries shown once signed in: the files of the user's devices.</summary>

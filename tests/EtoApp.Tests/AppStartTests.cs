@@ -44,8 +44,25 @@ public sealed class UiServer : IDisposable
                 File.Delete(Path.Combine(dir, "cloudtoid-interprocess", "tmsl.qu"));
     }
 
-    /// <summary>Settings of a first start (a sign-in stores its token there), pointing at the server.</summary>
-    public void FreshSettings() => File.WriteAllText(settingsFile, "{ \"DevSettingsServer\": \"" + server.Url + "\" }");
+    /// <summary>Settings of a first start (a sign-in stores its token there), pointing at the server, with the extra settings given.</summary>
+    public void FreshSettings(IDictionary<string, string> extra = null)
+    {
+        var settings = new Dictionary<string, string>(extra ?? new Dictionary<string, string>()) { ["DevSettingsServer"] = server.Url };
+        File.WriteAllText(settingsFile, System.Text.Json.JsonSerializer.Serialize(settings));
+    }
+
+    /// <summary>A setting as the settings file holds it now (null when absent).</summary>
+    public string Setting(string key)
+    {
+        try
+        {
+            return System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(settingsFile)).GetValueOrDefault(key);
+        }
+        catch (Exception e) when (e is System.Text.Json.JsonException or IOException)
+        {
+            return null; // read while the program writes it
+        }
+    }
 
     public void Dispose()
     {
@@ -89,9 +106,9 @@ sealed class AppRun : IDisposable
         }
     }
 
-    public AppRun(UiServer server)
+    public AppRun(UiServer server, IDictionary<string, string> settings = null)
     {
-        server.FreshSettings();
+        server.FreshSettings(settings);
         Console.SetOut(new Tee(console, originalOut));
         Eto.Platform.AllowReinitialize = true;
         // The platform is one for the process; this thread reads the app's Application through it.
@@ -142,6 +159,32 @@ sealed class AppRun : IDisposable
         controls.OfType<PasswordBox>().Single().Text = password;
         controls.OfType<Button>().Single(b => b.Text == "Sign In").PerformClick();
     });
+
+    /// <summary>Raises the control's event as the platform does on a click, e.g. OnClick, OnMouseDown.</summary>
+    public void Raise(Control control, string method, EventArgs args) => On(() =>
+        control.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, new[] { args.GetType() })
+            .Invoke(control, new object[] { args }));
+
+    /// <summary>Clicks the sidebar entry with the text and waits for its page.</summary>
+    public void Open(string entry)
+    {
+        StackLayout item = On(() => Form.Children.OfType<StackLayout>().Single(s => s.Items.Any(i => i.Control is Label l && l.Text == entry) && s.Items.Any(i => i.Control is ImageView)));
+        Raise(item, "OnMouseDown", new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+        WaitFor(() => On(() => Form.Title) == entry);
+    }
+
+    /// <summary>The folder picker gives this folder from now on, as if the user chose it.</summary>
+    public static void PickFolder(string folder)
+    {
+        UIDependencies.UIDependencies d = Library.Eto.Helper.uiDependencies;
+        var pick = FuncConvert.FromFunc<Unit, Microsoft.FSharp.Control.FSharpAsync<FSharpOption<string>>>(_ =>
+            Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Return(FSharpOption<string>.Some(folder)));
+        Library.Eto.Helper.uiDependencies = new UIDependencies.UIDependencies(pick, d.listStreams, d.unknown3, d.copyToClipboard, d.showMessage, d.confirm,
+            d.Message, d.input, d.selectAction, d.openDownloads, d.unknown11, d.jrx, d.openUrl, d.loginSize);
+    }
+
+    /// <summary>The texts of the labels of the page in the shell, in the order they are laid out.</summary>
+    public List<string> PageLabels() => On(() => Form.Children.OfType<Scrollable>().Single().Children.OfType<Label>().Select(l => l.Text).ToList());
 
     public static void WaitFor(Func<bool> condition, int seconds = 20)
     {

@@ -23,7 +23,7 @@ using Types = Services.DownloadManager.Types;
 /// </summary>
 public sealed class DownloadManagerTests : IDisposable
 {
-    const int Chunk = 640 * 16384;
+    internal const int Chunk = 640 * 16384;
     readonly string settingsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "settings.json");
     readonly InMemoryFS sources = new();
     readonly ManualResetEventSlim release = new();
@@ -35,7 +35,7 @@ public sealed class DownloadManagerTests : IDisposable
 
     static T Run<T>(FSharpAsync<T> work) => FSharpAsync.RunSynchronously(work, null, null);
 
-    static byte[] Bytes(int length, int seed) => Enumerable.Range(0, length).Select(i => (byte)(i * 7 + seed)).ToArray();
+    internal static byte[] Bytes(int length, int seed) => Enumerable.Range(0, length).Select(i => (byte)(i * 7 + seed)).ToArray();
 
     static void Write(IFS fs, string path, byte[] bytes)
     {
@@ -263,7 +263,7 @@ public sealed class DownloadManagerTests : IDisposable
     /// An in-memory file system whose opens and reads first run a hook, to hold a copy at a point
     /// or make it fail there.
     /// </summary>
-    sealed class GatedFS(IFS inner) : IFS
+    internal sealed class GatedFS(IFS inner) : IFS
     {
         public Action<string> OnOpen = _ => { };
         public Action<long> OnRead = _ => { };

@@ -10,6 +10,7 @@ namespace Fabulous.Eto
     public interface IButton : ITextControl { }
     public interface ILinkButton : ITextControl { }
     public interface IRadioButton : ITextControl { }
+    public interface ICheckBox : ITextControl { }
     public interface ITextBox : ITextControl { }
     public interface IPasswordBox : ITextControl { }
     public interface IDropDown : IControl { }

@@ -86,9 +86,18 @@ namespace Fabulous.Eto
     public static partial class RadioButton
     {
         public static readonly int WidgetKey = Define.Widget("RadioButton", () => new Forms.RadioButton());
+        public static readonly EventDefinition<Forms.RadioButton, EventArgs> Click = Define.Event<Forms.RadioButton, EventArgs>("RadioButton.Click", (c, h) => c.Click += h);
 
         public static readonly SimpleScalarAttributeDefinition<ValueEventData<bool, EventArgs>> CheckedWithEvent =
             Define.ValueEvent<Forms.RadioButton, bool>("RadioButton.CheckedWithEvent", c => c.Checked, (c, v) => c.Checked = v, (c, h) => c.CheckedChanged += h);
+    }
+
+    public static partial class CheckBox
+    {
+        public static readonly int WidgetKey = Define.Widget("CheckBox", () => new Forms.CheckBox());
+
+        public static readonly SimpleScalarAttributeDefinition<ValueEventData<bool?, EventArgs>> CheckedWithEvent =
+            Define.ValueEvent<Forms.CheckBox, bool?>("CheckBox.CheckedWithEvent", c => c.Checked, (c, v) => c.Checked = v, (c, h) => c.CheckedChanged += h);
     }
 
     public static partial class TextBox

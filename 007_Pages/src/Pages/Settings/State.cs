@@ -1,4 +1,4 @@
-using WelsaRen.CoreTypes;
+using static WelsaRen.CoreTypes;
 
 using Fabulous;
 
@@ -11,8 +11,9 @@ using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 
 using System;
+using Library.Eto;
 
-using Types;
+using static Pages.Settings.Types;
 
 namespace Pages.Settings;
 
@@ -26,27 +27,27 @@ public static partial class State
         if (setup != null && setup.Value == 0)
         {
             Router.urlHistory = FSharpList<Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>>.Cons(
-              new Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>(Router.evj.currentUrl(), FSharpList<Tuple<string, string>>.Empty),
+              new Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>(Router.currentUrl(), FSharpList<Tuple<string, string>>.Empty),
               FSharpList<Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>>.Empty);
         }
-        string str = Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("Name");
+        string str = Helper.coreClient.Model.ddl.Storage.Get.Invoke("Name");
         string name = "";
         WelsaRen.Dependencies.MountedFileSystemInfo[] mountedFileSystemInfoArray = Array.Empty<WelsaRen.Dependencies.MountedFileSystemInfo>();
-        Theme theme = Helper.coreClient.Model.Dependencies.Storage.GetTheme();
+        Theme theme = Helper.coreClient.Model.ddl.Storage.GetTheme();
         string newPassword = "";
         string newPassword1 = "";
         string invite = "";
         int num = 1;
         // The stored flag must equal "True" exactly, since the comparison is case-sensitive;
         // "true" or a missing value read as false.
-        bool flag = string.Equals(Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("UseNative"), true.ToString());
+        bool flag = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("UseNative"), true.ToString());
         FSharpOption<int> setup1 = setup;
-        bool flag1 = string.Equals(Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("DevSettings"), true.ToString());
-        string str1 = Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("DevSettingsServer");
+        bool flag1 = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettings"), true.ToString());
+        string str1 = Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsServer");
         long result;
         // A missing or non-numeric stored chunk size falls back to the configured default rather
         // than zero.
-        long devSettingsChunkSize = long.TryParse(Helper.coreClient.Model.Dependencies.Storage.Get.Invoke("DevSettingsChunkSize"), out result) ? result : WelsaRen.Config.chunkSize;
+        long devSettingsChunkSize = long.TryParse(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsChunkSize"), out result) ? result : WelsaRen.Config.chunkSize;
         Types.Model model = new Types.Model(str, name, mountedFileSystemInfoArray, theme, newPassword, newPassword1, invite, num != 0, flag, setup1, flag1,
           str1, devSettingsChunkSize);
         Msg error = Msg.NewShowErrorMessage("Something went wrong, please try again later");
@@ -54,6 +55,6 @@ public static partial class State
         FSharpAsync<Msg> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(AsyncMessageSource.hxb);
         return new Tuple<Types.Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>(model,
           Cmd.ofAsyncMsg(FSharpAsync.FromContinuations<Msg>(
-            new ErrorMessageContinuation(error, fsharpAsync))));
+            new CommandRunner(error, fsharpAsync))));
     }
 }

@@ -11,7 +11,7 @@ namespace Pages.Settings
     public static partial class View
     {
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        internal static global::Fabulous.Content<TMsg> BuildThemeButton<TMsg>(global::Types.Model model, FSharpFunc<global::Types.Msg, TMsg> msgMap, global::WelsaRen.CoreTypes.Theme theme)
+        internal static global::Fabulous.Content<TMsg> BuildThemeButton<TMsg>(Types.Model model, FSharpFunc<Types.Msg, TMsg> msgMap, global::WelsaRen.CoreTypes.Theme theme)
         {
             // ToUpper uses the current culture's casing rules, so the label can differ between
             // cultures.
