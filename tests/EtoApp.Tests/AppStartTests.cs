@@ -109,6 +109,7 @@ sealed class AppRun : IDisposable
     public AppRun(UiServer server, IDictionary<string, string> settings = null)
     {
         server.FreshSettings(settings);
+        UiServer.NewConnectionQueue();
         Console.SetOut(new Tee(console, originalOut));
         Eto.Platform.AllowReinitialize = true;
         // The platform is one for the process; this thread reads the app's Application through it.

@@ -18,6 +18,7 @@ namespace EtoApp.Tests;
 /// The service's jobs besides the drive: serving a UI process over the shared-memory queues, and the
 /// update check against a server that answers a version and a zip.
 /// </summary>
+[Collection("ui")] // its server runners listen on "tmsl", where the UI tests' program looks for a service
 public sealed class ServiceTests
 {
     sealed class Lifetime : IHostApplicationLifetime

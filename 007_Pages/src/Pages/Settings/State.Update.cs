@@ -31,7 +31,8 @@ namespace Pages.Settings
                         new Model(m.Name, m.DownloadPath, m.Drives, m.jct, m.NewPassword, m.NewPasswordConfirm, m.Invite, false, m.UseNative, m.Setup, m.DevSettings, m.DevSettingsServer, m.DevSettingsChunkSize),
                         One(new ShowMessageCmd(error.Item)));
                 case Msg.Loaded loaded:
-                    return Done(new Model(m.Name, loaded.Item2 ?? "", loaded.Item1, m.jct, m.NewPassword, m.NewPasswordConfirm, m.Invite, false, m.UseNative, m.Setup, m.DevSettings, m.DevSettingsServer, m.DevSettingsChunkSize));
+                    // A folder picked while the load ran stays.
+                    return Done(new Model(m.Name, m.DownloadPath != "" ? m.DownloadPath : loaded.Item2 ?? "", loaded.Item1, m.jct, m.NewPassword, m.NewPasswordConfirm, m.Invite, false, m.UseNative, m.Setup, m.DevSettings, m.DevSettingsServer, m.DevSettingsChunkSize));
                 case Msg.NameChanged name:
                     // The core stores the name and shows it to the other devices.
                     return new Tuple<Model, Cmd>(
