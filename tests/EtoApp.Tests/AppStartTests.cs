@@ -169,7 +169,7 @@ sealed class AppRun : IDisposable
     /// <summary>Clicks the sidebar entry with the text and waits for its page.</summary>
     public void Open(string entry)
     {
-        StackLayout item = On(() => Form.Children.OfType<StackLayout>().Single(s => s.Items.Any(i => i.Control is Label l && l.Text == entry) && s.Items.Any(i => i.Control is ImageView)));
+        StackLayout item = On(() => Form.Children.OfType<StackLayout>().First(s => s.Items.Any(i => i.Control is Label l && l.Text == entry) && s.Items.Any(i => i.Control is ImageView)));
         Raise(item, "OnMouseDown", new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
         WaitFor(() => On(() => Form.Title) == entry);
     }

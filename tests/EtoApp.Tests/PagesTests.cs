@@ -41,6 +41,11 @@ public class DownloadsPageTests : IClassFixture<UiServer>, IDisposable
         AppRun.WaitFor(() => app.On(() => app.Form.Title) == "Files");
         WelsaRen.CoreTypes.CoreModel core = Helper.coreClient.Model;
         core.dds.Mount("/src", WelsaRen.Dependencies.createWrapperFS("/src", core.ddl.GetDriveFileSystem.Invoke(drive).Value), null, null, null);
+        // The download folder as Settings sets it (the one read at the start can be lost to a
+        // write of an earlier run's clients, which share the settings file).
+        FSharpFunc<string, string>.InvokeFast(core.ddl.Storage.Set, "DownloadPath", folder);
+        Helper.dmClient.Dispatch(DM.Msg.SaveDownloads);
+        AppRun.WaitFor(() => core.dds.MountedFileSystems().TryFind(Services.DownloadManager.State.DownloadVFSPath)?.Value.NativePath == folder);
         app.Open("Downloads");
         return app;
     }
