@@ -97,11 +97,11 @@ public sealed class PeerDevice : IDisposable
     /// <summary>Its local drive, shown as "/This Device".</summary>
     public string Drive { get; }
 
-    public PeerDevice(string serverUrl, string name)
+    public PeerDevice(string serverUrl, string name, string chunkSize)
     {
         dir = Path.Combine(Path.GetTempPath(), "device-" + Guid.NewGuid().ToString("N"));
         Drive = Path.Combine(dir, "drive");
-        core = StartCore(dir, serverUrl, name);
+        core = StartCore(dir, serverUrl, name, chunkSize == null ? null : storage => FSharpFunc<string, string>.InvokeFast(storage.Set, "DevSettingsChunkSize", chunkSize));
     }
 
     public string PublicKey => core.Model.ddf.PublicStr;
@@ -234,10 +234,10 @@ sealed class DeviceContext : AssemblyLoadContext
         return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
     }
 
-    public static dynamic NewDevice(string serverUrl, string name)
+    public static dynamic NewDevice(string serverUrl, string name, string chunkSize = null)
     {
         Assembly tests = new DeviceContext().LoadFromAssemblyPath(typeof(PeerDevice).Assembly.Location);
-        return Activator.CreateInstance(tests.GetType(typeof(PeerDevice).FullName), serverUrl, name);
+        return Activator.CreateInstance(tests.GetType(typeof(PeerDevice).FullName), serverUrl, name, chunkSize);
     }
 }
 
@@ -248,11 +248,11 @@ sealed class DeviceContext : AssemblyLoadContext
 /// </summary>
 public partial class CoreStateTests
 {
-    (dynamic first, dynamic second) Pair()
+    (dynamic first, dynamic second) Pair(string chunkSize = null)
     {
-        dynamic first = DeviceContext.NewDevice(server.Url, "first");
+        dynamic first = DeviceContext.NewDevice(server.Url, "first", chunkSize);
         devices.Add(first);
-        dynamic second = DeviceContext.NewDevice(server.Url, "second");
+        dynamic second = DeviceContext.NewDevice(server.Url, "second", chunkSize);
         devices.Add(second);
         first.LogIn("alice", "secret");
         second.LogIn("alice", "secret");
@@ -340,8 +340,11 @@ public partial class CoreStateTests
         Console.SetOut(TextWriter.Synchronized(new TeeWriter(console, output)));
         try
         {
-            var (first, second) = Pair();
+            // Each device writes ten files of up to 1000 chunks into the other's; smaller chunks
+            // keep them inside the 20 s each file has on a slow machine.
+            var (first, second) = Pair("4096");
             first.RunTests((string)second.DeviceId);
+            second.RunTests((string)first.DeviceId);
             string[] results() => output.ToString().Split('\n').Where(line => line.StartsWith("Test file ")).ToArray();
             PeerDevice.Until(() => results().Length == 10, "the ten test files");
             Assert.All(results(), line => Assert.EndsWith(": Finished", line.TrimEnd()));
