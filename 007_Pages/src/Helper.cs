@@ -16,6 +16,9 @@ namespace Library.Eto
 
         public static UIDependencies.UIDependencies uiDependencies { get; set; }
 
+        /// <summary>The download client: the pages add downloads to it and follow them.</summary>
+        public static CoreTypes.ICoreClient<Services.DownloadManager.Types.Model, Services.DownloadManager.Types.Msg> dmClient { get; set; }
+
         public static ThemeColors currentTheme { get; set; } = light;
 
         /// <summary>The login window's size; the login clock is -Item1 - 2 wide.</summary>

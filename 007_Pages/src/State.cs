@@ -6,6 +6,8 @@ using Microsoft.FSharp.Core;
 using WelsaRen;
 using static WelsaRen.CoreTypes;
 using Cmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
+using FilesCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Files.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
+using PreviewCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Preview.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
 using LoginCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Login.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
 
 public static class State
@@ -21,13 +23,18 @@ public static class State
     {
         Helper.coreClient = coreClient;
         Helper.uiDependencies = uiDependencies;
+        Helper.dmClient = dmClient;
         Helper.loginSize = uiDependencies.loginSize;
         Helper.currentTheme = Helper.themeColors(coreClient.Model.ddl.Storage.GetTheme());
         Tuple<Pages.Login.Types.Model, LoginCmd> login = Pages.Login.State.init();
         Urls.Global.Url url = coreClient.Model.ddo == null ? Urls.Global.Url.Login : Urls.Global.Url.Files;
         Feliz.Router.navigate(Urls.Global.segments(url));
         Cmd cmd = FSharpList<FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit>>.Cons(new FollowCoreChanges(coreClient), MapLoginCmd(login.Item2));
-        return new Tuple<Types.Model, Cmd>(new Types.Model(url, login.Item1), cmd);
+        // Signed in already: the files are listed from the top.
+        Tuple<Pages.Files.Types.Model, FilesCmd> files = Pages.Files.State.init();
+        if (url.Equals(Urls.Global.Url.Files))
+            cmd = ListModule.Append(cmd, MapCmd(files.Item2, FilesMsgOf.Instance));
+        return new Tuple<Types.Model, Cmd>(new Types.Model(url, login.Item1, files.Item1, null), cmd);
     }
 
     public static Tuple<Types.Model, Cmd> update(Types.Msg msg, Types.Model model)
@@ -35,22 +42,127 @@ public static class State
         switch (msg)
         {
             case Types.Msg.UrlChanged changed:
-                return Show(changed.Item, model.Login);
+                return Show(changed.Item, model);
             case Types.Msg.LoginMsg loginMsg:
                 Tuple<Pages.Login.Types.Model, LoginCmd> login = Pages.Login.State.update(loginMsg.Item, model.Login);
                 // Signed in: the shell shows the files.
                 if (loginMsg.Item.Tag == Pages.Login.Types.Msg.Tags.LoginSucceeded)
-                    return new Tuple<Types.Model, Cmd>(Show(Urls.Global.Url.Files, login.Item1).Item1, MapLoginCmd(login.Item2));
-                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, login.Item1), MapLoginCmd(login.Item2));
+                {
+                    Tuple<Pages.Files.Types.Model, FilesCmd> files = Pages.Files.State.init();
+                    Feliz.Router.navigate(Urls.Global.segments(Urls.Global.Url.Files));
+                    return new Tuple<Types.Model, Cmd>(new Types.Model(Urls.Global.Url.Files, login.Item1, files.Item1, model.Preview),
+                        ListModule.Append(MapLoginCmd(login.Item2), MapCmd(files.Item2, FilesMsgOf.Instance)));
+                }
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, login.Item1, model.Files, model.Preview), MapLoginCmd(login.Item2));
+            case Types.Msg.FilesMsg filesMsg:
+                // A file opened from the files is previewed.
+                if (filesMsg.Item is Pages.Files.Types.Msg.OpenFile openFile)
+                {
+                    Tuple<Pages.Preview.Types.Model, PreviewCmd> preview = Pages.Preview.State.init(openFile.Item);
+                    Feliz.Router.navigate(Urls.Global.segments(Urls.Global.Url.Preview));
+                    return new Tuple<Types.Model, Cmd>(new Types.Model(Urls.Global.Url.Preview, model.Login, model.Files, preview.Item1), MapCmd(preview.Item2, PreviewMsgOf.Instance));
+                }
+                Tuple<Pages.Files.Types.Model, FilesCmd> filesUpdate = Pages.Files.State.update(filesMsg.Item, model.Files);
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, filesUpdate.Item1, model.Preview), MapCmd(filesUpdate.Item2, FilesMsgOf.Instance));
+            case Types.Msg.PreviewMsg previewMsg:
+                // Back shows the page before the preview again, as it was left.
+                if (previewMsg.Item.Tag == Pages.Preview.Types.Msg.Tags.Back && Feliz.Router.hasHistory())
+                {
+                    Feliz.Router.urlHistory = Feliz.Router.urlHistory.Tail;
+                    return new Tuple<Types.Model, Cmd>(new Types.Model(UrlOf(Feliz.Router.currentUrl()), model.Login, model.Files, model.Preview), Cmd.Empty);
+                }
+                Tuple<Pages.Preview.Types.Model, PreviewCmd> previewUpdate = Pages.Preview.State.update(previewMsg.Item, model.Preview);
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, model.Files, previewUpdate.Item1), MapCmd(previewUpdate.Item2, PreviewMsgOf.Instance));
             default: // CoreChanged: the view is made again from the core's model
                 return new Tuple<Types.Model, Cmd>(model, Cmd.Empty);
         }
     }
 
-    private static Tuple<Types.Model, Cmd> Show(Urls.Global.Url url, Pages.Login.Types.Model login)
+    private static Tuple<Types.Model, Cmd> Show(Urls.Global.Url url, Types.Model model)
     {
         Feliz.Router.navigate(Urls.Global.segments(url));
-        return new Tuple<Types.Model, Cmd>(new Types.Model(url, login), Cmd.Empty);
+        // The files are shown again as they are now.
+        if (url.Equals(Urls.Global.Url.Files))
+        {
+            Tuple<Pages.Files.Types.Model, FilesCmd> files = Pages.Files.State.update(Pages.Files.Types.Msg.Refresh, model.Files);
+            return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, files.Item1, model.Preview), MapCmd(files.Item2, FilesMsgOf.Instance));
+        }
+        return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, model.Files, model.Preview), Cmd.Empty);
+    }
+
+    /// <summary>The url of the router's path segments (Urls.Global.segments the other way).</summary>
+    private static Urls.Global.Url UrlOf(FSharpList<string> segments)
+    {
+        foreach (Microsoft.FSharp.Reflection.UnionCaseInfo info in Microsoft.FSharp.Reflection.FSharpType.GetUnionCases(typeof(Urls.Global.Url), null))
+            if (!segments.IsEmpty && info.Name.ToLowerInvariant() == segments.Head)
+                return (Urls.Global.Url)Microsoft.FSharp.Reflection.FSharpValue.MakeUnion(info, Array.Empty<object>(), null);
+        return Urls.Global.Url.Files;
+    }
+
+    /// <summary>A page's command as a command of the app (Cmd.map with the page's case).</summary>
+    private static Cmd MapCmd<TPageMsg>(FSharpList<FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit>> cmd, FSharpFunc<TPageMsg, Types.Msg> toMsg) =>
+        ListModule.Map<FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit>, FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit>>(new MapPageEffect<TPageMsg>(toMsg), cmd);
+
+    internal sealed class MapPageEffect<TPageMsg> : FSharpFunc<FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit>, FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit>>
+    {
+        public FSharpFunc<TPageMsg, Types.Msg> toMsg;
+
+        internal MapPageEffect(FSharpFunc<TPageMsg, Types.Msg> toMsg)
+        {
+            this.toMsg = toMsg;
+        }
+
+        public override FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit> Invoke(FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit> effect) => new PageEffect<TPageMsg>(effect, toMsg);
+    }
+
+    internal sealed class PageEffect<TPageMsg> : FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit>
+    {
+        public FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit> effect;
+        public FSharpFunc<TPageMsg, Types.Msg> toMsg;
+
+        internal PageEffect(FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit> effect, FSharpFunc<TPageMsg, Types.Msg> toMsg)
+        {
+            this.effect = effect;
+            this.toMsg = toMsg;
+        }
+
+        public override Unit Invoke(FSharpFunc<Types.Msg, Unit> dispatch) => effect.Invoke(new PageDispatch<TPageMsg>(dispatch, toMsg));
+    }
+
+    internal sealed class PageDispatch<TPageMsg> : FSharpFunc<TPageMsg, Unit>
+    {
+        public FSharpFunc<Types.Msg, Unit> dispatch;
+        public FSharpFunc<TPageMsg, Types.Msg> toMsg;
+
+        internal PageDispatch(FSharpFunc<Types.Msg, Unit> dispatch, FSharpFunc<TPageMsg, Types.Msg> toMsg)
+        {
+            this.dispatch = dispatch;
+            this.toMsg = toMsg;
+        }
+
+        public override Unit Invoke(TPageMsg msg) => dispatch.Invoke(toMsg.Invoke(msg));
+    }
+
+    internal sealed class FilesMsgOf : FSharpFunc<Pages.Files.Types.Msg, Types.Msg>
+    {
+        internal static readonly FilesMsgOf Instance = new FilesMsgOf();
+
+        internal FilesMsgOf()
+        {
+        }
+
+        public override Types.Msg Invoke(Pages.Files.Types.Msg msg) => Types.Msg.NewFilesMsg(msg);
+    }
+
+    internal sealed class PreviewMsgOf : FSharpFunc<Pages.Preview.Types.Msg, Types.Msg>
+    {
+        internal static readonly PreviewMsgOf Instance = new PreviewMsgOf();
+
+        internal PreviewMsgOf()
+        {
+        }
+
+        public override Types.Msg Invoke(Pages.Preview.Types.Msg msg) => Types.Msg.NewPreviewMsg(msg);
     }
 
     private static Cmd MapLoginCmd(LoginCmd cmd) =>

@@ -21,6 +21,7 @@ namespace Urls
                 public const int Files = 1;
                 public const int Downloads = 2;
                 public const int Settings = 3;
+                public const int Preview = 4;
             }
 
             internal Url(int tag)
@@ -41,6 +42,10 @@ namespace Urls
 
             [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
             public static Url Settings { get; } = new Url(Tags.Settings);
+
+            /// <summary>The preview of a file, shown from the files.</summary>
+            [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
+            public static Url Preview { get; } = new Url(Tags.Preview);
         }
 
         /// <summary>The url as the router keeps it: its path segments ("downloads" for Downloads).</summary>
@@ -87,10 +92,14 @@ public static class Types
     [CompilationMapping(SourceConstructFlags.RecordType)]
     public sealed class Model : FSharpShape
     {
-        public Model(Urls.Global.Url fvl, Pages.Login.Types.Model login)
+        public Model(Urls.Global.Url fvl, Pages.Login.Types.Model login,
+            Pages.Files.Types.Model files,
+            Pages.Preview.Types.Model preview)
         {
             this.fvl = fvl;
             Login = login;
+            Files = files;
+            Preview = preview;
         }
 
         [CompilationMapping(SourceConstructFlags.Field, 0)]
@@ -98,6 +107,14 @@ public static class Types
 
         [CompilationMapping(SourceConstructFlags.Field, 1)]
         public Pages.Login.Types.Model Login { get; }
+
+        /// <summary>The Files page's model.</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 2)]
+        public Pages.Files.Types.Model Files { get; }
+
+        /// <summary>The Preview page's model; null until a file is first previewed.</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 3)]
+        public Pages.Preview.Types.Model Preview { get; }
     }
 
     /// <summary>
@@ -114,6 +131,8 @@ public static class Types
             public const int UrlChanged = 0;
             public const int LoginMsg = 1;
             public const int CoreChanged = 2;
+            public const int FilesMsg = 3;
+            public const int PreviewMsg = 4;
         }
 
         internal Msg(int tag)
@@ -131,6 +150,12 @@ public static class Types
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 2)]
         public static Msg CoreChanged { get; } = new _CoreChanged();
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
+        public static Msg NewFilesMsg(Pages.Files.Types.Msg item) => new FilesMsg(item);
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
+        public static Msg NewPreviewMsg(Pages.Preview.Types.Msg item) => new PreviewMsg(item);
 
         [Serializable]
         public sealed class UrlChanged : Msg
@@ -162,6 +187,30 @@ public static class Types
             internal _CoreChanged() : base(Tags.CoreChanged)
             {
             }
+        }
+
+        [Serializable]
+        public sealed class FilesMsg : Msg
+        {
+            internal FilesMsg(Pages.Files.Types.Msg item) : base(Tags.FilesMsg)
+            {
+                Item = item;
+            }
+
+            [CompilationMapping(SourceConstructFlags.Field, 3, 0)]
+            public Pages.Files.Types.Msg Item { get; }
+        }
+
+        [Serializable]
+        public sealed class PreviewMsg : Msg
+        {
+            internal PreviewMsg(Pages.Preview.Types.Msg item) : base(Tags.PreviewMsg)
+            {
+                Item = item;
+            }
+
+            [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
+            public Pages.Preview.Types.Msg Item { get; }
         }
     }
 }

@@ -7,7 +7,7 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using ScalarsFunc = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;
-using Widgets = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
+using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
 
 public static partial class View
 {
@@ -43,7 +43,7 @@ public static partial class View
         }
 
         Content<Types.Msg> Single<TMarker>(WidgetBuilder<Types.Msg, TMarker> builder) =>
-            new Content<Types.Msg>(Widgets.NewOne(builder.Compile()));
+            new Content<Types.Msg>(WidgetArray.NewOne(builder.Compile()));
 
         // combineMut also takes its first argument by ref, hence the local copy of first.Widgets.
         Content<Types.Msg> Combine(Content<Types.Msg> first, Content<Types.Msg> second)
@@ -52,7 +52,7 @@ public static partial class View
             return new Content<Types.Msg>(Fabulous.StackAllocatedCollections.MutStackArray1.combineMut(ref widgets, second.Widgets));
         }
 
-        (ushort, Widget[]) ToSlice(Widgets widgets)
+        (ushort, Widget[]) ToSlice(WidgetArray widgets)
         {
             // Tag 1 is a single widget and becomes a one-element slice. Tag 2 already holds a
             // (count, array) pair. Any other tag is treated as empty and gives (0, null).
@@ -182,7 +182,7 @@ public static partial class View
         // Account entries
         var loginContent = Helper.coreClient.Model.ddo != null
             ? exy(model, null)
-            : new Content<Types.Msg>(Widgets.Empty);
+            : new Content<Types.Msg>(WidgetArray.Empty);
 
         // The entry is marked as selected only when the current URL in model.fvl equals the
         // Downloads URL under F# structural equality.
@@ -199,7 +199,7 @@ public static partial class View
         scalars = Apply(View.sp.flc, View.sq.fld, horizontalAlignment, scalars);
         scalars = Apply(View.sr.fle, View.ss.flf, verticalAlignment, scalars);
         var spacerBuilder = new CollectionBuilder<Types.Msg, IStackLayout, IControl>(StackLayout.WidgetKey, Apply(View.st.flg, View.su.flh, flag, scalars), StackLayout.Items);
-        var spacer = Fill(spacerBuilder, new Content<Types.Msg>(Widgets.Empty));
+        var spacer = Fill(spacerBuilder, new Content<Types.Msg>(WidgetArray.Empty));
 
         scalars = Apply(View.sv.fli, View.sw.flj, itemHorizontalAlignment, Scalars.empty());
         scalars = Apply(View.sx.flk, View.sy.fll, itemVerticalAlignment, scalars);

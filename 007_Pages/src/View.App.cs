@@ -5,7 +5,7 @@ using Library.Eto;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
-using Widgets = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
+using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
 
 public static partial class View
 {
@@ -25,21 +25,38 @@ public static partial class View
         }
         else
         {
-            // The page's content goes in the scrollable; no page but Login is built yet.
+            // The page's content goes in the scrollable; a page given as a form (title, menu,
+            // tool bar, form) gives it its form's content, title and bars.
+            Tuple<string, FSharpList<WidgetBuilder<Types.Msg, IButtonMenuItem>>, FSharpList<WidgetBuilder<Types.Msg, IButtonToolItem>>, WidgetBuilder<Types.Msg, IForm>> page = PageForm(model);
             var content = new WidgetBuilder<Types.Msg, IScrollable>(Scrollable.WidgetKey,
-                (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.ValueNone, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+                (Scalars.empty(), page == null ? FSharpValueOption<WidgetAttribute[]>.ValueNone : page.Item4.Attributes.Item2, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
             WidgetBuilder<Types.Msg, IControl> shell = BuildMainView(model, content, null);
             form = new WidgetBuilder<Types.Msg, IForm>(Form.WidgetKey,
-                    (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Panel.Content.WithValue(shell.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone))
-                .AddScalar(Window.Title.WithValue(Microsoft.FSharp.Reflection.FSharpValue.GetUnionFields(model.fvl, typeof(Urls.Global.Url), null).Item1.Name));
+                    (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Panel.Content.WithValue(shell.Compile()) }), page == null ? FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone
+                        : FSharpValueOption<WidgetCollectionAttribute[]>.NewValueSome(new[] { Bar(Window.Menu, page.Item2), Bar(Window.ToolBar, page.Item3) })))
+                .AddScalar(Window.Title.WithValue(page?.Item1 ?? Microsoft.FSharp.Reflection.FSharpValue.GetUnionFields(model.fvl, typeof(Urls.Global.Url), null).Item1.Name));
         }
         return new WidgetBuilder<Types.Msg, IApplication>(Application.WidgetKey,
             (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Application.MainForm.WithValue(form.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
     }
 
+    /// <summary>The page shown as a form, for the pages that give one (Files, Preview); null for the others.</summary>
+    private static Tuple<string, FSharpList<WidgetBuilder<Types.Msg, IButtonMenuItem>>, FSharpList<WidgetBuilder<Types.Msg, IButtonToolItem>>, WidgetBuilder<Types.Msg, IForm>> PageForm(Types.Model model)
+    {
+        if (model.fvl.Equals(Urls.Global.Url.Files))
+            return Pages.Files.View.view(model.Files, State.FilesMsgOf.Instance);
+        if (model.fvl.Equals(Urls.Global.Url.Preview))
+            return Pages.Preview.View.view(model.Preview, State.PreviewMsgOf.Instance);
+        return null;
+    }
+
+    /// <summary>A menu or tool bar of the window, with the page's items.</summary>
+    private static WidgetCollectionAttribute Bar<TMarker>(WidgetCollectionAttributeDefinition bar, FSharpList<WidgetBuilder<Types.Msg, TMarker>> items) =>
+        new WidgetCollectionAttribute(bar.Key, ((ushort)items.Length, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(items, item => item.Compile()))));
+
     /// <summary>The sidebar entries shown once signed in: the files of the user's devices.</summary>
     internal static Content<Types.Msg> exy(Types.Model model, Unit unitVar) =>
-        new Content<Types.Msg>(Widgets.NewOne(BuildIconItem(Shared.Icon.Devices, "Files", Urls.Global.Url.Files,
+        new Content<Types.Msg>(WidgetArray.NewOne(BuildIconItem(Shared.Icon.Devices, "Files", Urls.Global.Url.Files,
             model.fvl.Equals(Urls.Global.Url.Files, LanguagePrimitives.GenericEqualityComparer)).Compile()));
 
     /// <summary>A Login page message as an app message.</summary>

@@ -44,8 +44,12 @@ public sealed class UiServer : IDisposable
                 File.Delete(Path.Combine(dir, "cloudtoid-interprocess", "tmsl.qu"));
     }
 
-    /// <summary>Settings of a first start (a sign-in stores its token there), pointing at the server.</summary>
-    public void FreshSettings() => File.WriteAllText(settingsFile, "{ \"DevSettingsServer\": \"" + server.Url + "\" }");
+    /// <summary>
+    /// Settings of a first start (a sign-in stores its token there), pointing at the server; with
+    /// a drive, that folder is the device's local drive (This Device).
+    /// </summary>
+    public void FreshSettings(string drive = null) => File.WriteAllText(settingsFile, "{ \"DevSettingsServer\": \"" + server.Url + "\""
+        + (drive == null ? "" : ", \"DrivePaths\": " + System.Text.Json.JsonSerializer.Serialize(System.Text.Json.JsonSerializer.Serialize(new[] { drive }))) + " }");
 
     public void Dispose()
     {
@@ -89,9 +93,9 @@ sealed class AppRun : IDisposable
         }
     }
 
-    public AppRun(UiServer server)
+    public AppRun(UiServer server, string drive = null)
     {
-        server.FreshSettings();
+        server.FreshSettings(drive);
         Console.SetOut(new Tee(console, originalOut));
         Eto.Platform.AllowReinitialize = true;
         // The platform is one for the process; this thread reads the app's Application through it.
@@ -142,6 +146,11 @@ sealed class AppRun : IDisposable
         controls.OfType<PasswordBox>().Single().Text = password;
         controls.OfType<Button>().Single(b => b.Text == "Sign In").PerformClick();
     });
+
+    /// <summary>Raises a control's event on the UI thread as the platform does, through its On... method (e.g. "OnClick").</summary>
+    public void Raise(object control, string method, EventArgs args) => On(() =>
+        control.GetType().GetMethod(method, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, new[] { args.GetType() })
+            .Invoke(control, new object[] { args }));
 
     public static void WaitFor(Func<bool> condition, int seconds = 20)
     {
@@ -256,8 +265,7 @@ public class AppStartTests : IClassFixture<UiServer>
         using var app = new AppRun(server);
 
         // LinkButton has no PerformClick: its Click is raised as a click raises it.
-        app.On(() => typeof(LinkButton).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(app.Form.Children.OfType<LinkButton>().Single(l => l.Text.StartsWith("Don't have an account")), new object[] { EventArgs.Empty }));
+        app.Raise(app.On(() => app.Form.Children.OfType<LinkButton>().Single(l => l.Text.StartsWith("Don't have an account"))), "OnClick", EventArgs.Empty);
 
         AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<PasswordBox>().Count()) == 2);
         Assert.Contains("Password again", app.On(() => app.Form.Children.OfType<Label>().Select(l => l.Text).ToList()));

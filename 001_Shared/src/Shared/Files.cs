@@ -128,6 +128,8 @@ namespace Shared
 
         public bool IsAudio => Tag == Tags.Audio;
 
+        public bool IsImage => Tag == Tags.Photo || Tag == Tags.HEIC;
+
         [Serializable]
         public sealed class HEIC : FileType { public HEIC() : base(Tags.HEIC) { } }
 

@@ -9,7 +9,8 @@ namespace Pages {
     using Microsoft.FSharp.Collections;
     using Microsoft.FSharp.Core;
     using Shared;
-    using Types;
+    using Library.Eto;
+    using static Pages.Preview.Types;
     using static Fabulous.Eto.DynamicItem;
     using ScalarList = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 
@@ -29,13 +30,13 @@ namespace Pages {
         }
 
         Console.WriteLine("Getting mount point");
-        var mppoint = Helper.coreClient.Model.Dependencies.GetMountPoint.Invoke(null);
-        var normiePath = Helper.coreClient.Model.VFS.GetMountNormalizedPath(model.hoh);
+        var mppoint = Helper.coreClient.Model.ddl.GetMountPoint.Invoke(null);
+        var normiePath = Helper.coreClient.Model.dds.GetMountNormalizedPath(model.hoh);
         // The normalized path uses '/', so it is converted only where the platform separator
         // differs.
         var final = (Path.DirectorySeparatorChar == '/' ? normiePath : normiePath.Replace('/', Path.DirectorySeparatorChar));
         var prefix = "file://";
-        var suffix = (Helper.coreClient.Model.Dependencies.DeviceType == DeviceType.Realandroid ? "/" : "");
+        var suffix = (Helper.coreClient.Model.ddl.DeviceType == DeviceType.Android ? "/" : "");
         // Nothing is inserted between the mount point and the path, so any separator between them
         // must come from one of the two values.
         var url = prefix + suffix + mppoint + final;

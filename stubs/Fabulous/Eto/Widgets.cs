@@ -113,6 +113,11 @@ namespace Fabulous.Eto
     public static partial class DropDown
     {
         public static readonly int WidgetKey = Define.Widget("DropDown", () => new Forms.DropDown());
+        public static readonly SimpleScalarAttributeDefinition<Forms.IIndirectBinding<Drawing.Image>> ItemImageBinding = Define.Property<Forms.DropDown, Forms.IIndirectBinding<Drawing.Image>>("DropDown.ItemImageBinding", (c, v) => c.ItemImageBinding = v);
+        public static readonly SmallScalarAttributeDefinition<bool> ShowBorder = Define.Bool<Forms.DropDown>("DropDown.ShowBorder", (c, v) => c.ShowBorder = v);
+        public static readonly EventDefinition<Forms.DropDown, EventArgs> SelectedValueChanged = Define.Event<Forms.DropDown, EventArgs>("DropDown.SelectedValueChanged", (c, h) => c.SelectedValueChanged += h);
+        public static readonly EventDefinition<Forms.DropDown, EventArgs> SelectedKeyChanged = Define.Event<Forms.DropDown, EventArgs>("DropDown.SelectedKeyChanged", (c, h) => c.SelectedKeyChanged += h);
+        public static readonly EventDefinition<Forms.DropDown, Forms.DropDownFormatEventArgs> FormatItem = Define.Event<Forms.DropDown, Forms.DropDownFormatEventArgs>("DropDown.FormatItem", (c, h) => c.FormatItem += h);
     }
 
     public static partial class ImageView
@@ -129,6 +134,13 @@ namespace Fabulous.Eto
     public static partial class WebView
     {
         public static readonly int WidgetKey = Define.Widget("WebView", () => new Forms.WebView());
+        public static readonly SimpleScalarAttributeDefinition<Uri> Url = Define.Property<Forms.WebView, Uri>("WebView.Url", (c, v) => c.Url = v);
+        public static readonly SmallScalarAttributeDefinition<bool> BrowserContextMenuEnabled = Define.Bool<Forms.WebView>("WebView.BrowserContextMenuEnabled", (c, v) => c.BrowserContextMenuEnabled = v);
+        public static readonly EventDefinition<Forms.WebView, Forms.WebViewLoadedEventArgs> Navigated = Define.Event<Forms.WebView, Forms.WebViewLoadedEventArgs>("WebView.Navigated", (c, h) => c.Navigated += h);
+        public static readonly EventDefinition<Forms.WebView, Forms.WebViewLoadedEventArgs> DocumentLoaded = Define.Event<Forms.WebView, Forms.WebViewLoadedEventArgs>("WebView.DocumentLoaded", (c, h) => c.DocumentLoaded += h);
+        public static readonly EventDefinition<Forms.WebView, Forms.WebViewLoadingEventArgs> DocumentLoading = Define.Event<Forms.WebView, Forms.WebViewLoadingEventArgs>("WebView.DocumentLoading", (c, h) => c.DocumentLoading += h);
+        public static readonly EventDefinition<Forms.WebView, Forms.WebViewNewWindowEventArgs> OpenNewWindow = Define.Event<Forms.WebView, Forms.WebViewNewWindowEventArgs>("WebView.OpenNewWindow", (c, h) => c.OpenNewWindow += h);
+        public static readonly EventDefinition<Forms.WebView, Forms.WebViewTitleEventArgs> DocumentTitleChanged = Define.Event<Forms.WebView, Forms.WebViewTitleEventArgs>("WebView.DocumentTitleChanged", (c, h) => c.DocumentTitleChanged += h);
     }
 
     public static partial class Drawable
@@ -310,6 +322,7 @@ namespace Fabulous.Eto
     public static partial class ButtonMenuItem
     {
         public static readonly int WidgetKey = Define.Widget("ButtonMenuItem", () => new Forms.ButtonMenuItem());
+        public static readonly SimpleScalarAttributeDefinition<Drawing.Image> Image = Define.Property<Forms.ButtonMenuItem, Drawing.Image>("ButtonMenuItem.Image", (c, v) => c.Image = v);
 
         /// <summary>Items: the sub-menu's ButtonMenuItem widgets.</summary>
         public static readonly WidgetCollectionAttributeDefinition Items = Define.Items<Forms.ButtonMenuItem, Forms.MenuItem>("ButtonMenuItem.Items", (c, items) =>

@@ -6,7 +6,7 @@ using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Reflection;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using ScalarsFunc = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;
-using Widgets = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
+using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
 
 namespace Pages.Login
 {
@@ -34,14 +34,14 @@ namespace Pages.Login
                 items[i] = new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
                     (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Fabulous.Eto.StackLayoutItem.Control.WithValue(radio.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone)).Compile();
             }
-            return new Content<a>(items.Length == 1 ? Widgets.NewOne(items[0]) : Widgets.NewMany(((ushort)items.Length, items)));
+            return new Content<a>(items.Length == 1 ? WidgetArray.NewOne(items[0]) : WidgetArray.NewMany(((ushort)items.Length, items)));
         }
 
         /// <summary>Shown in place of the form while a sign-in waits for its answer.</summary>
         internal static Content<a> fwt<a>(Unit unitVar)
         {
             var label = new WidgetBuilder<a, ILabel>(Fabulous.Eto.Label.WidgetKey, new ScalarAttribute(TextControl.Text.Key, "Signing in...", 0ul));
-            return new Content<a>(Widgets.NewOne(new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
+            return new Content<a>(WidgetArray.NewOne(new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
                 (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Fabulous.Eto.StackLayoutItem.Control.WithValue(label.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone)).Compile()));
         }
 

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using Fabulous;
 using Fabulous.Eto;
 using Microsoft.FSharp.Core;
-using Types;
+using static Pages.Preview.Types;
 using ScalarList = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
 using AttributeUpdate = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;

@@ -2,9 +2,10 @@ using System;
 using Eto.Forms;
 using Fabulous;
 using Fabulous.StackAllocatedCollections;
-using Fabulous.StackAllocatedCollections.StackList;
+using static Fabulous.StackAllocatedCollections.StackListTypes;
 using Microsoft.FSharp.Core;
-using Types;
+using Library.Eto;
+using static Pages.Preview.Types;
 
 namespace Pages.Preview
 {
@@ -15,7 +16,7 @@ namespace Pages.Preview
         /// when the file can be opened, and a download button, all wrapped in a dynamic control
         /// that scales both ways.
         /// </summary>
-        internal static Content<a> hdy<a>(Model model, FSharpFunc<Msg, a> msgMap, Unit unitVar)
+        internal static Content<a> BuildBackupContent<a>(Model model, FSharpFunc<Msg, a> msgMap, Unit unitVar)
         {
             StackList<ScalarAttribute> labelScalars = StackList<ScalarAttribute>.empty();
             labelScalars = StackList<ScalarAttribute>.add(ref labelScalars,
@@ -42,7 +43,7 @@ namespace Pages.Preview
             // The open-file widgets are added only when CanOpenFile accepts model.hoh; otherwise
             // an empty Content keeps the later combine uniform, so the stack holds just the label
             // and the button.
-            if (Helper.coreClient.Model.Dependencies.CanOpenFile.Invoke(model.hoh))
+            if (Helper.coreClient.Model.ddl.CanOpenFile.Invoke(model.hoh))
             {
                 widgets = hdx<a>(msgMap, null);
             }

@@ -2,10 +2,10 @@ using Fabulous;
 using Fabulous.Eto;
 using Fabulous.StackAllocatedCollections;
 using WelsaRen.GUIComponents;
-using WelsaRen.Streams;
-using WelsaRen.StreamExtensions;
+using static WelsaRen.Streams;
+using static WelsaRen.StreamExtensions;
 using Eto.Drawing;
-using Library.Eto.UIComponentsExtensions;
+using static Library.Eto.UIComponentsExtensions;
 using Microsoft.FSharp.Core;
 
 namespace Pages.Preview

@@ -15,7 +15,7 @@ namespace Pages.Preview
     /// The unit argument is ignored. Every call builds the same widget tree from the spinner
     /// outward, compiling each builder before it is nested in its parent.
     /// </summary>
-    internal static Content<a> hdw<a>(Unit unitVar)
+    internal static Content<a> BuildLoadingContent<a>(Unit unitVar)
     {
       // Spinner, 50 x 50
       var spinnerScalars = Scalars.empty();

@@ -1,8 +1,10 @@
 using System;
-using WelsaRen.Streams;
+using static WelsaRen.Streams;
 using Fabulous;
 using Fabulous.Eto;
+using Library.Eto;
 using Fabulous.StackAllocatedCollections;
+using Shared;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
@@ -25,7 +27,7 @@ namespace Pages.Preview
 
             // When the file can't be opened this is empty content, leaving Download as the only
             // File item.
-            var openItem = Helper.coreClient.Model.Dependencies.CanOpenFile.Invoke(model.MimeType)
+            var openItem = Helper.coreClient.Model.ddl.CanOpenFile.Invoke(model.hoh)
                 ? BuildOpenMenuItem(msgMap, null)
                 : new Content<Msg>(MutStackArray1.T<Widget>.Empty);
 
@@ -34,7 +36,7 @@ namespace Pages.Preview
                 .AddScalar(MenuItem.Text.WithValue("Download"))
                 .AddScalar(MenuItem.Click.WithValue(new DownloadMenuItemClickHandler<Msg>(msgMap)))
                 //Although it's not possible under usual conditions to download if still previewing, it's possible for the preview to have manually been set too early, so this is needed.
-                .AddScalar(MenuItem.Enabled.WithValue(!model.Previewing));
+                .AddScalar(MenuItem.Enabled.WithValue(!model.hol));
 
             // The widgets are copied to a local because combineMut takes them by ref; Open, when
             // present, comes before Download.
@@ -48,8 +50,8 @@ namespace Pages.Preview
             // Back is enabled only when the router has history to return to.
             var backItem = new WidgetBuilder<Msg, IButtonToolItem>(ButtonToolItem.WidgetKey,
                     (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.ValueNone, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone))
-                .AddScalar(ToolItem.Enabled.WithValue(Feliz.Router.router.hasHistory()))
-                .AddScalar(ToolItem.Image.WithValue(FSharpFunc<string, Shared.Icon>.InvokeFast(Helper.uiDependencies.icoFromName, "", Shared.Icon.Close)))
+                .AddScalar(ToolItem.Enabled.WithValue(Feliz.Router.hasHistory()))
+                .AddScalar(ToolItem.Image.WithValue(FSharpFunc<string, Shared.Icon>.InvokeFast(Helper.uiDependencies.jrx, "", Shared.Icon.Close)))
                 .AddScalar(ToolItem.Text.WithValue(" Back "))
                 .AddScalar(ToolItem.Click.WithValue(new BackToolItemClickHandler<Msg>(msgMap)));
 
@@ -66,8 +68,8 @@ namespace Pages.Preview
             else if (fileType.IsImage && preview is Types.Preview.Streamable streamable)
                 content = CreateImageContent<Msg>(streamable.item, null);
             else if ((fileType.IsAudio || fileType.IsVideo || (fileType is FileType.Application application && application.Item.IsPdf))
-                     && Helper.coreClient.Model.Dependencies.DeviceType != Shared.DeviceType.Linux
-                     && Helper.coreClient.Model.Dependencies.CanOpenFile.Invoke(model.MimeType))
+                     && Helper.coreClient.Model.ddl.DeviceType != Shared.DeviceType.Linux
+                     && Helper.coreClient.Model.ddl.CanOpenFile.Invoke(model.hoh))
                 content = BuildFileWebView<Msg>(model, null);
             else if (model.Loading)
                 content = BuildLoadingContent<Msg>(null);

@@ -27,7 +27,7 @@ namespace Pages.Preview
             // XScale true lets the scrollable stretch to the full width of the preview page.
             var dynamicControl = new WidgetBuilder<TMsg, IDynamicControl>(
                     Fabulous.Eto.DynamicControl.WidgetKey,
-                    new ScalarAttribute(DynamicItem.XScale<object>().Key, (bool?)true, 0ul))
+                    new ScalarAttribute(Fabulous.Eto.DynamicItem.XScale<object>().Key, (bool?)true, 0ul))
                 .AddWidget(new WidgetAttribute(Fabulous.Eto.DynamicControl.Control.Key, scrollable.Compile()));
 
             // The content holds exactly one widget.

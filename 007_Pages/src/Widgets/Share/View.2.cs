@@ -9,15 +9,9 @@ using Fabulous.Eto;
 using Fabulous.StackAllocatedCollections;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
-using Widgets.User;
+using Library.Eto;
 using static Fabulous.Eto.StackLayout;
-using static Fabulous.Eto.TabControl;
 using static Fabulous.Eto.Control;
-using static Fabulous.Eto.StackLayoutItem;
-using static Fabulous.Eto.Font;
-using static Fabulous.Eto.ImageProvider;
-using static Fabulous.Eto.SeparatorLine;
-using static Fabulous.Eto.Panel;
 // ReSharper disable FunctionNeverReturns
 
 namespace Widgets.Share;
@@ -43,31 +37,26 @@ public static partial class View
         // LoginToken is null-checked before reading its DeviceId, so with no login every member
         // gets the picker.
         var permissionContent = shareMember.Permissions != -1
-            ? Helper.coreClient.Model.LoginToken != null &&
-              shareMember.Member.Id == Helper.coreClient.Model.LoginToken.Value.DeviceId
+            ? Helper.coreClient.Model.ddo != null &&
+              shareMember.Member.Id == Helper.coreClient.Model.ddo.Value.DeviceId
                 ? CreateSelfContent<TMsg>(null)
                 : CreateShareDropDown(msgMap, shareMember, roles, null)
             : new Content<TMsg>(MutStackArray1.T<Widget>.Empty);
 
         // The click handler sits on the whole row, while hover enter and leave sit only on the
         // name label.
-        return StackLayoutItem(
-            Expand(),
-            StackLayout(
-                Orientation(Orientation.Horizontal),
-                Spacing(20),
-                VerticalContentAlignment(VerticalAlignment.Top),
-                MouseDown(new MouseDownHandler<TMsg>(msgMap, shareMember)),
-                Children(
-                    StackLayoutItem(
-                        HorizontalAlignment(HorizontalAlignment.Center),
-                        Expand(),
-                        Label(
-                            Text(shareMember.Member.DisplayName),
-                            TextAlignment(TextAlignment.Right),
-                            MouseEnter(new MouseEnterHandler<TMsg>(msgMap, shareMember)),
-                            MouseLeave(new MouseLeaveHandler<TMsg>(msgMap, shareMember)),
-                            Height(32))),
-                    permissionContent)));
+        var label = Fabulous.Eto.View.Label<TMsg>(shareMember.Member.DisplayName, null, TextAlignment.Right, null, null, null, null, null)
+            .AddScalar(MouseEnter.WithValue(new MouseEnterHandler<TMsg>(msgMap, shareMember)))
+            .AddScalar(MouseLeave.WithValue(new MouseLeaveHandler<TMsg>(msgMap, shareMember)))
+            .AddScalar(Height.WithValue(32));
+        var children = MutStackArray1.T<Widget>.NewOne(Fabulous.Eto.StackLayoutItem.Create<TMsg>(FSharpOption<WidgetBuilder<TMsg, ILabel>>.Some(label),
+            HorizontalAlignment.Center, null, true).Compile());
+        var row = new CollectionBuilder<TMsg, IStackLayout, IControl>(Fabulous.Eto.StackLayout.WidgetKey, StackList.StackList<ScalarAttribute>.empty(), Items)
+            .Run(new Content<TMsg>(MutStackArray1.combineMut(ref children, permissionContent.Widgets)))
+            .AddScalar(Fabulous.Eto.StackLayout.Orientation.WithValue(Eto.Forms.Orientation.Horizontal))
+            .AddScalar(Spacing.WithValue(20))
+            .AddScalar(VerticalContentAlignment.WithValue(Eto.Forms.VerticalAlignment.Top))
+            .AddScalar(MouseDown.WithValue(new MouseDownHandler<TMsg>(msgMap, shareMember)));
+        return Fabulous.Eto.StackLayoutItem.Create<TMsg>(FSharpOption<WidgetBuilder<TMsg, IStackLayout>>.Some(row), null, null, true);
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using Fabulous;
+using StackAllocatedCollections = Fabulous.StackAllocatedCollections;
+using ScalarAttributeDefinitions = Fabulous.ScalarAttributeDefinitions;
 using System.Diagnostics;
 using Fabulous.Eto;
 using Library.Eto;
@@ -8,7 +10,7 @@ using Widgets;
 using Eto.Forms;
 using Eto.Drawing;
 using Microsoft.FSharp.Core;
-using static Types;
+using static Widgets.Share.Types;
 using Microsoft.FSharp.Collections;
 using Color = Eto.Drawing.Color;
 using Control = Eto.Forms.Control;

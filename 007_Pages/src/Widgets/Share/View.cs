@@ -5,7 +5,7 @@ using Fabulous.StackAllocatedCollections;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using Shared;
-using Types;
+using static Widgets.Share.Types;
 using ScalarAttributes = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using AttributesModifier = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;
 using WidgetAttributes = System.ValueTuple<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Microsoft.FSharp.Core.FSharpValueOption<Fabulous.WidgetAttribute[]>, Microsoft.FSharp.Core.FSharpValueOption<Fabulous.WidgetCollectionAttribute[]>>;

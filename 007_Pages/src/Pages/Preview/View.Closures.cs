@@ -1,0 +1,413 @@
+using System;
+using Fabulous;
+using Fabulous.Eto;
+using Library.Eto;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
+using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
+using ScalarsFunc = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;
+using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
+
+namespace Pages.Preview
+{
+    // The closures of the Preview page's view pieces (view, BuildOpenMenuItem, BuildFileWebView)
+    // and the fallback's open widgets (hdx): the handlers that turn the menu, tool bar and button
+    // clicks into the page's messages, and for each optional argument of a widget the fallback
+    // (None adds nothing) and the setter (Some adds the attribute), the chooser of the given
+    // widget attributes and the mappers that make a child widget an attribute.
+    public static partial class View
+    {
+        /// <summary>
+        /// What opens the file with the device's own program: an Open button, in a layout item
+        /// like the fallback's other controls.
+        /// </summary>
+        internal static Content<a> hdx<a>(FSharpFunc<Types.Msg, a> msgMap, Unit unitVar)
+        {
+            var button = new WidgetBuilder<a, IButton>(Fabulous.Eto.Button.WidgetKey, Fabulous.Eto.TextControl.Text.WithValue("Open"))
+                .AddScalar(Fabulous.Eto.Button.Click.WithValue(new OpenButtonClickHandler<a>(msgMap)));
+            return new Content<a>(WidgetArray.NewOne(new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
+                (Scalars.empty(), FSharpValueOption<WidgetAttribute[]>.NewValueSome(new[] { Fabulous.Eto.StackLayoutItem.Control.WithValue(button.Compile()) }), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone)).Compile()));
+        }
+
+        /// <summary>The fallback's Open clicked.</summary>
+        internal sealed class OpenButtonClickHandler<a> : OptimizedClosures.FSharpFunc<Eto.Forms.Button, EventArgs, a>
+        {
+            public FSharpFunc<Types.Msg, a> msgMap;
+
+            internal OpenButtonClickHandler(FSharpFunc<Types.Msg, a> msgMap)
+            {
+                this.msgMap = msgMap;
+            }
+
+            public override a Invoke(Eto.Forms.Button button, EventArgs args) => msgMap.Invoke(Types.Msg.Open);
+        }
+
+        /// <summary>File, Open clicked.</summary>
+        internal sealed class ClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.MenuItem, EventArgs, TMsg>
+        {
+            public FSharpFunc<Types.Msg, TMsg> msgMap;
+
+            internal ClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
+            {
+                this.msgMap = msgMap;
+            }
+
+            public override TMsg Invoke(Eto.Forms.MenuItem item, EventArgs args) => msgMap.Invoke(Types.Msg.Open);
+        }
+
+        /// <summary>File, Download clicked.</summary>
+        internal sealed class DownloadMenuItemClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.MenuItem, EventArgs, TMsg>
+        {
+            public FSharpFunc<Types.Msg, TMsg> msgMap;
+
+            internal DownloadMenuItemClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
+            {
+                this.msgMap = msgMap;
+            }
+
+            public override TMsg Invoke(Eto.Forms.MenuItem item, EventArgs args) => msgMap.Invoke(Types.Msg.Download_StopDownload);
+        }
+
+        /// <summary>Back clicked in the tool bar.</summary>
+        internal sealed class BackToolItemClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.ToolItem, EventArgs, TMsg>
+        {
+            public FSharpFunc<Types.Msg, TMsg> msgMap;
+
+            internal BackToolItemClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
+            {
+                this.msgMap = msgMap;
+            }
+
+            public override TMsg Invoke(Eto.Forms.ToolItem item, EventArgs args) => msgMap.Invoke(Types.Msg.Back);
+        }
+
+        /// <summary>The layout as the form's content.</summary>
+        internal sealed class DynamicLayoutAttributeMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IDynamicLayout>, WidgetAttribute>
+        {
+            public override WidgetAttribute Invoke(WidgetBuilder<TMsg, IDynamicLayout> layout) => Fabulous.Eto.Panel.Content.WithValue(layout.Compile());
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class DefaultAttributes : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly DefaultAttributes PassThrough = new DefaultAttributes();
+
+            internal DefaultAttributes()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class EnabledAttributes : FSharpFunc<bool, ScalarsFunc>
+        {
+            internal static readonly EnabledAttributes SetEnabled = new EnabledAttributes();
+
+            internal EnabledAttributes()
+            {
+            }
+
+            public override ScalarsFunc Invoke(bool value) => new ScalarAdder(Fabulous.Eto.MenuItem.Enabled.WithValue(value));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class ImageAttributes : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly ImageAttributes KeepImage = new ImageAttributes();
+
+            internal ImageAttributes()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class ImageSetter : FSharpFunc<Eto.Drawing.Image, ScalarsFunc>
+        {
+            internal static readonly ImageSetter SetImage = new ImageSetter();
+
+            internal ImageSetter()
+            {
+            }
+
+            public override ScalarsFunc Invoke(Eto.Drawing.Image value) => new ScalarAdder(Fabulous.Eto.ButtonMenuItem.Image.WithValue(value));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class SourceDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly SourceDefaults hgu = new SourceDefaults();
+
+            internal SourceDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class SourceUpdater : FSharpFunc<Uri, ScalarsFunc>
+        {
+            internal static readonly SourceUpdater hgv = new SourceUpdater();
+
+            internal SourceUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(Uri value) => new ScalarAdder(Fabulous.Eto.WebView.Url.WithValue(value));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class IsEnabledDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly IsEnabledDefaults hgw = new IsEnabledDefaults();
+
+            internal IsEnabledDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class IsEnabledUpdater : FSharpFunc<bool, ScalarsFunc>
+        {
+            internal static readonly IsEnabledUpdater hgx = new IsEnabledUpdater();
+
+            internal IsEnabledUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(bool value) => new ScalarAdder(Fabulous.Eto.WebView.BrowserContextMenuEnabled.WithValue(value));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class LoadedDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly LoadedDefaults hgy = new LoadedDefaults();
+
+            internal LoadedDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class LoadedUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
+        {
+            internal static readonly LoadedUpdater<TMsg> hgz = new LoadedUpdater<TMsg>();
+
+            internal LoadedUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>> handler) => new ScalarAdder(new ScalarAttribute(Fabulous.Eto.WebView.Navigated.Key, new BoxedHandler<Eto.Forms.WebView, Eto.Forms.WebViewLoadedEventArgs, TMsg>(handler), 0UL));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class LoadedSecondaryDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly LoadedSecondaryDefaults hha = new LoadedSecondaryDefaults();
+
+            internal LoadedSecondaryDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class LoadedSecondaryUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
+        {
+            internal static readonly LoadedSecondaryUpdater<TMsg> hhb = new LoadedSecondaryUpdater<TMsg>();
+
+            internal LoadedSecondaryUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>> handler) => new ScalarAdder(new ScalarAttribute(Fabulous.Eto.WebView.DocumentLoaded.Key, new BoxedHandler<Eto.Forms.WebView, Eto.Forms.WebViewLoadedEventArgs, TMsg>(handler), 0UL));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class LoadingDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly LoadingDefaults hhc = new LoadingDefaults();
+
+            internal LoadingDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class LoadingUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadingEventArgs, TMsg>>, ScalarsFunc>
+        {
+            internal static readonly LoadingUpdater<TMsg> hhd = new LoadingUpdater<TMsg>();
+
+            internal LoadingUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadingEventArgs, TMsg>> handler) => new ScalarAdder(new ScalarAttribute(Fabulous.Eto.WebView.DocumentLoading.Key, new BoxedHandler<Eto.Forms.WebView, Eto.Forms.WebViewLoadingEventArgs, TMsg>(handler), 0UL));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class NewWindowDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly NewWindowDefaults hhe = new NewWindowDefaults();
+
+            internal NewWindowDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class NewWindowUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewNewWindowEventArgs, TMsg>>, ScalarsFunc>
+        {
+            internal static readonly NewWindowUpdater<TMsg> hhf = new NewWindowUpdater<TMsg>();
+
+            internal NewWindowUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewNewWindowEventArgs, TMsg>> handler) => new ScalarAdder(new ScalarAttribute(Fabulous.Eto.WebView.OpenNewWindow.Key, new BoxedHandler<Eto.Forms.WebView, Eto.Forms.WebViewNewWindowEventArgs, TMsg>(handler), 0UL));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class TitleDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly TitleDefaults hhg = new TitleDefaults();
+
+            internal TitleDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class TitleUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewTitleEventArgs, TMsg>>, ScalarsFunc>
+        {
+            internal static readonly TitleUpdater<TMsg> hhh = new TitleUpdater<TMsg>();
+
+            internal TitleUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewTitleEventArgs, TMsg>> handler) => new ScalarAdder(new ScalarAttribute(Fabulous.Eto.WebView.DocumentTitleChanged.Key, new BoxedHandler<Eto.Forms.WebView, Eto.Forms.WebViewTitleEventArgs, TMsg>(handler), 0UL));
+        }
+
+        internal sealed class ChooseFirstFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
+        {
+            internal static readonly ChooseFirstFilter hhi = new ChooseFirstFilter();
+
+            internal ChooseFirstFilter()
+            {
+            }
+
+            public override FSharpOption<WidgetAttribute> Invoke(FSharpOption<WidgetAttribute> attribute) => attribute;
+        }
+
+        internal sealed class CursorMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>
+        {
+            internal static readonly CursorMapper<TMsg> hhj = new CursorMapper<TMsg>();
+
+            internal CursorMapper()
+            {
+            }
+
+            public override WidgetAttribute Invoke(WidgetBuilder<TMsg, ICursor> builder) => Fabulous.Eto.Control.Cursor.WithValue(builder.Compile());
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class AppDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly AppDefaults hhk = new AppDefaults();
+
+            internal AppDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class AppUpdater : FSharpFunc<bool?, ScalarsFunc>
+        {
+            internal static readonly AppUpdater hhl = new AppUpdater();
+
+            internal AppUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(bool? value) => new ScalarAdder(Fabulous.Eto.DynamicItem.XScale<object>().WithValue(value));
+        }
+
+        /// <summary>None: the attribute is left unset.</summary>
+        internal sealed class BpsDefaults : FSharpFunc<Scalars, Scalars>
+        {
+            internal static readonly BpsDefaults hhm = new BpsDefaults();
+
+            internal BpsDefaults()
+            {
+            }
+
+            public override Scalars Invoke(Scalars scalars) => scalars;
+        }
+
+        internal sealed class BpsUpdater : FSharpFunc<bool?, ScalarsFunc>
+        {
+            internal static readonly BpsUpdater hhn = new BpsUpdater();
+
+            internal BpsUpdater()
+            {
+            }
+
+            public override ScalarsFunc Invoke(bool? value) => new ScalarAdder(Fabulous.Eto.DynamicItem.YScale<object>().WithValue(value));
+        }
+
+        internal sealed class ChooseSecondFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
+        {
+            internal static readonly ChooseSecondFilter hho = new ChooseSecondFilter();
+
+            internal ChooseSecondFilter()
+            {
+            }
+
+            public override FSharpOption<WidgetAttribute> Invoke(FSharpOption<WidgetAttribute> attribute) => attribute;
+        }
+
+        internal sealed class CommandMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>
+        {
+            internal static readonly CommandMapper<TMsg> hhp = new CommandMapper<TMsg>();
+
+            internal CommandMapper()
+            {
+            }
+
+            public override WidgetAttribute Invoke(WidgetBuilder<TMsg, IWebView> builder) => Fabulous.Eto.DynamicControl.Control.WithValue(builder.Compile());
+        }
+
+        /// <summary>Adds one scalar attribute to the list it is given.</summary>
+        internal sealed class ScalarAdder : FSharpFunc<Scalars, Scalars>
+        {
+            public ScalarAttribute attribute;
+
+            internal ScalarAdder(ScalarAttribute attribute)
+            {
+                this.attribute = attribute;
+            }
+
+            public override Scalars Invoke(Scalars scalars) => Scalars.add(ref scalars, attribute);
+        }
+
+        /// <summary>Runs the handler and gives its message as object.</summary>
+        internal sealed class BoxedHandler<T, TArgs, TMsg> : OptimizedClosures.FSharpFunc<T, TArgs, object>
+        {
+            public FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler;
+
+            internal BoxedHandler(FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler)
+            {
+                this.handler = handler;
+            }
+
+            public override object Invoke(T value, TArgs args) => FSharpFunc<T, TArgs>.InvokeFast(handler, value, args);
+        }
+    }
+}
