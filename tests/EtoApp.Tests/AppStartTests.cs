@@ -6,8 +6,9 @@ using Xunit;
 
 namespace EtoApp.Tests;
 
+/// <summary>The UI tests: one at a time (the settings file and the platform are the process's), sharing one stand-in server.</summary>
 [CollectionDefinition("ui", DisableParallelization = true)]
-public class UiCollection
+public class UiCollection : ICollectionFixture<UiServer>
 {
 }
 
@@ -95,6 +96,8 @@ sealed class AppRun : IDisposable
 
     public AppRun(UiServer server, string drive = null)
     {
+        // A service runner another test left on the queues would answer this start.
+        UiServer.NewConnectionQueue();
         server.FreshSettings(drive);
         Console.SetOut(new Tee(console, originalOut));
         Eto.Platform.AllowReinitialize = true;
@@ -203,7 +206,7 @@ sealed class AppRun : IDisposable
 /// signing in against the stand-in server through the core the UI runs itself.
 /// </summary>
 [Collection("ui")]
-public class AppStartTests : IClassFixture<UiServer>
+public class AppStartTests
 {
     readonly UiServer server;
 

@@ -10,7 +10,7 @@ namespace EtoApp.Tests;
 /// folder and a text file.
 /// </summary>
 [Collection("ui")]
-public class FilesPageTests : IClassFixture<UiServer>, IDisposable
+public class FilesPageTests : IDisposable
 {
     readonly UiServer server;
     readonly string drive = Path.Combine(Path.GetTempPath(), "files-page-" + Guid.NewGuid().ToString("N"));

@@ -26,13 +26,16 @@ namespace Fabulous.Eto
         /// Runs the program on the application and returns 0 once it quits. When the application
         /// has initialized: init(arg), the view (an Application widget whose MainForm is shown),
         /// then init's commands. Each message is handled on the UI thread (AsyncInvoke): update,
-        /// the new view applied to the existing controls, then update's commands.
+        /// the new view applied to the existing controls, then update's commands. Once the
+        /// application quits, messages still sent (by commands or subscriptions running on) are
+        /// dropped.
         /// </summary>
         public static int run<TArg, TModel, TMsg>(Program<TArg, TModel, TMsg, IApplication> program, TArg arg, Forms.Application application)
         {
             var runner = new Runner<TArg, TModel, TMsg>(program, application);
             application.Initialized += (sender, e) => runner.Start(arg);
             application.Run();
+            runner.Stopped = true;
             return 0;
         }
 
@@ -43,6 +46,8 @@ namespace Fabulous.Eto
             private readonly FSharpFunc<TMsg, Unit> dispatch;
             private TModel model;
             private ViewNode root;
+
+            public volatile bool Stopped;
 
             public Runner(Program<TArg, TModel, TMsg, IApplication> program, Forms.Application application)
             {
@@ -60,10 +65,16 @@ namespace Fabulous.Eto
             }
 
             /// <summary>Safe from any thread: the message is handled later on the UI thread.</summary>
-            private void Dispatch(TMsg msg) => application.AsyncInvoke(() => Handle(msg));
+            private void Dispatch(TMsg msg)
+            {
+                if (!Stopped)
+                    application.AsyncInvoke(() => Handle(msg));
+            }
 
             private void Handle(TMsg msg)
             {
+                if (Stopped)
+                    return;
                 (TModel next, FSharpList<FSharpFunc<FSharpFunc<TMsg, Unit>, Unit>> cmd) = FSharpFunc<TMsg, TModel>.InvokeFast(program.Update, msg, model);
                 model = next;
                 Render();
