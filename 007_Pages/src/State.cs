@@ -8,6 +8,8 @@ using static WelsaRen.CoreTypes;
 using Cmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
 using DownloadsCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Downloads.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
 using SettingsCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Settings.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
+using FilesCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Files.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
+using PreviewCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Preview.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
 using LoginCmd = Microsoft.FSharp.Collections.FSharpList<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.FSharpFunc<Pages.Login.Types.Msg, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.Unit>>;
 
 public static class State
@@ -31,9 +33,11 @@ public static class State
         Feliz.Router.navigate(Urls.Global.segments(url));
         Cmd cmd = FSharpList<FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit>>.Cons(new FollowCoreChanges(coreClient), MapLoginCmd(login.Item2));
         cmd = FSharpList<FSharpFunc<FSharpFunc<Types.Msg, Unit>, Unit>>.Cons(new FollowDownloads(dmClient), cmd);
-        return new Tuple<Types.Model, Cmd>(new Types.Model(url, login.Item1,
-            Pages.Downloads.State.init().Item1,
-            null), cmd);
+        // Signed in already: the files are listed from the top.
+        Tuple<Pages.Files.Types.Model, FilesCmd> files = Pages.Files.State.init();
+        if (url.Equals(Urls.Global.Url.Files))
+            cmd = ListModule.Append(cmd, MapCmd(files.Item2, FilesMsgOf.Instance));
+        return new Tuple<Types.Model, Cmd>(new Types.Model(url, login.Item1, files.Item1, null, Pages.Downloads.State.init().Item1, null), cmd);
     }
 
     public static Tuple<Types.Model, Cmd> update(Types.Msg msg, Types.Model model)
@@ -46,37 +50,73 @@ public static class State
                 Tuple<Pages.Login.Types.Model, LoginCmd> login = Pages.Login.State.update(loginMsg.Item, model.Login);
                 // Signed in: the shell shows the files.
                 if (loginMsg.Item.Tag == Pages.Login.Types.Msg.Tags.LoginSucceeded)
-                    return new Tuple<Types.Model, Cmd>(Show(Urls.Global.Url.Files, With(model, login.Item1)).Item1, MapLoginCmd(login.Item2));
-                return new Tuple<Types.Model, Cmd>(With(model, login.Item1), MapLoginCmd(login.Item2));
+                {
+                    Tuple<Pages.Files.Types.Model, FilesCmd> files = Pages.Files.State.init();
+                    Feliz.Router.navigate(Urls.Global.segments(Urls.Global.Url.Files));
+                    return new Tuple<Types.Model, Cmd>(new Types.Model(Urls.Global.Url.Files, login.Item1, files.Item1, model.Preview, model.Downloads, model.Settings),
+                        ListModule.Append(MapLoginCmd(login.Item2), MapCmd(files.Item2, FilesMsgOf.Instance)));
+                }
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, login.Item1, model.Files, model.Preview, model.Downloads, model.Settings), MapLoginCmd(login.Item2));
+            case Types.Msg.FilesMsg filesMsg:
+                // A file opened from the files is previewed.
+                if (filesMsg.Item is Pages.Files.Types.Msg.OpenFile openFile)
+                {
+                    Tuple<Pages.Preview.Types.Model, PreviewCmd> preview = Pages.Preview.State.init(openFile.Item);
+                    Feliz.Router.navigate(Urls.Global.segments(Urls.Global.Url.Preview));
+                    return new Tuple<Types.Model, Cmd>(new Types.Model(Urls.Global.Url.Preview, model.Login, model.Files, preview.Item1, model.Downloads, model.Settings), MapCmd(preview.Item2, PreviewMsgOf.Instance));
+                }
+                Tuple<Pages.Files.Types.Model, FilesCmd> filesUpdate = Pages.Files.State.update(filesMsg.Item, model.Files);
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, filesUpdate.Item1, model.Preview, model.Downloads, model.Settings), MapCmd(filesUpdate.Item2, FilesMsgOf.Instance));
+            case Types.Msg.PreviewMsg previewMsg:
+                // Back shows the page before the preview again, as it was left.
+                if (previewMsg.Item.Tag == Pages.Preview.Types.Msg.Tags.Back && Feliz.Router.hasHistory())
+                {
+                    Feliz.Router.urlHistory = Feliz.Router.urlHistory.Tail;
+                    return new Tuple<Types.Model, Cmd>(new Types.Model(UrlOf(Feliz.Router.currentUrl()), model.Login, model.Files, model.Preview, model.Downloads, model.Settings), Cmd.Empty);
+                }
+                Tuple<Pages.Preview.Types.Model, PreviewCmd> previewUpdate = Pages.Preview.State.update(previewMsg.Item, model.Preview);
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, model.Files, previewUpdate.Item1, model.Downloads, model.Settings), MapCmd(previewUpdate.Item2, PreviewMsgOf.Instance));
             case Types.Msg.DownloadsMsg downloadsMsg:
                 Tuple<Pages.Downloads.Types.Model, DownloadsCmd> downloads = Pages.Downloads.State.update(downloadsMsg.Item, model.Downloads);
-                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, downloads.Item1, model.Settings), MapCmd(downloads.Item2, DownloadsMsgOf.Instance));
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, model.Files, model.Preview, downloads.Item1, model.Settings), MapCmd(downloads.Item2, DownloadsMsgOf.Instance));
             case Types.Msg.SettingsMsg settingsMsg:
                 Tuple<Pages.Settings.Types.Model, SettingsCmd> settings = Pages.Settings.State.update(settingsMsg.Item, model.Settings);
-                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, model.Downloads, settings.Item1), MapCmd(settings.Item2, SettingsMsgOf.Instance));
+                return new Tuple<Types.Model, Cmd>(new Types.Model(model.fvl, model.Login, model.Files, model.Preview, model.Downloads, settings.Item1), MapCmd(settings.Item2, SettingsMsgOf.Instance));
             default: // CoreChanged: the view is made again from the core's model
                 return new Tuple<Types.Model, Cmd>(model, Cmd.Empty);
         }
     }
 
-    /// <summary>Shows the page of the url; the Downloads and Settings pages start anew each time they are shown.</summary>
+    /// <summary>Shows the page of the url; the files are shown again as they are now, the Downloads and Settings pages start anew each time they are shown.</summary>
     private static Tuple<Types.Model, Cmd> Show(Urls.Global.Url url, Types.Model model)
     {
         Feliz.Router.navigate(Urls.Global.segments(url));
+        if (url.Equals(Urls.Global.Url.Files))
+        {
+            Tuple<Pages.Files.Types.Model, FilesCmd> files = Pages.Files.State.update(Pages.Files.Types.Msg.Refresh, model.Files);
+            return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, files.Item1, model.Preview, model.Downloads, model.Settings), MapCmd(files.Item2, FilesMsgOf.Instance));
+        }
         if (url.Equals(Urls.Global.Url.Downloads))
         {
             Tuple<Pages.Downloads.Types.Model, DownloadsCmd> downloads = Pages.Downloads.State.init();
-            return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, downloads.Item1, model.Settings), MapCmd(downloads.Item2, DownloadsMsgOf.Instance));
+            return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, model.Files, model.Preview, downloads.Item1, model.Settings), MapCmd(downloads.Item2, DownloadsMsgOf.Instance));
         }
         if (url.Equals(Urls.Global.Url.Settings))
         {
             Tuple<Pages.Settings.Types.Model, SettingsCmd> settings = Pages.Settings.State.init();
-            return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, model.Downloads, settings.Item1), MapCmd(settings.Item2, SettingsMsgOf.Instance));
+            return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, model.Files, model.Preview, model.Downloads, settings.Item1), MapCmd(settings.Item2, SettingsMsgOf.Instance));
         }
-        return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, model.Downloads, model.Settings), Cmd.Empty);
+        return new Tuple<Types.Model, Cmd>(new Types.Model(url, model.Login, model.Files, model.Preview, model.Downloads, model.Settings), Cmd.Empty);
     }
 
-    private static Types.Model With(Types.Model model, Pages.Login.Types.Model login) => new Types.Model(model.fvl, login, model.Downloads, model.Settings);
+    /// <summary>The url of the router's path segments (Urls.Global.segments the other way).</summary>
+    private static Urls.Global.Url UrlOf(FSharpList<string> segments)
+    {
+        foreach (Microsoft.FSharp.Reflection.UnionCaseInfo info in Microsoft.FSharp.Reflection.FSharpType.GetUnionCases(typeof(Urls.Global.Url), null))
+            if (!segments.IsEmpty && info.Name.ToLowerInvariant() == segments.Head)
+                return (Urls.Global.Url)Microsoft.FSharp.Reflection.FSharpValue.MakeUnion(info, Array.Empty<object>(), null);
+        return Urls.Global.Url.Files;
+    }
 
     /// <summary>A page's command as a command of the app (Cmd.map with the page's case).</summary>
     private static Cmd MapCmd<TPageMsg>(FSharpList<FSharpFunc<FSharpFunc<TPageMsg, Unit>, Unit>> cmd, FSharpFunc<TPageMsg, Types.Msg> toMsg) =>
@@ -172,6 +212,28 @@ public static class State
 
         public override Unit Invoke(Tuple<Services.DownloadManager.Types.Model, Services.DownloadManager.Types.Model, Services.DownloadManager.Types.Msg> change) =>
             dispatch.Invoke(Types.Msg.NewDownloadsMsg(Pages.Downloads.Types.Msg.DownloadsChanged));
+    }
+
+    internal sealed class FilesMsgOf : FSharpFunc<Pages.Files.Types.Msg, Types.Msg>
+    {
+        internal static readonly FilesMsgOf Instance = new FilesMsgOf();
+
+        internal FilesMsgOf()
+        {
+        }
+
+        public override Types.Msg Invoke(Pages.Files.Types.Msg msg) => Types.Msg.NewFilesMsg(msg);
+    }
+
+    internal sealed class PreviewMsgOf : FSharpFunc<Pages.Preview.Types.Msg, Types.Msg>
+    {
+        internal static readonly PreviewMsgOf Instance = new PreviewMsgOf();
+
+        internal PreviewMsgOf()
+        {
+        }
+
+        public override Types.Msg Invoke(Pages.Preview.Types.Msg msg) => Types.Msg.NewPreviewMsg(msg);
     }
 
     private static Cmd MapLoginCmd(LoginCmd cmd) =>

@@ -21,6 +21,7 @@ namespace Urls
                 public const int Files = 1;
                 public const int Downloads = 2;
                 public const int Settings = 3;
+                public const int Preview = 4;
             }
 
             internal Url(int tag)
@@ -41,6 +42,10 @@ namespace Urls
 
             [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
             public static Url Settings { get; } = new Url(Tags.Settings);
+
+            /// <summary>The preview of a file, shown from the files.</summary>
+            [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
+            public static Url Preview { get; } = new Url(Tags.Preview);
         }
 
         /// <summary>The url as the router keeps it: its path segments ("downloads" for Downloads).</summary>
@@ -88,11 +93,15 @@ public static class Types
     public sealed class Model : FSharpShape
     {
         public Model(Urls.Global.Url fvl, Pages.Login.Types.Model login,
+            Pages.Files.Types.Model files,
+            Pages.Preview.Types.Model preview,
             Pages.Downloads.Types.Model downloads,
             Pages.Settings.Types.Model settings)
         {
             this.fvl = fvl;
             Login = login;
+            Files = files;
+            Preview = preview;
             Downloads = downloads;
             Settings = settings;
         }
@@ -103,12 +112,20 @@ public static class Types
         [CompilationMapping(SourceConstructFlags.Field, 1)]
         public Pages.Login.Types.Model Login { get; }
 
-        /// <summary>The Downloads page's model.</summary>
+        /// <summary>The Files page's model.</summary>
         [CompilationMapping(SourceConstructFlags.Field, 2)]
+        public Pages.Files.Types.Model Files { get; }
+
+        /// <summary>The Preview page's model; null until a file is first previewed.</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 3)]
+        public Pages.Preview.Types.Model Preview { get; }
+
+        /// <summary>The Downloads page's model.</summary>
+        [CompilationMapping(SourceConstructFlags.Field, 4)]
         public Pages.Downloads.Types.Model Downloads { get; }
 
         /// <summary>The Settings page's model; null until the page is first shown.</summary>
-        [CompilationMapping(SourceConstructFlags.Field, 3)]
+        [CompilationMapping(SourceConstructFlags.Field, 5)]
         public Pages.Settings.Types.Model Settings { get; }
     }
 
@@ -126,8 +143,10 @@ public static class Types
             public const int UrlChanged = 0;
             public const int LoginMsg = 1;
             public const int CoreChanged = 2;
-            public const int DownloadsMsg = 3;
-            public const int SettingsMsg = 4;
+            public const int FilesMsg = 3;
+            public const int PreviewMsg = 4;
+            public const int DownloadsMsg = 5;
+            public const int SettingsMsg = 6;
         }
 
         internal Msg(int tag)
@@ -147,9 +166,15 @@ public static class Types
         public static Msg CoreChanged { get; } = new _CoreChanged();
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 3)]
-        public static Msg NewDownloadsMsg(Pages.Downloads.Types.Msg item) => new DownloadsMsg(item);
+        public static Msg NewFilesMsg(Pages.Files.Types.Msg item) => new FilesMsg(item);
 
         [CompilationMapping(SourceConstructFlags.UnionCase, 4)]
+        public static Msg NewPreviewMsg(Pages.Preview.Types.Msg item) => new PreviewMsg(item);
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 5)]
+        public static Msg NewDownloadsMsg(Pages.Downloads.Types.Msg item) => new DownloadsMsg(item);
+
+        [CompilationMapping(SourceConstructFlags.UnionCase, 6)]
         public static Msg NewSettingsMsg(Pages.Settings.Types.Msg item) => new SettingsMsg(item);
 
         [Serializable]
@@ -185,6 +210,30 @@ public static class Types
         }
 
         [Serializable]
+        public sealed class FilesMsg : Msg
+        {
+            internal FilesMsg(Pages.Files.Types.Msg item) : base(Tags.FilesMsg)
+            {
+                Item = item;
+            }
+
+            [CompilationMapping(SourceConstructFlags.Field, 3, 0)]
+            public Pages.Files.Types.Msg Item { get; }
+        }
+
+        [Serializable]
+        public sealed class PreviewMsg : Msg
+        {
+            internal PreviewMsg(Pages.Preview.Types.Msg item) : base(Tags.PreviewMsg)
+            {
+                Item = item;
+            }
+
+            [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
+            public Pages.Preview.Types.Msg Item { get; }
+        }
+
+        [Serializable]
         public sealed class DownloadsMsg : Msg
         {
             internal DownloadsMsg(Pages.Downloads.Types.Msg item) : base(Tags.DownloadsMsg)
@@ -192,7 +241,7 @@ public static class Types
                 Item = item;
             }
 
-            [CompilationMapping(SourceConstructFlags.Field, 3, 0)]
+            [CompilationMapping(SourceConstructFlags.Field, 5, 0)]
             public Pages.Downloads.Types.Msg Item { get; }
         }
 
@@ -204,7 +253,7 @@ public static class Types
                 Item = item;
             }
 
-            [CompilationMapping(SourceConstructFlags.Field, 4, 0)]
+            [CompilationMapping(SourceConstructFlags.Field, 6, 0)]
             public Pages.Settings.Types.Msg Item { get; }
         }
     }

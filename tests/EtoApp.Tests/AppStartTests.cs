@@ -6,8 +6,9 @@ using Xunit;
 
 namespace EtoApp.Tests;
 
+/// <summary>The UI tests: one at a time (the settings file and the platform are the process's), sharing one stand-in server.</summary>
 [CollectionDefinition("ui", DisableParallelization = true)]
-public class UiCollection
+public class UiCollection : ICollectionFixture<UiServer>
 {
 }
 
@@ -108,8 +109,9 @@ sealed class AppRun : IDisposable
 
     public AppRun(UiServer server, IDictionary<string, string> settings = null)
     {
-        server.FreshSettings(settings);
+        // A service runner another test left on the queues would answer this start.
         UiServer.NewConnectionQueue();
+        server.FreshSettings(settings);
         Console.SetOut(new Tee(console, originalOut));
         Eto.Platform.AllowReinitialize = true;
         // The platform is one for the process; this thread reads the app's Application through it.
@@ -161,9 +163,9 @@ sealed class AppRun : IDisposable
         controls.OfType<Button>().Single(b => b.Text == "Sign In").PerformClick();
     });
 
-    /// <summary>Raises the control's event as the platform does on a click, e.g. OnClick, OnMouseDown.</summary>
-    public void Raise(Control control, string method, EventArgs args) => On(() =>
-        control.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, new[] { args.GetType() })
+    /// <summary>Raises a control's event on the UI thread as the platform does, through its On... method (e.g. "OnClick").</summary>
+    public void Raise(object control, string method, EventArgs args) => On(() =>
+        control.GetType().GetMethod(method, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, new[] { args.GetType() })
             .Invoke(control, new object[] { args }));
 
     /// <summary>Clicks the sidebar entry with the text and waits for its page.</summary>
@@ -238,7 +240,7 @@ sealed class AppRun : IDisposable
 /// signing in against the stand-in server through the core the UI runs itself.
 /// </summary>
 [Collection("ui")]
-public class AppStartTests : IClassFixture<UiServer>
+public class AppStartTests
 {
     readonly UiServer server;
 
@@ -300,8 +302,7 @@ public class AppStartTests : IClassFixture<UiServer>
         using var app = new AppRun(server);
 
         // LinkButton has no PerformClick: its Click is raised as a click raises it.
-        app.On(() => typeof(LinkButton).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(app.Form.Children.OfType<LinkButton>().Single(l => l.Text.StartsWith("Don't have an account")), new object[] { EventArgs.Empty }));
+        app.Raise(app.On(() => app.Form.Children.OfType<LinkButton>().Single(l => l.Text.StartsWith("Don't have an account"))), "OnClick", EventArgs.Empty);
 
         AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<PasswordBox>().Count()) == 2);
         Assert.Contains("Password again", app.On(() => app.Form.Children.OfType<Label>().Select(l => l.Text).ToList()));

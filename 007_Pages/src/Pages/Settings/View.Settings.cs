@@ -12,7 +12,7 @@ using Drawing = Eto.Drawing;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using ScalarsUpdate = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;
 using WidgetAttributes = System.ValueTuple<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Microsoft.FSharp.Core.FSharpValueOption<Fabulous.WidgetAttribute[]>, Microsoft.FSharp.Core.FSharpValueOption<Fabulous.WidgetCollectionAttribute[]>>;
-using Widgets = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
+using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous.Widget>;
 
 namespace Pages.Settings
 {
@@ -58,7 +58,7 @@ namespace Pages.Settings
             // Expand is appended after the item's attributes are built, on top of whatever the
             // expand option produced.
             pathItem = AddScalar(pathItem, new ScalarAttribute(StackLayoutItem.Expand.Key, null, 1UL));
-            var pathContent = new Content<TMsg>(Widgets.NewOne(pathItem.Compile()));
+            var pathContent = new Content<TMsg>(WidgetArray.NewOne(pathItem.Compile()));
 
             // The handler captures msgMap and this drive, so each row's button reports its own
             // drive.
@@ -95,13 +95,13 @@ namespace Pages.Settings
             // Right alignment on the item, not the button, is what pushes the X to the row's right
             // edge.
             linkItem = AddScalar(linkItem, new ScalarAttribute(StackLayoutItem.HorizontalAlignment<object>().Key, new Forms.HorizontalAlignment?(Forms.HorizontalAlignment.Right), 0UL));
-            var linkContent = new Content<TMsg>(Widgets.NewOne(linkItem.Compile()));
+            var linkContent = new Content<TMsg>(WidgetArray.NewOne(linkItem.Compile()));
 
-            Widgets rowWidgets = pathContent.Widgets;
+            WidgetArray rowWidgets = pathContent.Widgets;
             // Path widgets come first, so the label stays left of the button. combineMut mutates
             // the local copy passed by ref.
             var rowContent = new Content<TMsg>(MutStackArray1.combineMut(ref rowWidgets, linkContent.Widgets));
-            Widgets children = rowContent.Widgets;
+            WidgetArray children = rowContent.Widgets;
             ValueTuple<ushort, Widget[]> childArray;
             // Tag 1 holds a single widget, so it is wrapped in a one-element array with count 1.
             // Tag 2 already carries a count and array. Any other tag yields an empty (0, null)
@@ -133,7 +133,7 @@ namespace Pages.Settings
             var rowItem = new WidgetBuilder<TMsg, IStackLayoutItem>(StackLayoutItem.WidgetKey, BuildAttributes(rowItemScalars, RowItemAttributeChooser.Instance,
                 OptionModule.Map(StackLayoutAttributeMapper<TMsg>.Instance, FSharpOption<WidgetBuilder<TMsg, IStackLayout>>.Some(rowLayout))));
             rowItem = AddScalar(rowItem, new ScalarAttribute(StackLayoutItem.Expand.Key, null, 1UL));
-            return new Content<TMsg>(Widgets.NewOne(rowItem.Compile()));
+            return new Content<TMsg>(WidgetArray.NewOne(rowItem.Compile()));
         }
 
         /// <summary>
