@@ -17,6 +17,8 @@ namespace Server
     /// dotnet run --project stubs/Server -- --urls http://127.0.0.1:5000 --user alice:secret [--user bob:pw]
     /// Users come from each --user name:password and from the setting "users" (name:password
     /// pairs separated by commas or semicolons; e.g. --users a:1,b:2 or the variable users).
+    /// Each --member owner:member:permissions (and the setting "members", split the same way)
+    /// makes every share the owner creates have the member user too, with those permission bits.
     /// The service's update check gets the version of the setting "serviceVersion" (default
     /// 1.1.20231010) at GET /service/version, and a zip of that version at GET /service/latest.zip.
     /// It listens where --urls says, http://127.0.0.1:5000 if nothing does, and prints one line
@@ -27,6 +29,7 @@ namespace Server
         public static int Main(string[] args)
         {
             List<string> users = new List<string>();
+            List<string> members = new List<string>();
             List<string> rest = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
@@ -37,6 +40,14 @@ namespace Server
                 else if (args[i].StartsWith("--user="))
                 {
                     users.Add(args[i].Substring("--user=".Length));
+                }
+                else if (args[i] == "--member" && i + 1 < args.Length)
+                {
+                    members.Add(args[++i]);
+                }
+                else if (args[i].StartsWith("--member="))
+                {
+                    members.Add(args[i].Substring("--member=".Length));
                 }
                 else
                 {
@@ -50,6 +61,11 @@ namespace Server
             {
                 users.AddRange(setting.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
             }
+            string memberSetting = builder.Configuration["members"];
+            if (!string.IsNullOrEmpty(memberSetting))
+            {
+                members.AddRange(memberSetting.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+            }
             List<Tuple<string, string>> namesAndPasswords = new List<Tuple<string, string>>();
             foreach (string user in users)
             {
@@ -61,13 +77,24 @@ namespace Server
                 }
                 namesAndPasswords.Add(Tuple.Create(user.Substring(0, colon), user.Substring(colon + 1)));
             }
+            List<Tuple<string, string, long>> memberships = new List<Tuple<string, string, long>>();
+            foreach (string member in members)
+            {
+                string[] parts = member.Split(':');
+                if (parts.Length != 3 || !long.TryParse(parts[2], out long permissions))
+                {
+                    Console.Error.WriteLine("a member is given as owner:member:permissions, not: " + member);
+                    return 2;
+                }
+                memberships.Add(Tuple.Create(parts[0], parts[1], permissions));
+            }
             if (string.IsNullOrEmpty(builder.Configuration["urls"]))
             {
                 builder.WebHost.UseUrls("http://127.0.0.1:5000");
             }
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
 
-            Store store = new Store(namesAndPasswords);
+            Store store = new Store(namesAndPasswords, memberships);
             builder.Services.AddSingleton(store);
             builder.Services.AddSingleton(new Bridge(store));
             builder.Services.AddSignalR();

@@ -79,8 +79,12 @@ namespace Server
         /// <summary>Whether a device has a hub connection now; the bridge sets it.</summary>
         internal Func<Guid, bool> IsOnline = _ => false;
 
-        public Store(IEnumerable<Tuple<string, string>> namesAndPasswords)
+        /// <summary>(owner, member, permission bits): each share the owner creates has the member user too.</summary>
+        private readonly List<Tuple<string, string, long>> memberships;
+
+        public Store(IEnumerable<Tuple<string, string>> namesAndPasswords, IEnumerable<Tuple<string, string, long>> memberships)
         {
+            this.memberships = memberships.ToList();
             foreach (Tuple<string, string> user in namesAndPasswords)
             {
                 UserRecord record = new UserRecord { Id = Guid.NewGuid(), Name = user.Item1, Password = user.Item2 };
@@ -218,7 +222,10 @@ namespace Server
             }
         }
 
-        /// <summary>A new share on one of the caller's devices; its creator is its first member, with every right.</summary>
+        /// <summary>
+        /// A new share on one of the caller's devices; its creator is its first member, with every
+        /// right, then each member the start-up data gives the creator's shares.
+        /// </summary>
         public Tuple<Guid, FSharpList<ShareMember>> CreateShare(string token, string name, EntryMetadata metadata, Guid deviceId)
         {
             lock (Gate)
@@ -234,6 +241,11 @@ namespace Server
                     DeviceId = deviceId,
                     Members = new List<ShareMember> { new ShareMember(new Member(user.Id, user.Name, MemberType.User), OwnerPermissions) }
                 };
+                foreach (Tuple<string, string, long> membership in memberships.Where(m => m.Item1 == user.Name && usersByName.ContainsKey(m.Item2)))
+                {
+                    UserRecord member = usersByName[membership.Item2];
+                    share.Members.Add(new ShareMember(new Member(member.Id, member.Name, MemberType.User), membership.Item3));
+                }
                 shares[share.Id] = share;
                 return Tuple.Create(share.Id, ListModule.OfSeq(share.Members));
             }

@@ -15,7 +15,8 @@ namespace EtoApp.Tests;
 
 /// <summary>
 /// The stand-in server (stubs/Server, built with the tests) for the core's tests: started once
-/// with the users alice:secret, stopped at the end. Config.server is process-wide, so the tests
+/// with the users alice:secret and bob:secret, each share alice creates having bob as a member
+/// with the read bit (1), stopped at the end. Config.server is process-wide, so the tests
 /// that reach the server share this one.
 /// </summary>
 public sealed class StandInServer : IDisposable
@@ -34,7 +35,7 @@ public sealed class StandInServer : IDisposable
         }
         string server = Path.Combine(dir, "stubs", "Server", "bin", configuration, "net10.0", "Server.dll");
         var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-        foreach (string arg in new[] { server, "--urls", "http://127.0.0.1:0", "--user", "alice:secret" })
+        foreach (string arg in new[] { server, "--urls", "http://127.0.0.1:0", "--user", "alice:secret", "--user", "bob:secret", "--member", "alice:bob:1" })
         {
             start.ArgumentList.Add(arg);
         }

@@ -135,6 +135,15 @@ public sealed class PeerDevice : IDisposable
         Until(() => core.Model.dds.MountedFileSystems().ContainsKey(MyDevices + "/" + otherDeviceId), "the other device under My Devices");
     }
 
+    /// <summary>UpdateMYFS, then waits until the share is mounted under Shared With Me, and returns where.</summary>
+    public string MountSharedWithMe(string shareId)
+    {
+        core.Dispatch(CoreMsg.UpdateMYFS);
+        string mounted() => core.Model.dds.MountedFileSystems().Keys.FirstOrDefault(path => path.StartsWith(Config.SHARED_WITH_ME_PATH + "/") && path.EndsWith("/" + shareId));
+        Until(() => mounted() != null, "the share under Shared With Me");
+        return mounted();
+    }
+
     /// <summary>
     /// The entries of a folder of the VFS whose names hold filter, by name, as "path|Folder" or
     /// "path|size", listed in pages of two.
@@ -323,12 +332,33 @@ public partial class CoreStateTests
 
         string[] share = first.ShareOn(secondKey, docs);
         Assert.Equal("docs", share[0]);
-        Assert.Equal("alice:31", share[2]);
+        Assert.Equal(new[] { "alice:31", "bob:1" }, share[2..]);
         Guid shareId = Guid.Parse(share[1]);
-        Assert.Equal(new[] { "docs", "alice:31" }, (string[])first.ServerShare(shareId));
+        Assert.Equal(new[] { "docs", "alice:31", "bob:1" }, (string[])first.ServerShare(shareId));
         Assert.Equal(new[] { "/b.txt|3" }, (string[])first.ListOn(secondKey, "/" + shareId));
         // Shared again, the path answers with the share it has.
         Assert.Equal(share, (string[])first.ShareOn(secondKey, docs));
+    }
+
+    /// <summary>
+    /// A share alice makes (the server gives it bob as a member with the read bit) is listed on
+    /// bob's device under Shared With Me: UpdateMYFS mounts it from GetSharedWithMe, and the
+    /// listing and the read connect to the owner device through ConnectToDevice.
+    /// </summary>
+    [Fact]
+    public void AnotherUsersShareIsListedAndReadUnderSharedWithMe()
+    {
+        var (first, second) = Pair();
+        Directory.CreateDirectory(Path.Combine((string)second.Drive, "docs"));
+        File.WriteAllText(Path.Combine((string)second.Drive, "docs", "b.txt"), "bee");
+        string[] share = first.ShareOn((string)second.PublicKey, "/" + (string)second.DeviceId + "/docs");
+        dynamic bob = DeviceContext.NewDevice(server.Url, "bob's");
+        devices.Add(bob);
+        bob.LogIn("bob", "secret");
+
+        string there = bob.MountSharedWithMe(share[1]);
+        Assert.Equal(new[] { there + "/b.txt|3" }, (string[])bob.List(there, "", false));
+        Assert.Equal("bee", System.Text.Encoding.UTF8.GetString((byte[])bob.Read(there + "/b.txt")));
     }
 
     [Fact]
