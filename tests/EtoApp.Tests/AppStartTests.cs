@@ -18,7 +18,7 @@ public class UiCollection : ICollectionFixture<UiServer>
 /// </summary>
 public sealed class UiServer : IDisposable
 {
-    readonly StandInServer server = new StandInServer();
+    readonly StandInServer server = new StandInServer("--user", "alice:secret");
     readonly string settingsFile;
     readonly string savedSettings;
 

@@ -25,7 +25,12 @@ public sealed class StandInServer : IDisposable
 
     public string Url { get; }
 
-    public StandInServer()
+    public StandInServer() : this("--user", "alice:secret", "--user", "bob:secret", "--member", "alice:bob:1")
+    {
+    }
+
+    /// <summary>The server started with these users (and members).</summary>
+    internal StandInServer(params string[] users)
     {
         string dir = AppContext.BaseDirectory;
         string configuration = new DirectoryInfo(dir).Parent.Name;
@@ -35,7 +40,7 @@ public sealed class StandInServer : IDisposable
         }
         string server = Path.Combine(dir, "stubs", "Server", "bin", configuration, "net10.0", "Server.dll");
         var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-        foreach (string arg in new[] { server, "--urls", "http://127.0.0.1:0", "--user", "alice:secret", "--user", "bob:secret", "--member", "alice:bob:1" })
+        foreach (string arg in new[] { server, "--urls", "http://127.0.0.1:0" }.Concat(users))
         {
             start.ArgumentList.Add(arg);
         }
