@@ -51,10 +51,9 @@ public class CoreClientTests
         int inits = 0;
         var init = FuncConvert.FromFunc<string, Tuple<string, FSharpList<Cmd>>>(arg => { inits++; return Result(arg + "0", Send("i")); });
         var client = CoreClient.createCoreClient("start:", init, Update((msg, model) => Result(model + msg)), FuncConvert.FromAction<string>(_ => { }));
-        var changes = Changes(client);
 
-        Assert.Equal(Tuple.Create("start:0", "start:0i", "i"), Next(changes));
-        Assert.Equal("start:0i", client.Model);
+        // The model, not the change event: init's command may run before a handler is added.
+        Assert.True(SpinWait.SpinUntil(() => client.Model == "start:0i", Wait), client.Model);
         Assert.Equal(1, inits);
     }
 
