@@ -5,37 +5,39 @@ using Microsoft.FSharp.Core;
 using Scalars = Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>;
 using ScalarsFunc = Microsoft.FSharp.Core.FSharpFunc<Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>, Fabulous.StackAllocatedCollections.StackList.StackList<Fabulous.ScalarAttribute>>;
 
+/// <summary>Adds one scalar attribute to the list it is given.</summary>
+internal sealed class ScalarAdder : FSharpFunc<Scalars, Scalars>
+{
+    public ScalarAttribute attribute;
+
+    internal ScalarAdder(ScalarAttribute attribute)
+    {
+        this.attribute = attribute;
+    }
+
+    public override Scalars Invoke(Scalars scalars) => Scalars.add(ref scalars, attribute);
+}
+
+/// <summary>Runs the handler and gives its message as object.</summary>
+internal sealed class BoxedHandler<T, TArgs, TMsg> : OptimizedClosures.FSharpFunc<T, TArgs, object>
+{
+    public FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler;
+
+    internal BoxedHandler(FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler)
+    {
+        this.handler = handler;
+    }
+
+    public override object Invoke(T value, TArgs args) => FSharpFunc<T, TArgs>.InvokeFast(handler, value, args);
+}
+
+// ScalarAdder and BoxedHandler serve the closures of every page's view.
+
 // The closures of the shell's view (View.4.cs): for each optional argument of a widget, the
 // fallback (None adds nothing) and the setter (Some adds the attribute), the chooser of the given
 // widget attributes and the mappers that make a child widget an attribute.
 public static partial class View
 {
-    /// <summary>Adds one scalar attribute to the list it is given.</summary>
-    internal sealed class ScalarAdder : FSharpFunc<Scalars, Scalars>
-    {
-        public ScalarAttribute attribute;
-
-        internal ScalarAdder(ScalarAttribute attribute)
-        {
-            this.attribute = attribute;
-        }
-
-        public override Scalars Invoke(Scalars scalars) => Scalars.add(ref scalars, attribute);
-    }
-
-    /// <summary>Runs the handler and gives its message as object.</summary>
-    internal sealed class BoxedHandler<T, TArgs, TMsg> : OptimizedClosures.FSharpFunc<T, TArgs, object>
-    {
-        public FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler;
-
-        internal BoxedHandler(FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler)
-        {
-            this.handler = handler;
-        }
-
-        public override object Invoke(T value, TArgs args) => FSharpFunc<T, TArgs>.InvokeFast(handler, value, args);
-    }
-
     internal sealed class pb : FSharpFunc<Scalars, Scalars>
     {
         internal static readonly pb fhq = new pb();

@@ -28,32 +28,6 @@ namespace Pages.Settings
             }
         }
 
-        /// <summary>Adds one scalar attribute to the list it is given.</summary>
-        internal sealed class ScalarAdder : FSharpFunc<Scalars, Scalars>
-        {
-            public ScalarAttribute attribute;
-
-            internal ScalarAdder(ScalarAttribute attribute)
-            {
-                this.attribute = attribute;
-            }
-
-            public override Scalars Invoke(Scalars scalars) => Scalars.add(ref scalars, attribute);
-        }
-
-        /// <summary>Runs the handler and gives its message as object.</summary>
-        internal sealed class BoxedHandler<T, TArgs, TMsg> : OptimizedClosures.FSharpFunc<T, TArgs, object>
-        {
-            public FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler;
-
-            internal BoxedHandler(FSharpFunc<T, FSharpFunc<TArgs, TMsg>> handler)
-            {
-                this.handler = handler;
-            }
-
-            public override object Invoke(T value, TArgs args) => FSharpFunc<T, TArgs>.InvokeFast(handler, value, args);
-        }
-
         /// <summary>A theme's radio button checked: the theme is set. Unchecking sends nothing.</summary>
         internal sealed class ThemeCheckedHandler<TMsg> : OptimizedClosures.FSharpFunc<bool, EventArgs, TMsg>
         {
