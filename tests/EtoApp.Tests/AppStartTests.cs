@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 using Eto.Forms;
+using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Xunit;
 
@@ -329,6 +330,30 @@ public class ServiceClientTests
         // An unset setting comes back as null, so the stored theme falls back to Light.
         Assert.Null(client.Model.ddl.Storage.Get.Invoke("Theme"));
         Assert.Equal(WelsaRen.CoreTypes.Theme.Light, client.Model.ddl.Storage.GetTheme());
+    }
+
+    [Fact]
+    public void TheUiWritesAndReadsAServiceFileOverItsStream()
+    {
+        UiServer.NewConnectionQueue();
+        Task.Run(new AsyncInterop.AsyncHelpers.ServerRunner(new Service.WelsaRenService(null), ServiceTestCore.Create(out _)).Invoke);
+        WelsaRen.Dependencies.IFileSystem fs = App.createCoreClientProxy(App.DriveMountPoint.Instance).Model.dds;
+        // More bytes than two of a stream request's pieces.
+        byte[] data = new byte[600_000];
+        new Random(1).NextBytes(data);
+
+        FSharpAsync.RunSynchronously(fs.CreateFile("/mem/a.bin"), null, null);
+        using (var stream = FSharpAsync.RunSynchronously(fs.OpenFile("/mem/a.bin"), null, null))
+            FSharpAsync.RunSynchronously(stream.WriteAsync(data), null, null);
+        using (var stream = FSharpAsync.RunSynchronously(fs.OpenFile("/mem/a.bin"), null, null))
+        {
+            Assert.Equal(data.Length, stream.Length);
+            // As the download manager resumes: the stream goes on from the bytes already copied.
+            stream.Position = 300_000;
+            var read = new byte[data.Length];
+            Assert.Equal(300_000, FSharpAsync.RunSynchronously(stream.ReadAsync(read), null, null));
+            Assert.Equal(data[300_000..], read[..300_000]);
+        }
     }
 }
 

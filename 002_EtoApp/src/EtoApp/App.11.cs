@@ -215,10 +215,16 @@ public static partial class App
 
     internal sealed partial class MessageLoopBody
     {
+        /// <summary>The model's changes handed to their handlers, one after another.</summary>
+        private System.Threading.Tasks.Task changesHandled = System.Threading.Tasks.Task.CompletedTask;
+
         /// <summary>
         /// Takes the service's next message and acts on it: the first model (it ends the wait of
         /// ClientRequestContinuation), a change of the model with its message, or the answer to a
-        /// call (the call's continuation runs, its entry is removed).
+        /// call (the call's continuation runs, its entry is removed; a stream is read and written
+        /// over the queues of its id). The changes' handlers and the answers' continuations run off
+        /// this thread, in order for the changes: one that waits on a call of this client would
+        /// otherwise wait for an answer only this thread takes.
         /// </summary>
         public override FSharpAsync<Unit> Invoke(Unit unitVar)
         {
@@ -241,22 +247,25 @@ public static partial class App
                 case IPCServerMessage.Events events:
                     CoreModel previous = model.contents;
                     model.contents = ToCoreModel(events.Item1);
-                    msgEvents.Trigger(new Tuple<CoreModel, CoreModel, CoreMsg>(previous, model.contents, events.Item2));
+                    var change = new Tuple<CoreModel, CoreModel, CoreMsg>(previous, model.contents, events.Item2);
+                    changesHandled = changesHandled.ContinueWith(_ => msgEvents.Trigger(change), System.Threading.Tasks.TaskScheduler.Default);
                     break;
                 case IPCServerMessage.FuncSuccess success:
-                    Answer(success.callBackId).Item1.Invoke(success.res);
+                    AnswerOffThread(Answer(success.callBackId).Item1, success.res);
                     break;
                 case IPCServerMessage.FuncSuccessStream stream:
-                    // The stream that reads the answer over its own queues (006 CoreClient.IPCStream)
-                    // is not in the build, so the call fails here.
-                    Answer(stream.callBackId).Item2.Invoke(new NotSupportedException("The service answered with a stream, which this client cannot read"));
+                    var queues = new QueueFactory();
+                    AnswerOffThread(Answer(stream.callBackId).Item1, new EtoApp.IPCStream { sStreamServer = queues.CreateSubscriber(ServerQueue(stream.streamId)), pStreamClient = queues.CreatePublisher(ClientQueue(stream.streamId)) });
                     break;
                 case IPCServerMessage.FuncError error:
-                    Answer(error.callBackId).Item2.Invoke(new Exception(error.err));
+                    AnswerOffThread(Answer(error.callBackId).Item2, new Exception(error.err));
                     break;
             }
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
+
+        private static void AnswerOffThread<T>(FSharpFunc<T, Unit> continuation, T answer) =>
+            ThreadPool.QueueUserWorkItem(_ => continuation.Invoke(answer));
 
         private Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>> Answer(Guid callBackId)
         {
