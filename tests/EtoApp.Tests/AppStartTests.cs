@@ -330,6 +330,8 @@ public class ServiceClientTests
         // An unset setting comes back as null, so the stored theme falls back to Light.
         Assert.Null(client.Model.ddl.Storage.Get.Invoke("Theme"));
         Assert.Equal(WelsaRen.CoreTypes.Theme.Light, client.Model.ddl.Storage.GetTheme());
+        // A call of the service's file system without arguments (the Settings page's drives).
+        Assert.Contains("/mem", client.Model.dds.MountedFileSystems().Keys);
     }
 
     [Fact]

@@ -269,10 +269,9 @@ internal static partial class AsyncHelpers {
             Type fsType = funcName.Contains("Mount") ? typeof(WelsaRen.Dependencies.IMountableFileSystem) : typeof(WelsaRen.Dependencies.IFileSystem);
             MethodInfo meth = fsType.GetMethod(funcName, BindingFlags.Instance | BindingFlags.Public);
             ParameterInfo[] parameters = meth.GetParameters();
-            Type argsType = parameters.Length == 1 ? parameters[0].ParameterType : Microsoft.FSharp.Reflection.FSharpType.MakeTupleType(parameters.Select(p => p.ParameterType).ToArray());
             object[] values = parameters.Length == 0 ? Array.Empty<object>() : parameters.Length == 1
-                ? new object[] { DecodeArgs(argsType, args) }
-                : Microsoft.FSharp.Reflection.FSharpValue.GetTupleFields(DecodeArgs(argsType, args));
+                ? new object[] { DecodeArgs(parameters[0].ParameterType, args) }
+                : Microsoft.FSharp.Reflection.FSharpValue.GetTupleFields(DecodeArgs(Microsoft.FSharp.Reflection.FSharpType.MakeTupleType(parameters.Select(p => p.ParameterType).ToArray()), args));
             if (funcName == "EnumerateEntries") {
                 // A listing is paged: the first call starts it, each later call with the same id
                 // gets its next page.
