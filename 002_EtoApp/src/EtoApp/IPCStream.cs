@@ -64,10 +64,11 @@ public class IPCStream : IStream
         get => BitConverter.ToInt64(Request(6, default, 1)[0].Span);
         set
         {
-            byte[] skipped = new byte[PieceLength];
-            for (long left = value - Position; left > 0;)
+            long left = value - Position;
+            byte[] skipped = new byte[Math.Clamp(left, 0, PieceLength)];
+            while (left > 0)
             {
-                int read = ReadPiece(skipped.AsMemory(0, (int)Math.Min(left, PieceLength)));
+                int read = ReadPiece(skipped.AsMemory(0, (int)Math.Min(left, skipped.Length)));
                 if (read == 0)
                     break;
                 left -= read;
