@@ -15,12 +15,60 @@ using static WelsaRen.CoreTypes;
 namespace EtoApp.Tests;
 
 /// <summary>
-/// The service's jobs besides the drive: serving a UI process over the shared-memory queues, and the
-/// update check against a server that answers a version and a zip.
+/// The service's jobs besides the drive: its start (the wait for the server of its settings, -d
+/// --tests), serving a UI process over the shared-memory queues, and the update check against a
+/// server that answers a version and a zip.
 /// </summary>
 [Collection("ui")] // its server runners listen on "tmsl", where the UI tests' program looks for a service
 public sealed class ServiceTests
 {
+    readonly UiServer server;
+
+    public ServiceTests(UiServer server) => this.server = server;
+
+    /// <summary>What the service prints from its start until it serves on the queues (its runner then no longer sees the next tests' clients).</summary>
+    static string Serving(Action start)
+    {
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(output));
+        try
+        {
+            start();
+            AppRun.WaitFor(() => output.ToString().Contains("Server listening"), 30);
+            UiServer.NewConnectionQueue();
+            return output.ToString();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+    }
+
+    [Fact]
+    public void TheServiceWaitsForTheServerOfItsSettings()
+    {
+        server.FreshSettings();
+        Config.server = "http://127.0.0.1:1"; // answers nothing
+
+        string printed = Serving(() => new WelsaRenService(new Lifetime()).StartAsync(CancellationToken.None));
+
+        Assert.Contains("Server: " + server.Setting("DevSettingsServer"), printed);
+        Assert.DoesNotContain("Waiting for internet connection", printed);
+    }
+
+    [Fact]
+    public void DashDWithTestsDispatchesTheSelfTestAgainstThePeer()
+    {
+        server.FreshSettings();
+
+        string printed = Serving(() => new Thread(() => App.runApp(new[] { "-d", "--tests", "peer" }, FuncConvert.FromFunc<string[], int>(Daemon.daemon), AppRun.NeverApp)) { IsBackground = true }.Start());
+
+        Assert.Contains("Dispatching tests", printed);
+        Assert.Equal("peer", ServiceHelper.runTests.Value);
+        ServiceHelper.runTests = null;
+    }
+
     sealed class Lifetime : IHostApplicationLifetime
     {
         public readonly TaskCompletionSource Stopped = new();

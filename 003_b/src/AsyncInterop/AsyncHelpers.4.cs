@@ -335,6 +335,13 @@ internal static partial class AsyncHelpers
             // Path.Combine does not double the trailing separator: "/etc/albevex/" with
             // "settings.json" gives "/etc/albevex/settings.json".
             WelsaRen.CoreTypes.StringStorage storage = WelsaRen.CoreTypes.createFileStringStorage(System.IO.Path.Combine(workingDirectory, "settings.json"));
+            // The wait asks the server the core will use: DevSettingsServer when it is set, read
+            // as CoreState.init reads it.
+            string devSettingsServer = storage.Get.Invoke("DevSettingsServer");
+            if (!string.IsNullOrWhiteSpace(devSettingsServer))
+            {
+                Config.server = devSettingsServer;
+            }
             // The settings storage is created before the internet wait, but the core client is
             // only built once waitForInternet completes.
             return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new BindStartStep(

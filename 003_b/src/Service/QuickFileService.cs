@@ -15,6 +15,26 @@ using static WelsaRen.Streams;
 namespace Service
 {
     /// <summary>
+    /// Dokan, whose constructor fails without the Dokan driver: the half-made object is still
+    /// finalized, and only a made one shuts Dokan down (else the finalizer throws and ends the
+    /// process; the service goes on serving without the drive).
+    /// </summary>
+    internal sealed class MountDokan : Dokan
+    {
+        public bool made;
+
+        internal MountDokan(ILogger logger) : base(logger) => made = true;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (made)
+            {
+                base.Dispose(disposing);
+            }
+        }
+    }
+
+    /// <summary>
     /// The core's virtual file system as a Dokan drive. Each driver call runs the step chain of
     /// b.i.Windows that stands for it and waits for its answer; existence pairs, folder listings and
     /// file details are cached, and every change drops the changed name and its folder from the
@@ -60,7 +80,7 @@ namespace Service
         /// </summary>
         internal void Mount()
         {
-            dokan = new Dokan(new ConsoleLogger("[Dokan] "));
+            dokan = new MountDokan(new ConsoleLogger("[Dokan] "));
             dokanInstance = new DokanInstanceBuilder(dokan).ConfigureOptions(DokanOptionsSetup.Invoke).Build(this);
         }
 

@@ -85,6 +85,14 @@ namespace Service
     {
         internal static int daemon(string[] args)
         {
+            // -d --tests <peer id>: the service runs the self-test against that peer once it starts.
+            foreach (EtoApp.App.Args arg in new Argu.ArgumentParser<EtoApp.App.Args>(null, null, null, null, null).Parse(FSharpOption<string[]>.Some(args), null, null, null, null).GetAllResults(null))
+            {
+                if (arg is EtoApp.App.Args.Tests tests)
+                {
+                    ServiceHelper.runTests = FSharpOption<string>.Some(tests.Item);
+                }
+            }
             IHost host = Host.CreateDefaultBuilder()
                 .ConfigureServices(services => services.AddHostedService<WelsaRenService>())
                 .Build();
