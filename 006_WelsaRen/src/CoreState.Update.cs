@@ -131,8 +131,9 @@ namespace WelsaRen
 
         /// <summary>
         /// UpdateMYFS: mounts the local drives under "/&lt;device id&gt;" (shown as "/This
-        /// Device"), then the user's other devices under My Devices and the shares under Shared
-        /// With Me. Nothing is mounted before a login.
+        /// Device"), then the shares under Shared With Me and the user's other devices under My
+        /// Devices; the devices are then stored (DevicesUpdate), which tells that all are mounted.
+        /// Nothing is mounted before a login.
         /// </summary>
         private static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> updateMYFS(CoreModel model)
         {
@@ -148,7 +149,7 @@ namespace WelsaRen
             FSharpAsync<FSharpMap<Guid, Device>> devices = API.GetDevicesForUser.Invoke(Tuple.Create(loginToken.Token, (FSharpOption<Guid>)null, FSharpList<Guid>.Empty));
             FSharpAsync<Unit> myDevices = AsyncPrimitives.MakeAsync(new BindDevices(devices, new DevicesReceived(model, loginToken)));
             FSharpAsync<Unit> sharedWithMe = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new xe(true, model, mountedFS, Config.SHARED_WITH_ME_PATH));
-            return result(model, startCmd("UpdateMYFS", AsyncPrimitives.MakeAsync(new BindThen(myDevices, new ContinueWith(sharedWithMe)))));
+            return result(model, startCmd("UpdateMYFS", AsyncPrimitives.MakeAsync(new BindThen(sharedWithMe, new ContinueWith(myDevices)))));
         }
 
         /// <summary>The bridge's messages: the Send* cases go to the hub, the others to their handlers.</summary>

@@ -270,11 +270,13 @@ namespace WelsaRen
         {
             public CoreTypes.CoreModel model;
             public FSharpMap<Guid, Shared.Device> devices;
+            public FSharpMap<Guid, Shared.Device> allDevices;
             [DebuggerNonUserCode]
-            internal MountDevices(CoreTypes.CoreModel model, FSharpMap<Guid, Shared.Device> devices)
+            internal MountDevices(CoreTypes.CoreModel model, FSharpMap<Guid, Shared.Device> devices, FSharpMap<Guid, Shared.Device> allDevices)
             {
                 this.model = model;
                 this.devices = devices;
+                this.allDevices = allDevices;
             }
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
@@ -295,6 +297,9 @@ namespace WelsaRen
                 // A device's index in the sorted order becomes its mount priority. For example,
                 // two online devices and one offline device get priorities 0, 1 and 2.
                 SeqModule.IterateIndexed(new MountDevice(model), SeqModule.SortWith(OnlineFirstComparer.Instance, raw));
+                // The device list is stored through a dispatched update once the devices are
+                // mounted (the shares are before): its arrival tells that all of them are.
+                coreClientProxy.Dispatch(CoreTypes.CoreMsg.NewAsyncUpdate(new DevicesUpdate(allDevices)));
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             }
         }
@@ -349,9 +354,8 @@ namespace WelsaRen
             }
             public override FSharpAsync<Unit> Invoke(FSharpMap<Guid, Shared.Device> devices)
             {
-                // The device list is stored through a dispatched update. The mounting below uses
-                // the model captured when this closure was built, not the updated one.
-                coreClientProxy.Dispatch(CoreTypes.CoreMsg.NewAsyncUpdate(new DevicesUpdate(devices)));
+                // The device list is stored once they are mounted (MountDevices). The mounting
+                // below uses the model captured when this closure was built, not the updated one.
                 // Only other devices are mounted. This device is mounted separately under "This
                 // Device".
                 FSharpMap<Guid, Shared.Device> other = MapModule.Filter(new OtherDeviceFilter(loginToken), devices);
@@ -371,7 +375,7 @@ namespace WelsaRen
                 action = arg;
                 // Delay keeps the mounting from running until the returned async is started, and
                 // the bind ensures it runs after the unmount step.
-                FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new MountDevices(model, other));
+                FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new MountDevices(model, other, devices));
                 ContinueWith part = new ContinueWith(computation);
                 // Runs the unmount step, then the delayed mounting.
                 return AsyncPrimitives.MakeAsync(new BindThen(action, part));

@@ -170,11 +170,12 @@ namespace Server
 
         /// <summary>
         /// The permission bits a user (on a device) holds in a share, or null when neither the
-        /// user nor the device is one of its members.
+        /// user nor the device is one of its members; the owner, on any of its devices, holds
+        /// every right.
         /// </summary>
         internal static long? MemberPermissions(ShareRecord share, Guid userId, Guid deviceId)
         {
-            long? permissions = null;
+            long? permissions = share.OwnerId == userId ? OwnerPermissions : null;
             foreach (ShareMember member in share.Members)
             {
                 bool isUser = member.Member.MemberType.Tag == MemberType.Tags.User && member.Member.Id == userId;
@@ -223,8 +224,8 @@ namespace Server
         }
 
         /// <summary>
-        /// A new share on one of the caller's devices; its creator is its first member, with every
-        /// right, then each member the start-up data gives the creator's shares.
+        /// A new share on one of the caller's devices; that device, its creator, is its first
+        /// member, with every right, then each member the start-up data gives the creator's shares.
         /// </summary>
         public Tuple<Guid, FSharpList<ShareMember>> CreateShare(string token, string name, EntryMetadata metadata, Guid deviceId)
         {
@@ -239,7 +240,7 @@ namespace Server
                     Name = name,
                     Metadata = metadata,
                     DeviceId = deviceId,
-                    Members = new List<ShareMember> { new ShareMember(new Member(user.Id, user.Name, MemberType.User), OwnerPermissions) }
+                    Members = new List<ShareMember> { new ShareMember(new Member(deviceId, DeviceOf(deviceId).Name, MemberType.Device), OwnerPermissions) }
                 };
                 foreach (Tuple<string, string, long> membership in memberships.Where(m => m.Item1 == user.Name && usersByName.ContainsKey(m.Item2)))
                 {

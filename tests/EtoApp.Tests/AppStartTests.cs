@@ -18,7 +18,7 @@ public class UiCollection : ICollectionFixture<UiServer>
 /// </summary>
 public sealed class UiServer : IDisposable
 {
-    readonly StandInServer server = new StandInServer("--user", "alice:secret");
+    readonly StandInServer server = new StandInServer();
     readonly string settingsFile;
     readonly string savedSettings;
 
@@ -261,12 +261,20 @@ public class AppStartTests
     [Fact]
     public void SigningInShowsTheShellWithTheSignedInEntries()
     {
+        // alice signed in on another device before.
+        using (var before = new AppRun(server))
+        {
+            before.SignIn("alice", "secret");
+            AppRun.WaitFor(() => before.On(() => before.Form.Title) == "Files");
+        }
         using var app = new AppRun(server);
 
         app.SignIn("alice", "secret");
 
         AppRun.WaitFor(() => app.On(() => app.Form.Title) == "Files");
         AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<Label>().Any(l => l.Text == "Files")));
+        // The files are listed once the core has mounted that device.
+        AppRun.WaitFor(() => app.On(() => app.Form.Children.OfType<Label>().Any(l => l.Text == "My Devices/")));
         Assert.True(Library.Eto.Helper.coreClient.Model.ddo != null);
         Assert.Contains("Downloads", app.On(() => app.Form.Children.OfType<Label>().Select(l => l.Text).ToList()));
     }

@@ -89,16 +89,16 @@ public class FilesPageTests : IDisposable
         WaitForLabel(app, "Share docs");
         var core = Library.Eto.Helper.coreClient;
         Guid shareId = core.Model.ddq["/" + core.Model.ddo.Value.DeviceId + "/docs"];
-        Assert.Contains("alice", Labels(app));
+        // This device made the share: its own row has no drop-down; bob's (a member, Viewer) has.
+        Assert.Contains("This device", Labels(app));
         DropDown permission = app.On(() => app.Form.Children.OfType<DropDown>().Single());
         Assert.Equal(new[] { "Restricted", "Viewer", "Editor" }, app.On(() => permission.DataStore.Cast<string>().ToArray()));
-        Assert.Equal(2, app.On(() => permission.SelectedIndex));
+        Assert.Equal(1, app.On(() => permission.SelectedIndex));
 
-        app.On(() => permission.SelectedIndex = 1);
+        app.On(() => permission.SelectedIndex = 2);
 
-        AppRun.WaitFor(() => core.Model.ddo.Value.SharingWith[shareId].Values.Single().Permissions == 1L);
-        Assert.Equal("alice", core.Model.ddo.Value.SharingWith[shareId].Values.Single().Member.DisplayName);
-        AppRun.WaitFor(() => app.On(() => permission.SelectedIndex) == 1);
+        AppRun.WaitFor(() => core.Model.ddo.Value.SharingWith[shareId].Values.Single(m => m.Member.DisplayName == "bob").Permissions == 31L);
+        AppRun.WaitFor(() => app.On(() => permission.SelectedIndex) == 2);
     }
 
     [Fact]

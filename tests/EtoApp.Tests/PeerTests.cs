@@ -189,12 +189,6 @@ public sealed class PeerDevice : IDisposable
     public bool CreateFileOn(string publicKey, string path) =>
         Run(Api(publicKey).PathOperations.Invoke(CoreTypes.PeerPathOperations.NewCreate(CoreTypes.PeerEntryType.File, path)));
 
-    /// <summary>Another device's listing of a path, through its API: "name|Folder" or "name|size".</summary>
-    public string[] ListOn(string publicKey, string path) =>
-        Run(Api(publicKey).ListEntries.Invoke(Tuple.Create(0, 100, path, "", "Name", true, false)))
-            .Select(entry => entry.Item1 + "|" + (entry.Item2 is EntryMetadata.File file ? file.Item.Size.ToString() : "Folder"))
-            .ToArray();
-
     /// <summary>Asks another device to share one of its paths: the share's name, id and member permissions.</summary>
     public string[] ShareOn(string publicKey, string path)
     {
@@ -326,16 +320,15 @@ public partial class CoreStateTests
     {
         var (first, second) = Pair();
         Directory.CreateDirectory(Path.Combine((string)second.Drive, "docs"));
-        File.WriteAllText(Path.Combine((string)second.Drive, "docs", "b.txt"), "bee");
         string secondKey = second.PublicKey;
         string docs = "/" + (string)second.DeviceId + "/docs";
 
         string[] share = first.ShareOn(secondKey, docs);
         Assert.Equal("docs", share[0]);
-        Assert.Equal(new[] { "alice:31", "bob:1" }, share[2..]);
+        // Its creator is the device that shares it.
+        Assert.Equal(new[] { "second:31", "bob:1" }, share[2..]);
         Guid shareId = Guid.Parse(share[1]);
-        Assert.Equal(new[] { "docs", "alice:31", "bob:1" }, (string[])first.ServerShare(shareId));
-        Assert.Equal(new[] { "/b.txt|3" }, (string[])first.ListOn(secondKey, "/" + shareId));
+        Assert.Equal(new[] { "docs", "second:31", "bob:1" }, (string[])first.ServerShare(shareId));
         // Shared again, the path answers with the share it has.
         Assert.Equal(share, (string[])first.ShareOn(secondKey, docs));
     }

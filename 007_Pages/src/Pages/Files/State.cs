@@ -98,7 +98,9 @@ namespace Pages.Files
 
         /// <summary>
         /// Lists the folder through the core's file system; with refresh the core first looks at
-        /// its drives, devices and shares again (UpdateMYFS), and the folder is listed once it has.
+        /// its drives, shares and devices again (UpdateMYFS), and the folder is listed once it has
+        /// mounted them: it stores the devices last (DevicesUpdate). Without that message within
+        /// 10 s (a core behind the service sends none) what is mounted then is listed.
         /// </summary>
         internal sealed class ListCmd : FSharpFunc<FSharpFunc<Msg, Unit>, Unit>
         {
@@ -120,7 +122,9 @@ namespace Pages.Files
                     while (refresh && core.Model.ddo == null)
                         await Task.Delay(100);
                     if (refresh)
-                        await Start(Event.waitForMsgTimeout(10000, FuncConvert.FromAction<CoreTypes.CoreMsg>(core.Dispatch), CoreTypes.CoreMsg.UpdateMYFS, core.Events));
+                        await Start(FSharpAsync.Catch(Event.waitWithTimeout(FuncConvert.FromFunc<Tuple<CoreTypes.CoreModel, CoreTypes.CoreModel, CoreTypes.CoreMsg>, FSharpOption<Unit>>(change =>
+                            change.Item3 is CoreTypes.CoreMsg.AsyncUpdate { Item: CoreState.DevicesUpdate } ? FSharpOption<Unit>.Some(null) : null),
+                            10000, core.Events, FuncConvert.FromAction<Unit>(_ => core.Dispatch(CoreTypes.CoreMsg.UpdateMYFS)))));
                     Entry[] entries = await Start(AsyncSeq.toArrayAsync(core.Model.dds.EnumerateEntries(path, FSharpOption<int>.Some(100), null, null, null, FSharpOption<bool>.Some(false))));
                     return Msg.NewEntriesLoaded(path, entries);
                 });

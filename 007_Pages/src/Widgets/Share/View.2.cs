@@ -33,7 +33,7 @@ public static partial class View
         });
 
         // A Permissions value of -1 yields empty content, so the row shows only the name.
-        // Otherwise the signed-in user's own row gets the self marker instead of a picker.
+        // Otherwise this device's own row gets the self marker instead of a picker.
         // LoginToken is null-checked before reading its DeviceId, so with no login every member
         // gets the picker.
         var permissionContent = shareMember.Permissions != -1
