@@ -98,9 +98,10 @@ namespace Pages.Files
 
         /// <summary>
         /// Lists the folder through the core's file system; with refresh the core first looks at
-        /// its drives, shares and devices again (UpdateMYFS), and the folder is listed once it has
-        /// mounted them: it stores the devices last (DevicesUpdate). Without that message within
-        /// 10 s (a core behind the service sends none) what is mounted then is listed.
+        /// its drives, shares and devices again (UpdateMYFS), and the folder is listed once that
+        /// has gone through the core, then again once the core has mounted the shares and devices:
+        /// it stores the devices last (DevicesUpdate; a core behind the service sends none, there
+        /// the folder is listed again after 10 s).
         /// </summary>
         internal sealed class ListCmd : FSharpFunc<FSharpFunc<Msg, Unit>, Unit>
         {
@@ -117,16 +118,20 @@ namespace Pages.Files
             {
                 Run(dispatch, async () =>
                 {
+                    Task<Entry[]> List() => Start(AsyncSeq.toArrayAsync(core.Model.dds.EnumerateEntries(path, FSharpOption<int>.Some(100), null, null, null, FSharpOption<bool>.Some(false))));
                     // The core mounts its drives, devices and shares once it is signed in; a
                     // page shown on the sign-in's answer waits for the login token first.
                     while (refresh && core.Model.ddo == null)
                         await Task.Delay(100);
                     if (refresh)
-                        await Start(FSharpAsync.Catch(Event.waitWithTimeout(FuncConvert.FromFunc<Tuple<CoreTypes.CoreModel, CoreTypes.CoreModel, CoreTypes.CoreMsg>, FSharpOption<Unit>>(change =>
-                            change.Item3 is CoreTypes.CoreMsg.AsyncUpdate { Item: CoreState.DevicesUpdate } ? FSharpOption<Unit>.Some(null) : null),
-                            10000, core.Events, FuncConvert.FromAction<Unit>(_ => core.Dispatch(CoreTypes.CoreMsg.UpdateMYFS)))));
-                    Entry[] entries = await Start(AsyncSeq.toArrayAsync(core.Model.dds.EnumerateEntries(path, FSharpOption<int>.Some(100), null, null, null, FSharpOption<bool>.Some(false))));
-                    return Msg.NewEntriesLoaded(path, entries);
+                    {
+                        Task mounted = FSharpAsync.StartImmediateAsTask(FSharpAsync.Catch(Event.waitTimeout(FuncConvert.FromFunc<Tuple<CoreTypes.CoreModel, CoreTypes.CoreModel, CoreTypes.CoreMsg>, FSharpOption<Unit>>(change =>
+                            change.Item3 is CoreTypes.CoreMsg.AsyncUpdate { Item: CoreState.DevicesUpdate } ? FSharpOption<Unit>.Some(null) : null), 10000, core.Events)), null);
+                        await Start(Event.waitForMsgTimeout(10000, FuncConvert.FromAction<CoreTypes.CoreMsg>(core.Dispatch), CoreTypes.CoreMsg.UpdateMYFS, core.Events));
+                        dispatch.Invoke(Msg.NewEntriesLoaded(path, await List()));
+                        await mounted;
+                    }
+                    return Msg.NewEntriesLoaded(path, await List());
                 });
                 return null;
             }
