@@ -14,7 +14,7 @@ public class UiCollection : ICollectionFixture<UiServer>
 }
 
 /// <summary>
-/// The stand-in server (alice:secret) for the whole class, and the settings file of the core that
+/// The stand-in server (alice:secret, and bob:secret a member of her shares) for the whole class, and the settings file of the core that
 /// the UI runs in its own process when no service answers, pointing it at that server.
 /// </summary>
 public sealed class UiServer : IDisposable
