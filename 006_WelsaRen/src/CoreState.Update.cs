@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
@@ -144,7 +145,12 @@ namespace WelsaRen
             TokenResult loginToken = model.ddo.Value;
             string thisDevicePath = "/" + loginToken.DeviceId.ToString();
             Dependencies.IFileSystem[] drives = ArrayModule.Choose(model.ddl.GetDriveFileSystem, SetModule.ToArray(model.ddl.Storage.GetDrives()));
+            // vu unmounts this device's path with all under it; a mount there that no drive made
+            // (drives mount at priority -100), such as the self-test's folder, is put back after.
+            Dependencies.VFS vfs = (Dependencies.VFS)model.dds;
+            var kept = vfs.mountDictionary.Where(m => m.Key.StartsWith(thisDevicePath + "/") && m.Value.Item2.orderPriority != -100).ToArray();
             ArrayModule.Iterate(new vu(model, drives, thisDevicePath, loginToken), drives);
+            Array.ForEach(kept, m => Dependencies.VFSMount(vfs, m.Key, m.Value.Item1, m.Value.Item2.hidden, m.Value.Item2.orderPriority, m.Value.Item2.metadata, null));
             FSharpMap<string, Dependencies.MountedFileSystemInfo> mountedFS = model.dds.MountedFileSystems();
             FSharpAsync<FSharpMap<Guid, Device>> devices = API.GetDevicesForUser.Invoke(Tuple.Create(loginToken.Token, (FSharpOption<Guid>)null, FSharpList<Guid>.Empty));
             FSharpAsync<Unit> myDevices = AsyncPrimitives.MakeAsync(new BindDevices(devices, new DevicesReceived(model, loginToken)));

@@ -368,6 +368,12 @@ public partial class CoreStateTests
             var (first, second) = Pair("4096");
             first.RunTests((string)second.DeviceId);
             second.RunTests((string)first.DeviceId);
+            // A refresh once each has mounted its Test folder over its drive keeps the folder.
+            foreach (var (device, other) in new[] { (first, second), (second, first) })
+            {
+                PeerDevice.Until(() => (string)device.Info("/" + (string)device.DeviceId + "/Test") == "Folder", "the Test folder");
+                device.MountDevices((string)other.DeviceId);
+            }
             string[] results() => output.ToString().Split('\n').Where(line => line.StartsWith("Test file ")).ToArray();
             PeerDevice.Until(() => results().Length == 10, "the ten test files");
             Assert.All(results(), line => Assert.EndsWith(": Finished", line.TrimEnd()));
