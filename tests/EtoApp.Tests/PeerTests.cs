@@ -360,7 +360,8 @@ public partial class CoreStateTests
         // RunTests prints where each of its ten test files got to.
         var output = new StringWriter();
         TextWriter console = Console.Out;
-        Console.SetOut(TextWriter.Synchronized(new TeeWriter(console, output)));
+        TextWriter synced = TextWriter.Synchronized(new TeeWriter(console, output));
+        Console.SetOut(synced);
         try
         {
             // Each device writes ten files of up to 1000 chunks into the other's; smaller chunks
@@ -374,7 +375,8 @@ public partial class CoreStateTests
                 PeerDevice.Until(() => (string)device.Info("/" + (string)device.DeviceId + "/Test") == "Folder", "the Test folder");
                 device.MountDevices((string)other.DeviceId);
             }
-            string[] results() => output.ToString().Split('\n').Where(line => line.StartsWith("Test file ")).ToArray();
+            // The devices print while this reads; the synchronized writer locks on itself.
+            string[] results() { lock (synced) return output.ToString().Split('\n').Where(line => line.StartsWith("Test file ")).ToArray(); }
             PeerDevice.Until(() => results().Length == 10, "the ten test files");
             Assert.All(results(), line => Assert.EndsWith(": Finished", line.TrimEnd()));
         }
