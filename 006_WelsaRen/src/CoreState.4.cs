@@ -323,7 +323,7 @@ namespace WelsaRen
                      newAuxConnections[auxIndex] = new AuxConnection(
                          peer.auxConnections[auxIndex].connection,
                          peer.auxConnections[auxIndex].dbu,
-                         peer.auxConnections[auxIndex].dataChannel,
+                         peer.auxConnections[auxIndex].dbv,
                          CoreTypes.ConnectionStatus.Connected);
                      // Check both a & b connections to see if they are connected, meaning that we can create the virtual manager
                      var aIndex = auxIndex - (auxIndex % 2);
@@ -333,9 +333,9 @@ namespace WelsaRen
                      // channel. If the array has an odd length, the last slot has no partner, so
                      // it never triggers the request.
                      if ((aIndex + 1 < newAuxConnections.Length)
-                         && (newAuxConnections[aIndex].dbw == CoreTypes.ConnectionStatus.Connected) && (newAuxConnections[aIndex].dataChannel != null)
+                         && (newAuxConnections[aIndex].dbw == CoreTypes.ConnectionStatus.Connected) && (newAuxConnections[aIndex].dbv != null)
                          && (newAuxConnections[aIndex + 1].dbw == CoreTypes.ConnectionStatus.Connected)
-                         && (newAuxConnections[aIndex + 1].dataChannel != null))
+                         && (newAuxConnections[aIndex + 1].dbv != null))
                      {
                          // The dispatch happens synchronously inside this update, passing the even
                          // index of the pair.

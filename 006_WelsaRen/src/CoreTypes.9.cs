@@ -56,9 +56,9 @@ namespace WelsaRen
 			public byte[] tBuf;
 			public override FSharpAsync<Unit> Invoke(FSharpAsync<Unit> waitForFlushResponse)
 			{
-				// Sends the 8-byte length buffer built in ReceiveFileDataFlush; the follow-up step
+				// Sends the 8-byte length buffer built in ReceiveFileDataFlush once the wait listens; the follow-up step
 				// receives the already started wait for the flush response.
-				FSharpAsync<Unit> computation = this.@this.send.Invoke(new ReadOnlyMemory<byte>(tBuf));
+				FSharpAsync<Unit> computation = this.listening.Then(this.@this.send, new ReadOnlyMemory<byte>(tBuf));
 				FSharpFunc<Unit, FSharpAsync<Unit>> binder = new ReceiveFileDataAfterFlush(this.@this, waitForFlushResponse);
 				FSharpFunc<AsyncActivation<Unit>, AsyncReturn> invoker = new ReceiveFileDataBindSend(computation, binder);
 				return AsyncPrimitives.MakeAsync<Unit>(invoker);
@@ -113,11 +113,12 @@ namespace WelsaRen
 					array[7] = (byte)(this.@this.writtenSoFar >> 56 & 255L);
 					// The timeout argument is -1 here, so the wait for the flush response has no
 					// time limit and depends on the peer answering.
-					FSharpAsync<Unit> waitForResponse = Event.waitWithTimeout<OpRequest, Unit>(ReceiveFileDataIgnoreResponse.Instance, -1, this.@this.onMessageEvent.Publish, ReceiveFileDataIsFlushResponse.Instance);
-					// The wait is started as a child before the length is sent, so a flush
-					// response that arrives quickly is not missed between sending and subscribing.
+					ReceiveFileDataIsFlushResponse listening = new ReceiveFileDataIsFlushResponse();
+					FSharpAsync<Unit> waitForResponse = Event.waitWithTimeout<OpRequest, Unit>(ReceiveFileDataIgnoreResponse.Instance, -1, this.@this.onMessageEvent.Publish, listening);
+					// The wait is started as a child, and the length is sent only once it listens
+					// (listening, its afterAdd), so a flush response that arrives quickly is not missed.
 					FSharpAsync<FSharpAsync<Unit>> computation = FSharpAsync.StartChild<Unit>(waitForResponse, null);
-					FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>> invoker = new ReceiveFileDataSendLength(this.@this, array);
+					FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>> invoker = new ReceiveFileDataSendLength(this.@this, array, listening);
 					FSharpFunc<AsyncActivation<Unit>, AsyncReturn> invoker2 = new ReceiveFileDataBindWait(computation, invoker);
 					return AsyncPrimitives.MakeAsync<Unit>(invoker2);
 				}

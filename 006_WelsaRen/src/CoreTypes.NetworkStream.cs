@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Thoth.Json.Net;
@@ -20,11 +21,14 @@ namespace WelsaRen
 
         internal sealed partial class ReceiveFileDataSendLength
         {
+            public ReceiveFileDataIsFlushResponse listening;
+
             [DebuggerNonUserCode]
-            internal ReceiveFileDataSendLength(NetworkStream @this, byte[] tBuf)
+            internal ReceiveFileDataSendLength(NetworkStream @this, byte[] tBuf, ReceiveFileDataIsFlushResponse listening)
             {
                 this.@this = @this;
                 this.tBuf = tBuf;
+                this.listening = listening;
             }
         }
 
@@ -219,13 +223,24 @@ namespace WelsaRen
             internal static readonly ReceiveFileDataIgnoreResponse Instance = new ReceiveFileDataIgnoreResponse();
         }
 
-        /// <summary>Nothing more to do once the wait for the flush answer listens.</summary>
+        /// <summary>
+        /// Runs once the wait for the flush answer listens; the length goes out only then, so an
+        /// answer that comes at once is not missed.
+        /// </summary>
         [Serializable]
         internal sealed class ReceiveFileDataIsFlushResponse : FSharpFunc<Unit, Unit>
         {
-            public override Unit Invoke(Unit unitVar) => null;
+            internal readonly TaskCompletionSource<Unit> listens = new TaskCompletionSource<Unit>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-            internal static readonly ReceiveFileDataIsFlushResponse Instance = new ReceiveFileDataIsFlushResponse();
+            public override Unit Invoke(Unit unitVar)
+            {
+                listens.TrySetResult(null);
+                return null;
+            }
+
+            /// <summary>Sends buffer once the wait listens.</summary>
+            internal FSharpAsync<Unit> Then(FSharpFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>> send, ReadOnlyMemory<byte> buffer) =>
+                ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(FSharpAsync.AwaitTask(listens.Task), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => send.Invoke(buffer)));
         }
 
         /// <summary>After the peer confirmed a flush, the bytes written since count from zero again.</summary>

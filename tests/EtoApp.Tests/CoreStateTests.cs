@@ -144,8 +144,8 @@ public partial class CoreStateTests : IClassFixture<StandInServer>, IDisposable
         Assert.Equal(model.ddf.PublicStr, me.PublicKey);
 
         string thisDevice = "/" + stored.DeviceId;
-        client.Dispatch(CoreMsg.UpdateMYFS);
-        Until(() => client.Model.dds.MountedFileSystems().ContainsKey(thisDevice), "the local drive under " + thisDevice);
+        PeerDevice.Refresh(client);
+        Assert.True(client.Model.dds.MountedFileSystems().ContainsKey(thisDevice), "the local drive under " + thisDevice);
         Assert.Equal("/This Device", client.Model.dds.GetMountNormalizedPath(thisDevice).TrimEnd('/'));
         Assert.True(FSharpAsync.RunSynchronously(client.Model.dds.FileExists(thisDevice + "/a.txt"), (int)Wait.TotalMilliseconds, null));
     }

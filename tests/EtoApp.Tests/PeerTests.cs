@@ -128,20 +128,37 @@ public sealed class PeerDevice : IDisposable
         && peer.Value.dby == CoreTypes.ConnectionStatus.Connected && peer.Value.dcc != PeerAPIImplementation.emptyProxy
         && peer.Value.dcf.Any(manager => manager != null);
 
-    /// <summary>UpdateMYFS, then waits until the other device is mounted under My Devices.</summary>
-    public void MountDevices(string otherDeviceId)
+    /// <summary>
+    /// UpdateMYFS, then waits for the core: it stores the devices (DevicesUpdate) once the drives,
+    /// shares and devices are mounted, so the mounts are read after that, not while they change.
+    /// </summary>
+    public static void Refresh(Core core)
     {
+        bool refreshing = false;
+        var stored = new ManualResetEventSlim();
+        var handler = new FSharpHandler<Tuple<CoreModel, CoreModel, CoreMsg>>((_, change) =>
+        {
+            refreshing |= change.Item3.IsUpdateMYFS;
+            if (refreshing && change.Item3 is CoreMsg.AsyncUpdate update && update.item is CoreState.DevicesUpdate) stored.Set();
+        });
+        core.Events.AddHandler(handler);
         core.Dispatch(CoreMsg.UpdateMYFS);
-        Until(() => core.Model.dds.MountedFileSystems().ContainsKey(MyDevices + "/" + otherDeviceId), "the other device under My Devices");
+        Until(() => stored.IsSet, "the refresh");
+        core.Events.RemoveHandler(handler);
     }
 
-    /// <summary>UpdateMYFS, then waits until the share is mounted under Shared With Me, and returns where.</summary>
+    /// <summary>Refreshes; the other device is then mounted under My Devices.</summary>
+    public void MountDevices(string otherDeviceId)
+    {
+        Refresh(core);
+        Assert.True(core.Model.dds.MountedFileSystems().ContainsKey(MyDevices + "/" + otherDeviceId), "the other device under My Devices");
+    }
+
+    /// <summary>Refreshes; the share is then mounted under Shared With Me, and this returns where.</summary>
     public string MountSharedWithMe(string shareId)
     {
-        core.Dispatch(CoreMsg.UpdateMYFS);
-        string mounted() => core.Model.dds.MountedFileSystems().Keys.FirstOrDefault(path => path.StartsWith(Config.SHARED_WITH_ME_PATH + "/") && path.EndsWith("/" + shareId));
-        Until(() => mounted() != null, "the share under Shared With Me");
-        return mounted();
+        Refresh(core);
+        return Assert.Single(core.Model.dds.MountedFileSystems().Keys, path => path.StartsWith(Config.SHARED_WITH_ME_PATH + "/") && path.EndsWith("/" + shareId));
     }
 
     /// <summary>
@@ -424,8 +441,8 @@ public partial class CoreStateTests
         Assert.NotNull(LogIn(client, "alice", "secret").Result);
         Until(() => client.Model.ddo != null && !client.Model.ddt, "the token");
         string root = "/" + client.Model.ddo.Value.DeviceId;
-        client.Dispatch(CoreMsg.UpdateMYFS);
-        Until(() => client.Model.dds.MountedFileSystems().ContainsKey(root), "the local drive");
+        PeerDevice.Refresh(client);
+        Assert.True(client.Model.dds.MountedFileSystems().ContainsKey(root), "the local drive");
         string drive = client.Model.ddl.Storage.GetDrives().MinimumElement;
         Guid member = Guid.NewGuid();
         var peer = new CoreTypes.Peer(new Shared.Client.PeerId("other", Guid.NewGuid(), null), CoreTypes.ConnectionStatus.Connected, null, null, null,

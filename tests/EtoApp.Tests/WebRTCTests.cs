@@ -160,8 +160,8 @@ public class WebRTCTests
 
     /// <summary>
     /// Each side makes one aux channel: its own is the manager's way out, the other's the way in.
-    /// A virtual channel opened on a's manager appears on b's, carries a message and, closed by a,
-    /// is gone from both.
+    /// A virtual channel opened on a's manager appears on b's, even when asked for before b's manager
+    /// is made, carries a message and, closed by a, is gone from both.
     /// </summary>
     [Fact]
     public async Task VirtualChannelOverAnAuxPairCarriesAMessageAndIsRemoved()
@@ -175,11 +175,14 @@ public class WebRTCTests
         await WaitOpen(auxBatA);
 
         var managerA = new VirtualDataChannelManager(auxBatA, auxA);
+        managerA.OnDataChannel = FSharpFunc<RTCDataChannelBase, Unit>.FromConverter(dc => null);
+        // a asks for its channel before b's manager is made; b's handler is set after it, as the core does.
+        var virtualA = Run(managerA.CreateVirtualDataChannel("{\"Transfer\":1}"));
+        for (var asked = DateTime.Now; auxAatB.messageStringList.Count == 0; await Task.Delay(10)) Assert.True(DateTime.Now - asked < Wait);
         var managerB = new VirtualDataChannelManager(auxAatB, auxB);
         var opened = Channel.CreateUnbounded<RTCDataChannelBase>();
         managerB.OnDataChannel = FSharpFunc<RTCDataChannelBase, Unit>.FromConverter(dc => { opened.Writer.TryWrite(dc); return null; });
 
-        var virtualA = Run(managerA.CreateVirtualDataChannel("{\"Transfer\":1}"));
         await WaitOpen(virtualA);
         var virtualB = await opened.Reader.ReadAsync().AsTask().WaitAsync(Wait);
         Assert.Equal("{\"Transfer\":1}", virtualB.Label);

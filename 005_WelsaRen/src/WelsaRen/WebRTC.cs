@@ -186,7 +186,13 @@ namespace WelsaRen {
       /// <summary>Concurrent: channels are made, looked up and removed by transfers running at once.</summary>
       internal IDictionary<Guid, VirtualDataChannel> dataChannels;
       internal FSharpFunc<RTCDataChannelBase, Unit> onDataChannel;
+      internal FSharpFunc<string, Unit> onManagerMessage;
 
+      /// <summary>
+      /// The in-channel's text (the other side's requests and answers) is taken only once
+      /// OnDataChannel is set; until then it stays queued on the channel, so a channel the other
+      /// side asks for early is still handed to that handler.
+      /// </summary>
       public VirtualDataChannelManager(RTCDataChannelBase inDC, RTCDataChannelBase outDC) {
         FSharpRef<VirtualDataChannelManager> self = new FSharpRef<VirtualDataChannelManager>(null);
         managerInDC = inDC;
@@ -194,7 +200,7 @@ namespace WelsaRen {
         dataChannels = new System.Collections.Concurrent.ConcurrentDictionary<Guid, VirtualDataChannel>();
         onDataChannel = FSharpFunc<RTCDataChannelBase, Unit>.FromConverter(channel => null);
         self.contents = this;
-        inDC.OnStringMessage = FSharpFunc<string, Unit>.FromConverter(msg => {
+        onManagerMessage = FSharpFunc<string, Unit>.FromConverter(msg => {
           Guid id;
           if (msg.Length > 36 && Guid.TryParse(msg.Substring(0, 36), out id)) {
             HandleManagerMessage(self, this, msg, msg.Substring(36, 1), new FSharpRef<Guid>(id));
@@ -219,7 +225,7 @@ namespace WelsaRen {
       /// </summary>
       public FSharpFunc<RTCDataChannelBase, Unit> OnDataChannel {
         get { return onDataChannel; }
-        set { onDataChannel = value; }
+        set { onDataChannel = value; managerInDC.OnStringMessage = onManagerMessage; }
       }
 
       /// <summary>
