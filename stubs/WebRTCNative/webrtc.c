@@ -19,6 +19,11 @@
  * into the caller runs on the peer connection's event thread, one at a time and in order,
  * never while a lock is held and never inside the call that caused it (except callDelegate).
  *
+ * deletePC ends the connection's threads and sockets, but its memory (and mutex) and its
+ * channels' stay valid: a call that still comes on those handles finds the connection closed
+ * and does nothing (no event is queued, nothing is called back), and a second deletePC returns
+ * at once.
+ *
  * Build: gcc -shared -fPIC -O2 -pthread -o libWebRTC.so webrtc.c
  */
 #define _GNU_SOURCE
@@ -791,7 +796,7 @@ EXPORT void addIceCandidate(void *pcp, const char *candidate, const char *sdpMid
     if (!pc) return;
     int port = candidate_port(candidate);
     pthread_mutex_lock(&pc->mu);
-    if (port && !pc->remote_port) pc->remote_port = port;
+    if (port && !pc->remote_port && !pc->closing) pc->remote_port = port;
     maybe_connect(pc);
     pthread_mutex_unlock(&pc->mu);
 }
@@ -801,6 +806,7 @@ EXPORT void createOffer(void *pcp, success_sdp_fn s, failure_sdp_fn f)
     pc_t *pc = pcp;
     if (!pc) { if (f) f(); return; }
     pthread_mutex_lock(&pc->mu);
+    if (pc->closing) { pthread_mutex_unlock(&pc->mu); return; }
     char *sdp = pc->conn_state <= PC_CONNECTED ? make_sdp(pc, 1) : NULL;
     if (sdp) push_fn(pc, EV_SDP_OK, (void (*)(void))s, sdp);
     else push_fn(pc, EV_SDP_FAIL, (void (*)(void))f, NULL);
@@ -812,6 +818,7 @@ EXPORT void createAnswer(void *pcp, success_sdp_fn s, failure_sdp_fn f)
     pc_t *pc = pcp;
     if (!pc) { if (f) f(); return; }
     pthread_mutex_lock(&pc->mu);
+    if (pc->closing) { pthread_mutex_unlock(&pc->mu); return; }
     char *sdp = pc->remote_offer && pc->conn_state <= PC_CONNECTED ? make_sdp(pc, 0) : NULL;
     if (sdp) push_fn(pc, EV_SDP_OK, (void (*)(void))s, sdp);
     else push_fn(pc, EV_SDP_FAIL, (void (*)(void))f, NULL);
@@ -826,6 +833,7 @@ EXPORT void setLocalDescription(void *pcp, int isOffer, const char *sdp, success
     int port;
     int ok = parse_sdp(sdp, uf, sizeof uf, &port) && strcmp(uf, pc->ufrag) == 0;
     pthread_mutex_lock(&pc->mu);
+    if (pc->closing) { pthread_mutex_unlock(&pc->mu); return; }
     if (ok && pc->conn_state > PC_CONNECTED) ok = 0;
     if (ok) {
         if (isOffer) { if (pc->role == ROLE_NONE) pc->role = ROLE_OFFERER; pc->local_offer = 1; }
@@ -850,6 +858,7 @@ EXPORT void setRemoteDescription(void *pcp, int isOffer, const char *sdp, succes
     int port;
     int ok = parse_sdp(sdp, uf, sizeof uf, &port) && strcmp(uf, pc->ufrag) != 0;
     pthread_mutex_lock(&pc->mu);
+    if (pc->closing) { pthread_mutex_unlock(&pc->mu); return; }
     if (ok && pc->conn_state > PC_CONNECTED) ok = 0;
     if (ok) {
         if (isOffer) { if (pc->role == ROLE_NONE) pc->role = ROLE_ANSWERER; pc->remote_offer = 1; }
@@ -876,6 +885,7 @@ EXPORT void *registerDCCallbacks(void *dcp, dc_on_state_change_fn s, dc_on_messa
     if (!r) return NULL;
     r->dc = d;
     pthread_mutex_lock(&pc->mu);
+    if (pc->closing) { pthread_mutex_unlock(&pc->mu); free(r); return NULL; }
     free(d->reg);
     d->reg = r;
     d->on_state = s; d->on_msg = m; d->on_ba = b;
@@ -953,19 +963,15 @@ static void cleanup(pc_t *pc)
     if (pc->reader_started) pthread_join(pc->reader_th, NULL);
     if (pc->fd >= 0) close(pc->fd);
     close(pc->listen_fd);
+    pthread_mutex_lock(&pc->mu);
     drop_out(pc, 0);
     for (event_t *e = pc->ev_head; e; ) { event_t *n = e->next; ev_free(e); e = n; }
-    for (dc_t *d = pc->dcs; d; ) {
-        dc_t *n = d->next;
+    pc->ev_head = pc->ev_tail = NULL;
+    for (dc_t *d = pc->dcs; d; d = d->next) {
         for (event_t *e = d->pend_head; e; ) { event_t *en = e->next; ev_free(e); e = en; }
-        free(d->reg); free(d->label); free(d);
-        d = n;
+        d->pend_head = d->pend_tail = NULL;
     }
-    pthread_cond_destroy(&pc->cv_out);
-    pthread_cond_destroy(&pc->cv_ev);
-    pthread_cond_destroy(&pc->cv_disp);
-    pthread_mutex_destroy(&pc->mu);
-    free(pc);
+    pthread_mutex_unlock(&pc->mu);   /* pc and its channels stay for calls still to come */
 }
 
 EXPORT void deletePC(void *pcp)
