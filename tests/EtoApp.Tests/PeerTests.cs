@@ -135,16 +135,11 @@ public sealed class PeerDevice : IDisposable
     public static void Refresh(Core core)
     {
         bool refreshing = false;
-        var stored = new ManualResetEventSlim();
-        var handler = new FSharpHandler<Tuple<CoreModel, CoreModel, CoreMsg>>((_, change) =>
-        {
-            refreshing |= change.Item3.IsUpdateMYFS;
-            if (refreshing && change.Item3 is CoreMsg.AsyncUpdate update && update.item is CoreState.DevicesUpdate) stored.Set();
-        });
-        core.Events.AddHandler(handler);
+        Task stored = FSharpAsync.StartImmediateAsTask(Event.waitTimeout(FuncConvert.FromFunc<Tuple<CoreModel, CoreModel, CoreMsg>, FSharpOption<Unit>>(change =>
+            (refreshing |= change.Item3.IsUpdateMYFS) && change.Item3 is CoreMsg.AsyncUpdate { Item: CoreState.DevicesUpdate } ? FSharpOption<Unit>.Some(null) : null),
+            (int)Wait.TotalMilliseconds, core.Events), null);
         core.Dispatch(CoreMsg.UpdateMYFS);
-        Until(() => stored.IsSet, "the refresh");
-        core.Events.RemoveHandler(handler);
+        stored.Wait();
     }
 
     /// <summary>Refreshes; the other device is then mounted under My Devices.</summary>
