@@ -251,7 +251,7 @@ namespace EtoApp
 
         }
         /// <summary>
-        /// Shared stateless handler; the exception value is discarded.
+        /// Shared stateless handler; the exception is written to the console and then treated as handled.
         /// </summary>
         internal sealed class SwallowException : FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>
         {
@@ -259,6 +259,7 @@ namespace EtoApp
             internal SwallowException() { }
             public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn)
             {
+                Console.WriteLine("Message loop stopped: " + exn);
                 // Returning Some means the exception counts as handled; None would let it
                 // propagate out of the async.
                 return FSharpOption<FSharpAsync<Unit>>.Some(ExtraTopLevelOperators.DefaultAsyncBuilder.Zero());
@@ -276,8 +277,8 @@ namespace EtoApp
             public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
             {
                 // Every exception from the bound body maps to Some(Zero), so any failure that
-                // stops the loop, including a throw during timer setup, ends the whole computation
-                // quietly with no logging and no rethrow.
+                // stops the loop, including a throw during timer setup, is written to the console
+                // and ends the whole computation with no rethrow.
                 return AsyncPrimitives.TryWith<Unit>(ctxt, this.computation, EtoApp.App.SwallowException.Instance);
             }
 
