@@ -42,6 +42,8 @@ public static partial class App
             dialog.ShowModal();
             // The index refers to the actions array because the list items were added in the same
             // order.
+            if (listBox.SelectedIndex < 0)
+                return null;
             return actions[listBox.SelectedIndex];
         }
     }
