@@ -438,11 +438,11 @@ namespace AsyncInterop {
         this.seq = seq;
       }
       public override FSharpAsync<object> Invoke(Unit unitVar) {
-        int pageSize = 100;
+        int pageSize = OptionModule.DefaultValue<int>(100, (FSharpOption<int>)this.args[1]);
         // Skip count is the stored page number times the size in args[1], or 100 when that option
-        // is None; page 2 with None skips 200 entries. The take count stays at 100 whatever
-        // args[1] holds, and args[1] must be an FSharpOption<int> or the cast throws.
-        FSharpAsync<Tuple<string, EntryMetadata>[]> computation = AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(AsyncSeq.take<Tuple<string, EntryMetadata>>(pageSize, AsyncSeq.skip<Tuple<string, EntryMetadata>>(this.pageNum.contents * OptionModule.DefaultValue<int>(100, (FSharpOption<int>)this.args[1]), this.seq.contents)));
+        // is None; page 2 with None skips 200 entries. The take count uses the same size, and
+        // args[1] must be an FSharpOption<int> or the cast throws.
+        FSharpAsync<Tuple<string, EntryMetadata>[]> computation = AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(AsyncSeq.take<Tuple<string, EntryMetadata>>(pageSize, AsyncSeq.skip<Tuple<string, EntryMetadata>>(this.pageNum.contents * pageSize, this.seq.contents)));
         FSharpFunc<Tuple<string, EntryMetadata>[], FSharpAsync<object>> binder = new AsyncHelpers.PageSequenceHandler(this.sequenceIds, this.callBackId, this.pageNum, this.seq);
         return AsyncPrimitives.MakeAsync<object>(new AsyncHelpers.BindPage(computation, binder));
       }
