@@ -103,6 +103,8 @@ public sealed class ServiceTests
         var factory = new QueueFactory();
         using (var connect = factory.CreatePublisher(new QueueOptions("tmsl", 1048576L)))
         {
+            // A message that is no id is passed over; the id after it is still taken.
+            Assert.True(connect.TryEnqueue(new byte[] { 1, 2, 3 }));
             Assert.True(connect.TryEnqueue(id.ToByteArray()));
         }
         using var fromService = factory.CreateSubscriber(new QueueOptions(id + "_server", 1048576L));

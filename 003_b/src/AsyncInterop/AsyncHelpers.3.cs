@@ -116,9 +116,11 @@ namespace AsyncInterop {
           // until an exception is thrown; Invoke therefore only returns after an error.
           while (true) {
             global::System.ReadOnlyMemory<byte> buf = subscriber.Dequeue(global::System.Threading.CancellationToken.None);
-            // Each dequeued message is read as a Guid, so it must hold exactly 16 bytes; any other
-            // length makes the Guid constructor throw, which ends the loop through the catch below
-            // and stops all further accepting.
+            // Each dequeued message is read as a Guid, so it must hold exactly 16 bytes; a message
+            // of any other length is skipped so accepting continues.
+            if (buf.Length != 16) {
+              continue;
+            }
             global::System.Guid newClientId = new global::System.Guid(buf.Span);
             // The client task is started and not awaited, so one slow or failing client never
             // blocks the accept loop; a fault inside a client task is not observed here.
