@@ -218,7 +218,12 @@ public sealed class DriveTests : IDisposable
 
         WriteNew(@"\mem\a.txt", "kept");
         Create(@"\mem\a.txt", FileMode.CreateNew, expected: NtStatus.ObjectNameExists);
-        Create(@"\mem\a.txt", FileMode.Create, expected: NtStatus.ObjectNameExists);
         Assert.Equal(4, Info(@"\mem\a.txt").Length);
+
+        // Create over an existing file overwrites it: the old content is gone before the write.
+        var handle = Create(@"\mem\a.txt", FileMode.Create);
+        Assert.Equal(NtStatus.Success, drive.WriteFile(@"\mem\a.txt", Encoding.UTF8.GetBytes("ab"), out _, 0, handle));
+        Close(@"\mem\a.txt", handle);
+        Assert.Equal("ab", Read(@"\mem\a.txt", new Handle()));
     }
 }

@@ -467,15 +467,21 @@ namespace b.i
 
                 switch (this.mode)
                 {
-                    // Create is handled like CreateNew. An existing file or directory yields
-                    // ObjectNameExists rather than being overwritten.
+                    // CreateNew refuses an existing file or directory with ObjectNameExists.
                     case FileMode.CreateNew:
-                    case FileMode.Create:
                         if (option == null)
                         {
                             return this.CreateEntry();
                         }
                         return AsyncPrimitives.MakeAsync<NtStatus>(SecondaryStatus.SecondaryInstance);
+
+                    // Create opens an existing file and cuts it to length 0. A directory is refused.
+                    case FileMode.Create:
+                        if (option == null)
+                        {
+                            return this.CreateEntry();
+                        }
+                        return option.Value ? this.TruncateExistingFile() : AsyncPrimitives.MakeAsync<NtStatus>(SecondaryStatus.SecondaryInstance);
 
                     case FileMode.Open:
                         if (option == null)
@@ -530,6 +536,16 @@ namespace b.i
                 info.IsDirectory = false;
                 info.Context = new ServiceHelper.Context(this.@fileName, new OpenFileStream(this.@this, this.@fileName));
                 return AsyncPrimitives.MakeAsync<NtStatus>(SuccessOpenStatus.OpenSuccessInstance);
+            }
+
+            /// <summary>
+            /// Opens an existing file as OpenExistingFile does, then sets its end to 0 through the
+            /// new context, as SetEndOfFile would.
+            /// </summary>
+            private FSharpAsync<NtStatus> TruncateExistingFile()
+            {
+                this.OpenExistingFile();
+                return new SetEndOfFileOperation { @this = this.@this, fileName = this.@fileName, length = 0L, info = this.info, rentedStream = new FSharpRef<FSharpOption<IStream>>(null) }.Invoke(null);
             }
 
             private FSharpAsync<NtStatus> OpenExistingDirectory()
