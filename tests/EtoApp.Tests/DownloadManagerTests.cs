@@ -236,6 +236,21 @@ public sealed class DownloadManagerTests : IDisposable
     }
 
     [Fact]
+    public void AMissingSourceFailsAndIsResumedOnceItIsThere()
+    {
+        var folder = new InMemoryFS();
+        var client = Downloads(Core(folder));
+
+        client.Dispatch(Add("late.bin"));
+        WaitFor(client, "late.bin", d => d.State.IsError);
+
+        Write(sources, "/late.bin", Bytes(4000, 3));
+        client.Dispatch(Types.Msg.NewResumeDownload(client.Model.Downloads.Single().Key));
+        WaitFor(client, "late.bin", d => d.State.IsCompleted);
+        Assert.Equal(Bytes(4000, 3), Read(folder, "/late.bin"));
+    }
+
+    [Fact]
     public void ANewClientReadsTheSavedQueueAndCarriesItOn()
     {
         Write(sources, "/a.bin", Bytes(5000, 10));

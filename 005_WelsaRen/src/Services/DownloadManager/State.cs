@@ -326,8 +326,8 @@ namespace Services.DownloadManager
             var exn = error.Item2;
             // Error a download
             var download = MapModule.TryFind(id, model.clx);
-            // Only a running download is moved to Error and logged; an error for a download in any
-            // other state is ignored.
+            // A running download is moved to Error and logged, and one still gathering info is
+            // moved to Error; an error for a download in any other state is ignored.
             if (download != null && download.Value.clw is Types.DownloadState.Downloading downloading)
             {
                 var d = download.Value;
@@ -359,6 +359,17 @@ namespace Services.DownloadManager
 
                 return Tuple.Create(updated, beginDownload(updated));
             }
+            if (download != null && download.Value.clw.Equals(Types.DownloadState.GatheringInfo))
+            {
+                var g = download.Value;
+                var gathered = new Types.Model(
+                    model.clx.Add(id, new Types.DownloadModel(g.clo, g.clp, g.clq, g.clr, g.cls, g.clt, g.clu, g.clv, Types.DownloadState.Error)),
+                    model.cly,
+                    model.clz,
+                    model.cma,
+                    model.cmb);
+                return Tuple.Create(gathered, MsgCmd.Empty);
+            }
             return Tuple.Create(model, MsgCmd.Empty);
         }
 
@@ -370,6 +381,13 @@ namespace Services.DownloadManager
             if (download != null)
             {
                 var d = download.Value;
+                // A download that failed before its size was known is added again, so its size is
+                // looked up before it is queued.
+                if (d.clw.Equals(Types.DownloadState.Error) && d.clu == 0L)
+                {
+                    var removed = new Types.Model(model.clx.Remove(id), model.cly, model.clz, ListModule.Filter(Fun<Guid, bool>(x => x != id), model.cma), model.cmb);
+                    return Tuple.Create(removed, Cmd.OfFunc.result(Types.Msg.NewAddDownload(d.clo, d.clp, d.cls)));
+                }
                 // Only Paused, Cancelled and Error downloads can be resumed; the counter is not
                 // changed because a Queued download does not hold the slot.
                 if (d.clw.Equals(Types.DownloadState.Paused)
