@@ -249,7 +249,7 @@ namespace WelsaRen
                 // pathTo is resolved only after pathFrom's resolution has completed. The resolver
                 // gets the VFS, the path and false, in the same form used for the source.
                 global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> resolveTarget = global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Dependencies.VFS, global::System.String>.InvokeFast<global::System.Boolean, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>>(@this.pathResolver, @this, pathTo, false);
-                global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> next = new WelsaRen.Dependencies.CopyBetweenFileSystems(@this, pathFrom, pathTo);
+                global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> next = new WelsaRen.Dependencies.CopyBetweenFileSystems { @this = @this, pathFrom = pathFrom, pathTo = pathTo };
                 return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new WelsaRen.Dependencies.BindResolveTargetForCopy(resolveTarget, next));
             }
         }
@@ -295,7 +295,7 @@ namespace WelsaRen
                 // The source path is resolved first. If this step fails or is cancelled, the
                 // target is never resolved and no file system is looked up.
                 global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> resolveSource = global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Dependencies.VFS, global::System.String>.InvokeFast<global::System.Boolean, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>>(@this.pathResolver, @this, pathFrom, false);
-                global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> next = new WelsaRen.Dependencies.ResolveTargetForCopy(@this, pathFrom, pathTo);
+                global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> next = new WelsaRen.Dependencies.ResolveTargetForCopy { @this = @this, pathFrom = pathFrom, pathTo = pathTo };
                 return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new WelsaRen.Dependencies.BindResolveSourceForCopy(resolveSource, next));
             }
         }
