@@ -51,8 +51,8 @@ public static partial class Dependencies
                     else
                     {
                         // Different storages: the source is opened and its stream written to the
-                        // target.
-                        return fromFS.Value.OpenFile(pathFrom).Bind(s => toFS.Value.WriteFile(pathTo, s));
+                        // target, then the source is deleted.
+                        return fromFS.Value.OpenFile(pathFrom).Bind(s => toFS.Value.WriteFile(pathTo, s).Bind(_ => { s.Dispose(); return fromFS.Value.DeleteFile(pathFrom); }));
                     }
                 }
                 else
@@ -90,7 +90,7 @@ public static partial class Dependencies
             // "/docs/a.txt".
             return GetValue(getFS(path)).GetFiles().Map(
                 options => options.Where(
-                    key => key.StartsWith(path.TrimEnd('/'))).ToList());
+                    key => key.StartsWith(path.TrimEnd('/') + "/")).ToList());
         }
 
         public FSharpAsync<long> GetFileSizeVFS(string path)
