@@ -65,7 +65,7 @@ public static partial class Dependencies {
             FuncConvert.FromFunc((Tuple<Tuple<string, EntryMetadata>, int> x) => x.Item2),
             this.mountDictionary
               .Select(kv => {
-                if (!kv.Key.StartsWith(path)) return null;
+                if (!kv.Key.StartsWith(path.TrimEnd('/') + "/")) return null;
                 // For example, path "/a" with mount "/a/b/c" gives part "/a/b", so only the first
                 // segment below path is listed.
                 var parts = kv.Key.Substring(path.Length).Split('/', StringSplitOptions.RemoveEmptyEntries);
