@@ -443,6 +443,8 @@ namespace WelsaRen
             string key = @this.pathResolver(pathFrom);
             string key2 = @this.pathResolver(pathTo);
             @this.checkFileExists(key);
+            if (key == key2)
+                return;
             // The destination is written before the source is removed. Data and metadata move as a
             // pair.
             @this.fileStore[key2] = @this.fileStore[key];
