@@ -65,7 +65,7 @@ namespace WelsaRen
 
             private async Task SendMessageAsync(string msg)
             {
-                await FSharpAsync.StartAsTask(SendAsync(msg), null, null);
+                await SendAsync(msg);
             }
 
             private static void IgnoreError(Exception error)
