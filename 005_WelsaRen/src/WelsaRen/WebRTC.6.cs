@@ -11,7 +11,7 @@ namespace WelsaRen
     // </summary>
     public static partial class WebRTC
     {
-        public abstract class RTCDataChannelBase
+        public abstract partial class RTCDataChannelBase
         {
             /// <summary>
             /// One permit per channel instance, so concurrent sends through the same channel run
