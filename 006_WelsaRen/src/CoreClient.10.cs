@@ -34,12 +34,13 @@ namespace WelsaRen
                 FSharpFunc<Exception, Unit> onError = tupledArg.Item2;
                 FSharpFunc<OperationCanceledException, Unit> onCancel = tupledArg.Item3;
 
-                // The computation is only delayed here, so nothing in ja runs until Start; onStart
-                // is passed in, while onError and onCancel are not used.
+                // The computation is only delayed here, so nothing in ja runs until it is started;
+                // onStart is passed in, while onError and onCancel receive failure and cancellation.
                 FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new ja(handler, streamHandlerCreator, msgEvents, callbackDictionary, model, vfsProxy, depenenciesProxy, peerProxy, onStart));
-                // Start runs on the thread pool and Invoke returns at once, so the caller learns
-                // of startup only through onStart.
-                FSharpAsync.Start(computation, null);
+                FSharpAsync<Unit> onPool = ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(FSharpAsync.SwitchToThreadPool(), FuncConvert.FromFunc<Unit, FSharpAsync<Unit>>(_ => computation));
+                // The work runs on the thread pool and Invoke returns at once, so the caller learns
+                // of startup through onStart, onError or onCancel.
+                FSharpAsync.StartWithContinuations(onPool, FuncConvert.FromFunc<Unit, Unit>(_ => null), onError, onCancel, null);
                 return null;
             }
         }
