@@ -455,16 +455,14 @@ namespace WelsaRen
             /// </summary>
             public override FSharpAsync<object> Invoke(Unit unitVar)
             {
-                int maxItems = 100;
                 FSharp.Control.IAsyncEnumerable<Tuple<string, EntryMetadata>> entries = seq.contents;
                 // The page size is read from the second boxed argument, which must be an
                 // FSharpOption<int>; None falls back to 100, and any other type makes the cast
                 // throw.
                 int pageSize = OptionModule.DefaultValue<int>(100, (FSharpOption<int>)args[1]);
-                // The skip uses the caller's page size but the take is always 100, so pages only
-                // tile when the page size is 100. Example: with size 50, page 2 skips 100 items
-                // and returns items 100 to 199.
-                FSharpAsync<Tuple<string, EntryMetadata>[]> fetch = AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(AsyncSeq.take<Tuple<string, EntryMetadata>>(maxItems, AsyncSeq.skip<Tuple<string, EntryMetadata>>(pageNum.contents * pageSize, entries)));
+                // The skip and the take both use the caller's page size, so pages tile. Example:
+                // with size 50, page 2 skips 100 items and returns items 100 to 149.
+                FSharpAsync<Tuple<string, EntryMetadata>[]> fetch = AsyncSeq.toArrayAsync<Tuple<string, EntryMetadata>>(AsyncSeq.take<Tuple<string, EntryMetadata>>(pageSize, AsyncSeq.skip<Tuple<string, EntryMetadata>>(pageNum.contents * pageSize, entries)));
                 FSharpFunc<Tuple<string, EntryMetadata>[], FSharpAsync<object>> onPage = new AdvancePageCursor(sequenceIds, callBackId, pageNum, seq);
                 return AsyncPrimitives.MakeAsync<object>(new BindPage(fetch, onPage));
             }
