@@ -15,7 +15,7 @@ namespace WelsaRen {
         coreClient.Dispatch(CoreTypes.CoreMsg.NewLoginAttempt(
           fromArgs<Shared.LoginModel>(args, args), 
           FuncConvert.FromFunc<string, Unit>((username) => callback.Item1.Invoke(username)),
-          FuncConvert.FromFunc<Exception, Unit>((exn) => callback.Item1.Invoke(exn.ToString()))
+          FuncConvert.FromFunc<Exception, Unit>((exn) => callback.Item1.Invoke(null))
         ));
 
         // F# unit is represented as null on the C# side.
