@@ -70,7 +70,7 @@ public static partial class CoreClient
         {
             var newClientId = Guid.NewGuid();
             var newClientHandler = createClientHandler.Invoke(newClientId);
-            while (clients.ContainsKey(newClientId)) await Task.Delay(100);
+            while (!clients.ContainsKey(newClientId)) await Task.Delay(100);
             // Fresh dictionaries for each client keep stream and sequence ids separate between
             // clients.
             var sequenceIds = new Dictionary<Guid, Tuple<int, FSharp.Control.IAsyncEnumerable<Tuple<string, EntryMetadata>>>>();
