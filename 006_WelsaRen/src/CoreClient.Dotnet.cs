@@ -116,7 +116,7 @@ namespace WelsaRen
                     throw new MatchFailureException("C:\\Users\\devuser\\source\\repos\\SAFEWelsaRen\\src\\Library\\CoreClient.Dotnet.fs", 558, 46);
                 }
 
-                FSharpAsync.StartImmediate(registerStreams(streamHandlerCreator, cHandler, streamIds, callBackId, res), null);
+                FSharpAsync.StartImmediate(builder.TryWith(registerStreams(streamHandlerCreator, cHandler, streamIds, callBackId, res), FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => FSharpAsync.AwaitTask(cleanUpIPCHandler(cHandler, callBackId, exn)))), null);
                 return builder.Zero();
             }));
         }
