@@ -17,11 +17,15 @@ public static partial class CoreState
       this.userId = userId;
     }
     /// <summary>
-    /// Requires Some. With None, .Value fails before any map is built, so a path that is not
-    /// actually shared ends the load with an exception.
+    /// With Some, the map holds one entry. With None, the map stays empty, so a path that is not
+    /// actually shared registers nothing.
     /// </summary>
     public override FSharpAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>> Invoke(FSharpOption<global::Shared.SharedWithMe> sharedWithMe) {
-      FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>> builderValue = MapModule.Empty<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>().Add(userId, FSharpList<global::Shared.SharedWithMe>.Cons(sharedWithMe.Value, FSharpList<global::Shared.SharedWithMe>.Empty));
+      FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>> builderValue = MapModule.Empty<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>();
+      if (sharedWithMe != null)
+      {
+        builderValue = builderValue.Add(userId, FSharpList<global::Shared.SharedWithMe>.Cons(sharedWithMe.Value, FSharpList<global::Shared.SharedWithMe>.Empty));
+      }
       return AsyncPrimitives.MakeAsync<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>((FSharpFunc<AsyncActivation<FSharpMap<global::System.Guid, FSharpList<global::Shared.SharedWithMe>>>, AsyncReturn>)new CoreState.ReturnSharedWithMe(builderValue));
     }
     public global::System.Guid userId;
