@@ -370,10 +370,15 @@ namespace WelsaRen
 				if (this.@this.sendRequests)
 				{
 					// The read request is JSON for the locked position and count, prefixed with
-					// "!"; it is started without being awaited, so a send failure does not reach
-					// the callbacks passed in.
+					// "!"; it is started without being awaited, and a send failure unsubscribes the
+					// handler and reaches the callbacks passed in.
 					FSharpAsync<Unit> computation = this.@this.dc.SendMsg(string.Concat("!", Encode.Auto.toString<OpRequest>(4, new OpRequest(PathOp.Read, lockedPosition, count), null, FSharpOption<ExtraCoders>.Some(Config.extra), null)));
-					FSharpAsync.Start(computation, null);
+					FSharpFunc<Unit, Unit> removeHandler = new ReceiveFileDataRemoveHandler(this.@this, handler);
+					FSharpAsync.StartWithContinuations(computation,
+						FSharpFunc<Unit, Unit>.FromConverter(_ => null),
+						FSharpFunc<Exception, Unit>.FromConverter(e => { removeHandler.Invoke(null); return item2.Invoke(e); }),
+						FSharpFunc<OperationCanceledException, Unit>.FromConverter(c => { removeHandler.Invoke(null); return item3.Invoke(c); }),
+						null);
 				}
 				return null;
 			}
