@@ -440,9 +440,9 @@ namespace WelsaRen
       public override bool Invoke(string key)
       {
         // Trailing slashes are stripped from the path before matching, so "/mnt/" and "/mnt"
-        // select the same keys. A key that only extends the path's text also matches, e.g. path
-        // "/a" matches key "/ab".
-        return key.StartsWith(path.TrimEnd('/'));
+        // select the same keys. A key that only extends the path's text does not match, e.g.
+        // path "/a" does not match key "/ab".
+        return key == path.TrimEnd('/') || key.StartsWith(path.TrimEnd('/') + "/");
       }
     }
 
@@ -527,9 +527,9 @@ namespace WelsaRen
 
       public override bool Invoke(string arg00)
       {
-        // Plain prefix test on the raw key with no separator check. A path "/database" also
-        // matches a mount key "/data".
-        return this.path.StartsWith(arg00);
+        // Prefix test that requires the key to end at a separator. A path "/database" does not
+        // match a mount key "/data".
+        return this.path == arg00 || this.path.StartsWith(arg00.EndsWith("/") ? arg00 : arg00 + "/");
       }
     }
 
