@@ -108,7 +108,7 @@ public static partial class Dependencies
 
         public override FSharpOption<EntryTuple> Invoke(MountPair mount)
         {
-            if (!mount.Key.StartsWith(path))
+            if (!mount.Key.StartsWith(path) || (mount.Key.Length > path.Length && !path.EndsWith("/") && mount.Key[path.Length] != '/'))
             {
                 return null;
             }
