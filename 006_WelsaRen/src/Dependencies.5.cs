@@ -240,9 +240,9 @@ namespace WelsaRen {
       var from = pathResolver(pathFrom);
       var to = pathResolver(pathTo);
 
-      // StartsWith matches on raw text, so moving "/a" also picks up "/ab/file". The list is
+      // Only keys below "from" followed by a slash match, so moving "/a" leaves "/ab/file" alone. The list is
       // materialised first because the loop changes the dictionary.
-      var fileKeys = fileStore.Keys.Where(key => key.StartsWith(from)).ToList();
+      var fileKeys = fileStore.Keys.Where(key => key.StartsWith(from.TrimEnd('/') + "/")).ToList();
       for(int k=0; k< fileKeys.Count; k++) {
         var file_Entry = fileStore[fileKeys[k]];
         
@@ -252,7 +252,7 @@ namespace WelsaRen {
         
       }
 
-      var folderKeys = folderStore.Keys.Where(key => key.StartsWith(from)).ToList();
+      var folderKeys = folderStore.Keys.Where(key => key == from || key.StartsWith(from.TrimEnd('/') + "/")).ToList();
       // Longest keys first, so a nested folder is re-keyed before its parent. Each key is rebuilt
       // by swapping the "from" prefix for "to": moving "/a" to "/b" turns "/a/x" into "/b/x".
       folderKeys.Sort((a, b) => b.Length.CompareTo(a.Length)); //Used to sort by descending order by length of keys. Needed for the next loop.

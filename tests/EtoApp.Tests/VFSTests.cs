@@ -172,6 +172,25 @@ public sealed class VFSTests : IDisposable
     }
 
     [Fact]
+    public void ANameThatOnlyBeginsLikeAMountOrFolderIsNotInIt()
+    {
+        Run(vfs.CreateDirectory("/mem/ory"));
+        Run(vfs.CreateFile("/mem/ory/a.txt"));
+        Assert.False(Run(vfs.FileExists("/memory/a.txt")));
+
+        vfs.Mount("/memo", Dependencies.nullFS, null, null, null);
+        Assert.DoesNotContain(List("/mem"), entry => entry.TrimEnd('/') == "/mem/o");
+        Assert.False(Run(vfs.DirectoryExists("/me")));
+
+        IFS mem = new Dependencies.InMemoryFileSystem();
+        Run(mem.CreateDirectory("/a"));
+        Run(mem.CreateDirectory("/ab"));
+        Run(mem.CreateFile("/ab/f.txt"));
+        Run(mem.MoveDirectory("/a", "/c"));
+        Assert.True(Run(mem.FileExists("/ab/f.txt")));
+    }
+
+    [Fact]
     public void AMoveWithinOneMountIsLeftToItsFileSystem()
     {
         Run(vfs.CreateDirectory("/local/docs"));
