@@ -252,6 +252,8 @@ namespace WelsaRen
         // the same delegate instance.
         FSharpHandler<a> handler = listener.Value;
         ((IDelegateEvent<FSharpHandler<a>>)this.@event).AddHandler(handler);
+        IEvent<FSharpHandler<a>, a> source = this.@event;
+        cancelRequest.Token.Register(() => ((IDelegateEvent<FSharpHandler<a>>)source).RemoveHandler(handler));
         // A timeout of zero or less means waiting with no limit, which is how wait passes -1.
         if (this.timeout <= 0)
         {
