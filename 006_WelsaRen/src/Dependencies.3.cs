@@ -10,7 +10,8 @@ namespace WelsaRen
   {
     /// <summary>
     /// A move across two storages once the source is open as f1: the target, which must exist,
-    /// is opened on fs2, f1 is copied into it, and only then is pathFrom deleted on fs1.
+    /// is opened on fs2, f1 is copied into it, both are closed, and only then is pathFrom
+    /// deleted on fs1.
     /// </summary>
     [Serializable]
     internal sealed class bwe : FSharpFunc<IStream, FSharpAsync<Unit>>
@@ -34,7 +35,11 @@ namespace WelsaRen
         FSharpAsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
         return builder.Bind<IStream, Unit>(fs2.OpenFile(pathTo), FSharpFunc<IStream, FSharpAsync<Unit>>.FromConverter(f2 =>
           builder.Bind<Unit, Unit>(f1.CopyToAsync(f2, null, null, null, null, null), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
-            fs1.DeleteFile(pathFrom)))));
+          {
+            f1.Dispose();
+            f2.Dispose();
+            return fs1.DeleteFile(pathFrom);
+          }))));
       }
     }
 

@@ -31,9 +31,9 @@ namespace WelsaRen
                             // Different back-ends: the source stream is copied into the
                             // destination stream, with null for each optional argument of
                             // CopyToAsync.
-                            return BindAsync(fs1.Value.OpenFile(pathFrom), f1 =>
-                                BindAsync(fs2.Value.OpenFile(pathTo), f2 =>
-                                f1.CopyToAsync(f2, null, null, null, null, null)));
+                            return BindAsync(fs1.Value.OpenFile(pathFrom), f1 => UsingAsync(f1, src =>
+                                BindAsync(fs2.Value.OpenFile(pathTo), f2 => UsingAsync(f2, dst =>
+                                src.CopyToAsync(dst, null, null, null, null, null)))));
                         }
                         throw new Exception("One or more FS do not exist");
                     })));
@@ -51,10 +51,11 @@ namespace WelsaRen
                             // Every move streams the data, even on one back-end. The source is
                             // deleted only after the copy finishes, so a failed copy leaves the
                             // source in place.
-                            return BindAsync(fs1.Value.OpenFile(pathFrom), f1 =>
-                                BindAsync(fs2.Value.OpenFile(pathTo), f2 =>
-                                BindAsync(f1.CopyToAsync(f2, null, null, null, null, null), __ =>
-                                fs1.Value.DeleteFile(pathFrom))));
+                            return BindAsync(
+                                BindAsync(fs1.Value.OpenFile(pathFrom), f1 => UsingAsync(f1, src =>
+                                BindAsync(fs2.Value.OpenFile(pathTo), f2 => UsingAsync(f2, dst =>
+                                src.CopyToAsync(dst, null, null, null, null, null))))), __ =>
+                                fs1.Value.DeleteFile(pathFrom));
                         }
                         throw new Exception("One or more FS do not exist");
                     }));
@@ -72,6 +73,11 @@ namespace WelsaRen
             private static FSharpAsync<TResult> BindAsync<T, TResult>(FSharpAsync<T> computation, Func<T, FSharpAsync<TResult>> binder)
             {
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(computation, FuncConvert.FromFunc(binder));
+            }
+
+            private static FSharpAsync<TResult> UsingAsync<T, TResult>(T resource, Func<T, FSharpAsync<TResult>> binder) where T : IDisposable
+            {
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Using(resource, FuncConvert.FromFunc(binder));
             }
         }
     }
