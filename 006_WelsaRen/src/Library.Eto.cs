@@ -115,8 +115,8 @@ namespace WelsaRen
                     {
                         var byteId = receiver.Invoke(null);
                         var receivedId = byteId.Span.ToArray();
-                        // Only a length other than 16 is logged; execution still falls through and
-                        // the bytes are passed on to acceptClient.
+                        // A length other than 16 is logged and the id is skipped; the loop waits
+                        // for the next id.
                         if (receivedId.Length != 16)
                         {
                             CoreState.logEvent.Invoke(Shared.EventType.NewError(
@@ -124,6 +124,7 @@ namespace WelsaRen
                                 ExtraTopLevelOperators.PrintFormatToString(
                                     new PrintfFormat<FSharpFunc<byte[], string>, Unit, string, string, byte[]>("%A"))
                                     .Invoke(receivedId)));
+                            continue;
                         }
                         // Each client runs on its own started async, so this loop goes straight
                         // back to wait for the next id.
