@@ -185,7 +185,7 @@ namespace WelsaRen {
                                     beginOn,
                                     coreClient.Model.tryToken != null
                                         ? coreClient.Model.tryToken.Value.SharedWith
-                                        : default(FSharpSet<Guid>),
+                                        : SetModule.Empty<Guid>(),
                                     device.PublicKey,
                                     device.Name,
                                     default);
@@ -224,7 +224,7 @@ namespace WelsaRen {
                             // Removes every occurrence of the requested path from the listed
                             // location. Because the location was trimmed of slashes, a path given
                             // with a leading or trailing slash may not match.
-                            var currentLoc = localPath.Replace(path, "");
+                            var currentLoc = path == "" ? localPath : localPath.Replace(path, "");
                             return seqBuilder.Yield(new Tuple<string, EntryMetadata>(currentLoc, i.Item2));
                         }))))))));
 
@@ -252,8 +252,8 @@ namespace WelsaRen {
                     return builder.Return(registered.Value);
                 }
                 else {
-                    // An unregistered device yields a null async instead of a peer.
-                    return null;
+                    // An unregistered device raises an error instead of yielding a peer.
+                    throw new Exception("Not found");
                 }
             }
 #endif
