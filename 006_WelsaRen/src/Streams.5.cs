@@ -31,7 +31,7 @@ namespace WelsaRen
 			internal int bufCount; // How many valid bytes were in the buffer after last file read
 			internal long bufPos; // Where in the file we read the buffer 
 			internal long position;
-			internal bool backgroundCompleted;
+			internal bool backgroundCompleted = true;
 			internal FSharpAsync<Unit> currentBackgroundReadTask;
 
 
@@ -101,6 +101,7 @@ namespace WelsaRen
 					int read = await stream.ReadAsync(_buffer);
 					bufCount = read;
 					bufPos = position;
+					count = Math.Min(count, read);
 
 					_buffer.Slice(0, count).CopyTo(buffer);
 				}

@@ -137,9 +137,10 @@ namespace WelsaRen
         {
           this.@this.bufCount = read;
           this.@this.bufPos = this.@this.position;
-          this.@this._buffer.Slice(0, count).CopyTo(buffer);
-          this.@this.position = this.@this.position + count;
-          return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(count);
+          int n = Math.Min(count, read);
+          this.@this._buffer.Slice(0, n).CopyTo(buffer);
+          this.@this.position = this.@this.position + n;
+          return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(n);
         }));
       }
     }
