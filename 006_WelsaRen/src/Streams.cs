@@ -483,8 +483,8 @@ namespace WelsaRen
                 // Progress is reported as bytes read from the source since startPosition, after
                 // each write and read pair.
                 this.onCopy.Invoke(this.@this.Position - this.startPosition);
-                // A zero or negative nextRead means the limit was reached and the final chunk has
-                // been written, so the copy ends.
+                // A zero or negative nextRead means the limit or the source end was reached and the
+                // final chunk has been written, so the copy ends.
                 if (this.nextRead > 0)
                 {
                     // Flipping the index swaps the roles of the two buffers, so the one just read
@@ -552,22 +552,23 @@ namespace WelsaRen
                 int len = (int)global::System.Math.Min(this.endPosition - this.@this.Position, (long)this.bufferLength);
                 global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> firstTask;
                 var blank = default(ArrayCollector<FSharpAsync<Unit>>);
+                var readCount = new FSharpRef<int>(0);
                 // Writes the chunk already read into the current buffer while the next chunk is
                 // read into the other buffer, so the read and the write never share memory.
                 blank.Add(this.s.WriteAsync(this.buffers[this.index.contents].Slice(0, this.read)));
                 // With only one buffer, or nothing left to read, the read is skipped and a no-op
                 // takes its place, so the parallel pair still has two members.
                 if ((len > 0) && (this.buffers.Length > 1))
-                    blank.Add(FSharpAsync.Ignore<int>(this.@this.ReadAsync(this.buffers[this.index.contents ^ 1].Slice(0, len))));
+                    blank.Add(ExtraTopLevelOperators.DefaultAsyncBuilder.Bind<int, Unit>(this.@this.ReadAsync(this.buffers[this.index.contents ^ 1].Slice(0, len)), FSharpFunc<int, FSharpAsync<Unit>>.FromConverter(n => { readCount.contents = n; return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); })));
                 else
                     blank.Add(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(global::WelsaRen.Streams.ZeroStep.Instance));
                 IEnumerable<FSharpAsync<Unit>> tasks = blank.Close();
                 // Both operations must finish before ContinueCopy swaps buffers. Otherwise the
                 // next read could overwrite data the write is still using.
                 firstTask = FSharpAsync.Ignore<Unit[]>(FSharpAsync.Parallel<Unit>(tasks, (FSharpOption<int>)null));
-                // len is passed as the byte count for the next write, which assumes ReadAsync
-                // filled the whole slice, because the number of bytes it returns is ignored.
-                FSharpFunc<Unit, FSharpAsync<Unit>> secTask = new global::WelsaRen.Streams.ContinueCopy(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, len);
+                // The number of bytes ReadAsync returned is passed as the byte count for the next
+                // write, so a short read writes only the bytes actually read.
+                FSharpFunc<Unit, FSharpAsync<Unit>> secTask = FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(u => new global::WelsaRen.Streams.ContinueCopy(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, readCount.contents).Invoke(u));
                 return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Unit>(new global::WelsaRen.Streams.BindCopyStep(firstTask, secTask));
             }
         }
@@ -599,7 +600,7 @@ namespace WelsaRen
                 this.buffers = buffers;
             }
 
-            public override Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::System.Int32 _arg1) => global::WelsaRen.Streams.copyChunk(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, this.len);
+            public override Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::System.Int32 _arg1) => global::WelsaRen.Streams.copyChunk(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, _arg1);
         }
 
         [global::System.Serializable]

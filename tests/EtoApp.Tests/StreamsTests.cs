@@ -52,4 +52,15 @@ public class StreamsTests
         Assert.Equal(0, Run(stream.ReadAsync(new byte[3])));
         Assert.Equal(10, stream.Position);
     }
+
+    [Fact]
+    public void CopyEndsAtTheSourceEndWhenTheLimitRunsPastIt()
+    {
+        var data = new byte[40];
+        new Random(7).NextBytes(data);
+        var target = new Streams.MemoryStream(7000, new List<Memory<byte>>());
+        var copy = new Streams.SimpleMemoryStream(new Memory<byte>(data)).CopyToAsync(target, null, null, FSharpOption<long>.Some(100), FSharpOption<int>.Some(16), null);
+        Assert.True(FSharpAsync.StartAsTask(copy, null, null).Wait(TimeSpan.FromSeconds(10)));
+        Assert.Equal(data, Run(Streams.streamToBytes(target)));
+    }
 }
