@@ -697,7 +697,7 @@ namespace WelsaRen
             {
                 byte[] bytes = new byte[(int)this.stream.Length];
                 this.stream.Position = 0L;
-                global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> read = global::Microsoft.FSharp.Control.FSharpAsync.Ignore<int>(this.stream.ReadAsync(new global::System.Memory<byte>(bytes)));
+                global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> read = ReadAll(this.stream, new global::System.Memory<byte>(bytes));
                 return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Bind<global::Microsoft.FSharp.Core.Unit, byte[]>(read, global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<byte[]>>.FromConverter(_ => global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Return<byte[]>(bytes)));
             }
         }

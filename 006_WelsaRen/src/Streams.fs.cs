@@ -20,11 +20,21 @@ namespace WelsaRen
                 byte[] bytes = new byte[(int)stream.Length];
                 Memory<byte> memory = new Memory<byte>(bytes);
                 stream.Position = 0L;
-                // Only one ReadAsync is awaited and its count is dropped, so the buffer may be
-                // only partly filled.
-                FSharpAsync<Unit> read = FSharpAsync.Ignore(stream.ReadAsync(memory));
+                // ReadAsync is repeated until the buffer is full or the stream reports no more bytes.
+                FSharpAsync<Unit> read = ReadAll(stream, memory);
                 return builder.Bind(read, FSharpFunc<Unit, FSharpAsync<byte[]>>.FromConverter(__ => builder.Return(bytes)));
             }));
+        }
+
+        private static FSharpAsync<Unit> ReadAll(IStream stream, Memory<byte> memory)
+        {
+            var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
+            if (memory.Length == 0)
+            {
+                return builder.Zero();
+            }
+            return builder.Bind(stream.ReadAsync(memory), FSharpFunc<int, FSharpAsync<Unit>>.FromConverter(n =>
+                n <= 0 ? builder.Zero() : ReadAll(stream, memory.Slice(n))));
         }
     }
 }
