@@ -544,9 +544,14 @@ namespace WelsaRen
           type = (_arg1.Type.Tag == 0) ? SIPSorcery.Net.RTCSdpType.offer : SIPSorcery.Net.RTCSdpType.answer
         };
 
-        // The result of setRemoteDescription is not awaited or checked here; the returned async
-        // completes at once, so callers cannot see a rejected description through it.
-        local.setRemoteDescription(anon);
+        // The result of setRemoteDescription is checked here; a rejected description raises an
+        // exception, so callers see the failure through the returned async.
+        SIPSorcery.Net.SetDescriptionResultEnum result = local.setRemoteDescription(anon);
+
+        if (result != SIPSorcery.Net.SetDescriptionResultEnum.OK)
+        {
+          throw new InvalidOperationException("setRemoteDescription failed: " + result);
+        }
 
         // Zero is an async that finishes immediately with unit, so awaiting this never waits on
         // the remote description being applied.

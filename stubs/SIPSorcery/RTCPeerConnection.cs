@@ -169,25 +169,25 @@ namespace SIPSorcery.Net
             }
         }
 
-        /// <summary>Throws ArgumentException for a description it can't read and
-        /// InvalidOperationException when the description does not fit the signalling state.</summary>
-        public void setRemoteDescription(RTCSessionDescriptionInit init)
+        /// <summary>Error for a description it can't read or one that does not fit the
+        /// signalling state.</summary>
+        public SetDescriptionResultEnum setRemoteDescription(RTCSessionDescriptionInit init)
         {
             if (init == null || !ParseSdp(init.sdp, out var ufrag, out var port) || ufrag == _ufrag)
-                throw new ArgumentException("Not a description this stand-in can read.");
+                return SetDescriptionResultEnum.Error;
             lock (Lock)
             {
                 if (init.type == RTCSdpType.offer)
                 {
                     if (_signalingState != RTCSignalingState.stable && _signalingState != RTCSignalingState.have_remote_offer)
-                        throw new InvalidOperationException("Cannot set a remote offer in state " + _signalingState + ".");
+                        return SetDescriptionResultEnum.Error;
                     if (_role == Role.None) _role = Role.Answerer;
                     _signalingState = RTCSignalingState.have_remote_offer;
                 }
                 else
                 {
                     if (_signalingState != RTCSignalingState.have_local_offer)
-                        throw new InvalidOperationException("Cannot set a remote answer in state " + _signalingState + ".");
+                        return SetDescriptionResultEnum.Error;
                     _signalingState = RTCSignalingState.stable;
                 }
                 _remoteSet = true;
@@ -195,6 +195,7 @@ namespace SIPSorcery.Net
                 if (port > 0 && _remotePort == 0) _remotePort = port;
                 MaybeConnect();
             }
+            return SetDescriptionResultEnum.OK;
         }
 
         /// <summary>Only loopback candidates are used; others are ignored.</summary>

@@ -6,6 +6,8 @@ namespace SIPSorcery.Net
 {
     public enum RTCSdpType { answer = 0, offer = 1 }
 
+    public enum SetDescriptionResultEnum { OK, Error }
+
     public enum RTCSignalingState { stable, have_local_offer, have_remote_offer, have_local_pranswer, have_remote_pranswer, closed }
 
     public enum RTCIceGatheringState { @new, gathering, complete }
