@@ -233,7 +233,7 @@ namespace WelsaRen
       public FSharpAsync<Unit> SendMsg(string msg)
       {
         FSharpAsync<Unit> action1 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SendString(this, msg));
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bqs(this, action1));
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new RunOnProcessor(this, action1));
       }
       /// <summary>
       /// This is fire-and-forget. The signed send is started with FSharpAsync.Start and no
@@ -242,18 +242,18 @@ namespace WelsaRen
       /// </summary>
       public void SendPeerMsg(byte[] privateKey, PeerMsg msg)
       {
-        FSharpAsync<Unit> action = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new brf(this, privateKey, msg));
+        FSharpAsync<Unit> action = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SafeSignAndSend(this, privateKey, msg));
         FSharpAsync.Start(action, null);
       }
       /// <summary>
-      /// Nothing is sent until the returned async is started. The delayed inner workflow wav is
+      /// Nothing is sent until the returned async is started. The delayed inner workflow sendBinary is
       /// passed to the outer step together with the buffer, so both see the same ReadOnlyMemory,
       /// and the bytes it refers to must stay unchanged until the send finishes.
       /// </summary>
       public FSharpAsync<Unit> SendPeerBinary(ReadOnlyMemory<byte> binary)
       {
-        FSharpAsync<Unit> wav = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new brj(this, binary));
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new brr(this, binary, wav));
+        FSharpAsync<Unit> sendBinary = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new SendBinary(this, binary));
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new RunBinaryOnProcessor(this, binary, sendBinary));
       }
     }
     /// <summary>

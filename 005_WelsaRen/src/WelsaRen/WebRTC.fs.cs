@@ -22,16 +22,16 @@ namespace WelsaRen {
     }
 
     [global::System.Serializable]
-    internal sealed class bqp : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>, global::Microsoft.FSharp.Control.AsyncReturn> {
+    internal sealed class ProcessorDone : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>, global::Microsoft.FSharp.Control.AsyncReturn> {
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal bqp() {
+      internal ProcessorDone() {
       }
 
       public override global::Microsoft.FSharp.Control.AsyncReturn Invoke(global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit> ctxt) {
         return global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>.Success(ctxt, (global::Microsoft.FSharp.Core.Unit)null);
       }
 
-      internal static readonly global::WelsaRen.WebRTC.bqp dkn = new global::WelsaRen.WebRTC.bqp();
+      internal static readonly global::WelsaRen.WebRTC.ProcessorDone Instance = new global::WelsaRen.WebRTC.ProcessorDone();
     }
 
     [global::System.Serializable]
@@ -68,11 +68,11 @@ namespace WelsaRen {
     }
 
     [global::System.Serializable]
-    internal sealed class bqs : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class RunOnProcessor : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> op;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal bqs(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> op) {
+      internal RunOnProcessor(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> op) {
         this.@this = @this;
         this.op = op;
       }
@@ -192,10 +192,10 @@ namespace WelsaRen {
     }
 
     [global::System.Serializable]
-    internal sealed class bra : global::Microsoft.FSharp.Core.FSharpFunc<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class SendSignedPeerMsg : global::Microsoft.FSharp.Core.FSharpFunc<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal bra(global::WelsaRen.WebRTC.RTCDataChannelBase @this) {
+      internal SendSignedPeerMsg(global::WelsaRen.WebRTC.RTCDataChannelBase @this) {
         this.@this = @this;
       }
 
@@ -225,12 +225,12 @@ namespace WelsaRen {
     }
 
     [global::System.Serializable]
-    internal sealed class brc : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class SignAndSend : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public byte[] privateKey;
       public global::WelsaRen.WebRTC.PeerMsg msg;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal brc(global::WelsaRen.WebRTC.RTCDataChannelBase @this, byte[] privateKey, global::WelsaRen.WebRTC.PeerMsg msg) {
+      internal SignAndSend(global::WelsaRen.WebRTC.RTCDataChannelBase @this, byte[] privateKey, global::WelsaRen.WebRTC.PeerMsg msg) {
         this.@this = @this;
         this.privateKey = privateKey;
         this.msg = msg;
@@ -238,7 +238,7 @@ namespace WelsaRen {
 
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
         global::Microsoft.FSharp.Control.FSharpAsync<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>> computation = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>>(new global::WelsaRen.WebRTC.SignMessage(privateKey, msg));
-        global::Microsoft.FSharp.Core.FSharpFunc<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder = new global::WelsaRen.WebRTC.bra(@this);
+        global::Microsoft.FSharp.Core.FSharpFunc<global::Shared.Security.SignedMessage<global::WelsaRen.WebRTC.PeerMsg>, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder = new global::WelsaRen.WebRTC.SendSignedPeerMsg(@this);
         return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.BindSigned(computation, binder));
       }
     }
@@ -250,7 +250,7 @@ namespace WelsaRen {
       }
 
       public override global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> Invoke(global::System.Exception exn) {
-        return global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>>.Some(global::WelsaRen.WebRTC.djf(exn));
+        return global::Microsoft.FSharp.Core.FSharpOption<global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>>.Some(global::WelsaRen.WebRTC.PrintSendError(exn));
       }
 
       internal static readonly global::WelsaRen.WebRTC.HandleSendError Instance = new global::WelsaRen.WebRTC.HandleSendError();
@@ -271,57 +271,57 @@ namespace WelsaRen {
     }
 
     [global::System.Serializable]
-    internal sealed class brf : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class SafeSignAndSend : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public byte[] privateKey;
       public global::WelsaRen.WebRTC.PeerMsg msg;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal brf(global::WelsaRen.WebRTC.RTCDataChannelBase @this, byte[] privateKey, global::WelsaRen.WebRTC.PeerMsg msg) {
+      internal SafeSignAndSend(global::WelsaRen.WebRTC.RTCDataChannelBase @this, byte[] privateKey, global::WelsaRen.WebRTC.PeerMsg msg) {
         this.@this = @this;
         this.privateKey = privateKey;
         this.msg = msg;
       }
 
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
-        global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.brc(@this, privateKey, msg));
+        global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation = global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.SignAndSend(@this, privateKey, msg));
         return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.TryWithSend(computation));
       }
     }
 
     [global::System.Serializable]
-    internal sealed class brg : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>, global::Microsoft.FSharp.Control.AsyncReturn> {
+    internal sealed class BinarySendDone : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>, global::Microsoft.FSharp.Control.AsyncReturn> {
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal brg() {
+      internal BinarySendDone() {
       }
 
       public override global::Microsoft.FSharp.Control.AsyncReturn Invoke(global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit> ctxt) {
         return global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>.Success(ctxt, (global::Microsoft.FSharp.Core.Unit)null);
       }
 
-      internal static readonly global::WelsaRen.WebRTC.brg dks = new global::WelsaRen.WebRTC.brg();
+      internal static readonly global::WelsaRen.WebRTC.BinarySendDone Instance = new global::WelsaRen.WebRTC.BinarySendDone();
     }
 
     [global::System.Serializable]
-    internal sealed class brh : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class AfterBinarySend : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal brh() {
+      internal AfterBinarySend() {
       }
 
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
-        return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(global::WelsaRen.WebRTC.brg.dks);
+        return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(global::WelsaRen.WebRTC.BinarySendDone.Instance);
       }
 
-      internal static readonly global::WelsaRen.WebRTC.brh dkt = new global::WelsaRen.WebRTC.brh();
+      internal static readonly global::WelsaRen.WebRTC.AfterBinarySend Instance = new global::WelsaRen.WebRTC.AfterBinarySend();
     }
 
     [global::System.Serializable]
-    internal sealed partial class bri : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>, global::Microsoft.FSharp.Control.AsyncReturn> {
+    internal sealed partial class AwaitBinarySend : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Control.AsyncActivation<global::Microsoft.FSharp.Core.Unit>, global::Microsoft.FSharp.Control.AsyncReturn> {
       [global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation;
       [global::System.Diagnostics.DebuggerBrowsable (global::System.Diagnostics.DebuggerBrowsableState.Never)]
       public global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal bri(global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation, global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder) {
+      internal AwaitBinarySend(global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation, global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> binder) {
         this.computation = computation;
         this.binder = binder;
       }
@@ -335,18 +335,18 @@ namespace WelsaRen {
     /// The inner step of SendPeerBinary: sends the bytes, then completes with unit.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class brj : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class SendBinary : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public global::System.ReadOnlyMemory<byte> binary;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal brj(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::System.ReadOnlyMemory<byte> binary) {
+      internal SendBinary(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::System.ReadOnlyMemory<byte> binary) {
         this.@this = @this;
         this.binary = binary;
       }
 
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
         global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> computation = @this.SendAsync(binary);
-        return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.bri(computation, global::WelsaRen.WebRTC.brh.dkt));
+        return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.AwaitBinarySend(computation, global::WelsaRen.WebRTC.AfterBinarySend.Instance));
       }
     }
 
@@ -374,19 +374,19 @@ namespace WelsaRen {
     /// The outer step of SendPeerBinary: queues the send on the processor and waits for it.
     /// </summary>
     [global::System.Serializable]
-    internal sealed class brr : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
+    internal sealed class RunBinaryOnProcessor : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit>> {
       public global::WelsaRen.WebRTC.RTCDataChannelBase @this;
       public global::System.ReadOnlyMemory<byte> binary;
-      public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> wav;
+      public global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> sendBinary;
       [global::System.Diagnostics.DebuggerNonUserCode]
-      internal brr(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::System.ReadOnlyMemory<byte> binary, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> wav) {
+      internal RunBinaryOnProcessor(global::WelsaRen.WebRTC.RTCDataChannelBase @this, global::System.ReadOnlyMemory<byte> binary, global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> sendBinary) {
         this.@this = @this;
         this.binary = binary;
-        this.wav = wav;
+        this.sendBinary = sendBinary;
       }
 
       public override global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> Invoke(global::Microsoft.FSharp.Core.Unit unitVar) {
-        global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>> computation = @this.processor.PostAndAsyncReply<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>>(new global::WelsaRen.WebRTC.RequestWithOp(wav), (global::Microsoft.FSharp.Core.FSharpOption<int>)null);
+        global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>> computation = @this.processor.PostAndAsyncReply<global::Microsoft.FSharp.Core.FSharpChoice<global::Microsoft.FSharp.Core.Unit, global::System.Exception>>(new global::WelsaRen.WebRTC.RequestWithOp(sendBinary), (global::Microsoft.FSharp.Core.FSharpOption<int>)null);
         return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<global::Microsoft.FSharp.Core.Unit>(new global::WelsaRen.WebRTC.BindReply(computation, new global::WelsaRen.WebRTC.ReportBinarySendError(binary)));
       }
     }
@@ -394,7 +394,7 @@ namespace WelsaRen {
     /// <summary>
     /// Error printer of SendPeerMsg: a failed sign or send is printed and goes no further.
     /// </summary>
-    internal static global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> djf(global::System.Exception exn) {
+    internal static global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> PrintSendError(global::System.Exception exn) {
       global::Microsoft.FSharp.Core.PrintfModule.PrintFormatLineToTextWriter<global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Microsoft.FSharp.Core.Unit>>(global::System.Console.Out, new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.FSharpFunc<global::System.Exception, global::Microsoft.FSharp.Core.Unit>, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit, global::System.Exception>("Error sending the message: %A")).Invoke(exn);
       return global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
     }
