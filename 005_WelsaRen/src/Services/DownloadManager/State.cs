@@ -159,7 +159,7 @@ namespace Services.DownloadManager
                 // repeats AddDownload with the same source, destination and name.
                 var defaultCmd = Types.Msg.NewAddDownload(Types.FileSource.NewPath(copyFrom), downloadTo, name);
                 // Any exception while checking or reading the source is turned into a message by
-                // ckt, so the command always yields a message for newDownloadId.
+                // lookupFailed, so the command always yields a message for newDownloadId.
                 var aCmd = Delay(() => AsyncBuilder.TryWith(
                     Delay(() => Bind(dependencies.core.Model.dds.FileExists(copyFrom), fExists =>
                         // If the file exists at the local path, then it is a local file not a remote one
@@ -167,7 +167,7 @@ namespace Services.DownloadManager
                             ? Bind(dependencies.core.Model.dds.GetFileMetadata(copyFrom), metadata =>
                                 AsyncBuilder.Return(Types.Msg.NewInfoGathered(newDownloadId, metadata.Size, false)))
                             : AsyncBuilder.Return(Types.Msg.NewErrorDownload(newDownloadId, new Exception("File does not exist"))))),
-                    Fun<Exception, FSharpAsync<Types.Msg>>(exn => ckt(newDownloadId, exn))));
+                    Fun<Exception, FSharpAsync<Types.Msg>>(exn => lookupFailed(newDownloadId, exn))));
 
                 // FromContinuations hands raceTimeout only the success continuation; the error and
                 // cancel continuations are never used here.
@@ -209,7 +209,7 @@ namespace Services.DownloadManager
             var runner = Delay(() => Bind(FSharpAsync.SwitchToNewThread(), _ =>
                 AsyncBuilder.TryWith(
                     Delay(() => aCmd),
-                    Fun<Exception, FSharpAsync<Types.Msg>>(exn => cku(defaultCmd, exn)))));
+                    Fun<Exception, FSharpAsync<Types.Msg>>(exn => lookupFallback(defaultCmd, exn)))));
 
             // The timer is started with cancelTimeout's token, so once the request finishes first
             // the sleep is cancelled and this block does not run.
@@ -239,7 +239,7 @@ namespace Services.DownloadManager
                     }
                     return AsyncBuilder.Zero();
                 })),
-                Fun<Exception, FSharpAsync<Unit>>(exn => ckv(defaultCmd, success, cancelTimeout, cancelRequest, exn)))), null);
+                Fun<Exception, FSharpAsync<Unit>>(exn => requestFailed(defaultCmd, success, cancelTimeout, cancelRequest, exn)))), null);
 
             return null;
         }
@@ -247,21 +247,21 @@ namespace Services.DownloadManager
         /// <summary>
         /// A failed look-up of a source becomes the error of that download.
         /// </summary>
-        private static FSharpAsync<Types.Msg> ckt(Guid id, Exception exn) =>
+        private static FSharpAsync<Types.Msg> lookupFailed(Guid id, Exception exn) =>
             AsyncBuilder.Return(Types.Msg.NewErrorDownload(id, exn));
 
         /// <summary>
         /// A look-up that throws past its own handler reports the fallback message, as a timeout
         /// does.
         /// </summary>
-        private static FSharpAsync<Types.Msg> cku(Types.Msg defaultCmd, Exception exn) =>
+        private static FSharpAsync<Types.Msg> lookupFallback(Types.Msg defaultCmd, Exception exn) =>
             AsyncBuilder.Return(defaultCmd);
 
         /// <summary>
         /// A failure on the request side reports the fallback message, once, unless the timeout has
         /// already reported.
         /// </summary>
-        private static FSharpAsync<Unit> ckv(Types.Msg defaultCmd, FSharpFunc<Types.Msg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn)
+        private static FSharpAsync<Unit> requestFailed(Types.Msg defaultCmd, FSharpFunc<Types.Msg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn)
         {
             if (!cancelRequest.IsCancellationRequested)
             {
@@ -274,7 +274,7 @@ namespace Services.DownloadManager
         /// <summary>
         /// A copy that throws marks its download as failed.
         /// </summary>
-        private static FSharpAsync<Unit> clc(Guid id, FSharpFunc<Types.Msg, Unit> dispatch, Exception exn)
+        private static FSharpAsync<Unit> copyFailed(Guid id, FSharpFunc<Types.Msg, Unit> dispatch, Exception exn)
         {
             dispatch.Invoke(Types.Msg.NewErrorDownload(id, exn));
             return AsyncBuilder.Zero();
@@ -511,7 +511,7 @@ namespace Services.DownloadManager
                         {
                             var run = Delay(() => AsyncBuilder.TryWith(
                                 Delay(() => Bind(FSharpAsync.SwitchToNewThread(), _ => copyDownload(dependencies, id, d, dispatch))),
-                                Fun<Exception, FSharpAsync<Unit>>(exn => clc(id, dispatch, exn))));
+                                Fun<Exception, FSharpAsync<Unit>>(exn => copyFailed(id, dispatch, exn))));
                             FSharpAsync.StartImmediate(run, FSharpOption<CancellationToken>.Some(cts.Token));
                             return null;
                         }),
