@@ -437,10 +437,10 @@ internal static partial class AsyncHelpers {
     /// After the wait for the internet, the wait starts again.
     /// </summary>
     [Serializable]
-    internal sealed class el : FSharpFunc<Unit, FSharpAsync<Unit>> {
+    internal sealed class WaitForInternetAgain : FSharpFunc<Unit, FSharpAsync<Unit>> {
         public WelsaRenService service;
 
-        internal el(WelsaRenService service) {
+        internal WaitForInternetAgain(WelsaRenService service) {
             this.service = service;
         }
 

@@ -42,9 +42,9 @@ namespace AsyncInterop {
     internal static FSharpAsync<Unit> WaitForConnectionAsync(Service.WelsaRenService service, Exception error) {
       Console.Out.WriteLine("Waiting for internet connection...");
       // FSharpAsync.Sleep takes milliseconds: 10000 = ten seconds of non-blocking delay before
-      // continuing with the service through el.
+      // continuing with the service through WaitForInternetAgain.
       FSharpAsync<Unit> pause = FSharpAsync.Sleep(10000);
-      return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(pause, new el(service));
+      return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(pause, new WaitForInternetAgain(service));
     }
 
     /// <summary>
