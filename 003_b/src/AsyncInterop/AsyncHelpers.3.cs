@@ -274,15 +274,15 @@ namespace AsyncInterop {
     }
     [global::System.Serializable]
     internal sealed class UnmountHandler : global::Microsoft.FSharp.Core.FSharpFunc<global::System.EventArgs, global::Microsoft.FSharp.Core.Unit> {
-      public global::Service.QuickFileService fqfs;
+      public global::Service.QuickFileService quickFileService;
       [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal UnmountHandler(global::Service.QuickFileService fqfs) {
-        this.fqfs = fqfs;
+      internal UnmountHandler(global::Service.QuickFileService quickFileService) {
+        this.quickFileService = quickFileService;
       }
       public override global::Microsoft.FSharp.Core.Unit Invoke(global::System.EventArgs _arg6) {
         global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.Unit, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit> clo330 = new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.Unit, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit>("Unmounting");
         global::Microsoft.FSharp.Core.PrintfModule.PrintFormatLineToTextWriter<global::Microsoft.FSharp.Core.Unit>(global::System.Console.Out, clo330);
-        ((global::System.IDisposable)this.fqfs).Dispose();
+        ((global::System.IDisposable)this.quickFileService).Dispose();
         global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.Unit, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit> clo334 = new global::Microsoft.FSharp.Core.PrintfFormat<global::Microsoft.FSharp.Core.Unit, global::System.IO.TextWriter, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Core.Unit>("Unmounted");
         return global::Microsoft.FSharp.Core.PrintfModule.PrintFormatLineToTextWriter<global::Microsoft.FSharp.Core.Unit>(global::System.Console.Out, clo334);
       }
