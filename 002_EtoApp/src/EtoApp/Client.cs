@@ -188,8 +188,8 @@ namespace EtoApp
                 // The timer is referenced only from this closure, and this step runs after the
                 // endless loop. Referencing it here keeps the timer reachable for as long as the
                 // loop runs, so it is not collected and the pings keep firing.
-                FSharpAsync<Unit> part_c00000f1_ab1f_4698_a195_b2f32018b7d9 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new App.KeepTimerAlive(aggTimer));
-                FSharpFunc<Unit, FSharpAsync<Unit>> part2Continuation = new App.ReturnComputation3(part_c00000f1_ab1f_4698_a195_b2f32018b7d9);
+                FSharpAsync<Unit> keepTimerAlive = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new App.KeepTimerAlive(aggTimer));
+                FSharpFunc<Unit, FSharpAsync<Unit>> part2Continuation = new App.ReturnComputation3(keepTimerAlive);
 
                 return AsyncPrimitives.MakeAsync(new App.BindAsync(repeat, part2Continuation));
             }
