@@ -167,17 +167,15 @@ namespace EtoApp
             }
             public override FSharpAsync<Unit> Invoke(Unit _arg32)
             {
-                System.Timers.Timer aggTimer;
-                System.Timers.Timer obj_8 = new System.Timers.Timer();
+                System.Timers.Timer aggTimer = new System.Timers.Timer();
                 // The interval is in milliseconds: 10000.0 means one ping every 10 seconds.
-                obj_8.Interval = 10000.0;
+                aggTimer.Interval = 10000.0;
                 // With AutoReset true, the timer fires again after every interval until it is
                 // stopped, not just once.
-                obj_8.AutoReset = true;
+                aggTimer.AutoReset = true;
                 // The handler is attached before the timer is enabled, so the first tick cannot be
                 // missed. Elapsed handlers run on thread-pool threads, not on the loop thread.
-                Microsoft.FSharp.Control.CommonExtensions.AddToObservable<ElapsedEventArgs>(Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<ElapsedEventHandler, ElapsedEventArgs>(new EtoApp.App.TimerElapsedAdder(obj_8), new EtoApp.App.TimerElapsedRemover(obj_8), EtoApp.App.ElapsedHandlerFactory.Factory), new EtoApp.App.ElapsedPublisher(pClient));
-                aggTimer = obj_8;
+                Microsoft.FSharp.Control.CommonExtensions.AddToObservable<ElapsedEventArgs>(Microsoft.FSharp.Core.CompilerServices.RuntimeHelpers.CreateEvent<ElapsedEventHandler, ElapsedEventArgs>(new EtoApp.App.TimerElapsedAdder(aggTimer), new EtoApp.App.TimerElapsedRemover(aggTimer), EtoApp.App.ElapsedHandlerFactory.Factory), new EtoApp.App.ElapsedPublisher(pClient));
                 // Enabling the timer starts the 10-second countdown; the first ping goes out one
                 // interval from now, not immediately.
                 aggTimer.Enabled = true;
