@@ -226,7 +226,7 @@ namespace EtoApp
         [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Auto, CharSet = global::System.Runtime.InteropServices.CharSet.Auto)]
         [global::System.Runtime.CompilerServices.SpecialName]
         [CompilationMapping(SourceConstructFlags.Closure)]
-        internal sealed class CoreClient2 : ICoreClient<CoreModel, CoreMsg>
+        internal sealed class CoreClientProxy : ICoreClient<CoreModel, CoreMsg>
         {
             public FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>> msgEvents;
 
@@ -240,7 +240,7 @@ namespace EtoApp
 
             public FSharpRef<CoreModel> model;
 
-            internal CoreClient2(FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>> msgEvents, FSharpEvent<Tuple<CoreModel, Exception>> errorEvents, Cloudtoid.Interprocess.ISubscriber sServer, Cloudtoid.Interprocess.IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, FSharpRef<CoreModel> model)
+            internal CoreClientProxy(FSharpEvent<Tuple<CoreModel, CoreModel, CoreMsg>> msgEvents, FSharpEvent<Tuple<CoreModel, Exception>> errorEvents, Cloudtoid.Interprocess.ISubscriber sServer, Cloudtoid.Interprocess.IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, FSharpRef<CoreModel> model)
             {
                 this.msgEvents = msgEvents;
                 this.errorEvents = errorEvents;
@@ -399,7 +399,7 @@ namespace EtoApp
 
             public override FSharpAsync<Unit> Invoke(Unit _arg34)
             {
-                ICoreClient<CoreModel, CoreMsg> implTemp = new CoreClient2(this.msgEvents, this.errorEvents, this.sServer, this.pClient, this.callbackDictionary, this.model);
+                ICoreClient<CoreModel, CoreMsg> implTemp = new CoreClientProxy(this.msgEvents, this.errorEvents, this.sServer, this.pClient, this.callbackDictionary, this.model);
 
                 ICoreClient<CoreModel, CoreMsg> implResult = implTemp;
                 // The global event logger is replaced before the client is published, so every
