@@ -399,9 +399,7 @@ namespace EtoApp
 
             public override FSharpAsync<Unit> Invoke(Unit _arg34)
             {
-                ICoreClient<CoreModel, CoreMsg> implTemp = new CoreClientProxy(this.msgEvents, this.errorEvents, this.sServer, this.pClient, this.callbackDictionary, this.model);
-
-                ICoreClient<CoreModel, CoreMsg> implResult = implTemp;
+                ICoreClient<CoreModel, CoreMsg> implResult = new CoreClientProxy(this.msgEvents, this.errorEvents, this.sServer, this.pClient, this.callbackDictionary, this.model);
                 // The global event logger is replaced before the client is published, so every
                 // event logged through the new client sees its model.
                 WelsaRen.CoreState.logEvent = new EventLogger(implResult);
