@@ -445,9 +445,9 @@ public static partial class App
         }
     }
 
-    internal sealed partial class CheckSourceExists
+    internal sealed partial class CopyFileWorkflow
     {
-        internal CheckSourceExists(IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, IMountableFileSystem localVFS, IMountableFileSystem @this, string pathFrom, string pathTo)
+        internal CopyFileWorkflow(IPublisher pClient, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, IMountableFileSystem localVFS, IMountableFileSystem @this, string pathFrom, string pathTo)
         {
             this.pClient = pClient;
             this.callbackDictionary = callbackDictionary;
@@ -458,9 +458,9 @@ public static partial class App
         }
     }
 
-    internal sealed partial class MoveFileClosureState
+    internal sealed partial class MoveFileWorkflow
     {
-        internal MoveFileClosureState(Cloudtoid.Interprocess.IPublisher pClient, System.Collections.Generic.Dictionary<System.Guid,System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object,Microsoft.FSharp.Core.Unit>,Microsoft.FSharp.Core.FSharpFunc<System.Exception,Microsoft.FSharp.Core.Unit>>> callbackDictionary, WelsaRen.Dependencies.IMountableFileSystem localVFS, WelsaRen.Dependencies.IMountableFileSystem @this, string pathFrom, string pathTo)
+        internal MoveFileWorkflow(Cloudtoid.Interprocess.IPublisher pClient, System.Collections.Generic.Dictionary<System.Guid,System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object,Microsoft.FSharp.Core.Unit>,Microsoft.FSharp.Core.FSharpFunc<System.Exception,Microsoft.FSharp.Core.Unit>>> callbackDictionary, WelsaRen.Dependencies.IMountableFileSystem localVFS, WelsaRen.Dependencies.IMountableFileSystem @this, string pathFrom, string pathTo)
         {
             this.pClient = pClient;
             this.callbackDictionary = callbackDictionary;
@@ -471,9 +471,9 @@ public static partial class App
         }
     }
 
-    internal sealed partial class CheckSourceExists2
+    internal sealed partial class CheckMoveTargetExists
     {
-        internal CheckSourceExists2(Cloudtoid.Interprocess.IPublisher pClient, System.Collections.Generic.Dictionary<System.Guid,System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object,Microsoft.FSharp.Core.Unit>,Microsoft.FSharp.Core.FSharpFunc<System.Exception,Microsoft.FSharp.Core.Unit>>> callbackDictionary, WelsaRen.Dependencies.IMountableFileSystem localVFS, WelsaRen.Dependencies.IMountableFileSystem @this, string pathFrom, string pathTo)
+        internal CheckMoveTargetExists(Cloudtoid.Interprocess.IPublisher pClient, System.Collections.Generic.Dictionary<System.Guid,System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object,Microsoft.FSharp.Core.Unit>,Microsoft.FSharp.Core.FSharpFunc<System.Exception,Microsoft.FSharp.Core.Unit>>> callbackDictionary, WelsaRen.Dependencies.IMountableFileSystem localVFS, WelsaRen.Dependencies.IMountableFileSystem @this, string pathFrom, string pathTo)
         {
             this.pClient = pClient;
             this.callbackDictionary = callbackDictionary;

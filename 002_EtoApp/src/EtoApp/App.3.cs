@@ -307,7 +307,7 @@ namespace EtoApp
             }
         }
 
-        internal sealed partial class CheckSourceExists : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed partial class CopyFileWorkflow : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public IPublisher pClient;
             public Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary;

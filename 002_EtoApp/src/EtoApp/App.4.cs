@@ -174,7 +174,7 @@ namespace EtoApp
         internal sealed partial class CheckDestinationExists : Microsoft.FSharp.Core.FSharpFunc<WelsaRen.Streams.IStream, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> {
             public WelsaRen.Dependencies.IMountableFileSystem @this;public string pathFrom;public string pathTo;
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(WelsaRen.Streams.IStream streamFrom) {
-                // This existence check uses this.@this, while the one in CheckSourceExists2 uses
+                // This existence check uses this.@this, while the one in CheckMoveTargetExists uses
                 // localVFS. The two can give different answers for the same path.
                 Microsoft.FSharp.Control.FSharpAsync<bool> targetExists = this.@this.FileExists(pathTo);
                 Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> ensureTarget = new EnsureDestinationExists(this.@this, pathFrom, pathTo, streamFrom);
@@ -244,7 +244,7 @@ namespace EtoApp
                 return Microsoft.FSharp.Control.AsyncPrimitives.Bind<Microsoft.FSharp.Core.Unit, bool>(ctxt, computation, binder);
             }
         }
-        internal sealed partial class CheckSourceExists2 : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> {
+        internal sealed partial class CheckMoveTargetExists : Microsoft.FSharp.Core.FSharpFunc<bool, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> {
             public Cloudtoid.Interprocess.IPublisher pClient;public System.Collections.Generic.Dictionary<System.Guid,System.Tuple<Microsoft.FSharp.Core.FSharpFunc<object,Microsoft.FSharp.Core.Unit>,Microsoft.FSharp.Core.FSharpFunc<System.Exception,Microsoft.FSharp.Core.Unit>>> callbackDictionary;public WelsaRen.Dependencies.IMountableFileSystem localVFS;public WelsaRen.Dependencies.IMountableFileSystem @this;public string pathFrom;public string pathTo;
             public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(bool fFromExists) {
                 // The source check has already finished before this one starts, so the two
@@ -266,14 +266,14 @@ namespace EtoApp
                 this.binder = binder;
             }
             /// <summary>
-            /// Binds the source's local-existence result to CheckSourceExists2, which starts the
+            /// Binds the source's local-existence result to CheckMoveTargetExists, which starts the
             /// target check.
             /// </summary>
             public override Microsoft.FSharp.Control.AsyncReturn Invoke(Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit> ctxt) {
                 return Microsoft.FSharp.Control.AsyncPrimitives.Bind<Microsoft.FSharp.Core.Unit, bool>(ctxt, computation, binder);
             }
         }
-        internal sealed partial class MoveFileClosureState : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> {
+        internal sealed partial class MoveFileWorkflow : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> {
             /// <summary>
             /// This is the captured state shared by the move closures: the publisher and callback
             /// table for helper requests, the local file system used to decide the route, and the

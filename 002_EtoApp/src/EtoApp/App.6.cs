@@ -215,12 +215,12 @@ public static partial class App
 
         FSharpAsync<Unit> IFileSystem.CopyFile(string pathFrom, string pathTo)
         {
-            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new CheckSourceExists(pClient, callbackDictionary, localVFS, this, pathFrom, pathTo));
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new CopyFileWorkflow(pClient, callbackDictionary, localVFS, this, pathFrom, pathTo));
         }
 
         FSharpAsync<Unit> IFileSystem.MoveFile(string pathFrom, string pathTo)
         {
-            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new MoveFileClosureState(pClient, callbackDictionary, localVFS, this, pathFrom, pathTo));
+            return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new MoveFileWorkflow(pClient, callbackDictionary, localVFS, this, pathFrom, pathTo));
         }
 
         FSharpAsync<Unit> IFileSystem.DeleteFile(string path)

@@ -11,7 +11,7 @@ namespace EtoApp
 {
     public static partial class App
     {
-        internal sealed partial class MoveFileClosureState : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed partial class MoveFileWorkflow : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             /// <summary>
             /// Builds the move as a deferred workflow: nothing touches the file system until the
@@ -22,7 +22,7 @@ namespace EtoApp
                 // The move is decided by the source path alone; the destination is not checked
                 // here, so whether pathTo is local or remote does not change the route.
                 FSharpAsync<bool> sourceExists = localVFS.FileExists(pathFrom);
-                FSharpFunc<bool, FSharpAsync<Unit>> continuation = new CheckSourceExists2(pClient, callbackDictionary, localVFS, this.@this, pathFrom, pathTo);
+                FSharpFunc<bool, FSharpAsync<Unit>> continuation = new CheckMoveTargetExists(pClient, callbackDictionary, localVFS, this.@this, pathFrom, pathTo);
                 return AsyncPrimitives.MakeAsync<Unit>(new MoveFileBind(sourceExists, continuation));
             }
         }
