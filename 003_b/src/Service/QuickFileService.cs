@@ -137,7 +137,7 @@ namespace Service
         public NtStatus GetFileInformation(string fileName, out FileInformation fileInfo, IDokanFileInfo info)
         {
             string cleaned = ServiceHelper.fileNameCleaner(coreClient.Model, fileName);
-            FSharpOption<FileInformation> found = run(new ExistenceCheckAsync2 { @this = this, info = info, fileName = cleaned });
+            FSharpOption<FileInformation> found = run(new GetFileInformationAsync { @this = this, info = info, fileName = cleaned });
             fileInfo = found == null ? default : found.Value;
             return found == null ? DokanResult.FileNotFound : DokanResult.Success;
         }

@@ -84,7 +84,7 @@ namespace b.i {
     }
 
     [global::System.Serializable]
-    internal sealed partial class ExistenceCheckAsync2 : FSharpFunc<Unit, FSharpAsync<FSharpOption<FileInformation>>>
+    internal sealed partial class GetFileInformationAsync : FSharpFunc<Unit, FSharpAsync<FSharpOption<FileInformation>>>
     {
       public QuickFileService @this;
       public IDokanFileInfo info;
