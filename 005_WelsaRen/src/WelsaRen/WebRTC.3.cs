@@ -298,13 +298,13 @@ namespace WelsaRen
             /// always return these same instances, so reference equality also holds for them.
             /// </summary>
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal static readonly AuxMessage _unique_CreateConnections = new AuxMessage(2);
+            internal static readonly AuxMessage _unique_CreateConnections = new AuxMessage(Tags.CreateConnections);
 
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal static readonly AuxMessage _unique_Connected = new AuxMessage(3);
+            internal static readonly AuxMessage _unique_Connected = new AuxMessage(Tags.Connected);
 
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-            internal static readonly AuxMessage _unique_Opened = new AuxMessage(4);
+            internal static readonly AuxMessage _unique_Opened = new AuxMessage(Tags.Opened);
 
             /// <summary>
             /// The tag numbers must match the case numbers in the CompilationMapping attributes and
@@ -332,7 +332,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    return Tag == 0;
+                    return Tag == Tags.Candidate;
                 }
             }
 
@@ -351,7 +351,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    return Tag == 1;
+                    return Tag == Tags.Description;
                 }
             }
 
@@ -370,7 +370,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    return Tag == 2;
+                    return Tag == Tags.CreateConnections;
                 }
             }
 
@@ -389,7 +389,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    return Tag == 3;
+                    return Tag == Tags.Connected;
                 }
             }
 
@@ -408,7 +408,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    return Tag == 4;
+                    return Tag == Tags.Opened;
                 }
             }
 
@@ -457,9 +457,9 @@ namespace WelsaRen
                         // when the tags match is the payload compared. For cases 2 to 4 the result
                         // is then 0, because each of them is a single shared instance with nothing
                         // else to compare.
-                        return tag == objTag ? Tag == 0 ? ((Candidate)this)._candidate.CompareTo(
+                        return tag == objTag ? Tag == Tags.Candidate ? ((Candidate)this)._candidate.CompareTo(
                             ((Candidate)obj)._candidate, Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer) :
-                            Tag == 1 ? ((Description)this)._description.CompareTo(((Description)obj)._description,
+                            Tag == Tags.Description ? ((Description)this)._description.CompareTo(((Description)obj)._description,
                                 Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer) : 0 : tag - objTag;
                     }
                     else
@@ -496,9 +496,9 @@ namespace WelsaRen
                         // Same ordering as CompareTo(AuxMessage), but the supplied comparer is
                         // passed into the payload comparison. Keep the two in step, or sorting
                         // with and without a comparer will disagree.
-                        return tag == objTag ? Tag == 0 ? ((Candidate)this)._candidate.CompareTo(
+                        return tag == objTag ? Tag == Tags.Candidate ? ((Candidate)this)._candidate.CompareTo(
                             ((Candidate)other)._candidate, comp) :
-                            Tag == 1 ? ((Description)this)._description.CompareTo(((Description)other)._description,
+                            Tag == Tags.Description ? ((Description)this)._description.CompareTo(((Description)other)._description,
                                 comp) : 0 : tag - objTag;
                     }
                     else
@@ -523,14 +523,14 @@ namespace WelsaRen
                     // constructors guarantee.
                     switch (Tag)
                     {
-                        case 0:
+                        case Tags.Candidate:
                             var candidate = (Candidate)this;
                             hash = 0;
                             // The seed is the tag value (0 here), so a Candidate and a Description
                             // with equal payload hashes still tend to get different hashes.
                             hash = -1640531527 + (candidate._candidate.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
                             return hash;
-                        case 1:
+                        case Tags.Description:
                             var description = (Description)this;
                             hash = 1;
                             hash = -1640531527 + (description._description.GetHashCode(comp) + ((hash << 6) + (hash >> 2)));
@@ -569,9 +569,9 @@ namespace WelsaRen
                         // objects are the same case, so checking the payload first would throw on
                         // mixed cases.
                         return ownTag == tag
-                            ? Tag == 0
+                            ? Tag == Tags.Candidate
                                 ? ((Candidate)this)._candidate.Equals(((Candidate)other)._candidate, comp)
-                                : Tag == 1 ? ((Description)this)._description.Equals(((Description)other)._description,
+                                : Tag == Tags.Description ? ((Description)this)._description.Equals(((Description)other)._description,
                                               comp) :
                                 true
                             : false;
@@ -600,9 +600,9 @@ namespace WelsaRen
                         // comparer overload. Cases with no payload are equal as soon as their tags
                         // match.
                         return tag == objTag
-                            ? Tag == 0
+                            ? Tag == Tags.Candidate
                                 ? ((Candidate)this)._candidate.Equals(((Candidate)obj)._candidate)
-                                : Tag == 1
+                                : Tag == Tags.Description
                                     ? ((Description)this)._description.Equals(((Description)obj)._description)
                                     : true
                             : false;
@@ -636,7 +636,7 @@ namespace WelsaRen
 
                 [System.Diagnostics.DebuggerNonUserCode]
                 internal Candidate(RTCIceCandidate _candidate)
-                    : base(0)
+                    : base(Tags.Candidate)
                 {
                     this._candidate = _candidate;
                 }
@@ -656,7 +656,7 @@ namespace WelsaRen
 
                 [System.Diagnostics.DebuggerNonUserCode]
                 internal Description(Shared.RTC.RTCSessionDescription _description)
-                    : base(1)
+                    : base(Tags.Description)
                 {
                     this._description = _description;
                 }
