@@ -103,7 +103,7 @@ namespace WelsaRen
             /// </summary>
             public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn)
             {
-                return FSharpOption<FSharpAsync<Unit>>.Some(cqj(defaultCmd, success, cancelTimeout, cancelRequest, exn));
+                return FSharpOption<FSharpAsync<Unit>>.Some(cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn));
             }
         }
 
@@ -435,7 +435,7 @@ namespace WelsaRen
 
             public override FSharpOption<FSharpAsync<CoreMsg>> Invoke(Exception exn)
             {
-                return FSharpOption<FSharpAsync<CoreMsg>>.Some(cqk(defaultCmd, exn));
+                return FSharpOption<FSharpAsync<CoreMsg>>.Some(defaultError(defaultCmd, exn));
             }
         }
     }

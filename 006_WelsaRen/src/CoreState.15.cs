@@ -261,8 +261,8 @@ namespace WelsaRen {
 
             public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn) {
                 // The handler always returns Some, so every exception reaching it is treated as
-                // handled and is passed to cql along with both token sources.
-                return FSharpOption<FSharpAsync<Unit>>.Some(cql(defaultCmd, success, cancelTimeout, cancelRequest, exn));
+                // handled and is passed to cmdExn along with both token sources.
+                return FSharpOption<FSharpAsync<Unit>>.Some(cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn));
             }
         }
 

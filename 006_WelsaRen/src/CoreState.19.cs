@@ -66,7 +66,7 @@ namespace WelsaRen{
       {
         // The handler always returns Some, so every exception, cancellation included, is treated
         // as handled and turned into the fallback path.
-        return FSharpOption<FSharpAsync<Unit>>.Some(cqs(defaultCmd, success, cancelTimeout, cancelRequest, exn));
+        return FSharpOption<FSharpAsync<Unit>>.Some(cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn));
       }
     }
 
@@ -306,7 +306,7 @@ namespace WelsaRen{
       {
         // Always Some: no exception escapes this command; each one yields an async built from
         // defaultCmd and the exception.
-        return FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(cqt(defaultCmd, exn));
+        return FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(defaultError(defaultCmd, exn));
       }
     }
 

@@ -504,7 +504,7 @@ namespace WelsaRen
 
         /// <summary>
         /// The fallback for a command that fails: the exception is replaced with the message
-        /// produced by crk from defaultCmd, so the update loop still receives a message.
+        /// produced by defaultError from defaultCmd, so the update loop still receives a message.
         /// </summary>
         [Serializable]
         internal sealed class DefaultCmdHandler : FSharpFunc<Exception, FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>>
@@ -520,7 +520,7 @@ namespace WelsaRen
 
             public override FSharpOption<FSharpAsync<CoreTypes.CoreMsg>> Invoke(Exception exn)
             {
-                return FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(crk(defaultCmd, exn));
+                return FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(defaultError(defaultCmd, exn));
             }
         }
 

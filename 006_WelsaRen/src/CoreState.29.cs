@@ -232,8 +232,8 @@ namespace WelsaRen {
 
       public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn) {
         // Every exception is handled (the option is always Some), so the try/with never rethrows.
-        // What gets reported is decided by `crl`, which receives the same tokens and `defaultCmd`.
-        return FSharpOption<FSharpAsync<Unit>>.Some(crl(defaultCmd, success, cancelTimeout, cancelRequest, exn));
+        // What gets reported is decided by `cmdExn`, which receives the same tokens and `defaultCmd`.
+        return FSharpOption<FSharpAsync<Unit>>.Some(cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn));
       }
     }
 

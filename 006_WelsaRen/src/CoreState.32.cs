@@ -102,7 +102,7 @@ public static partial class CoreState {
     }
 
     /// <summary>
-    /// Turns any exception from the wrapped request into a message built by cro from the default
+    /// Turns any exception from the wrapped request into a message built by defaultError from the default
     /// message, so the workflow always completes with a message.
     /// </summary>
     internal sealed class ShowErrorHandler : FSharpFunc<Exception, FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>> {
@@ -114,7 +114,7 @@ public static partial class CoreState {
       /// <summary>
       /// Always returns Some, meaning every exception type is handled here and none is rethrown.
       /// </summary>
-      public override FSharpOption<FSharpAsync<CoreTypes.CoreMsg>> Invoke(Exception exn) => FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(CoreState.cro(this.defaultCmd, exn));
+      public override FSharpOption<FSharpAsync<CoreTypes.CoreMsg>> Invoke(Exception exn) => FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(CoreState.defaultError(this.defaultCmd, exn));
     }
 
     internal sealed class TryLoginWithDefault : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {

@@ -25,9 +25,9 @@ namespace WelsaRen
                 var runner = builder.Delay<CoreTypes.CoreMsg>(new RunLoginOnNewThread(loginAsync, defaultCmd));
 
                 Func<Exception, FSharpAsync<Unit>> onException = exn => {
-                    // A failed login is handed to crp together with both cancellation sources and
+                    // A failed login is handed to cmdExn together with both cancellation sources and
                     // the fallback message rather than thrown to the caller.
-                    return CoreState.crp(defaultCmd, success, cancelTimeout, cancelRequest, exn);
+                    return CoreState.cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
                 };
 
                 // Both workflows start at once; only the first uses cancelTimeout's token, so

@@ -36,35 +36,12 @@ namespace WelsaRen
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
 
-        internal static FSharpAsync<Unit> cqj(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
-            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
-
-        internal static FSharpAsync<Unit> cql(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
-            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
-
-        internal static FSharpAsync<Unit> cqs(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
-            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
-
-        internal static FSharpAsync<Unit> crl(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
-            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
-
-        internal static FSharpAsync<Unit> crp(CoreMsg defaultCmd, FSharpFunc<CoreMsg, Unit> success, CancellationTokenSource cancelTimeout, CancellationTokenSource cancelRequest, Exception exn) =>
-            cmdExn(defaultCmd, success, cancelTimeout, cancelRequest, exn);
-
         /// <summary>A guarded command failed: it answers its default message.</summary>
         internal static FSharpAsync<CoreMsg> defaultError(CoreMsg defaultCmd, Exception exn)
         {
             logError("command", exn);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(defaultCmd);
         }
-
-        internal static FSharpAsync<CoreMsg> cqk(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
-
-        internal static FSharpAsync<CoreMsg> cqt(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
-
-        internal static FSharpAsync<CoreMsg> cro(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
-
-        internal static FSharpAsync<CoreMsg> crk(CoreMsg defaultCmd, Exception exn) => defaultError(defaultCmd, exn);
 
         /// <summary>
         /// The offer/answer handshake with a peer failed: the peer is dropped as disconnected.
