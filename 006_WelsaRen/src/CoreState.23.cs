@@ -210,12 +210,12 @@ public static partial class CoreState
             }
 
             /// <summary>
-            /// The exception is turned into a replacement computation, crd, so it is not rethrown.
+            /// The exception is turned into a replacement computation, receiveChunkError, so it is not rethrown.
             /// The sender waiting on reply gets an answer even when handling fails.
             /// </summary>
             public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn)
             {
-                return FSharpOption<FSharpAsync<Unit>>.Some(CoreState.crd(reply, exn));
+                return FSharpOption<FSharpAsync<Unit>>.Some(CoreState.receiveChunkError(reply, exn));
             }
         }
 
@@ -244,7 +244,7 @@ public static partial class CoreState
 
         /// <summary>
         /// Handles one inbox message. The message is a reply callback paired with an optional
-        /// payload. It builds the handler and wraps it so that a failure while handling goes to crd
+        /// payload. It builds the handler and wraps it so that a failure while handling goes to receiveChunkError
         /// together with that message's reply.
         /// </summary>
         [Serializable]
@@ -362,7 +362,7 @@ public static partial class CoreState
         }
 
         /// <summary>
-        /// Loop-wide error handler. Any exception in a LoopStep is passed to cre and not rethrown.
+        /// Loop-wide error handler. Any exception in a LoopStep is passed to receiveLoopError and not rethrown.
         /// The shared instance is used because it holds no state.
         /// </summary>
         [Serializable]
@@ -375,7 +375,7 @@ public static partial class CoreState
 
             public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn)
             {
-                return FSharpOption<FSharpAsync<Unit>>.Some(CoreState.cre(exn));
+                return FSharpOption<FSharpAsync<Unit>>.Some(CoreState.receiveLoopError(exn));
             }
 
             internal static readonly OnLoopError Instance = new OnLoopError();

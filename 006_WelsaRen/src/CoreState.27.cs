@@ -114,7 +114,7 @@ namespace WelsaRen
       {
         // The handler always returns Some, so every exception counts as handled and the transfer
         // workflow itself never faults. Returning None would rethrow the exception to the caller.
-        return FSharpOption<FSharpAsync<Unit>>.Some(CoreState.crg(exn));
+        return FSharpOption<FSharpAsync<Unit>>.Some(CoreState.transferError(exn));
       }
     }
     
@@ -306,7 +306,7 @@ namespace WelsaRen
       {
         // Like the transfer handler, this always returns Some, so a failed registration never
         // surfaces as an exception to the caller.
-        return FSharpOption<FSharpAsync<Shared.DeviceRegistration>>.Some(CoreState.crh(model, exn));
+        return FSharpOption<FSharpAsync<Shared.DeviceRegistration>>.Some(CoreState.deviceRegistrationError(model, exn));
       }
       public CoreTypes.CoreModel model;
     }
@@ -333,7 +333,7 @@ namespace WelsaRen
     
     /// <summary>
     /// This is the top-level registration workflow. It builds the registration from the model and
-    /// falls back to crh on any exception.
+    /// falls back to deviceRegistrationError on any exception.
     /// </summary>
     [Serializable]
     internal sealed class RegistrationWorkflow : FSharpFunc<Unit, FSharpAsync<Shared.DeviceRegistration>>
@@ -397,9 +397,9 @@ namespace WelsaRen
       }
       public override FSharpOption<FSharpAsync<FSharpMap<Guid, Shared.Device>>> Invoke(Exception exn)
       {
-        // This always returns Some, so a failed device fetch yields whatever cri produces instead
+        // This always returns Some, so a failed device fetch yields whatever devicesError produces instead
         // of an exception.
-        return FSharpOption<FSharpAsync<FSharpMap<Guid, Shared.Device>>>.Some(CoreState.cri(model, exn));
+        return FSharpOption<FSharpAsync<FSharpMap<Guid, Shared.Device>>>.Some(CoreState.devicesError(model, exn));
       }
       public CoreTypes.CoreModel model;
     }
@@ -415,7 +415,7 @@ namespace WelsaRen
       }
       public override AsyncReturn Invoke(AsyncActivation<FSharpMap<Guid, Shared.Device>> ctxt)
       {
-        // A new handler is created per run, capturing this step's model for cri.
+        // A new handler is created per run, capturing this step's model for devicesError.
         return AsyncPrimitives.TryWith(ctxt, computation, new DevicesErrorHandler(model));
       }
       public CoreTypes.CoreModel model;
@@ -424,7 +424,7 @@ namespace WelsaRen
     }
     
     /// <summary>
-    /// This is the top-level device fetch for the token's user. Any exception falls back to cri.
+    /// This is the top-level device fetch for the token's user. Any exception falls back to devicesError.
     /// </summary>
     [Serializable]
     internal sealed class DevicesWorkflow : FSharpFunc<Unit, FSharpAsync<FSharpMap<Guid, Shared.Device>>>

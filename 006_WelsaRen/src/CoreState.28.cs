@@ -244,7 +244,7 @@ namespace WelsaRen
         }
 
         /// <summary>
-        /// Turns any exception from the login chain into the message produced by crj, after passing
+        /// Turns any exception from the login chain into the message produced by loginError, after passing
         /// onFail. Because it always returns Some, no exception from that chain propagates to the
         /// caller.
         /// </summary>
@@ -261,7 +261,7 @@ namespace WelsaRen
 
             public override FSharpOption<FSharpAsync<CoreTypes.CoreMsg>> Invoke(Exception exn)
             {
-                return FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(crj(onFail, exn));
+                return FSharpOption<FSharpAsync<CoreTypes.CoreMsg>>.Some(loginError(onFail, exn));
             }
         }
 

@@ -18,7 +18,7 @@ namespace WelsaRen
   public static partial class CoreState
   {
     [DebuggerNonUserCode]
-    internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> cqp(ClientBridgeMsg msg, CoreModel model, Unit unitVar)
+    internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> handleReceivedIceCandidate(ClientBridgeMsg msg, CoreModel model, Unit unitVar)
     {
       ClientBridgeMsg.ReceivedIceCandidate receivedIceCandidate = ((ClientBridgeMsg.ReceivedIceCandidate)msg);
       PeerId item1 = receivedIceCandidate.Item1;
@@ -71,7 +71,7 @@ namespace WelsaRen
     }
 
     [DebuggerNonUserCode]
-    internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> cqq(CoreModel model, BridgeConnectionState connected, Unit unitVar)
+    internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> bridgeConnectionChanged(CoreModel model, BridgeConnectionState connected, Unit unitVar)
     {
       FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>> cmd;
       // SendId is requested only when the new state is neither BridgeDisconnected nor InGroup and

@@ -356,8 +356,8 @@ public static partial class CoreState
 
         public override FSharpOption<FSharpAsync<CoreMsg>> Invoke(Exception exn)
         {
-            // Always returns Some, so every exception becomes a recovery async built by crm.
-            return FSharpOption<FSharpAsync<CoreMsg>>.Some(CoreState.crm(onSuccess, onFail, loginModel, exn));
+            // Always returns Some, so every exception becomes a recovery async built by retryLoginAfterWait.
+            return FSharpOption<FSharpAsync<CoreMsg>>.Some(CoreState.retryLoginAfterWait(onSuccess, onFail, loginModel, exn));
         }
     }
 
@@ -410,8 +410,8 @@ public static partial class CoreState
 
         public override FSharpOption<FSharpAsync<CoreMsg>> Invoke(Exception exn)
         {
-            // Always returns Some, so every exception is routed to crn instead of escaping.
-            return FSharpOption<FSharpAsync<CoreMsg>>.Some(CoreState.crn(onSuccess, onFail, loginModel, exn));
+            // Always returns Some, so every exception is routed to checkServerAfterLoginError instead of escaping.
+            return FSharpOption<FSharpAsync<CoreMsg>>.Some(CoreState.checkServerAfterLoginError(onSuccess, onFail, loginModel, exn));
         }
     }
 

@@ -266,7 +266,7 @@ namespace WelsaRen {
                 // Compares the whole written array with the whole read buffer. Both have the same
                 // length, so a short read leaves trailing zeros in lMem and shows up as a mismatch
                 // unless the written data also ends in zeros.
-                if (crr(new Memory<byte>(fileData), lMem)) {
+                if (bytesEqual(new Memory<byte>(fileData), lMem)) {
                     return AsyncPrimitives.MakeAsync<CoreTypes.TestPosition>(new ReturnMatched(CoreTypes.TestPosition.Finished));
                 }
                 // On a mismatch both byte arrays are kept in the result so the difference can be

@@ -227,11 +227,11 @@ namespace WelsaRen
 
       /// <summary>
       /// This always returns Some, so every exception is handled here and none is passed on. The
-      /// caller then gets the result of crs for the recorded position instead of a fault.
+      /// caller then gets the result of testStepError for the recorded position instead of a fault.
       /// </summary>
       public override FSharpOption<FSharpAsync<TestPosition>> Invoke(Exception exn)
       {
-        return FSharpOption<FSharpAsync<TestPosition>>.Some(CoreState.crs(this.currentPosition, exn));
+        return FSharpOption<FSharpAsync<TestPosition>>.Some(CoreState.testStepError(this.currentPosition, exn));
       }
     }
 
@@ -436,8 +436,8 @@ namespace WelsaRen
         // with no padding.
         FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>> format = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, string, int>>("%s/%s-large-par-%i.bin"));
         string parPath = FSharpFunc<string, string>.InvokeFast<int, string>((FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>) new CoreState.arw(format), this.path, this.fileId, this.i);
-        FSharpAsync<TestPosition> save = CoreState.crt(this.file, parPath);
-        // The result is written only after crt has finished. If crt throws, slot i stays at its
+        FSharpAsync<TestPosition> save = CoreState.runTestFile(this.file, parPath);
+        // The result is written only after runTestFile has finished. If runTestFile throws, slot i stays at its
         // previous value.
         FSharpFunc<TestPosition, FSharpAsync<Unit>> storeResult = new CoreState.arx(this.largeParResults, this.i);
         return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new CoreState.ary(save, storeResult));

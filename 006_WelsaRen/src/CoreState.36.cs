@@ -61,12 +61,12 @@ namespace WelsaRen
                     var devId = Guid.NewGuid();
                     var folderId = devId.ToString();
                     var rnd = new Random();
-                    // There are 1000 blocks, indices 0 through 999, each filled by crq from the
+                    // There are 1000 blocks, indices 0 through 999, each filled by randomSmallTestData from the
                     // same Random instance.
                     var dataBlocks = new byte[1000][];
                     {
                         for (var i = 0; i <= dataBlocks.Length - 1; ++i)
-                            dataBlocks[i] = crq(rnd, i);
+                            dataBlocks[i] = randomSmallTestData(rnd, i);
                     };
                     PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Starting Seq"));
                     // The file run through asp starts after a fixed 3000 ms delay.

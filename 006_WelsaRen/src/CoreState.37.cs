@@ -82,10 +82,10 @@ namespace WelsaRen
 
             public override FSharpOption<FSharpAsync<Unit>> Invoke(System.Exception exn)
             {
-                // Always returns Some, so every exception that reaches this handler goes to crv
+                // Always returns Some, so every exception that reaches this handler goes to testRunError
                 // and none propagates past atk.
                 return FSharpOption<FSharpAsync<Unit>>.Some(
-                    CoreState.crv(exn));
+                    CoreState.testRunError(exn));
             }
 
             internal static readonly CoreState.atj cwh = new CoreState.atj();

@@ -62,7 +62,7 @@ namespace WelsaRen
                     return Tuple.Create<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
 
                 case 5:
-                    return cqx(msg, model, null);
+                    return peerResponseUpdate(msg, model, null);
 
                 case 6:
                     PeerMsg.ResponseError responseError = (PeerMsg.ResponseError)msg;
@@ -96,10 +96,10 @@ namespace WelsaRen
 
                     CoreTypes.Peer peer_2 = matchValue.Value;
                     // auxId is only checked against the upper bound; a negative index from the
-                    // peer is not caught here and will fault on access inside crc.
+                    // peer is not caught here and will fault on access inside peerAuxMessageUpdate.
                     if (peer_2.dce.Length > auxId)
                     {
-                        return crc(peerId, model, message, auxId, peer_2, null);
+                        return peerAuxMessageUpdate(peerId, model, message, auxId, peer_2, null);
                     }
 
                     // When the aux index is out of range, the message is logged and re-dispatched
@@ -110,15 +110,15 @@ namespace WelsaRen
                     return Tuple.Create<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Cons((FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>)new CoreState.AnswerPeerInvoke(peerId, msg), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty));
             }
 
-            // Tags with no case of their own, including 0, fall through to cqw.
-            return cqw(peerId, msg, model, null);
+            // Tags with no case of their own, including 0, fall through to peerHelloUpdate.
+            return peerHelloUpdate(peerId, msg, model, null);
         }
 
         /// <summary>
         /// Reports the failure both to the event log and to the console, then completes with no
         /// result so the surrounding workflow can carry on.
         /// </summary>
-        internal static FSharpAsync<Unit> crf(Exception e)
+        internal static FSharpAsync<Unit> reportError(Exception e)
         {
             logEvent.Invoke(EventType.NewError(e.Message, e.StackTrace));
             FSharpFunc<string, FSharpFunc<string, Unit>> arg00 = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<string, FSharpFunc<string, Unit>>>(Console.Out, new PrintfFormat<FSharpFunc<string, FSharpFunc<string, Unit>>, TextWriter, Unit, Unit, Tuple<string, string>>("Error: %s\n %s"));
@@ -147,7 +147,7 @@ namespace WelsaRen
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>((FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>)new CoreState.LoginAsync(token, model, onSuccess, onFail));
         }
 
-        internal static FSharpAsync<CoreTypes.CoreMsg> crm(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, Exception error)
+        internal static FSharpAsync<CoreTypes.CoreMsg> retryLoginAfterWait(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, Exception error)
         {
             // On a login failure, waits 5 seconds before the continuation retries with the same
             // login model.
@@ -160,7 +160,7 @@ namespace WelsaRen
         /// Logs the error, then hands both the success and failure paths to the continuation, with
         /// onFail wrapped as a deferred workflow.
         /// </summary>
-        internal static FSharpAsync<CoreTypes.CoreMsg> crn(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, Exception e)
+        internal static FSharpAsync<CoreTypes.CoreMsg> checkServerAfterLoginError(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, Exception e)
         {
             logEvent.Invoke(EventType.NewError(e.Message, e.StackTrace));
             FSharpFunc<string, FSharpFunc<string, Unit>> arg00 = PrintfModule.PrintFormatLineToTextWriter<FSharpFunc<string, FSharpFunc<string, Unit>>>(Console.Out, new PrintfFormat<FSharpFunc<string, FSharpFunc<string, Unit>>, TextWriter, Unit, Unit, Tuple<string, string>>("Try Error %s\n %s"));
@@ -169,7 +169,7 @@ namespace WelsaRen
             return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>((FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>)new CoreState.TryLoginActivation(onSuccess, onFail, loginModel, failWorkflow));
         }
 
-        internal static byte[] crq(Random random, int i)
+        internal static byte[] randomSmallTestData(Random random, int i)
         {
             // Random.Next(n) returns a value in 0..n-1, so the buffer can be empty and is at most
             // 2*chunkSize-1 bytes. This gives self-tests cases both below and across a chunk
@@ -191,7 +191,7 @@ namespace WelsaRen
             return data;
         }
 
-        internal static bool crr(Memory<byte> mem1, Memory<byte> mem2)
+        internal static bool bytesEqual(Memory<byte> mem1, Memory<byte> mem2)
         {
             if (mem1.Length == mem2.Length)
             {
@@ -223,7 +223,7 @@ namespace WelsaRen
             }
         }
 
-        internal static FSharpAsync<CoreTypes.TestPosition> crt(byte[] fileData, string filePath)
+        internal static FSharpAsync<CoreTypes.TestPosition> runTestFile(byte[] fileData, string filePath)
         {
             // A shared ref records how far the test got, so the timeout handler can report the
             // last stage that was reached. The stage starts at CreatingFile.
@@ -232,7 +232,7 @@ namespace WelsaRen
             return Config.timeoutAsync<CoreTypes.TestPosition>(DEFAULT_TIMEOUT, new CoreState.TimeoutAtCurrent(position), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.TestPosition>((FSharpFunc<Unit, FSharpAsync<CoreTypes.TestPosition>>)new CoreState.art(fileData, filePath, position)));
         }
 
-        internal static byte[] cru(Random random, int i)
+        internal static byte[] randomLargeTestData(Random random, int i)
         {
             // This makes large buffers of up to 1000*chunkSize-1 bytes, for transfers that span
             // many chunks. If that product exceeds int.MaxValue, it wraps around.
@@ -252,7 +252,7 @@ namespace WelsaRen
             return data;
         }
 
-        internal static Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> crw(CoreTypes.CoreMsg msg, CoreTypes.CoreModel model, Unit unitVar)
+        internal static Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> addVirtualManagerUpdate(CoreTypes.CoreMsg msg, CoreTypes.CoreModel model, Unit unitVar)
         {
             CoreTypes.CoreMsg.AddVirtualManagerToPeer addVirtualManagerToPeer = (CoreTypes.CoreMsg.AddVirtualManagerToPeer)msg;
             string peerId = addVirtualManagerToPeer._peerId;

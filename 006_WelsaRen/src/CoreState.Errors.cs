@@ -56,7 +56,7 @@ namespace WelsaRen
         /// Handling one received chunk failed: the sender waiting for its answer is still
         /// answered, so it is not left waiting.
         /// </summary>
-        internal static FSharpAsync<Unit> crd(FSharpFunc<Unit, Unit> reply, Exception exn)
+        internal static FSharpAsync<Unit> receiveChunkError(FSharpFunc<Unit, Unit> reply, Exception exn)
         {
             logError("receive chunk", exn);
             reply.Invoke(null);
@@ -64,14 +64,14 @@ namespace WelsaRen
         }
 
         /// <summary>The receive loop failed.</summary>
-        internal static FSharpAsync<Unit> cre(Exception exn)
+        internal static FSharpAsync<Unit> receiveLoopError(Exception exn)
         {
             logError("receive", exn);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }
 
         /// <summary>A transfer over a data channel failed.</summary>
-        internal static FSharpAsync<Unit> crg(Exception exn)
+        internal static FSharpAsync<Unit> transferError(Exception exn)
         {
             logError("transfer", exn);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
@@ -81,21 +81,21 @@ namespace WelsaRen
         /// Building the device registration failed: there is nothing to register with, so the
         /// error goes on to the login's own handler.
         /// </summary>
-        internal static FSharpAsync<DeviceRegistration> crh(CoreModel model, Exception exn)
+        internal static FSharpAsync<DeviceRegistration> deviceRegistrationError(CoreModel model, Exception exn)
         {
             logError("device registration", exn);
             return dai<DeviceRegistration>(exn);
         }
 
         /// <summary>Fetching the user's devices failed: the devices already known stay.</summary>
-        internal static FSharpAsync<FSharpMap<Guid, Device>> cri(CoreModel model, Exception exn)
+        internal static FSharpAsync<FSharpMap<Guid, Device>> devicesError(CoreModel model, Exception exn)
         {
             logError("devices", exn);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(model.ddr);
         }
 
         /// <summary>The login chain failed: onFail runs and the login-in-progress flag is cleared.</summary>
-        internal static FSharpAsync<CoreMsg> crj(FSharpFunc<Unit, Unit> onFail, Exception exn)
+        internal static FSharpAsync<CoreMsg> loginError(FSharpFunc<Unit, Unit> onFail, Exception exn)
         {
             logError("login", exn);
             onFail.Invoke(null);
@@ -103,14 +103,14 @@ namespace WelsaRen
         }
 
         /// <summary>A self-test step failed: the result says where.</summary>
-        internal static FSharpAsync<TestPosition> crs(FSharpRef<TestPosition> currentPosition, Exception exn)
+        internal static FSharpAsync<TestPosition> testStepError(FSharpRef<TestPosition> currentPosition, Exception exn)
         {
             logError("test", exn);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Return(TestPosition.NewErrorAt(exn, currentPosition.contents));
         }
 
         /// <summary>A self-test run failed.</summary>
-        internal static FSharpAsync<Unit> crv(Exception exn)
+        internal static FSharpAsync<Unit> testRunError(Exception exn)
         {
             logError("test run", exn);
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();

@@ -332,17 +332,17 @@ namespace WelsaRen
         }
 
         /// <summary>The peer's greeting: its config is read off the Hello.</summary>
-        internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> cqw(PeerId peerId, PeerMsg msg, CoreModel model, Unit unitVar) =>
+        internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> peerHelloUpdate(PeerId peerId, PeerMsg msg, CoreModel model, Unit unitVar) =>
             hello(peerId, ((PeerMsg.Hello)msg).item, model);
 
         /// <summary>A peer's answer to a call of its API: the waiting callback gets it.</summary>
-        internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> cqx(PeerMsg msg, CoreModel model, Unit unitVar)
+        internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> peerResponseUpdate(PeerMsg msg, CoreModel model, Unit unitVar)
         {
             PeerMsg.Response response = (PeerMsg.Response)msg;
             return CoreState.response(response._result, response._callBackId, model);
         }
 
-        internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> crc(PeerId peerId, CoreModel model, AuxMessage msg, int auxIndex, Peer peer, Unit unitVar) =>
+        internal static Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> peerAuxMessageUpdate(PeerId peerId, CoreModel model, AuxMessage msg, int auxIndex, Peer peer, Unit unitVar) =>
             auxMessage(peerId, model, msg, auxIndex, peer);
 
         /// <summary>The ping of EstablishP2P: a peer that answers stays.</summary>
@@ -583,7 +583,7 @@ namespace WelsaRen
                             s.Position = 0L;
                             byte[] readBack = new byte[fileData.Length];
                             return builder.Bind(s.ReadAsync(new Memory<byte>(readBack)), FSharpFunc<int, FSharpAsync<TestPosition>>.FromConverter(read =>
-                                builder.Return(crr(new Memory<byte>(fileData), new Memory<byte>(readBack))
+                                builder.Return(bytesEqual(new Memory<byte>(fileData), new Memory<byte>(readBack))
                                     ? TestPosition.Finished
                                     : TestPosition.NewMemoryDifferent(fileData, readBack))));
                         }))))));
@@ -702,7 +702,7 @@ namespace WelsaRen
                 for (int i = 0; i < count; i++)
                 {
                     largeParResults[i] = TestPosition.CreatingFile;
-                    runs[i] = run.Invoke(i, cru(rnd, i));
+                    runs[i] = run.Invoke(i, randomLargeTestData(rnd, i));
                 }
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(FSharpAsync.Ignore(FSharpAsync.Parallel(runs)), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
                 {

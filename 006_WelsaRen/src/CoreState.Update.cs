@@ -119,7 +119,7 @@ namespace WelsaRen
                 case 15:
                     return result(model, startCmd("tests", ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new ati(model, ((CoreMsg.RunTests)msg).peer))));
                 case 16:
-                    return crw(msg, model, null);
+                    return addVirtualManagerUpdate(msg, model, null);
                 case 17:
                 {
                     FSharpMap<Guid, DateTime> pending = m.ddh.Remove(((CoreMsg.RemovePendingConnection)msg).shareId);
@@ -170,7 +170,7 @@ namespace WelsaRen
                 case ClientBridgeMsg.Tags.BridgeConnected:
                 {
                     BridgeConnectionState state = ((ClientBridgeMsg.BridgeConnected)msg).Item;
-                    Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> connected = cqq(model, state, null);
+                    Tuple<CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> connected = bridgeConnectionChanged(model, state, null);
                     CoreModel c = connected.Item1;
                     bool inGroup = state.Equals(BridgeConnectionState.InGroup);
                     return result(new CoreModel(c.ddf, c.ddg, c.ddh, c.ddi, c.ddj, c.ddk, c.ddl, c.ddm, c.ddn, c.ddo, c.ddp, c.ddq, c.ddr, c.dds, c.ddt, c.ddu, c.ddv, inGroup), connected.Item2);
@@ -178,7 +178,7 @@ namespace WelsaRen
                 case ClientBridgeMsg.Tags.ReceivedDescription:
                     return handleReceivedDescription(msg, model, null);
                 case ClientBridgeMsg.Tags.ReceivedIceCandidate:
-                    return cqp(msg, model, null);
+                    return handleReceivedIceCandidate(msg, model, null);
                 case ClientBridgeMsg.Tags.SendDescription:
                 {
                     ClientBridgeMsg.SendDescription description = (ClientBridgeMsg.SendDescription)msg;
