@@ -365,13 +365,13 @@ namespace WelsaRen
                         // then sends to the connect path.
                         FSharpOption<RTCDataChannelState> state = OptionModule.Map(FuncConvert.FromFunc<RTCDataChannelBase, RTCDataChannelState>(readyState), value.dcb);
                         if (state != null && state.Value.IsOpen)
-                            computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new zs(value));
+                            computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new ReuseConnectedPeer(value));
                     }
                 }
 
                 // computation is null here exactly when no reusable peer was found above.
                 if (computation == null)
-                    computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new zx(model, permissions, peerId));
+                    computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new ConnectNewPeer(model, permissions, peerId));
 
                 // Both paths end in the same binder, so reused and newly connected peers produce
                 // the same AsyncUpdate message.

@@ -8,7 +8,7 @@ using Microsoft.FSharp.Core;
 namespace WelsaRen{
   public static partial class CoreState
   {
-    internal sealed partial class afk : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed partial class BindCommandResult : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
       {
@@ -17,7 +17,7 @@ namespace WelsaRen{
         public FSharpAsync<CoreTypes.CoreMsg> runner;
         public FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder;
 
-        internal afk(FSharpAsync<CoreTypes.CoreMsg> runner, FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder)
+        internal BindCommandResult(FSharpAsync<CoreTypes.CoreMsg> runner, FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> binder)
         {
           this.runner = runner;
           this.binder = binder;
@@ -43,7 +43,7 @@ namespace WelsaRen{
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         FSharpFunc<CoreTypes.CoreMsg, FSharpAsync<Unit>> dispatchResult = new ResultReceived(success, cancelTimeout, cancelRequest);
-        return AsyncPrimitives.MakeAsync<Unit>(new afk(runner, dispatchResult));
+        return AsyncPrimitives.MakeAsync<Unit>(new BindCommandResult(runner, dispatchResult));
       }
     }
 

@@ -13,7 +13,7 @@ public static partial class CoreState
 {
         /// <summary>
         /// Continuation that runs once the file flush has finished. It tells the peer how many
-        /// bytes have been written so far, then hands on to ajl.
+        /// bytes have been written so far, then hands on to ResetFlushCounters.
         /// </summary>
         [Serializable]
         internal sealed class SendFlushRequest : FSharpFunc<Unit, FSharpAsync<Unit>>
@@ -37,12 +37,12 @@ public static partial class CoreState
                 // The Flush request reports the running bytesWritten total, not the size of this
                 // batch. The third field is fixed at 0 here.
                 string json = Thoth.Json.Net.Encode.Auto.toString<OpRequest>(4, new OpRequest(PathOp.Flush, bytesWritten.contents, 0), (FSharpOption<CaseStrategy>)null, FSharpOption<ExtraCoders>.Some(Config.extra), (FSharpOption<bool>)null);
-                // The "!" prefix is put on the JSON text before sending. ajl then runs only after
+                // The "!" prefix is put on the JSON text before sending. ResetFlushCounters then runs only after
                 // SendMsg has completed.
                 FSharpAsync<Unit> send = dataChannel.SendMsg("!" + json);
-                // ajl receives the same bytesWritten and flushAt refs. Unless it moves flushAt
+                // ResetFlushCounters receives the same bytesWritten and flushAt refs. Unless it moves flushAt
                 // past bytesWritten, the next LoopStep flushes again instead of receiving.
-                FSharpFunc<Unit, FSharpAsync<Unit>> next = new ajl(bytesWritten, flushAt);
+                FSharpFunc<Unit, FSharpAsync<Unit>> next = new ResetFlushCounters(bytesWritten, flushAt);
                 return AsyncPrimitives.MakeAsync(new FlushBind(send, next));
             }
         }

@@ -36,8 +36,8 @@ namespace WelsaRen
       {
         // The open wait is started as a child before the next step is bound to it, with no timeout
         // (None). If the channel never opens, this await never completes on its own.
-        FSharpAsync<FSharpAsync<Unit>> channelOpen = FSharpAsync.StartChild(FSharpAsync.FromContinuations<Unit>(new ajh(dataChannel)), FSharpOption<int>.None);
-        alt step = new alt(channelOpen, new als(peerId, dataChannel, model, transferRequest));
+        FSharpAsync<FSharpAsync<Unit>> channelOpen = FSharpAsync.StartChild(FSharpAsync.FromContinuations<Unit>(new WaitForChannelOpen(dataChannel)), FSharpOption<int>.None);
+        BindChannelOpen step = new BindChannelOpen(channelOpen, new TransferWhenOpen(peerId, dataChannel, model, transferRequest));
         return AsyncPrimitives.MakeAsync(step);
       }
       public Shared.Client.PeerId peerId;

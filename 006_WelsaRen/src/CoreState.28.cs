@@ -525,7 +525,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed partial class anj : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
+        internal sealed partial class GuardWithDefaultCmd : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public CoreTypes.CoreMsg defaultCmd;
@@ -534,7 +534,7 @@ namespace WelsaRen
             public FSharpAsync<CoreTypes.CoreMsg> computation;
 
             [DebuggerNonUserCode]
-            internal anj(CoreTypes.CoreMsg defaultCmd, FSharpAsync<CoreTypes.CoreMsg> computation)
+            internal GuardWithDefaultCmd(CoreTypes.CoreMsg defaultCmd, FSharpAsync<CoreTypes.CoreMsg> computation)
             {
                 this.defaultCmd = defaultCmd;
                 this.computation = computation;

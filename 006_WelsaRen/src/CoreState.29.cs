@@ -9,7 +9,7 @@ using System.Threading;
 namespace WelsaRen {
   public static partial class CoreState {
     // Wraps the command in a try/with; the handler turns an exception into a message based on `defaultCmd`
-    internal sealed partial class anj : FSharpFunc<AsyncActivation<CoreMsg>, AsyncReturn> {
+    internal sealed partial class GuardWithDefaultCmd : FSharpFunc<AsyncActivation<CoreMsg>, AsyncReturn> {
       public override AsyncReturn Invoke(AsyncActivation<CoreMsg> ctxt) {
         // The handler is built from `defaultCmd`, so a failing command still produces a CoreMsg
         // and the runner always yields a result instead of faulting.
@@ -29,9 +29,9 @@ namespace WelsaRen {
 
       public override FSharpAsync<CoreMsg> Invoke(Unit _arg1) {
         // Delay postpones running `aCmd` until after the switch, so any exception it throws on
-        // start lands inside anj's try/with.
+        // start lands inside GuardWithDefaultCmd's try/with.
         FSharpAsync<CoreMsg> guarded = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreMsg>(deferCommand(aCmd));
-        return AsyncPrimitives.MakeAsync<CoreMsg>(new anj(defaultCmd, guarded));
+        return AsyncPrimitives.MakeAsync<CoreMsg>(new GuardWithDefaultCmd(defaultCmd, guarded));
       }
     }
 

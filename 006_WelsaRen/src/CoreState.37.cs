@@ -143,13 +143,13 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class atm :
+        internal sealed class VirtualDataChannelReceived :
             FSharpFunc<WebRTC.RTCDataChannelBase, Unit>
         {
             public CoreTypes.Peer peer;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal atm(CoreTypes.Peer peer)
+            internal VirtualDataChannelReceived(CoreTypes.Peer peer)
             {
                 this.peer = peer;
             }

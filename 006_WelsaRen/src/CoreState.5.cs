@@ -288,7 +288,7 @@ namespace WelsaRen
                 // Both aux channels in the pair must already hold a value in dbv. Otherwise .Value
                 // throws here.
                 VirtualDataChannelManager virtualDataChannelManager = new VirtualDataChannelManager(model.ddg[peerId].dce[localIndex].dbv.Value, model.ddg[peerId].dce[remoteIndex].dbv.Value);
-                virtualDataChannelManager.OnDataChannel = new CoreState.atm(peer);
+                virtualDataChannelManager.OnDataChannel = new CoreState.VirtualDataChannelReceived(peer);
                 // The peer's dcf array is written in place, so the model returned below is the
                 // same instance and not a rebuilt record.
                 model.ddg[peerId].dcf[index] = FSharpOption<VirtualDataChannelManager>.Some(virtualDataChannelManager);

@@ -227,11 +227,11 @@ namespace WelsaRen
 
         /// <summary>A peer already connected with an open channel is used as it is.</summary>
         [Serializable]
-        internal sealed class zs : FSharpFunc<Unit, FSharpAsync<Peer>>
+        internal sealed class ReuseConnectedPeer : FSharpFunc<Unit, FSharpAsync<Peer>>
         {
             public Peer value;
 
-            internal zs(Peer value)
+            internal ReuseConnectedPeer(Peer value)
             {
                 this.value = value;
             }
@@ -241,13 +241,13 @@ namespace WelsaRen
 
         /// <summary>A new peer: its connection is made (createPeer).</summary>
         [Serializable]
-        internal sealed class zx : FSharpFunc<Unit, FSharpAsync<Peer>>
+        internal sealed class ConnectNewPeer : FSharpFunc<Unit, FSharpAsync<Peer>>
         {
             public CoreModel model;
             public FSharpSet<Guid> permissions;
             public PeerId peerId;
 
-            internal zx(CoreModel model, FSharpSet<Guid> permissions, PeerId peerId)
+            internal ConnectNewPeer(CoreModel model, FSharpSet<Guid> permissions, PeerId peerId)
             {
                 this.model = model;
                 this.permissions = permissions;
@@ -347,11 +347,11 @@ namespace WelsaRen
 
         /// <summary>The ping of EstablishP2P: a peer that answers stays.</summary>
         [Serializable]
-        internal sealed class afu : FSharpFunc<Unit, FSharpAsync<CoreMsg>>
+        internal sealed class PingPeer : FSharpFunc<Unit, FSharpAsync<CoreMsg>>
         {
             public Peer peer;
 
-            internal afu(Peer peer)
+            internal PingPeer(Peer peer)
             {
                 this.peer = peer;
             }
@@ -405,12 +405,12 @@ namespace WelsaRen
 
         /// <summary>The flush was reported: nothing is counted until the next flush point is set.</summary>
         [Serializable]
-        internal sealed class ajl : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ResetFlushCounters : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public FSharpRef<long> bytesWritten;
             public FSharpRef<long> flushAt;
 
-            internal ajl(FSharpRef<long> bytesWritten, FSharpRef<long> flushAt)
+            internal ResetFlushCounters(FSharpRef<long> bytesWritten, FSharpRef<long> flushAt)
             {
                 this.bytesWritten = bytesWritten;
                 this.flushAt = flushAt;
@@ -462,11 +462,11 @@ namespace WelsaRen
 
         /// <summary>Completes once the data channel is open.</summary>
         [Serializable]
-        internal sealed class ajh : FSharpFunc<Tuple<FSharpFunc<Unit, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
+        internal sealed class WaitForChannelOpen : FSharpFunc<Tuple<FSharpFunc<Unit, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
         {
             public RTCDataChannelBase dataChannel;
 
-            internal ajh(RTCDataChannelBase dataChannel)
+            internal WaitForChannelOpen(RTCDataChannelBase dataChannel)
             {
                 this.dataChannel = dataChannel;
             }
@@ -492,12 +492,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class alt : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class BindChannelOpen : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             public FSharpAsync<FSharpAsync<Unit>> computation;
             public FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>> binder;
 
-            internal alt(FSharpAsync<FSharpAsync<Unit>> computation, FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>> binder)
+            internal BindChannelOpen(FSharpAsync<FSharpAsync<Unit>> computation, FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -510,14 +510,14 @@ namespace WelsaRen
         /// Once the channel is open the transfer it names runs; it ends when the channel closes.
         /// </summary>
         [Serializable]
-        internal sealed class als : FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>>
+        internal sealed class TransferWhenOpen : FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>>
         {
             public PeerId peerId;
             public RTCDataChannelBase dataChannel;
             public CoreModel model;
             public TransferRequest transferRequest;
 
-            internal als(PeerId peerId, RTCDataChannelBase dataChannel, CoreModel model, TransferRequest transferRequest)
+            internal TransferWhenOpen(PeerId peerId, RTCDataChannelBase dataChannel, CoreModel model, TransferRequest transferRequest)
             {
                 this.peerId = peerId;
                 this.dataChannel = dataChannel;

@@ -28,7 +28,7 @@ namespace WelsaRen
           // Built ahead of time so the continuation can report the peer as disconnected if the
           // ping path does not succeed.
           CoreTypes.CoreMsg reconnectMsg = CoreTypes.CoreMsg.NewBridgeMsg(Shared.BridgeMessages.ClientBridgeMsg.NewPeerDisconnected(peer.dbx));
-          FSharpAsync<CoreTypes.CoreMsg> retryMsg = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new CoreState.afu(peer));
+          FSharpAsync<CoreTypes.CoreMsg> retryMsg = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new CoreState.PingPeer(peer));
           // The ping and the fallback message are both handed to the continuation handler, and its
           // outcome becomes the single message of the command.
           return Fabulous.Cmd.ofAsyncMsg<CoreTypes.CoreMsg>(FSharpAsync.FromContinuations<CoreTypes.CoreMsg>(new CoreState.CmdContinuations(reconnectMsg, retryMsg))); }
