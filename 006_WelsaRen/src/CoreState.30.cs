@@ -59,25 +59,25 @@ namespace WelsaRen {
     /// is dispatched.
     /// </summary>
     [Serializable]
-    internal sealed class any : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
+    internal sealed class AlreadyLoggedInUpdate : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal any() {
+      internal AlreadyLoggedInUpdate() {
       }
       public override Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> Invoke(CoreTypes.CoreModel model) {
         return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(model, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
       }
 
-      internal static readonly any cvq = new any();
+      internal static readonly AlreadyLoggedInUpdate Instance = new AlreadyLoggedInUpdate();
     }
     /// <summary>
     /// Async body that finishes at once with the captured message.
     /// </summary>
     [Serializable]
-    internal sealed class anz : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class ReturnAlreadyLoggedIn : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg value;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal anz(CoreTypes.CoreMsg value) {
+      internal ReturnAlreadyLoggedIn(CoreTypes.CoreMsg value) {
         this.value = value;
       }
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) {
@@ -88,11 +88,11 @@ namespace WelsaRen {
     /// Async body that finishes at once with the captured message; used to yield a LoginAttempt.
     /// </summary>
     [Serializable]
-    internal sealed class aoa : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class ReturnLoginAgain : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg value;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aoa(CoreTypes.CoreMsg value) {
+      internal ReturnLoginAgain(CoreTypes.CoreMsg value) {
         this.value = value;
       }
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) {
@@ -104,21 +104,21 @@ namespace WelsaRen {
     /// loop again rather than being called directly. The callbacks are passed on unchanged.
     /// </summary>
     [Serializable]
-    internal sealed class aob : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> {
+    internal sealed class LoginAgain : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> {
       public FSharpFunc<string, Unit> onSuccess;
 
       public FSharpFunc<Unit, Unit> onFail;
 
       public Shared.LoginModel loginModel;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aob(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
+      internal LoginAgain(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
         this.onSuccess = onSuccess;
         this.onFail = onFail;
         this.loginModel = loginModel;
       }
       public override FSharpAsync<CoreTypes.CoreMsg> Invoke(Unit _arg2) {
         CoreTypes.CoreMsg value = CoreTypes.CoreMsg.NewLoginAttempt(loginModel, onFail, onSuccess);
-        aoa func = new aoa(value);
+        ReturnLoginAgain func = new ReturnLoginAgain(value);
         return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(func);
       }
     }
@@ -127,14 +127,14 @@ namespace WelsaRen {
     /// the result of the whole.
     /// </summary>
     [Serializable]
-    internal sealed class aoc : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class BindLoginWait : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
 
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aoc(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder) {
+      internal BindLoginWait(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder) {
         this.computation = computation;
         this.binder = binder;
       }
@@ -148,22 +148,22 @@ namespace WelsaRen {
     /// to the matching copies below, or the arguments shift out of place.
     /// </summary>
     [Serializable]
-    internal sealed class aod : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
+    internal sealed class BlankCredentialsUpdate : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aod() {
+      internal BlankCredentialsUpdate() {
       }
       public override Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> Invoke(CoreTypes.CoreModel model) {
         return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, false, model.ddu, model.ddv, model.ddw), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
       }
 
-      internal static readonly aod cvr = new aod();
+      internal static readonly BlankCredentialsUpdate Instance = new BlankCredentialsUpdate();
     }
     [Serializable]
-    internal sealed class aoe : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class ReturnBlankCredentials : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg value;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aoe(CoreTypes.CoreMsg value) {
+      internal ReturnBlankCredentials(CoreTypes.CoreMsg value) {
         this.value = value;
       }
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) {
@@ -176,14 +176,14 @@ namespace WelsaRen {
     /// keep retrying unless something else stops them.
     /// </summary>
     [Serializable]
-    internal sealed class aof : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
+    internal sealed class ClearFlagAndLoginAgain : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
       public FSharpFunc<string, Unit> onSuccess;
 
       public FSharpFunc<Unit, Unit> onFail;
 
       public Shared.LoginModel loginModel;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aof(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
+      internal ClearFlagAndLoginAgain(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
         this.onSuccess = onSuccess;
         this.onFail = onFail;
         this.loginModel = loginModel;
@@ -197,11 +197,11 @@ namespace WelsaRen {
       }
     }
     [Serializable]
-    internal sealed class aog : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class ReturnRetryWithoutKeys : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg value;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aog(CoreTypes.CoreMsg value) {
+      internal ReturnRetryWithoutKeys(CoreTypes.CoreMsg value) {
         this.value = value;
       }
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) {
@@ -213,33 +213,33 @@ namespace WelsaRen {
     /// change happens inside the update loop and not on the async thread.
     /// </summary>
     [Serializable]
-    internal sealed class aoh : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> {
+    internal sealed class RetryLoginWithoutKeys : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> {
       public FSharpFunc<string, Unit> onSuccess;
 
       public FSharpFunc<Unit, Unit> onFail;
 
       public Shared.LoginModel loginModel;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aoh(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
+      internal RetryLoginWithoutKeys(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
         this.onSuccess = onSuccess;
         this.onFail = onFail;
         this.loginModel = loginModel;
       }
       public override FSharpAsync<CoreTypes.CoreMsg> Invoke(Unit _arg3) {
-        CoreTypes.CoreMsg value = CoreTypes.CoreMsg.NewAsyncUpdate(new aof(onSuccess, onFail, loginModel));
-        aog func = new aog(value);
+        CoreTypes.CoreMsg value = CoreTypes.CoreMsg.NewAsyncUpdate(new ClearFlagAndLoginAgain(onSuccess, onFail, loginModel));
+        ReturnRetryWithoutKeys func = new ReturnRetryWithoutKeys(value);
         return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(func);
       }
     }
     [Serializable]
-    internal sealed class aoi : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class BindKeysWait : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
 
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aoi(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder) {
+      internal BindKeysWait(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder) {
         this.computation = computation;
         this.binder = binder;
       }
@@ -248,26 +248,26 @@ namespace WelsaRen {
       }
     }
     /// <summary>
-    /// Same field-clearing update as aod but kept as its own instance; it is used on the
+    /// Same field-clearing update as BlankCredentialsUpdate but kept as its own instance; it is used on the
     /// failed-login path.
     /// </summary>
     [Serializable]
-    internal sealed class aoj : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
+    internal sealed class LoginRefusedUpdate : FSharpFunc<CoreTypes.CoreModel, Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>> {
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aoj() {
+      internal LoginRefusedUpdate() {
       }
       public override Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> Invoke(CoreTypes.CoreModel model) {
         return new Tuple<CoreTypes.CoreModel, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>>(new CoreTypes.CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, model.ddj, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, false, model.ddu, model.ddv, model.ddw), FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>.Empty);
       }
 
-      internal static readonly aoj cvs = new aoj();
+      internal static readonly LoginRefusedUpdate Instance = new LoginRefusedUpdate();
     }
     [Serializable]
-    internal sealed class aok : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class ReturnLoginRefused : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public CoreTypes.CoreMsg value;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aok(CoreTypes.CoreMsg value) {
+      internal ReturnLoginRefused(CoreTypes.CoreMsg value) {
         this.value = value;
       }
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) {
@@ -279,14 +279,14 @@ namespace WelsaRen {
     /// the model captured when the request began, so any later model changes are not seen there.
     /// </summary>
     [Serializable]
-    internal sealed class aol : FSharpFunc<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>, FSharpAsync<CoreTypes.CoreMsg>> {
+    internal sealed class LoginResultReceived : FSharpFunc<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>, FSharpAsync<CoreTypes.CoreMsg>> {
       public CoreTypes.CoreModel model;
 
       public FSharpFunc<string, Unit> onSuccess;
 
       public FSharpFunc<Unit, Unit> onFail;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aol(CoreTypes.CoreModel model, FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail) {
+      internal LoginResultReceived(CoreTypes.CoreModel model, FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail) {
         this.model = model;
         this.onSuccess = onSuccess;
         this.onFail = onFail;
@@ -298,8 +298,8 @@ namespace WelsaRen {
         // onFail runs right here on the async thread, before the model update is dispatched, so it
         // can run while the model still has the field set.
         onFail.Invoke(null);
-        CoreTypes.CoreMsg value = CoreTypes.CoreMsg.NewAsyncUpdate(aoj.cvs);
-        aok func = new aok(value);
+        CoreTypes.CoreMsg value = CoreTypes.CoreMsg.NewAsyncUpdate(LoginRefusedUpdate.Instance);
+        ReturnLoginRefused func = new ReturnLoginRefused(value);
         return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(func);
       }
     }
@@ -307,14 +307,14 @@ namespace WelsaRen {
     /// Awaits the login request and then passes its Result to the binder above.
     /// </summary>
     [Serializable]
-    internal sealed class aom : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed class BindLoginResult : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpAsync<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>> computation;
 
       [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
       public FSharpFunc<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>, FSharpAsync<CoreTypes.CoreMsg>> binder;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aom(FSharpAsync<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>> computation, FSharpFunc<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>, FSharpAsync<CoreTypes.CoreMsg>> binder) {
+      internal BindLoginResult(FSharpAsync<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>> computation, FSharpFunc<FSharpResult<Shared.TokenResult, FSharpList<Shared.LoginError>>, FSharpAsync<CoreTypes.CoreMsg>> binder) {
         this.computation = computation;
         this.binder = binder;
       }
@@ -323,7 +323,7 @@ namespace WelsaRen {
       }
     }
     [Serializable]
-    internal sealed partial class aon : FSharpFunc<Shared.DeviceRegistration, FSharpAsync<CoreTypes.CoreMsg>> {
+    internal sealed partial class LoginWithDevice : FSharpFunc<Shared.DeviceRegistration, FSharpAsync<CoreTypes.CoreMsg>> {
       public CoreTypes.CoreModel model;
 
       public FSharpFunc<string, Unit> onSuccess;
@@ -332,7 +332,7 @@ namespace WelsaRen {
 
       public Shared.LoginModel loginModel;
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal aon(CoreTypes.CoreModel model, FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
+      internal LoginWithDevice(CoreTypes.CoreModel model, FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, Shared.LoginModel loginModel) {
         this.model = model;
         this.onSuccess = onSuccess;
         this.onFail = onFail;

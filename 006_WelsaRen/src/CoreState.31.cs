@@ -12,15 +12,15 @@ namespace WelsaRen;
 
 public static partial class CoreState
 {
-    internal sealed partial class aon : FSharpFunc<DeviceRegistration, FSharpAsync<CoreMsg>>
+    internal sealed partial class LoginWithDevice : FSharpFunc<DeviceRegistration, FSharpAsync<CoreMsg>>
     {
         public override FSharpAsync<CoreMsg> Invoke(DeviceRegistration device)
         {
             // Login receives the user's credentials together with the device registration, and the
-            // result is bound through aol, which holds the same model and callbacks.
+            // result is bound through LoginResultReceived, which holds the same model and callbacks.
             var computation = API.Login.Invoke(new Tuple<LoginModel, DeviceRegistration>(loginModel, device));
-            var binder = new aol(model, onSuccess, onFail);
-            return AsyncPrimitives.MakeAsync(new aom(computation, binder));
+            var binder = new LoginResultReceived(model, onSuccess, onFail);
+            return AsyncPrimitives.MakeAsync(new BindLoginResult(computation, binder));
         }
     }
 
@@ -76,17 +76,17 @@ public static partial class CoreState
             FSharpAsync<Unit> computation;
             FSharpFunc<Unit, FSharpAsync<CoreMsg>> binder;
             // An empty or null PublicStr means the device keys are not ready yet, so this branch
-            // waits 500 ms and hands off to aoh instead of logging in; the other branch generates
+            // waits 500 ms and hands off to RetryLoginWithoutKeys instead of logging in; the other branch generates
             // the device registration first and then logs in with it.
             if (string.IsNullOrEmpty(model.ddf.PublicStr))
             {
                 computation = FSharpAsync.Sleep(500);
-                binder = new aoh(onSuccess, onFail, loginModel);
-                return AsyncPrimitives.MakeAsync(new aoi(computation, binder));
+                binder = new RetryLoginWithoutKeys(onSuccess, onFail, loginModel);
+                return AsyncPrimitives.MakeAsync(new BindKeysWait(computation, binder));
             }
 
             var generateDevice = CoreState.generateDevice(model);
-            var binderDevice = new aon(model, onSuccess, onFail, loginModel);
+            var binderDevice = new LoginWithDevice(model, onSuccess, onFail, loginModel);
             return AsyncPrimitives.MakeAsync(new BindDeviceLogin(generateDevice, binderDevice));
         }
     }
@@ -416,7 +416,7 @@ public static partial class CoreState
     }
 
     [Serializable]
-    internal sealed partial class ape : FSharpFunc<AsyncActivation<CoreMsg>, AsyncReturn>
+    internal sealed partial class TryLoginWithRetry : FSharpFunc<AsyncActivation<CoreMsg>, AsyncReturn>
     {
         public FSharpFunc<string, Unit> onSuccess;
 
@@ -428,7 +428,7 @@ public static partial class CoreState
         public FSharpAsync<CoreMsg> computation;
 
         [DebuggerNonUserCode]
-        internal ape(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, FSharpAsync<CoreMsg> computation)
+        internal TryLoginWithRetry(FSharpFunc<string, Unit> onSuccess, FSharpFunc<Unit, Unit> onFail, LoginModel loginModel, FSharpAsync<CoreMsg> computation)
         {
             this.onSuccess = onSuccess;
             this.onFail = onFail;

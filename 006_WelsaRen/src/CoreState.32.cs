@@ -13,7 +13,7 @@ using Shared;
 
 public static partial class CoreState {
 
-    internal sealed partial class ape : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
+    internal sealed partial class TryLoginWithRetry : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn> {
       public override AsyncReturn Invoke(AsyncActivation<CoreTypes.CoreMsg> ctxt) => AsyncPrimitives.TryWith<CoreTypes.CoreMsg>(ctxt, 
           this.computation, new RetryFailureHandler(this.onSuccess, this.onFail, this.loginModel));
     }
@@ -49,12 +49,12 @@ public static partial class CoreState {
           // onSuccess receives the token of the current session, the same callback a fresh login
           // would use.
           this.onSuccess.Invoke(this.model.ddo.Value.Token);
-          b = CoreTypes.CoreMsg.NewAsyncUpdate(any.cvq);
-          return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new anz(b));
+          b = CoreTypes.CoreMsg.NewAsyncUpdate(AlreadyLoggedInUpdate.Instance);
+          return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new ReturnAlreadyLoggedIn(b));
         }
         FSharpAsync<Unit> c;
         FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> d;
-        // Another login is in progress; rather than start a second one, wait 500 ms and let aob
+        // Another login is in progress; rather than start a second one, wait 500 ms and let LoginAgain
         // retry with the same callbacks and credentials.
         if (this.model.ddt) {
           a = new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Login process already happening, checking again after sleep");
@@ -62,22 +62,22 @@ public static partial class CoreState {
           // 500 ms between checks; the retry repeats for as long as the in-progress flag stays
           // set.
           c = FSharpAsync.Sleep(500);
-          d = new aob(this.onSuccess, this.onFail, this.loginModel);
-          return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new aoc(c, d));
+          d = new LoginAgain(this.onSuccess, this.onFail, this.loginModel);
+          return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new BindLoginWait(c, d));
         }
         // Null, empty or whitespace-only username or password fails at once without any sign-in
         // attempt; onFail runs before the message is returned.
         if (String.IsNullOrWhiteSpace(this.loginModel.Username) || String.IsNullOrWhiteSpace(this.loginModel.Password)) {
           this.onFail.Invoke((Unit)null);
-          b = CoreTypes.CoreMsg.NewAsyncUpdate(aod.cvr);
-          return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new aoe(b));
+          b = CoreTypes.CoreMsg.NewAsyncUpdate(BlankCredentialsUpdate.Instance);
+          return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new ReturnBlankCredentials(b));
         }
         // Delay defers building the sign-in work until the async runs, so nothing is sent while
         // this method is only constructing the workflow.
         var e = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new DeviceLoginStep(this.model, this.onSuccess, this.onFail, this.loginModel));
-        // ape wraps the sign-in in TryWith, so an exception during sign-in is routed to apd with
+        // TryLoginWithRetry wraps the sign-in in TryWith, so an exception during sign-in is routed to apd with
         // the same callbacks instead of escaping.
-        return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new ape(this.onSuccess, this.onFail, this.loginModel, e));
+        return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new TryLoginWithRetry(this.onSuccess, this.onFail, this.loginModel, e));
       }
     }
 
