@@ -14,7 +14,7 @@ namespace WelsaRen
     /// writing step.
     /// </summary>
     [Serializable]
-    internal sealed class ari : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
+    internal sealed class BindOpenedTestFile : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<IStream> computation;
@@ -22,7 +22,7 @@ namespace WelsaRen
       public FSharpFunc<IStream, FSharpAsync<TestPosition>> binder;
 
       [DebuggerNonUserCode]
-      internal ari(FSharpAsync<IStream> computation, FSharpFunc<IStream, FSharpAsync<TestPosition>> binder)
+      internal BindOpenedTestFile(FSharpAsync<IStream> computation, FSharpFunc<IStream, FSharpAsync<TestPosition>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -39,13 +39,13 @@ namespace WelsaRen
     /// further work.
     /// </summary>
     [Serializable]
-    internal sealed class arj : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
+    internal sealed class ReturnTestPosition : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public TestPosition value;
 
       [DebuggerNonUserCode]
-      internal arj(TestPosition value)
+      internal ReturnTestPosition(TestPosition value)
       {
         this.value = value;
       }
@@ -57,14 +57,14 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class ark : FSharpFunc<bool, FSharpAsync<TestPosition>>
+    internal sealed class OpenTestFileIfExists : FSharpFunc<bool, FSharpAsync<TestPosition>>
     {
       public byte[] fileData;
       public string filePath;
       public FSharpRef<TestPosition> currentPosition;
 
       [DebuggerNonUserCode]
-      internal ark(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
+      internal OpenTestFileIfExists(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
       {
         this.fileData = fileData;
         this.filePath = filePath;
@@ -73,7 +73,7 @@ namespace WelsaRen
 
       /// <summary>
       /// When the file is missing, nothing is opened and the position is returned as it stands,
-      /// which is FileExists after arm. That means a missing file ends normally instead of raising
+      /// which is FileExists after CheckTestFileExists. That means a missing file ends normally instead of raising
       /// an error.
       /// </summary>
       public override FSharpAsync<TestPosition> Invoke(bool fExists)
@@ -81,24 +81,24 @@ namespace WelsaRen
         if (fExists)
         {
           // Records OpeningFile before OpenFile so that a failure while opening, or while writing
-          // through arh, is reported at or after this step.
+          // through WriteAndReadBackTestFile, is reported at or after this step.
           this.currentPosition.contents = CoreTypes.TestPosition.OpeningFile;
           FSharpAsync<IStream> openStream = CoreState.coreClientProxy.Model.dds.OpenFile(this.filePath);
-          // arh gets the same currentPosition reference, so any position it records while writing
+          // WriteAndReadBackTestFile gets the same currentPosition reference, so any position it records while writing
           // is also seen by the error handler.
-          FSharpFunc<IStream, FSharpAsync<TestPosition>> useStream = new CoreState.arh(this.fileData, this.currentPosition);
-          return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.ari(openStream, useStream));
+          FSharpFunc<IStream, FSharpAsync<TestPosition>> useStream = new CoreState.WriteAndReadBackTestFile(this.fileData, this.currentPosition);
+          return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.BindOpenedTestFile(openStream, useStream));
         }
         TestPosition reached = this.currentPosition.contents;
-        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.arj(reached));
+        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.ReturnTestPosition(reached));
       }
     }
 
     /// <summary>
-    /// Runs the existence check and passes its bool result to ark.
+    /// Runs the existence check and passes its bool result to OpenTestFileIfExists.
     /// </summary>
     [Serializable]
-    internal sealed class arl : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
+    internal sealed class BindTestFileExists : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpAsync<bool> computation;
@@ -106,7 +106,7 @@ namespace WelsaRen
       public FSharpFunc<bool, FSharpAsync<TestPosition>> binder;
 
       [DebuggerNonUserCodeAttribute]
-      internal arl(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<TestPosition>> binder)
+      internal BindTestFileExists(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<TestPosition>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -119,14 +119,14 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class arm : FSharpFunc<Unit, FSharpAsync<TestPosition>>
+    internal sealed class CheckTestFileExists : FSharpFunc<Unit, FSharpAsync<TestPosition>>
     {
       public byte[] fileData;
       public string filePath;
       public FSharpRef<TestPosition> currentPosition;
 
       [DebuggerNonUserCodeAttribute]
-      internal arm(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
+      internal CheckTestFileExists(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
       {
         this.fileData = fileData;
         this.filePath = filePath;
@@ -141,16 +141,16 @@ namespace WelsaRen
       {
         this.currentPosition.contents = CoreTypes.TestPosition.FileExists;
         FSharpAsync<bool> checkExists = CoreState.coreClientProxy.Model.dds.FileExists(this.filePath);
-        FSharpFunc<bool, FSharpAsync<TestPosition>> onChecked = new CoreState.ark(this.fileData, this.filePath, this.currentPosition);
-        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.arl(checkExists, onChecked));
+        FSharpFunc<bool, FSharpAsync<TestPosition>> onChecked = new CoreState.OpenTestFileIfExists(this.fileData, this.filePath, this.currentPosition);
+        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.BindTestFileExists(checkExists, onChecked));
       }
     }
 
     /// <summary>
-    /// Runs CreateFile and passes the Unit result on to arm.
+    /// Runs CreateFile and passes the Unit result on to CheckTestFileExists.
     /// </summary>
     [Serializable]
-    internal sealed class arn : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
+    internal sealed class BindTestFileCreated : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -158,7 +158,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<TestPosition>> binder;
 
       [DebuggerNonUserCodeAttribute]
-      internal arn(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<TestPosition>> binder)
+      internal BindTestFileCreated(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<TestPosition>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -171,18 +171,18 @@ namespace WelsaRen
     }
 
     /// <summary>
-    /// First step: creates the file, then continues with arm. currentPosition is not changed here,
+    /// First step: creates the file, then continues with CheckTestFileExists. currentPosition is not changed here,
     /// so a failure in CreateFile is reported with the value it held before the step.
     /// </summary>
     [Serializable]
-    internal sealed class aro : FSharpFunc<Unit, FSharpAsync<TestPosition>>
+    internal sealed class CreateTestFile : FSharpFunc<Unit, FSharpAsync<TestPosition>>
     {
       public byte[] fileData;
       public string filePath;
       public FSharpRef<TestPosition> currentPosition;
 
       [DebuggerNonUserCodeAttribute]
-      internal aro(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
+      internal CreateTestFile(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
       {
         this.fileData = fileData;
         this.filePath = filePath;
@@ -192,19 +192,19 @@ namespace WelsaRen
       public override FSharpAsync<TestPosition> Invoke(Unit unitVar)
       {
         FSharpAsync<Unit> createFile = CoreState.coreClientProxy.Model.dds.CreateFile(this.filePath);
-        FSharpFunc<Unit, FSharpAsync<TestPosition>> onCreated = new CoreState.arm(this.fileData, this.filePath, this.currentPosition);
-        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.arn(createFile, onCreated));
+        FSharpFunc<Unit, FSharpAsync<TestPosition>> onCreated = new CoreState.CheckTestFileExists(this.fileData, this.filePath, this.currentPosition);
+        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.BindTestFileCreated(createFile, onCreated));
       }
     }
 
     [Serializable]
-    internal sealed class arp : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
+    internal sealed class ReturnTestResult : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public TestPosition value;
 
       [DebuggerNonUserCodeAttribute]
-      internal arp(TestPosition value)
+      internal ReturnTestResult(TestPosition value)
       {
         this.value = value;
       }
@@ -215,12 +215,12 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class arq : FSharpFunc<Exception, FSharpOption<FSharpAsync<TestPosition>>>
+    internal sealed class TestFileFailureHandler : FSharpFunc<Exception, FSharpOption<FSharpAsync<TestPosition>>>
     {
       public FSharpRef<TestPosition> currentPosition;
 
       [DebuggerNonUserCodeAttribute]
-      internal arq(FSharpRef<TestPosition> currentPosition)
+      internal TestFileFailureHandler(FSharpRef<TestPosition> currentPosition)
       {
         this.currentPosition = currentPosition;
       }
@@ -241,14 +241,14 @@ namespace WelsaRen
     /// first attempted.
     /// </summary>
     [Serializable]
-    internal sealed class ars : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
+    internal sealed class TryTestFile : FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>
     {
       public FSharpRef<TestPosition> currentPosition;
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpAsync<TestPosition> computation;
 
       [DebuggerNonUserCodeAttribute]
-      internal ars(FSharpRef<TestPosition> currentPosition, FSharpAsync<TestPosition> computation)
+      internal TryTestFile(FSharpRef<TestPosition> currentPosition, FSharpAsync<TestPosition> computation)
       {
         this.currentPosition = currentPosition;
         this.computation = computation;
@@ -256,19 +256,19 @@ namespace WelsaRen
 
       public override AsyncReturn Invoke(AsyncActivation<TestPosition> ctxt)
       {
-        return AsyncPrimitives.TryWith<TestPosition>(ctxt, this.computation, (FSharpFunc<Exception, FSharpOption<FSharpAsync<TestPosition>>>) new CoreState.arq(this.currentPosition));
+        return AsyncPrimitives.TryWith<TestPosition>(ctxt, this.computation, (FSharpFunc<Exception, FSharpOption<FSharpAsync<TestPosition>>>) new CoreState.TestFileFailureHandler(this.currentPosition));
       }
     }
 
     [Serializable]
-    internal sealed class art : FSharpFunc<Unit, FSharpAsync<TestPosition>>
+    internal sealed class TestFileWorkflow : FSharpFunc<Unit, FSharpAsync<TestPosition>>
     {
       public byte[] fileData;
       public string filePath;
       public FSharpRef<TestPosition> currentPosition;
 
       [DebuggerNonUserCodeAttribute]
-      internal art(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
+      internal TestFileWorkflow(byte[] fileData, string filePath, FSharpRef<TestPosition> currentPosition)
       {
         this.fileData = fileData;
         this.filePath = filePath;
@@ -277,15 +277,15 @@ namespace WelsaRen
 
       /// <summary>
       /// Builds the whole create, check, open and write sequence for one file. Nothing runs until
-      /// the returned async is started, because aro is wrapped in Delay, so each start creates the
+      /// the returned async is started, because CreateTestFile is wrapped in Delay, so each start creates the
       /// file again from the beginning.
       /// </summary>
       public override FSharpAsync<TestPosition> Invoke(Unit unitVar)
       {
-        FSharpAsync<TestPosition> body = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<TestPosition>((FSharpFunc<Unit, FSharpAsync<TestPosition>>) new CoreState.aro(this.fileData, this.filePath, this.currentPosition));
-        // The body runs inside the try/with from ars, so an exception thrown at any step is
+        FSharpAsync<TestPosition> body = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<TestPosition>((FSharpFunc<Unit, FSharpAsync<TestPosition>>) new CoreState.CreateTestFile(this.fileData, this.filePath, this.currentPosition));
+        // The body runs inside the try/with from TryTestFile, so an exception thrown at any step is
         // handled using whatever currentPosition holds at that moment.
-        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.ars(this.currentPosition, body));
+        return AsyncPrimitives.MakeAsync<TestPosition>((FSharpFunc<AsyncActivation<TestPosition>, AsyncReturn>) new CoreState.TryTestFile(this.currentPosition, body));
       }
     }
 
@@ -294,13 +294,13 @@ namespace WelsaRen
     /// unchanged.
     /// </summary>
     [Serializable]
-    internal sealed class aru : FSharpFunc<int, string>
+    internal sealed class LargeFileIndexArg : FSharpFunc<int, string>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<int, string> clo3;
 
       [DebuggerNonUserCodeAttribute]
-      internal aru(FSharpFunc<int, string> clo3)
+      internal LargeFileIndexArg(FSharpFunc<int, string> clo3)
       {
         this.clo3 = clo3;
       }
@@ -315,13 +315,13 @@ namespace WelsaRen
     /// Takes the fileId string and returns the next stage of the curried format chain.
     /// </summary>
     [Serializable]
-    internal sealed class arv : FSharpFunc<string, FSharpFunc<int, string>>
+    internal sealed class LargeFileIdArg : FSharpFunc<string, FSharpFunc<int, string>>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<string, FSharpFunc<int, string>> clo2;
 
       [DebuggerNonUserCodeAttribute]
-      internal arv(FSharpFunc<string, FSharpFunc<int, string>> clo2)
+      internal LargeFileIdArg(FSharpFunc<string, FSharpFunc<int, string>> clo2)
       {
         this.clo2 = clo2;
       }
@@ -329,7 +329,7 @@ namespace WelsaRen
       public override FSharpFunc<int, string> Invoke(string arg20)
       {
         FSharpFunc<int, string> next = this.clo2.Invoke(arg20);
-        return new CoreState.aru(next);
+        return new CoreState.LargeFileIndexArg(next);
       }
     }
 
@@ -338,13 +338,13 @@ namespace WelsaRen
     /// stage.
     /// </summary>
     [Serializable]
-    internal sealed class arw : FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>
+    internal sealed class LargeFilePathFormat : FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>> clo1;
 
       [DebuggerNonUserCodeAttribute]
-      internal arw(FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>> clo1)
+      internal LargeFilePathFormat(FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>> clo1)
       {
         this.clo1 = clo1;
       }
@@ -352,7 +352,7 @@ namespace WelsaRen
       public override FSharpFunc<string, FSharpFunc<int, string>> Invoke(string arg10)
       {
         FSharpFunc<string, FSharpFunc<int, string>> next = this.clo1.Invoke(arg10);
-        return new CoreState.arv(next);
+        return new CoreState.LargeFileIdArg(next);
       }
     }
 
@@ -360,13 +360,13 @@ namespace WelsaRen
     /// Binder that stores the result of one chunk save in the shared results array.
     /// </summary>
     [Serializable]
-    internal sealed class arx : FSharpFunc<TestPosition, FSharpAsync<Unit>>
+    internal sealed class StoreLargeFileResult : FSharpFunc<TestPosition, FSharpAsync<Unit>>
     {
       public TestPosition[] largeParResults;
       public int i;
 
       [DebuggerNonUserCodeAttribute]
-      internal arx(TestPosition[] largeParResults, int i)
+      internal StoreLargeFileResult(TestPosition[] largeParResults, int i)
       {
         this.largeParResults = largeParResults;
         this.i = i;
@@ -387,7 +387,7 @@ namespace WelsaRen
     /// Runs the chunk save and then the binder that stores its result.
     /// </summary>
     [Serializable]
-    internal sealed class ary : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class BindLargeFileSave : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpAsync<TestPosition> computation;
@@ -395,7 +395,7 @@ namespace WelsaRen
       public FSharpFunc<TestPosition, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCodeAttribute]
-      internal ary(FSharpAsync<TestPosition> computation, FSharpFunc<TestPosition, FSharpAsync<Unit>> binder)
+      internal BindLargeFileSave(FSharpAsync<TestPosition> computation, FSharpFunc<TestPosition, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -408,7 +408,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class arz : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class SaveLargeFile : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public string path;
       public string fileId;
@@ -417,7 +417,7 @@ namespace WelsaRen
       public byte[] file;
 
       [DebuggerNonUserCodeAttribute]
-      internal arz(string path, string fileId, TestPosition[] largeParResults, int i, byte[] file)
+      internal SaveLargeFile(string path, string fileId, TestPosition[] largeParResults, int i, byte[] file)
       {
         this.path = path;
         this.fileId = fileId;
@@ -435,12 +435,12 @@ namespace WelsaRen
         // %i takes the int index as written, so chunk numbers follow the caller's indices exactly,
         // with no padding.
         FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>> format = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>, Unit, string, string, Tuple<string, string, int>>("%s/%s-large-par-%i.bin"));
-        string parPath = FSharpFunc<string, string>.InvokeFast<int, string>((FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>) new CoreState.arw(format), this.path, this.fileId, this.i);
+        string parPath = FSharpFunc<string, string>.InvokeFast<int, string>((FSharpFunc<string, FSharpFunc<string, FSharpFunc<int, string>>>) new CoreState.LargeFilePathFormat(format), this.path, this.fileId, this.i);
         FSharpAsync<TestPosition> save = CoreState.runTestFile(this.file, parPath);
         // The result is written only after runTestFile has finished. If runTestFile throws, slot i stays at its
         // previous value.
-        FSharpFunc<TestPosition, FSharpAsync<Unit>> storeResult = new CoreState.arx(this.largeParResults, this.i);
-        return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new CoreState.ary(save, storeResult));
+        FSharpFunc<TestPosition, FSharpAsync<Unit>> storeResult = new CoreState.StoreLargeFileResult(this.largeParResults, this.i);
+        return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>) new CoreState.BindLargeFileSave(save, storeResult));
       }
     }
 
@@ -449,14 +449,14 @@ namespace WelsaRen
     /// uses Delay, so creating the async does not start the save.
     /// </summary>
     [Serializable]
-    internal sealed class asa : OptimizedClosures.FSharpFunc<int, byte[], FSharpAsync<Unit>>
+    internal sealed class SaveLargeFileAt : OptimizedClosures.FSharpFunc<int, byte[], FSharpAsync<Unit>>
     {
       public string path;
       public string fileId;
       public TestPosition[] largeParResults;
 
       [DebuggerNonUserCodeAttribute]
-      internal asa(string path, string fileId, TestPosition[] largeParResults)
+      internal SaveLargeFileAt(string path, string fileId, TestPosition[] largeParResults)
       {
         this.path = path;
         this.fileId = fileId;
@@ -465,7 +465,7 @@ namespace WelsaRen
 
       public override FSharpAsync<Unit> Invoke(int i, byte[] file)
       {
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new CoreState.arz(this.path, this.fileId, this.largeParResults, i, file));
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new CoreState.SaveLargeFile(this.path, this.fileId, this.largeParResults, i, file));
       }
     }
 
@@ -474,13 +474,13 @@ namespace WelsaRen
     /// unchanged.
     /// </summary>
     [Serializable]
-    internal sealed class asb : FSharpFunc<double, Unit>
+    internal sealed class DoubleFormatArg3 : FSharpFunc<double, Unit>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, Unit> clo3;
 
       [DebuggerNonUserCodeAttribute]
-      internal asb(FSharpFunc<double, Unit> clo3)
+      internal DoubleFormatArg3(FSharpFunc<double, Unit> clo3)
       {
         this.clo3 = clo3;
       }
@@ -495,13 +495,13 @@ namespace WelsaRen
     /// Middle stage of the three-double curried chain.
     /// </summary>
     [Serializable]
-    internal sealed class asc : FSharpFunc<double, FSharpFunc<double, Unit>>
+    internal sealed class DoubleFormatArg2 : FSharpFunc<double, FSharpFunc<double, Unit>>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, FSharpFunc<double, Unit>> clo2;
 
       [DebuggerNonUserCodeAttribute]
-      internal asc(FSharpFunc<double, FSharpFunc<double, Unit>> clo2)
+      internal DoubleFormatArg2(FSharpFunc<double, FSharpFunc<double, Unit>> clo2)
       {
         this.clo2 = clo2;
       }
@@ -509,7 +509,7 @@ namespace WelsaRen
       public override FSharpFunc<double, Unit> Invoke(double arg20)
       {
         FSharpFunc<double, Unit> next = this.clo2.Invoke(arg20);
-        return new CoreState.asb(next);
+        return new CoreState.DoubleFormatArg3(next);
       }
     }
 
@@ -518,13 +518,13 @@ namespace WelsaRen
     /// values have to be supplied before the inner function runs.
     /// </summary>
     [Serializable]
-    internal sealed class asd : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>
+    internal sealed class DoubleFormatArg1 : FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1;
 
       [DebuggerNonUserCodeAttribute]
-      internal asd(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1)
+      internal DoubleFormatArg1(FSharpFunc<double, FSharpFunc<double, FSharpFunc<double, Unit>>> clo1)
       {
         this.clo1 = clo1;
       }
@@ -532,18 +532,18 @@ namespace WelsaRen
       public override FSharpFunc<double, FSharpFunc<double, Unit>> Invoke(double arg10)
       {
         FSharpFunc<double, FSharpFunc<double, Unit>> next = this.clo1.Invoke(arg10);
-        return new CoreState.asc(next);
+        return new CoreState.DoubleFormatArg2(next);
       }
     }
 
 
     [Serializable]
-    internal sealed partial class ase : FSharpFunc<TestPosition, Unit>
+    internal sealed partial class TestPositionCallback : FSharpFunc<TestPosition, Unit>
     {
       [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
       public FSharpFunc<TestPosition, Unit> clo2;
         [DebuggerNonUserCodeAttribute]
-        internal ase(FSharpFunc<TestPosition, Unit> clo2)
+        internal TestPositionCallback(FSharpFunc<TestPosition, Unit> clo2)
         {
           this.clo2 = clo2;
         }

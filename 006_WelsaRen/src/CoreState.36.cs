@@ -12,14 +12,14 @@ namespace WelsaRen
         /// context.
         /// </summary>
         [Serializable]
-        internal sealed class ast : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class BindTestStartDelay : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
             [DebuggerNonUserCode]
-            internal ast(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal BindTestStartDelay(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -38,12 +38,12 @@ namespace WelsaRen
         /// captured when the closure is created.
         /// </summary>
         [Serializable]
-        internal sealed class asu : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class StartTestFiles : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public string peer;
             public string path;
             [DebuggerNonUserCode]
-            internal asu(string peer, string path)
+            internal StartTestFiles(string peer, string path)
             {
                 this.peer = peer;
                 this.path = path;
@@ -69,13 +69,13 @@ namespace WelsaRen
                             dataBlocks[i] = randomSmallTestData(rnd, i);
                     };
                     PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Out, new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("Starting Seq"));
-                    // The file run through asp starts after a fixed 3000 ms delay.
-                    return AsyncPrimitives.MakeAsync<Unit>(new ast(FSharpAsync.Sleep(3000), new asp(path, folderId, rnd)));
+                    // The file run through WriteTestFiles starts after a fixed 3000 ms delay.
+                    return AsyncPrimitives.MakeAsync<Unit>(new BindTestStartDelay(FSharpAsync.Sleep(3000), new WriteTestFiles(path, folderId, rnd)));
                 }
 
                 // The device that does not generate files stays idle for 1,000,000 ms (16 min 40
-                // s) before continuing with ass.cwg.
-                return AsyncPrimitives.MakeAsync<Unit>(new ast(FSharpAsync.Sleep(1000000), ass.cwg));
+                // s) before continuing with NoTestFiles.Instance.
+                return AsyncPrimitives.MakeAsync<Unit>(new BindTestStartDelay(FSharpAsync.Sleep(1000000), NoTestFiles.Instance));
             }
         }
 
@@ -84,12 +84,12 @@ namespace WelsaRen
         /// same instance.
         /// </summary>
         [Serializable]
-        internal sealed class asv : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReturnTestStart : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation2;
             [DebuggerNonUserCode]
-            internal asv(FSharpAsync<Unit> computation2)
+            internal ReturnTestStart(FSharpAsync<Unit> computation2)
             {
                 this.computation2 = computation2;
             }
@@ -101,7 +101,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class asw : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class BindPeerFolderWait : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation1;
@@ -109,7 +109,7 @@ namespace WelsaRen
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpFunc<Unit, FSharpAsync<Unit>> part2;
             [DebuggerNonUserCode]
-            internal asw(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
+            internal BindPeerFolderWait(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
             {
                 this.computation1 = computation1;
                 this.part2 = part2;
@@ -122,15 +122,15 @@ namespace WelsaRen
         }
 
         /// <summary>
-        /// Builds the peer's test path, polls until it is seen, then runs asu with that path.
+        /// Builds the peer's test path, polls until it is seen, then runs StartTestFiles with that path.
         /// </summary>
         [Serializable]
-        internal sealed class asx : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class WaitForPeerFolder : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CoreTypes.CoreModel model;
             public string peer;
             [DebuggerNonUserCode]
-            internal asx(CoreTypes.CoreModel model, string peer)
+            internal WaitForPeerFolder(CoreTypes.CoreModel model, string peer)
             {
                 this.model = model;
                 this.peer = peer;
@@ -145,21 +145,21 @@ namespace WelsaRen
                 var aggregateDone = new FSharpRef<bool>(false);
                 // The same ref cell goes to the loop condition and the loop body. A body step can
                 // only end the wait by setting this shared flag, so it must start false.
-                var waitForFolder = ExtraTopLevelOperators.DefaultAsyncBuilder.While(new aqp(aggregateDone), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new aqv(model, aggregateName, aggregateDone)));
-                var runTests = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new asu(peer, aggregateName));
+                var waitForFolder = ExtraTopLevelOperators.DefaultAsyncBuilder.While(new PeerFolderNotFound(aggregateDone), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new LookForPeerFolder(model, aggregateName, aggregateDone)));
+                var runTests = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new StartTestFiles(peer, aggregateName));
                 // The tests start only after the wait loop has completed, because they are bound
                 // as its continuation.
-                return AsyncPrimitives.MakeAsync<Unit>(new asw(waitForFolder, new asv(runTests)));
+                return AsyncPrimitives.MakeAsync<Unit>(new BindPeerFolderWait(waitForFolder, new ReturnTestStart(runTests)));
             }
         }
 
         [Serializable]
-        internal sealed class asy : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReturnPeerFolderWait : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation2;
             [DebuggerNonUserCode]
-            internal asy(FSharpAsync<Unit> computation2)
+            internal ReturnPeerFolderWait(FSharpAsync<Unit> computation2)
             {
                 this.computation2 = computation2;
             }
@@ -171,14 +171,14 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class asz : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class BindPeerDeviceWait : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation1;
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpFunc<Unit, FSharpAsync<Unit>> part2;
             [DebuggerNonUserCode]
-            internal asz(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
+            internal BindPeerDeviceWait(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
             {
                 this.computation1 = computation1;
                 this.part2 = part2;
@@ -191,15 +191,15 @@ namespace WelsaRen
         }
 
         /// <summary>
-        /// First waits on jobDone for the peer, then moves on to the folder wait in asx.
+        /// First waits on jobDone for the peer, then moves on to the folder wait in WaitForPeerFolder.
         /// </summary>
         [Serializable]
-        internal sealed class ata : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class WaitForPeerDevice : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CoreTypes.CoreModel model;
             public string peer;
             [DebuggerNonUserCode]
-            internal ata(CoreTypes.CoreModel model, string peer)
+            internal WaitForPeerDevice(CoreTypes.CoreModel model, string peer)
             {
                 this.model = model;
                 this.peer = peer;
@@ -208,21 +208,21 @@ namespace WelsaRen
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
                 var jobDone = new FSharpRef<bool>(false);
-                // The loop re-runs aqm while aqf over jobDone allows it. Only after the loop ends
-                // does the folder wait in asx begin.
-                var waitLoop = ExtraTopLevelOperators.DefaultAsyncBuilder.While(new aqf(jobDone), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new aqm(peer, jobDone)));
-                var next = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new asx(model, peer));
-                return AsyncPrimitives.MakeAsync<Unit>(new asz(waitLoop, new asy(next)));
+                // The loop re-runs LookForPeerDevice while PeerDeviceNotFound over jobDone allows it. Only after the loop ends
+                // does the folder wait in WaitForPeerFolder begin.
+                var waitLoop = ExtraTopLevelOperators.DefaultAsyncBuilder.While(new PeerDeviceNotFound(jobDone), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new LookForPeerDevice(peer, jobDone)));
+                var next = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WaitForPeerFolder(model, peer));
+                return AsyncPrimitives.MakeAsync<Unit>(new BindPeerDeviceWait(waitLoop, new ReturnPeerFolderWait(next)));
             }
         }
 
         [Serializable]
-        internal sealed class atb : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReturnPeerDeviceWait : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation2;
             [DebuggerNonUserCode]
-            internal atb(FSharpAsync<Unit> computation2)
+            internal ReturnPeerDeviceWait(FSharpAsync<Unit> computation2)
             {
                 this.computation2 = computation2;
             }
@@ -234,14 +234,14 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class atc : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class BindOwnFolderChecked : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation1;
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpFunc<Unit, FSharpAsync<Unit>> part2;
             [DebuggerNonUserCode]
-            internal atc(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
+            internal BindOwnFolderChecked(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
             {
                 this.computation1 = computation1;
                 this.part2 = part2;
@@ -255,15 +255,15 @@ namespace WelsaRen
 
         /// <summary>
         /// Continuation that receives the result of the directory check. It throws on false and
-        /// proceeds to ata on true.
+        /// proceeds to WaitForPeerDevice on true.
         /// </summary>
         [Serializable]
-        internal sealed class atd : FSharpFunc<bool, FSharpAsync<Unit>>
+        internal sealed class OwnTestFolderChecked : FSharpFunc<bool, FSharpAsync<Unit>>
         {
             public CoreTypes.CoreModel model;
             public string peer;
             [DebuggerNonUserCode]
-            internal atd(CoreTypes.CoreModel model, string peer)
+            internal OwnTestFolderChecked(CoreTypes.CoreModel model, string peer)
             {
                 this.model = model;
                 this.peer = peer;
@@ -280,20 +280,20 @@ namespace WelsaRen
                 // Binding to Zero adds no work. It only puts the rest of the chain in continuation
                 // position.
                 var checkDone = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
-                var next = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new ata(model, peer));
-                return AsyncPrimitives.MakeAsync<Unit>(new atc(checkDone, new atb(next)));
+                var next = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new WaitForPeerDevice(model, peer));
+                return AsyncPrimitives.MakeAsync<Unit>(new BindOwnFolderChecked(checkDone, new ReturnPeerDeviceWait(next)));
             }
         }
 
         [Serializable]
-        internal sealed class ate : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class BindOwnFolderExists : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<bool> computation;
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpFunc<bool, FSharpAsync<Unit>> binder;
             [DebuggerNonUserCode]
-            internal ate(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<Unit>> binder)
+            internal BindOwnFolderExists(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -312,7 +312,7 @@ namespace WelsaRen
         /// the mounted folder exists before any peer work.
         /// </summary>
         [Serializable]
-        internal sealed class atf : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class MountOwnTestFolder : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CoreTypes.CoreModel model;
 
@@ -320,7 +320,7 @@ namespace WelsaRen
 
             public Dependencies.InMemoryFileSystem memFS;
             [DebuggerNonUserCode]
-            internal atf(CoreTypes.CoreModel model, string peer, Dependencies.InMemoryFileSystem memFS)
+            internal MountOwnTestFolder(CoreTypes.CoreModel model, string peer, Dependencies.InMemoryFileSystem memFS)
             {
                 this.model = model;
                 this.peer = peer;
@@ -339,19 +339,19 @@ namespace WelsaRen
                 // freshly mounted in-memory folder.
                 var dirMounted = CoreState.coreClientProxy.Model.dds.Mount(writePath, Dependencies.createWrapperFS(writePath, this.memFS), null, null, null);
                 var testPathExists = CoreState.coreClientProxy.Model.dds.DirectoryExists(writePath);
-                // The existence check is asynchronous. Its bool result decides in atd whether the
+                // The existence check is asynchronous. Its bool result decides in OwnTestFolderChecked whether the
                 // chain goes on or throws.
-                return AsyncPrimitives.MakeAsync<Unit>(new ate(testPathExists, new atd(model, peer)));
+                return AsyncPrimitives.MakeAsync<Unit>(new BindOwnFolderExists(testPathExists, new OwnTestFolderChecked(model, peer)));
             }
         }
 
         [Serializable]
-        internal sealed class atg : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReturnMountOwnTestFolder : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation2;
             [DebuggerNonUserCode]
-            internal atg(FSharpAsync<Unit> computation2)
+            internal ReturnMountOwnTestFolder(FSharpAsync<Unit> computation2)
             {
                 this.computation2 = computation2;
             }
@@ -363,7 +363,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed partial class ath : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed partial class BindLoggedInWait : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsableAttribute(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation1;

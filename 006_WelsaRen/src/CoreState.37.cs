@@ -8,10 +8,10 @@ namespace WelsaRen
 {
     public static partial class CoreState
     {
-        internal sealed partial class ath : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed partial class BindLoggedInWait : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [System.Diagnostics.DebuggerNonUserCode]
-            internal ath(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
+            internal BindLoggedInWait(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
             {
                 this.computation1 = computation1;
                 this.part2 = part2;
@@ -20,20 +20,20 @@ namespace WelsaRen
             public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
             {
                 // Runs computation1 to completion before part2 gets its result, so the session
-                // built in ati starts only after the wait loop has ended.
+                // built in RunSelfTests starts only after the wait loop has ended.
                 return AsyncPrimitives.Bind<Unit, Unit>(ctxt, computation1, part2);
             }
         }
 
         [Serializable]
-        internal sealed class ati : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class RunSelfTests : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CoreTypes.CoreModel model;
 
             public string peer;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal ati(CoreTypes.CoreModel model, string peer)
+            internal RunSelfTests(CoreTypes.CoreModel model, string peer)
             {
                 this.model = model;
                 this.peer = peer;
@@ -52,54 +52,54 @@ namespace WelsaRen
                 // between runs.
                 Dependencies.InMemoryFileSystem
                     fileSystem = new Dependencies.InMemoryFileSystem();
-                // Repeats the delayed body while the aqa.cvv guard holds; if the guard is false at
+                // Repeats the delayed body while the NotLoggedIn.Instance guard holds; if the guard is false at
                 // first, the body never runs and the session starts at once.
                 FSharpAsync<Unit> waitLoop = ExtraTopLevelOperators.DefaultAsyncBuilder.While(
-                    CoreState.aqa.cvv,
+                    CoreState.NotLoggedIn.Instance,
                     ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(
-                        CoreState.aqe.cvy));
+                        CoreState.SleepOneSecond.Instance));
 
                 FSharpAsync<Unit> session =
                     ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(
-                        new CoreState.atf(model, trimmedPeer, fileSystem));
+                        new CoreState.MountOwnTestFolder(model, trimmedPeer, fileSystem));
                 FSharpFunc<Unit, FSharpAsync<Unit>> part =
-                    new CoreState.atg(
+                    new CoreState.ReturnMountOwnTestFolder(
                         session);
                 return AsyncPrimitives.MakeAsync<Unit>(
-                    new CoreState.ath(
+                    new CoreState.BindLoggedInWait(
                         waitLoop, part));
             }
         }
 
         [Serializable]
-        internal sealed class atj :
+        internal sealed class TestRunFailureHandler :
             FSharpFunc<System.Exception, FSharpOption<FSharpAsync<Unit>>>
         {
             [System.Diagnostics.DebuggerNonUserCode]
-            internal atj()
+            internal TestRunFailureHandler()
             {
             }
 
             public override FSharpOption<FSharpAsync<Unit>> Invoke(System.Exception exn)
             {
                 // Always returns Some, so every exception that reaches this handler goes to testRunError
-                // and none propagates past atk.
+                // and none propagates past TryTestRun.
                 return FSharpOption<FSharpAsync<Unit>>.Some(
                     CoreState.testRunError(exn));
             }
 
-            internal static readonly CoreState.atj cwh = new CoreState.atj();
+            internal static readonly CoreState.TestRunFailureHandler Instance = new CoreState.TestRunFailureHandler();
         }
 
         [Serializable]
-        internal sealed class atk : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class TryTestRun : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
 
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal atk(FSharpAsync<Unit> computation)
+            internal TryTestRun(FSharpAsync<Unit> computation)
             {
                 this.computation = computation;
             }
@@ -107,12 +107,12 @@ namespace WelsaRen
             public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
             {
                 return AsyncPrimitives.TryWith<Unit>(ctxt, computation,
-                    CoreState.atj.cwh);
+                    CoreState.TestRunFailureHandler.Instance);
             }
         }
 
         [Serializable]
-        internal sealed class atl :
+        internal sealed class GuardedSelfTests :
             FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CoreTypes.CoreModel model;
@@ -120,7 +120,7 @@ namespace WelsaRen
             public string peer;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal atl(CoreTypes.CoreModel model, string peer)
+            internal GuardedSelfTests(CoreTypes.CoreModel model, string peer)
             {
                 this.model = model;
                 this.peer = peer;
@@ -130,14 +130,14 @@ namespace WelsaRen
                 Unit unitVar)
             {
                 // Delay defers trimming, printing and making the file system until the async
-                // starts, which puts them inside atk's handler; a null peer failing on Trim is
+                // starts, which puts them inside TryTestRun's handler; a null peer failing on Trim is
                 // caught there too.
                 FSharpAsync<Unit> body = ExtraTopLevelOperators.
                     DefaultAsyncBuilder.Delay<Unit>(
-                        new CoreState.ati(
+                        new CoreState.RunSelfTests(
                             model, peer));
                 return AsyncPrimitives.MakeAsync<Unit>(
-                    new CoreState.atk(
+                    new CoreState.TryTestRun(
                         body));
             }
         }

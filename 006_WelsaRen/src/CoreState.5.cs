@@ -229,7 +229,7 @@ namespace WelsaRen
             // last stage that was reached. The stage starts at CreatingFile.
             FSharpRef<CoreTypes.TestPosition> position = new FSharpRef<CoreTypes.TestPosition>(CoreTypes.TestPosition.CreatingFile);
 
-            return Config.timeoutAsync<CoreTypes.TestPosition>(DEFAULT_TIMEOUT, new CoreState.TimeoutAtCurrent(position), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.TestPosition>((FSharpFunc<Unit, FSharpAsync<CoreTypes.TestPosition>>)new CoreState.art(fileData, filePath, position)));
+            return Config.timeoutAsync<CoreTypes.TestPosition>(DEFAULT_TIMEOUT, new CoreState.TimeoutAtCurrent(position), ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.TestPosition>((FSharpFunc<Unit, FSharpAsync<CoreTypes.TestPosition>>)new CoreState.TestFileWorkflow(fileData, filePath, position)));
         }
 
         internal static byte[] randomLargeTestData(Random random, int i)

@@ -560,12 +560,12 @@ namespace WelsaRen
 
         /// <summary>Writes the test data into the opened file, reads it back and compares.</summary>
         [Serializable]
-        internal sealed class arh : FSharpFunc<Streams.IStream, FSharpAsync<TestPosition>>
+        internal sealed class WriteAndReadBackTestFile : FSharpFunc<Streams.IStream, FSharpAsync<TestPosition>>
         {
             public byte[] fileData;
             public FSharpRef<TestPosition> currentPosition;
 
-            internal arh(byte[] fileData, FSharpRef<TestPosition> currentPosition)
+            internal WriteAndReadBackTestFile(byte[] fileData, FSharpRef<TestPosition> currentPosition)
             {
                 this.fileData = fileData;
                 this.currentPosition = currentPosition;
@@ -592,28 +592,28 @@ namespace WelsaRen
 
         /// <summary>Waits while the device is not logged in.</summary>
         [Serializable]
-        internal sealed class aqa : FSharpFunc<Unit, bool>
+        internal sealed class NotLoggedIn : FSharpFunc<Unit, bool>
         {
-            internal static readonly aqa cvv = new aqa();
+            internal static readonly NotLoggedIn Instance = new NotLoggedIn();
 
             public override bool Invoke(Unit unitVar) => coreClientProxy.Model.ddo == null;
         }
 
         [Serializable]
-        internal sealed class aqe : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class SleepOneSecond : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
-            internal static readonly aqe cvy = new aqe();
+            internal static readonly SleepOneSecond Instance = new SleepOneSecond();
 
             public override FSharpAsync<Unit> Invoke(Unit unitVar) => FSharpAsync.Sleep(1000);
         }
 
         /// <summary>Loops while the flag is not set.</summary>
         [Serializable]
-        internal sealed class aqf : FSharpFunc<Unit, bool>
+        internal sealed class PeerDeviceNotFound : FSharpFunc<Unit, bool>
         {
             public FSharpRef<bool> done;
 
-            internal aqf(FSharpRef<bool> done)
+            internal PeerDeviceNotFound(FSharpRef<bool> done)
             {
                 this.done = done;
             }
@@ -622,11 +622,11 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class aqp : FSharpFunc<Unit, bool>
+        internal sealed class PeerFolderNotFound : FSharpFunc<Unit, bool>
         {
             public FSharpRef<bool> done;
 
-            internal aqp(FSharpRef<bool> done)
+            internal PeerFolderNotFound(FSharpRef<bool> done)
             {
                 this.done = done;
             }
@@ -636,12 +636,12 @@ namespace WelsaRen
 
         /// <summary>Looks the peer up among the user's devices, waiting a second when it is not there.</summary>
         [Serializable]
-        internal sealed class aqm : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class LookForPeerDevice : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public string peer;
             public FSharpRef<bool> jobDone;
 
-            internal aqm(string peer, FSharpRef<bool> jobDone)
+            internal LookForPeerDevice(string peer, FSharpRef<bool> jobDone)
             {
                 this.peer = peer;
                 this.jobDone = jobDone;
@@ -654,13 +654,13 @@ namespace WelsaRen
 
         /// <summary>Waits for the peer's test folder to show in the VFS, a second at a time.</summary>
         [Serializable]
-        internal sealed class aqv : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class LookForPeerFolder : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public CoreModel model;
             public string aggregateName;
             public FSharpRef<bool> aggregateDone;
 
-            internal aqv(CoreModel model, string aggregateName, FSharpRef<bool> aggregateDone)
+            internal LookForPeerFolder(CoreModel model, string aggregateName, FSharpRef<bool> aggregateDone)
             {
                 this.model = model;
                 this.aggregateName = aggregateName;
@@ -676,17 +676,17 @@ namespace WelsaRen
         }
 
         /// <summary>
-        /// The device that makes the test files writes ten of them in parallel (asa) and prints
+        /// The device that makes the test files writes ten of them in parallel (SaveLargeFileAt) and prints
         /// where each one got to.
         /// </summary>
         [Serializable]
-        internal sealed class asp : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class WriteTestFiles : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public string path;
             public string folderId;
             public Random rnd;
 
-            internal asp(string path, string folderId, Random rnd)
+            internal WriteTestFiles(string path, string folderId, Random rnd)
             {
                 this.path = path;
                 this.folderId = folderId;
@@ -698,7 +698,7 @@ namespace WelsaRen
                 const int count = 10;
                 TestPosition[] largeParResults = new TestPosition[count];
                 FSharpAsync<Unit>[] runs = new FSharpAsync<Unit>[count];
-                asa run = new asa(path, folderId, largeParResults);
+                SaveLargeFileAt run = new SaveLargeFileAt(path, folderId, largeParResults);
                 for (int i = 0; i < count; i++)
                 {
                     largeParResults[i] = TestPosition.CreatingFile;
@@ -716,9 +716,9 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class ass : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class NoTestFiles : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
-            internal static readonly ass cwg = new ass();
+            internal static readonly NoTestFiles Instance = new NoTestFiles();
 
             public override FSharpAsync<Unit> Invoke(Unit unitVar) => ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }

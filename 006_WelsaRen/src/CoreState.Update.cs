@@ -117,7 +117,7 @@ namespace WelsaRen
                     return result(model, identify ? batch(Fabulous.Cmd.ofMsg(CoreMsg.NewBridgeMsg(ClientBridgeMsg.SendId)), again) : again);
                 }
                 case 15:
-                    return result(model, startCmd("tests", ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new ati(model, ((CoreMsg.RunTests)msg).peer))));
+                    return result(model, startCmd("tests", ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new RunSelfTests(model, ((CoreMsg.RunTests)msg).peer))));
                 case 16:
                     return addVirtualManagerUpdate(msg, model, null);
                 case 17:
