@@ -91,7 +91,7 @@ namespace WelsaRen
       store = new CoreModel(model.ddf, model.ddg, model.ddh, model.ddi, connected, model.ddk, model.ddl, model.ddm, model.ddn, model.ddo, model.ddp, model.ddq, model.ddr, model.dds, model.ddt, model.ddu, model.ddv, model.ddw);
       FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>> list;
       // On disconnect the SendId command comes first, followed by one command list per peer built
-      // by aeo.cum, all batched together. With no peers, only the first list remains.
+      // by PeerDisconnectedCmd, all batched together. With no peers, only the first list remains.
       if (connected.Equals((object)BridgeConnectionState.BridgeDisconnected, (IEqualityComparer)LanguagePrimitives.GenericEqualityComparer))
       {
         FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>> cmds = FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Cons(cmd2, FSharpList<FSharpList<FSharpFunc<FSharpFunc<CoreMsg, Unit>, Unit>>>.Empty);

@@ -75,7 +75,7 @@ public static partial class CoreState {
         // Delay defers building the sign-in work until the async runs, so nothing is sent while
         // this method is only constructing the workflow.
         var e = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<CoreTypes.CoreMsg>(new DeviceLoginStep(this.model, this.onSuccess, this.onFail, this.loginModel));
-        // TryLoginWithRetry wraps the sign-in in TryWith, so an exception during sign-in is routed to apd with
+        // TryLoginWithRetry wraps the sign-in in TryWith, so an exception during sign-in is routed to RetryFailureHandler with
         // the same callbacks instead of escaping.
         return AsyncPrimitives.MakeAsync<CoreTypes.CoreMsg>(new TryLoginWithRetry(this.onSuccess, this.onFail, this.loginModel, e));
       }

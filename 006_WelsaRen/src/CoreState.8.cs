@@ -321,14 +321,14 @@ public static partial class CoreState
         else
         {
           // At the root a load is skipped unless a refresh is forced or no mounted entry matches
-          // the wk.ctf predicate. This keeps an already mounted share list from being fetched
+          // the SharedMountFilter predicate. This keeps an already mounted share list from being fetched
           // again.
           flag2 = (object)SeqModule.TryFind<KeyValuePair<string, global::WelsaRen.Dependencies.MountedFileSystemInfo>>(CoreState.SharedMountFilter.Instance, this.mountedFS) == null;
         }
         if (flag2)
         {
           // The root fetch passes ddo.Value.Token, so it only runs when a token is present.
-          // Without this check, line 313 would dereference None.
+          // Without this check, the root fetch below would dereference None.
           if (this.model.ddo != null)
           {
             flag1 = true;
