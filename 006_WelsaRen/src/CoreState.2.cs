@@ -106,10 +106,10 @@ public static partial class CoreState
             false);
         // Each mount gets a display path and an icon; the same key string must be used for both
         // calls or the icon will not apply.
-        model.dds.AddMountNormalizedPath("/8ddcca43-3362-48cb-b076-bdd604e05722", "/My Devices");
-        model.dds.AddMountIconOverides("/8ddcca43-3362-48cb-b076-bdd604e05722", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Devices), null));
-        model.dds.AddMountNormalizedPath("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", "/Shared With Me");
-        model.dds.AddMountIconOverides("/e6a7bfe6-74ce-4d55-9811-1286e53230f3", new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Group), null));
+        model.dds.AddMountNormalizedPath(Config.MY_DEVICES_PATH, Config.MY_DEVICES_NORMALIZED_PATH);
+        model.dds.AddMountIconOverides(Config.MY_DEVICES_PATH, new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Devices), null));
+        model.dds.AddMountNormalizedPath(Config.SHARED_WITH_ME_PATH, Config.SHARED_WITH_ME_NORMALIZED_PATH);
+        model.dds.AddMountIconOverides(Config.SHARED_WITH_ME_PATH, new Dependencies.IconOverrides(FSharpOption<Icon>.Some(Icon.Group), null));
         // Stored before the commands are returned so code running outside the update loop sees the
         // initial model.
         currentModel = model;

@@ -141,7 +141,7 @@ namespace WelsaRen
                 var pathFormat = PrintfModule.PrintFormatToStringThen<FSharpFunc<string, FSharpFunc<string, string>>>(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string, Tuple<string, string>>("%s/%s/Test"));
                 // The format "%s/%s/Test" gets the fixed prefix and the peer id, in that order.
                 // For peer "p1" the result is the prefix followed by "/p1/Test".
-                var aggregateName = FSharpFunc<string, string>.InvokeFast<string>(pathFormat, @"/8ddcca43-3362-48cb-b076-bdd604e05722", this.peer);
+                var aggregateName = FSharpFunc<string, string>.InvokeFast<string>(pathFormat, Config.MY_DEVICES_PATH, this.peer);
                 var aggregateDone = new FSharpRef<bool>(false);
                 // The same ref cell goes to the loop condition and the loop body. A body step can
                 // only end the wait by setting this shared flag, so it must start false.

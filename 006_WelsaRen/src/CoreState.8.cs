@@ -311,7 +311,7 @@ public static partial class CoreState
       bool flag1 = false;
       // The shared root is the literal path itself, a slash followed by one 36-character GUID.
       // Deeper paths start with it and continue below it.
-      if (string.Equals(this.path, "/e6a7bfe6-74ce-4d55-9811-1286e53230f3"))
+      if (string.Equals(this.path, Config.SHARED_WITH_ME_PATH))
       {
         bool flag2;
         if (this.refresh)
@@ -337,7 +337,7 @@ public static partial class CoreState
       }
       if (!flag1)
       {
-        if (this.path.StartsWith("/e6a7bfe6-74ce-4d55-9811-1286e53230f3"))
+        if (this.path.StartsWith(Config.SHARED_WITH_ME_PATH))
         {
           // A share path is "/" + GUID (37 chars) + "/" + GUID + "/" + GUID. That is
           // 1+36+1+36+1+36 = 111 characters. Shorter paths are never loaded, and this length check
@@ -368,7 +368,7 @@ public static partial class CoreState
         // The root path fetches every share at once, while a deeper path checks the single share
         // it names. Both produce the same map shape, so one registration step handles either
         // result.
-        if (string.Equals(this.path, "/e6a7bfe6-74ce-4d55-9811-1286e53230f3"))
+        if (string.Equals(this.path, Config.SHARED_WITH_ME_PATH))
         {
           computation = global::WelsaRen.CoreTypes.API.GetSharedWithMe.Invoke(this.model.ddo.Value.Token);
         }

@@ -229,10 +229,10 @@ public static partial class CoreState
 #endif
     internal static void mountShare(CoreModel model, int i, KeyValuePair<Guid, FSharpList<SharedWithMe>> u, string userName, int j, SharedWithMe share)
     {
-        var shareFS = Dependencies.createWrapperFS($"/e6a7bfe6-74ce-4d55-9811-1286e53230f3/{u.Key}", PeerAPI.sharedFS(coreClientProxy, share));
-        var userMountPath = $"/e6a7bfe6-74ce-4d55-9811-1286e53230f3/{u.Key}";
+        var shareFS = Dependencies.createWrapperFS($"{Config.SHARED_WITH_ME_PATH}/{u.Key}", PeerAPI.sharedFS(coreClientProxy, share));
+        var userMountPath = $"{Config.SHARED_WITH_ME_PATH}/{u.Key}";
         var shareMountPath = $"{userMountPath}/{share.ShareId}";
-        var userDisplayPath = $"/Shared With Me/{userName}";
+        var userDisplayPath = $"{Config.SHARED_WITH_ME_NORMALIZED_PATH}/{userName}";
         var shareDisplayPath = $"{userDisplayPath}/{share.Name}";
 
         // Unmount first so remounting the same share id replaces the old filesystem rather than

@@ -54,7 +54,7 @@ namespace WelsaRen
             {
                 // Selects mounts under the device prefix, which MountDevice uses for every device
                 // path.
-                return p.Key.StartsWith("/8ddcca43-3362-48cb-b076-bdd604e05722");
+                return p.Key.StartsWith(Config.MY_DEVICES_PATH);
             }
 
             /// <summary>
@@ -182,11 +182,11 @@ namespace WelsaRen
                 Shared.EntryMetadata item2 = Shared.EntryMetadata.Folder;
                 // The wrapper is rooted at the same fixed prefix that the device mount paths below
                 // are built from.
-                Dependencies.IFileSystem fs = Dependencies.createWrapperFS("/8ddcca43-3362-48cb-b076-bdd604e05722", PeerAPI.sharedFS(coreClientProxy, new Shared.SharedWithMe(item, device.Key, 31L, device.Value, item2)));
-                string arg = FSharpFunc<string, string>.InvokeFast(new DeviceMountPathFormat(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string> ("%s/%s"))), "/8ddcca43-3362-48cb-b076-bdd604e05722", device.Key.ToString());
+                Dependencies.IFileSystem fs = Dependencies.createWrapperFS(Config.MY_DEVICES_PATH, PeerAPI.sharedFS(coreClientProxy, new Shared.SharedWithMe(item, device.Key, 31L, device.Value, item2)));
+                string arg = FSharpFunc<string, string>.InvokeFast(new DeviceMountPathFormat(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string> ("%s/%s"))), Config.MY_DEVICES_PATH, device.Key.ToString());
                 // A device with a blank name is shown by the first dash-separated part of its id.
                 // For example, id "1a2b3c4d-..." is shown as "/My Devices/Device 1a2b3c4d".
-                string arg2 = FSharpFunc<string, string>.InvokeFast(new DeviceDisplayPathFormat(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string> ("%s/%s"))), "/My Devices", string.IsNullOrWhiteSpace(device.Value.Name) ? PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string> ("Device %s")).Invoke(device.Key.ToString().Split('-')[0]) : device.Value.Name);
+                string arg2 = FSharpFunc<string, string>.InvokeFast(new DeviceDisplayPathFormat(PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, FSharpFunc<string, string>>, Unit, string, string> ("%s/%s"))), Config.MY_DEVICES_NORMALIZED_PATH, string.IsNullOrWhiteSpace(device.Value.Name) ? PrintfModule.PrintFormatToStringThen(new PrintfFormat<FSharpFunc<string, string>, Unit, string, string> ("Device %s")).Invoke(device.Key.ToString().Split('-')[0]) : device.Value.Name);
                 // Unmounting first replaces any previous mount for this device, so repeated device
                 // lists do not stack duplicates.
                 model.dds.UnMount(arg);
@@ -369,7 +369,7 @@ namespace WelsaRen
                 }
                 else
                 {
-                    model.dds.UnMount("/8ddcca43-3362-48cb-b076-bdd604e05722");
+                    model.dds.UnMount(Config.MY_DEVICES_PATH);
                     arg = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
                 }
                 action = arg;
@@ -413,7 +413,7 @@ namespace WelsaRen
             {
                 // Selects mounts under this second fixed prefix. Matching is by string start only,
                 // so a longer key with the same start also matches.
-                return p.Key.StartsWith("/e6a7bfe6-74ce-4d55-9811-1286e53230f3");
+                return p.Key.StartsWith(Config.SHARED_WITH_ME_PATH);
             }
 
             internal static readonly SharedMountFilter Instance = new SharedMountFilter();
