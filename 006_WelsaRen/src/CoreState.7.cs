@@ -13,33 +13,33 @@ namespace WelsaRen
     /// Command with fallback, bound after the thread switch.
     /// </summary>
     [Serializable]
-    internal sealed class ti<a> : FSharpFunc<Unit, FSharpAsync<a>>
+    internal sealed class RunWithDefault<a> : FSharpFunc<Unit, FSharpAsync<a>>
     {
       public a defaultCmd;
 
       public FSharpAsync<a> aCmd;
 
       [DebuggerNonUserCode]
-      internal ti(a defaultCmd, FSharpAsync<a> aCmd)
+      internal RunWithDefault(a defaultCmd, FSharpAsync<a> aCmd)
       {
         this.defaultCmd = defaultCmd;
         this.aCmd = aCmd;
       }
 
       /// <summary>
-      /// Runs the command and, if it throws, yields defaultCmd instead; since tr is then never
+      /// Runs the command and, if it throws, yields defaultCmd instead; since CommandFailed is then never
       /// reached for command errors, an error and a timeout both end up reporting the default.
       /// </summary>
       public override FSharpAsync<a> Invoke(Unit _arg1)
       {
-        FSharpAsync<a> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<a>(new td<a>(aCmd));
-        FSharpFunc<Exception, FSharpAsync<a>> fSharpFunc = new tf<a>(defaultCmd);
-        return AsyncPrimitives.MakeAsync(new th<a>(fSharpAsync, fSharpFunc));
+        FSharpAsync<a> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<a>(new ReturnCommand<a>(aCmd));
+        FSharpFunc<Exception, FSharpAsync<a>> fSharpFunc = new AnswerDefaultOnError<a>(defaultCmd);
+        return AsyncPrimitives.MakeAsync(new TryWithDefaultHandler<a>(fSharpAsync, fSharpFunc));
       }
     }
 
     [Serializable]
-    internal sealed class tj<a> : FSharpFunc<AsyncActivation<a>, AsyncReturn>
+    internal sealed class BindAfterNewThread<a> : FSharpFunc<AsyncActivation<a>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -48,7 +48,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<a>> binder;
 
       [DebuggerNonUserCode]
-      internal tj(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<a>> binder)
+      internal BindAfterNewThread(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<a>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -64,14 +64,14 @@ namespace WelsaRen
     /// Builds the runner: switch to a new thread, then run the command with its own fallback.
     /// </summary>
     [Serializable]
-    internal sealed class tk<a> : FSharpFunc<Unit, FSharpAsync<a>>
+    internal sealed class RunOnNewThreadWithDefault<a> : FSharpFunc<Unit, FSharpAsync<a>>
     {
       public a defaultCmd;
 
       public FSharpAsync<a> aCmd;
 
       [DebuggerNonUserCode]
-      internal tk(a defaultCmd, FSharpAsync<a> aCmd)
+      internal RunOnNewThreadWithDefault(a defaultCmd, FSharpAsync<a> aCmd)
       {
         this.defaultCmd = defaultCmd;
         this.aCmd = aCmd;
@@ -82,8 +82,8 @@ namespace WelsaRen
         // Moves onto a fresh thread before the command runs, so a long blocking command cannot
         // hold the caller's thread or the timer's.
         FSharpAsync<Unit> computation = FSharpAsync.SwitchToNewThread();
-        FSharpFunc<Unit, FSharpAsync<a>> binder = new ti<a>(defaultCmd, aCmd);
-        return AsyncPrimitives.MakeAsync(new tj<a>(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<a>> binder = new RunWithDefault<a>(defaultCmd, aCmd);
+        return AsyncPrimitives.MakeAsync(new BindAfterNewThread<a>(computation, binder));
       }
     }
 
@@ -92,7 +92,7 @@ namespace WelsaRen
     /// reported.
     /// </summary>
     [Serializable]
-    internal sealed class tl<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class TimeoutReached<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public a defaultCmd;
 
@@ -103,7 +103,7 @@ namespace WelsaRen
       public System.Threading.CancellationTokenSource cancelRequest;
 
       [DebuggerNonUserCode]
-      internal tl(a defaultCmd, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
+      internal TimeoutReached(a defaultCmd, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
       {
         this.defaultCmd = defaultCmd;
         this.success = success;
@@ -133,7 +133,7 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class tm : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class BindTimeoutSleep : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -142,7 +142,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal tm(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      internal BindTimeoutSleep(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -154,10 +154,10 @@ namespace WelsaRen
       }
     }
     /// <summary>
-    /// Timeout timer: sleep for timeout milliseconds, then hand over to tl.
+    /// Timeout timer: sleep for timeout milliseconds, then hand over to TimeoutReached.
     /// </summary>
     [Serializable]
-    internal sealed class tn<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class TimeoutTimer<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public a defaultCmd;
 
@@ -170,7 +170,7 @@ namespace WelsaRen
       public System.Threading.CancellationTokenSource cancelRequest;
 
       [DebuggerNonUserCode]
-      internal tn(a defaultCmd, int timeout, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
+      internal TimeoutTimer(a defaultCmd, int timeout, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
       {
         this.defaultCmd = defaultCmd;
         this.timeout = timeout;
@@ -184,13 +184,13 @@ namespace WelsaRen
         // Sleep takes milliseconds; for example a timeout of 5000 waits five seconds before the
         // default can be reported.
         FSharpAsync<Unit> computation = FSharpAsync.Sleep(timeout);
-        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new tl<a>(defaultCmd, success, cancelTimeout, cancelRequest);
-        return AsyncPrimitives.MakeAsync(new tm(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new TimeoutReached<a>(defaultCmd, success, cancelTimeout, cancelRequest);
+        return AsyncPrimitives.MakeAsync(new BindTimeoutSleep(computation, binder));
       }
     }
 
     [Serializable]
-    internal sealed class to<a> : FSharpFunc<a, FSharpAsync<Unit>>
+    internal sealed class CommandFinished<a> : FSharpFunc<a, FSharpAsync<Unit>>
     {
       public FSharpFunc<a, Unit> success;
 
@@ -199,7 +199,7 @@ namespace WelsaRen
       public System.Threading.CancellationTokenSource cancelRequest;
 
       [DebuggerNonUserCode]
-      internal to(FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
+      internal CommandFinished(FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
       {
         this.success = success;
         this.cancelTimeout = cancelTimeout;
@@ -226,7 +226,7 @@ namespace WelsaRen
       }
     }
     [Serializable]
-    internal sealed class tp<a> : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class BindCommandRun<a> : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       public FSharpAsync<a> runner;
 
@@ -234,7 +234,7 @@ namespace WelsaRen
       public FSharpFunc<a, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal tp(FSharpAsync<a> runner, FSharpFunc<a, FSharpAsync<Unit>> binder)
+      internal BindCommandRun(FSharpAsync<a> runner, FSharpFunc<a, FSharpAsync<Unit>> binder)
       {
         this.runner = runner;
         this.binder = binder;
@@ -248,10 +248,10 @@ namespace WelsaRen
 
 
     /// <summary>
-    /// Runs the command and passes its result to to.
+    /// Runs the command and passes its result to CommandFinished.
     /// </summary>
     [Serializable]
-    internal sealed class tq<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class RunCommandThenReport<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public FSharpFunc<a, Unit> success;
 
@@ -262,7 +262,7 @@ namespace WelsaRen
       public FSharpAsync<a> runner;
 
       [DebuggerNonUserCode]
-      internal tq(FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest, FSharpAsync<a> runner)
+      internal RunCommandThenReport(FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest, FSharpAsync<a> runner)
       {
         this.success = success;
         this.cancelTimeout = cancelTimeout;
@@ -272,9 +272,9 @@ namespace WelsaRen
 
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
-        FSharpFunc<a, FSharpAsync<Unit>> binder = new to<a>(success, cancelTimeout, cancelRequest);
+        FSharpFunc<a, FSharpAsync<Unit>> binder = new CommandFinished<a>(success, cancelTimeout, cancelRequest);
 
-        return AsyncPrimitives.MakeAsync(new tp<a>(runner, binder));
+        return AsyncPrimitives.MakeAsync(new BindCommandRun<a>(runner, binder));
       }
     }
 
@@ -284,7 +284,7 @@ namespace WelsaRen
     /// would call success again with the default.
     /// </summary>
     [Serializable]
-    internal sealed class tr<a> : FSharpFunc<Exception, FSharpAsync<Unit>>
+    internal sealed class CommandFailed<a> : FSharpFunc<Exception, FSharpAsync<Unit>>
     {
       public a defaultCmd;
 
@@ -295,7 +295,7 @@ namespace WelsaRen
       public System.Threading.CancellationTokenSource cancelRequest;
 
       [DebuggerNonUserCode]
-      internal tr(a defaultCmd, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
+      internal CommandFailed(a defaultCmd, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest)
       {
         this.defaultCmd = defaultCmd;
         this.success = success;
@@ -320,13 +320,13 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class ts : FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>
+    internal sealed class AlwaysHandled : FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler;
 
       [DebuggerNonUserCode]
-      internal ts(FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler)
+      internal AlwaysHandled(FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler)
       {
         this.catchHandler = catchHandler;
       }
@@ -339,7 +339,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class tt : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class TryCommandRun : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -348,7 +348,7 @@ namespace WelsaRen
       public FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler;
 
       [DebuggerNonUserCode]
-      internal tt(FSharpAsync<Unit> computation, FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler)
+      internal TryCommandRun(FSharpAsync<Unit> computation, FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler)
       {
         this.computation = computation;
         this.catchHandler = catchHandler;
@@ -356,7 +356,7 @@ namespace WelsaRen
 
       public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
       {
-        return AsyncPrimitives.TryWith(ctxt, computation, new ts(catchHandler));
+        return AsyncPrimitives.TryWith(ctxt, computation, new AlwaysHandled(catchHandler));
       }
     }
 
@@ -365,7 +365,7 @@ namespace WelsaRen
     /// Wraps the command run in try/with so any exception still yields one outcome.
     /// </summary>
     [Serializable]
-    internal sealed class tu<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class GuardedCommandRun<a> : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public a defaultCmd;
 
@@ -378,7 +378,7 @@ namespace WelsaRen
       public FSharpAsync<a> runner;
 
       [DebuggerNonUserCode]
-      internal tu(a defaultCmd, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest, FSharpAsync<a> runner)
+      internal GuardedCommandRun(a defaultCmd, FSharpFunc<a, Unit> success, System.Threading.CancellationTokenSource cancelTimeout, System.Threading.CancellationTokenSource cancelRequest, FSharpAsync<a> runner)
       {
         this.defaultCmd = defaultCmd;
         this.success = success;
@@ -390,9 +390,9 @@ namespace WelsaRen
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
         FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(
-          new tq<a>(success, cancelTimeout, cancelRequest, runner));
-        FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler = new tr<a>(defaultCmd, success, cancelTimeout, cancelRequest);
-        return AsyncPrimitives.MakeAsync(new tt(computation, catchHandler));
+          new RunCommandThenReport<a>(success, cancelTimeout, cancelRequest, runner));
+        FSharpFunc<Exception, FSharpAsync<Unit>> catchHandler = new CommandFailed<a>(defaultCmd, success, cancelTimeout, cancelRequest);
+        return AsyncPrimitives.MakeAsync(new TryCommandRun(computation, catchHandler));
       }
     }
 
@@ -401,7 +401,7 @@ namespace WelsaRen
     /// timer and the guarded command, then returns at once without waiting.
     /// </summary>
     [Serializable]
-    internal sealed class tv<a> : FSharpFunc<Tuple<FSharpFunc<a, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
+    internal sealed class TimedCommandStart<a> : FSharpFunc<Tuple<FSharpFunc<a, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit>
     {
       public a defaultCmd;
 
@@ -410,7 +410,7 @@ namespace WelsaRen
       public FSharpAsync<a> aCmd;
       
       [DebuggerNonUserCode]
-      internal tv(a defaultCmd, int timeout, FSharpAsync<a> aCmd)
+      internal TimedCommandStart(a defaultCmd, int timeout, FSharpAsync<a> aCmd)
       {
         this.defaultCmd = defaultCmd;
         this.timeout = timeout;
@@ -429,19 +429,19 @@ namespace WelsaRen
         System.Threading.CancellationTokenSource cancelTimeout = new System.Threading.CancellationTokenSource();
         System.Threading.CancellationTokenSource cancelRequest = new System.Threading.CancellationTokenSource();
         FSharpAsync<a> runner = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<a>(
-          new tk<a>(defaultCmd, aCmd));
+          new RunOnNewThreadWithDefault<a>(defaultCmd, aCmd));
         // A timeout of zero or less starts no timer: the command may run forever and only its
         // result or error reports.
         if (timeout > 0)
         {
           FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(
-          new tn<a>(defaultCmd, timeout, item, cancelTimeout, cancelRequest));
+          new TimeoutTimer<a>(defaultCmd, timeout, item, cancelTimeout, cancelRequest));
           // The timer runs under cancelTimeout's token, so a finished or failed command can cancel
           // the pending Sleep.
           FSharpAsync.Start(computation, FSharpOption<System.Threading.CancellationToken>.Some(cancelTimeout.Token));
         }
         FSharpAsync<Unit> uc = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(
-         new tu<a>(defaultCmd, item, cancelTimeout, cancelRequest, runner));
+         new GuardedCommandRun<a>(defaultCmd, item, cancelTimeout, cancelRequest, runner));
 
         // The command itself starts with no cancellation token; cancelRequest is only checked
         // after it ends, so a timed-out command keeps running to completion and its outcome is
@@ -454,12 +454,12 @@ namespace WelsaRen
 
 
   [Serializable]
-    internal sealed class tw : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>
+    internal sealed class ReturnRetryCmd : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>
     {
       public FSharpAsync<CoreTypes.CoreMsg> cmd;
 
       [DebuggerNonUserCode]
-      internal tw(FSharpAsync<CoreTypes.CoreMsg> cmd)
+      internal ReturnRetryCmd(FSharpAsync<CoreTypes.CoreMsg> cmd)
       {
         this.cmd = cmd;
       }
@@ -474,7 +474,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class tx : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
+    internal sealed class BindRetryWaitCmd : FSharpFunc<AsyncActivation<CoreTypes.CoreMsg>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -483,7 +483,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder;
 
       [DebuggerNonUserCode]
-      internal tx(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder)
+      internal BindRetryWaitCmd(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -499,7 +499,7 @@ namespace WelsaRen
     /// Delays a core message by a wait chosen from the attempt number.
     /// </summary>
     [Serializable]
-    internal sealed class ty : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>
+    internal sealed class RetryAfterWait : FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>>
     {
       public FSharpFunc<int, int> wait;
 
@@ -508,7 +508,7 @@ namespace WelsaRen
       public int attemptNum;
 
       [DebuggerNonUserCode]
-      internal ty(FSharpFunc<int, int> wait, FSharpAsync<CoreTypes.CoreMsg> cmd, int attemptNum)
+      internal RetryAfterWait(FSharpFunc<int, int> wait, FSharpAsync<CoreTypes.CoreMsg> cmd, int attemptNum)
       {
         this.wait = wait;
         this.cmd = cmd;
@@ -521,8 +521,8 @@ namespace WelsaRen
         // 1000, attempt 3 would wait three seconds before cmd runs. A negative value other than -1
         // makes Sleep throw.
         FSharpAsync<Unit> computation = FSharpAsync.Sleep(wait.Invoke(attemptNum));
-        FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder = new tw(cmd);
-        return AsyncPrimitives.MakeAsync(new tx(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<CoreTypes.CoreMsg>> binder = new ReturnRetryCmd(cmd);
+        return AsyncPrimitives.MakeAsync(new BindRetryWaitCmd(computation, binder));
       }
     }
   }

@@ -726,11 +726,11 @@ namespace WelsaRen
         // ------------------------------------------------------------------ generic command closures (CoreState.7)
 
         [Serializable]
-        internal sealed class td<a> : FSharpFunc<Unit, FSharpAsync<a>>
+        internal sealed class ReturnCommand<a> : FSharpFunc<Unit, FSharpAsync<a>>
         {
             public FSharpAsync<a> aCmd;
 
-            internal td(FSharpAsync<a> aCmd)
+            internal ReturnCommand(FSharpAsync<a> aCmd)
             {
                 this.aCmd = aCmd;
             }
@@ -740,11 +740,11 @@ namespace WelsaRen
 
         /// <summary>The command failed: it answers its default.</summary>
         [Serializable]
-        internal sealed class tf<a> : FSharpFunc<Exception, FSharpAsync<a>>
+        internal sealed class AnswerDefaultOnError<a> : FSharpFunc<Exception, FSharpAsync<a>>
         {
             public a defaultCmd;
 
-            internal tf(a defaultCmd)
+            internal AnswerDefaultOnError(a defaultCmd)
             {
                 this.defaultCmd = defaultCmd;
             }
@@ -757,12 +757,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class th<a> : FSharpFunc<AsyncActivation<a>, AsyncReturn>
+        internal sealed class TryWithDefaultHandler<a> : FSharpFunc<AsyncActivation<a>, AsyncReturn>
         {
             public FSharpAsync<a> computation;
             public FSharpFunc<Exception, FSharpAsync<a>> handler;
 
-            internal th(FSharpAsync<a> computation, FSharpFunc<Exception, FSharpAsync<a>> handler)
+            internal TryWithDefaultHandler(FSharpAsync<a> computation, FSharpFunc<Exception, FSharpAsync<a>> handler)
             {
                 this.computation = computation;
                 this.handler = handler;
