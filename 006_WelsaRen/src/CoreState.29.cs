@@ -285,11 +285,11 @@ namespace WelsaRen {
     }
 
     // Receives the continuations (success, exception, cancellation) of the timed command
-    internal sealed partial class anw : FSharpFunc<Tuple<FSharpFunc<CoreMsg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit> {
+    internal sealed partial class TimedDefaultCommand : FSharpFunc<Tuple<FSharpFunc<CoreMsg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit> {
       public CoreMsg defaultCmd;
       public FSharpAsync<CoreMsg> aCmd;
 
-      internal anw(CoreMsg defaultCmd, FSharpAsync<CoreMsg> aCmd) {
+      internal TimedDefaultCommand(CoreMsg defaultCmd, FSharpAsync<CoreMsg> aCmd) {
         this.defaultCmd = defaultCmd;
         this.aCmd = aCmd;
       }

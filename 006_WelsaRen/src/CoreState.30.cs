@@ -8,7 +8,7 @@ using Fabulous;
 
 namespace WelsaRen {
   public static partial class CoreState {
-    internal sealed partial class anw : FSharpFunc<Tuple<FSharpFunc<CoreTypes.CoreMsg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit> {
+    internal sealed partial class TimedDefaultCommand : FSharpFunc<Tuple<FSharpFunc<CoreTypes.CoreMsg, Unit>, FSharpFunc<Exception, Unit>, FSharpFunc<OperationCanceledException, Unit>>, Unit> {
       /// <summary>
       /// Starts two background computations sharing two cancellation sources: the loop is started
       /// under the outer token so cancelling it stops the loop, while the second computation is
@@ -41,9 +41,9 @@ namespace WelsaRen {
     /// dictionary key is ignored.
     /// </summary>
     [Serializable]
-    internal sealed class anx : FSharpFunc<KeyValuePair<string, CoreTypes.Peer>, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> {
+    internal sealed class DataChannelOpenedCmd : FSharpFunc<KeyValuePair<string, CoreTypes.Peer>, FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>>> {
       [System.Diagnostics.DebuggerNonUserCodeAttribute]
-      internal anx() {
+      internal DataChannelOpenedCmd() {
       }
       public override FSharpList<FSharpFunc<FSharpFunc<CoreTypes.CoreMsg, Unit>, Unit>> Invoke(KeyValuePair<string, CoreTypes.Peer> peer) {
         return Cmd.ofMsg<CoreTypes.CoreMsg>(CoreTypes.CoreMsg.NewRTCConfigMsg(CoreTypes.RTCConfigMsg.NewDataChannelOpened(peer.Value.dbx)));
@@ -52,7 +52,7 @@ namespace WelsaRen {
       /// <summary>
       /// Shared single instance; the function keeps no state, so one instance serves every call.
       /// </summary>
-      internal static readonly anx cvp = new anx();
+      internal static readonly DataChannelOpenedCmd Instance = new DataChannelOpenedCmd();
     }
     /// <summary>
     /// Update that returns the model unchanged with an empty command list, so no follow-up message

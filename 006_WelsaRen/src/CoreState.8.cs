@@ -88,9 +88,9 @@ public static partial class CoreState
   /// is passed through SecondArgClosure1.
   /// </summary>
   [Serializable]
-  internal sealed class wr : FSharpFunc<string, FSharpFunc<string, string>>
+  internal sealed class FirstArgClosure1 : FSharpFunc<string, FSharpFunc<string, string>>
   {
-    internal wr(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
+    internal FirstArgClosure1(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
       this.clo1 = clo1;
     }
     public override FSharpFunc<string, string> Invoke(string arg10) {
@@ -115,9 +115,9 @@ public static partial class CoreState
   }
 
   [Serializable]
-  internal sealed class wt : FSharpFunc<string, FSharpFunc<string, string>>
+  internal sealed class FirstArgClosure2 : FSharpFunc<string, FSharpFunc<string, string>>
   {
-    internal wt(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
+    internal FirstArgClosure2(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
       this.clo1 = clo1;
     }
     public override FSharpFunc<string, string> Invoke(string arg10) {
@@ -142,9 +142,9 @@ public static partial class CoreState
   }
 
   [Serializable]
-  internal sealed class wv : FSharpFunc<string, FSharpFunc<string, string>>
+  internal sealed class FirstArgClosure3 : FSharpFunc<string, FSharpFunc<string, string>>
   {
-    internal wv(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
+    internal FirstArgClosure3(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
       this.clo1 = clo1;
     }
     public override FSharpFunc<string, string> Invoke(string arg10) {
@@ -169,9 +169,9 @@ public static partial class CoreState
   }
 
   [Serializable]
-  internal sealed class wx : FSharpFunc<string, FSharpFunc<string, string>>
+  internal sealed class FirstArgClosure4 : FSharpFunc<string, FSharpFunc<string, string>>
   {
-    internal wx(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
+    internal FirstArgClosure4(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
       this.clo1 = clo1;
     }
     public override FSharpFunc<string, string> Invoke(string arg10) {
@@ -196,9 +196,9 @@ public static partial class CoreState
   }
 
   [Serializable]
-  internal sealed class wz : FSharpFunc<string, FSharpFunc<string, string>>
+  internal sealed class FirstArgClosure5 : FSharpFunc<string, FSharpFunc<string, string>>
   {
-    internal wz(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
+    internal FirstArgClosure5(FSharpFunc<string, FSharpFunc<string, string>> clo1) {
       this.clo1 = clo1;
     }
     public override FSharpFunc<string, string> Invoke(string arg10) {
@@ -396,8 +396,8 @@ public static partial class CoreState
   /// has finished.
   /// </summary>
   [Serializable]
-  internal sealed class xf : FSharpFunc<Unit, FSharpAsync<Unit>> {
-    internal xf(FSharpAsync<Unit> computation2) {
+  internal sealed class ReturnPreparedAsync : FSharpFunc<Unit, FSharpAsync<Unit>> {
+    internal ReturnPreparedAsync(FSharpAsync<Unit> computation2) {
       this.computation2 = computation2;
     }
 
@@ -412,9 +412,9 @@ public static partial class CoreState
   /// Runs computation1 to completion, then part2. Exceptions from computation1 skip part2.
   /// </summary>
   [Serializable]
-  internal sealed class xg : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+  internal sealed class BindFirstThenSecond : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
   {
-    internal xg(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
+    internal BindFirstThenSecond(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2)
     {
       this.computation1 = computation1;
       this.part2 = part2;
