@@ -11,12 +11,12 @@ namespace WelsaRen
         private static FSharpFunc<T, TResult> fn<T, TResult>(Func<T, TResult> f) =>
             FSharpFunc<T, TResult>.FromConverter(new Converter<T, TResult>(f));
 
-        // Runs the receive handler for a message, passing any failure to cmu.
-        internal static FSharpAsync<Unit> receiveGuarded(Streams.IStream stream, IPCHandler streamHandler, ReadOnlyMemory<byte> msg)
+        // Sets the stream's length to the Int64 after the tag byte, passing any failure to abortSetLength.
+        internal static FSharpAsync<Unit> setStreamLength(Streams.IStream stream, IPCHandler streamHandler, ReadOnlyMemory<byte> msg)
         {
             var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
             var body = builder.Delay(new le(stream, streamHandler, msg));
-            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortStreamB(streamHandler, exn)));
+            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortSetLength(streamHandler, exn)));
         }
 
         // Writes the payload (without its tag byte) to the stream, then acknowledges with a single zero byte.
@@ -29,7 +29,7 @@ namespace WelsaRen
                 builder.Bind(stream.WriteAsync(msg.Slice(1)), fn<Unit, FSharpAsync<Unit>>(_written =>
                     builder.Bind(FSharpAsync.Ignore(streamHandler.Send(new byte[] { 0 })), fn<Unit, FSharpAsync<Unit>>(_sent =>
                         builder.Zero()))))));
-            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortStreamC(streamHandler, exn)));
+            return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortWrite(streamHandler, exn)));
         }
 
         // Called once a buffer has been sent.

@@ -84,7 +84,7 @@ namespace WelsaRen
         }
 
         /// <summary>
-        /// Any exception from the computation is passed to cmx in place of propagating.
+        /// Any exception from the computation is passed to logReturnError in place of propagating.
         /// </summary>
         internal static FSharpAsync<Unit> reconnectOnFailure(FSharpAsync<Unit> computation) =>
             ExtraTopLevelOperators.DefaultAsyncBuilder.TryWith(computation, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => logReturnError(exn)));

@@ -92,7 +92,7 @@ namespace WelsaRen
             switch (msg.Span[0])
             {
                 case 2:
-                    return receiveGuarded(stream, streamHandler, msg);
+                    return setStreamLength(stream, streamHandler, msg);
                 case 3:
                     return builder.Delay(new mo(stream, streamHandler, arrayPool, msg));
                 case 4:
@@ -112,7 +112,7 @@ namespace WelsaRen
                     FSharpAsync<Unit> flush = builder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ =>
                         builder.Bind(stream.FlushAsync(), FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_flushed =>
                             FSharpAsync.Ignore(streamHandler.Send(new byte[] { 0 }))))));
-                    return builder.TryWith(flush, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => abortStreamA(streamHandler, exn)));
+                    return builder.TryWith(flush, FSharpFunc<Exception, FSharpAsync<Unit>>.FromConverter(exn => abortFlush(streamHandler, exn)));
                 default:
                     return builder.Zero();
             }

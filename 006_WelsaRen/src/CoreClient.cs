@@ -258,7 +258,7 @@ namespace WelsaRen
         }
 
         [DebuggerNonUserCode]
-        internal static FSharpAsync<Unit> abortStreamA(IPCHandler streamHandler, Exception exception)
+        internal static FSharpAsync<Unit> abortFlush(IPCHandler streamHandler, Exception exception)
         {
             // Code 1 tells the backend to abort the stream; the result of the send is ignored.
             FSharpAsync<Unit> computation = FSharpAsync.Ignore<bool>(streamHandler.Send(new byte[]
@@ -270,7 +270,7 @@ namespace WelsaRen
         }
 
         [DebuggerNonUserCode]
-        internal static FSharpAsync<Unit> abortStreamB(IPCHandler streamHandler, Exception exception)
+        internal static FSharpAsync<Unit> abortSetLength(IPCHandler streamHandler, Exception exception)
         {
             FSharpAsync<Unit> computation = FSharpAsync.Ignore<bool>(streamHandler.Send(new byte[]
             {
@@ -281,7 +281,7 @@ namespace WelsaRen
         }
 
         [DebuggerNonUserCode]
-        internal static FSharpAsync<Unit> abortStreamC(IPCHandler streamHandler, Exception exception)
+        internal static FSharpAsync<Unit> abortWrite(IPCHandler streamHandler, Exception exception)
         {
             FSharpAsync<Unit> computation = FSharpAsync.Ignore<bool>(streamHandler.Send(new byte[]
             {
