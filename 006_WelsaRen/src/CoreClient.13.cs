@@ -15,7 +15,7 @@ namespace WelsaRen
         internal static FSharpAsync<Unit> setStreamLength(Streams.IStream stream, IPCHandler streamHandler, ReadOnlyMemory<byte> msg)
         {
             var builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
-            var body = builder.Delay(new le(stream, streamHandler, msg));
+            var body = builder.Delay(new SetStreamLengthBody(stream, streamHandler, msg));
             return builder.TryWith(body, fn<Exception, FSharpAsync<Unit>>(exn => abortSetLength(streamHandler, exn)));
         }
 

@@ -15,7 +15,7 @@ namespace WelsaRen
 {
   public static partial class CoreClient
   {
-    internal sealed partial class mc : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed partial class ReadRequestSendBuffer : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public override FSharpAsync<Unit> Invoke(Unit _arg21)
         {
@@ -26,21 +26,21 @@ namespace WelsaRen
           FSharpAsync<Unit> send =
             FSharpAsync.Ignore<bool>(streamHandler.Send(this.buffer));
           FSharpFunc<Unit, FSharpAsync<Unit>> next =
-            new WelsaRen.CoreClient.ma(arrayPool, buffer);
+            new WelsaRen.CoreClient.ReadRequestReleaseBuffer(arrayPool, buffer);
           return AsyncPrimitives.MakeAsync<Unit>(
-            new WelsaRen.CoreClient.mb(send, next));
+            new WelsaRen.CoreClient.ReadRequestBindBuffer(send, next));
         }
     }
 
     [Serializable]
-    internal sealed class md : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class ReadRequestBindCount : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<Unit> computation;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
         [DebuggerNonUserCode]
-        internal md(
+        internal ReadRequestBindCount(
           FSharpAsync<Unit> computation,
           FSharpFunc<Unit, FSharpAsync<Unit>> binder)
         {
@@ -55,14 +55,14 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class me : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class ReadRequestSendCount : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public WelsaRen.CoreClient.IPCHandler streamHandler;
         public ArrayPool<byte> arrayPool;
         public byte[] buffer;
         public int read;
         [DebuggerNonUserCode]
-        internal me(
+        internal ReadRequestSendCount(
           WelsaRen.CoreClient.IPCHandler streamHandler,
           ArrayPool<byte> arrayPool,
           byte[] buffer,
@@ -82,21 +82,21 @@ namespace WelsaRen
           FSharpAsync<Unit> send =
             FSharpAsync.Ignore<bool>(streamHandler.Send(BitConverter.GetBytes(read)));
           FSharpFunc<Unit, FSharpAsync<Unit>> next =
-            new WelsaRen.CoreClient.mc(streamHandler, arrayPool, buffer);
+            new WelsaRen.CoreClient.ReadRequestSendBuffer(streamHandler, arrayPool, buffer);
           return AsyncPrimitives.MakeAsync<Unit>(
-            new WelsaRen.CoreClient.md(send, next));
+            new WelsaRen.CoreClient.ReadRequestBindCount(send, next));
         }
     }
 
     [Serializable]
-    internal sealed class mf : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class ReadRequestBindAck : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<Unit> computation;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
         [DebuggerNonUserCode]
-        internal mf(
+        internal ReadRequestBindAck(
           FSharpAsync<Unit> computation,
           FSharpFunc<Unit, FSharpAsync<Unit>> binder)
         {
@@ -111,7 +111,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class mg : FSharpFunc<int, FSharpAsync<Unit>>
+    internal sealed class ReadRequestAfterRead : FSharpFunc<int, FSharpAsync<Unit>>
     {
         public WelsaRen.Streams.IStream stream;
         public WelsaRen.CoreClient.IPCHandler streamHandler;
@@ -119,7 +119,7 @@ namespace WelsaRen
         public int length;
         public byte[] buffer;
         [DebuggerNonUserCode]
-        internal mg(
+        internal ReadRequestAfterRead(
           WelsaRen.Streams.IStream stream,
           WelsaRen.CoreClient.IPCHandler streamHandler,
           ArrayPool<byte> arrayPool,
@@ -143,28 +143,28 @@ namespace WelsaRen
               Console.Out,
               pattern);
           FSharpFunc<int, long>.InvokeFast<int, Unit>(
-            new WelsaRen.CoreClient.lz(format),
+            new WelsaRen.CoreClient.ReadRequestPrintLine(format),
             read,
             this.stream.Position, length);
           FSharpAsync<Unit> send =
             FSharpAsync.Ignore<bool>(
               this.streamHandler.Send(new byte[1]));
           FSharpFunc<Unit, FSharpAsync<Unit>> binder =
-            new WelsaRen.CoreClient.me(streamHandler, arrayPool, buffer, read);
+            new WelsaRen.CoreClient.ReadRequestSendCount(streamHandler, arrayPool, buffer, read);
           return AsyncPrimitives.MakeAsync<Unit>(
-            new WelsaRen.CoreClient.mf(send, binder));
+            new WelsaRen.CoreClient.ReadRequestBindAck(send, binder));
         }
     }
 
     [Serializable]
-    internal sealed class mh : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class ReadRequestBindRead : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<int> computation;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpFunc<int, FSharpAsync<Unit>> binder;
         [DebuggerNonUserCode]
-        internal mh(FSharpAsync<int> computation, FSharpFunc<int, FSharpAsync<Unit>> binder)
+        internal ReadRequestBindRead(FSharpAsync<int> computation, FSharpFunc<int, FSharpAsync<Unit>> binder)
         {
           this.computation = computation;
           this.binder = binder;
@@ -177,14 +177,14 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class mi : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class ReadRequestBody : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public WelsaRen.Streams.IStream stream;
         public WelsaRen.CoreClient.IPCHandler streamHandler;
         public ArrayPool<byte> arrayPool;
         public ReadOnlyMemory<byte> msg;
         [DebuggerNonUserCode]
-        internal mi(
+        internal ReadRequestBody(
           WelsaRen.Streams.IStream stream,
           WelsaRen.CoreClient.IPCHandler streamHandler,
           ArrayPool<byte> arrayPool,
@@ -206,49 +206,49 @@ namespace WelsaRen
           FSharpAsync<int> readAsync =
             this.stream.ReadAsync(new Memory<byte>(items, 0, num));
           FSharpFunc<int, FSharpAsync<Unit>> binder =
-            new WelsaRen.CoreClient.mg(stream, streamHandler, arrayPool, num, items);
+            new WelsaRen.CoreClient.ReadRequestAfterRead(stream, streamHandler, arrayPool, num, items);
           return AsyncPrimitives.MakeAsync<Unit>(
-            new WelsaRen.CoreClient.mh(readAsync, binder));
+            new WelsaRen.CoreClient.ReadRequestBindRead(readAsync, binder));
         }
     }
 
     [Serializable]
-    internal sealed class mj : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class ReadErrorReturnUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerNonUserCode]
-        internal mj()
+        internal ReadErrorReturnUnit()
         {
         }
 
         public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, (Unit) null);
 
-        internal static readonly WelsaRen.CoreClient.mj cok =
-          new WelsaRen.CoreClient.mj();
+        internal static readonly WelsaRen.CoreClient.ReadErrorReturnUnit Instance =
+          new WelsaRen.CoreClient.ReadErrorReturnUnit();
     }
 
     [Serializable]
-    internal sealed class mk : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class ReadErrorAfterSend : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         [DebuggerNonUserCode]
-        internal mk()
+        internal ReadErrorAfterSend()
         {
         }
 
-        public override FSharpAsync<Unit> Invoke(Unit _arg24) => AsyncPrimitives.MakeAsync<Unit>(WelsaRen.CoreClient.mj.cok);
+        public override FSharpAsync<Unit> Invoke(Unit _arg24) => AsyncPrimitives.MakeAsync<Unit>(WelsaRen.CoreClient.ReadErrorReturnUnit.Instance);
 
-        internal static readonly WelsaRen.CoreClient.mk col =
-          new WelsaRen.CoreClient.mk();
+        internal static readonly WelsaRen.CoreClient.ReadErrorAfterSend Instance =
+          new WelsaRen.CoreClient.ReadErrorAfterSend();
     }
 
     [Serializable]
-    internal sealed class ml : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class ReadErrorBindSend : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<Unit> computation;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
         [DebuggerNonUserCode]
-        internal ml(
+        internal ReadErrorBindSend(
           FSharpAsync<Unit> computation,
           FSharpFunc<Unit, FSharpAsync<Unit>> binder)
         {
@@ -263,23 +263,23 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class mm : FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>
+    internal sealed class ReadRequestOnError : FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>
     {
         public WelsaRen.CoreClient.IPCHandler streamHandler;
         [DebuggerNonUserCode]
-        internal mm(WelsaRen.CoreClient.IPCHandler streamHandler) => this.streamHandler = streamHandler;
+        internal ReadRequestOnError(WelsaRen.CoreClient.IPCHandler streamHandler) => this.streamHandler = streamHandler;
 
         public override FSharpOption<FSharpAsync<Unit>> Invoke(Exception exn) => FSharpOption<FSharpAsync<Unit>>.Some(WelsaRen.CoreClient.reportReadError(streamHandler, exn));
     }
 
     [Serializable]
-    internal sealed class mn : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class ReadRequestTryWith : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         public WelsaRen.CoreClient.IPCHandler streamHandler;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<Unit> computation;
         [DebuggerNonUserCode]
-        internal mn(WelsaRen.CoreClient.IPCHandler streamHandler, FSharpAsync<Unit> computation)
+        internal ReadRequestTryWith(WelsaRen.CoreClient.IPCHandler streamHandler, FSharpAsync<Unit> computation)
         {
           this.streamHandler = streamHandler;
           this.computation = computation;
@@ -288,19 +288,19 @@ namespace WelsaRen
         public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
         {
           return AsyncPrimitives.TryWith<Unit>(ctxt, this.computation,
-            (FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>) new WelsaRen.CoreClient.mm(streamHandler));
+            (FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>) new WelsaRen.CoreClient.ReadRequestOnError(streamHandler));
         }
     }
 
     [Serializable]
-    internal sealed class mo : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class ReadRequest : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public WelsaRen.Streams.IStream stream;
         public WelsaRen.CoreClient.IPCHandler streamHandler;
         public ArrayPool<byte> arrayPool;
         public ReadOnlyMemory<byte> msg;
         [DebuggerNonUserCode]
-        internal mo(
+        internal ReadRequest(
           WelsaRen.Streams.IStream stream,
           WelsaRen.CoreClient.IPCHandler streamHandler,
           ArrayPool<byte> arrayPool,
@@ -315,50 +315,50 @@ namespace WelsaRen
         public override FSharpAsync<Unit> Invoke(Unit unitVar)
         {
           FSharpAsync<Unit> body = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-            (FSharpFunc<Unit, FSharpAsync<Unit>>) new WelsaRen.CoreClient.mi(
+            (FSharpFunc<Unit, FSharpAsync<Unit>>) new WelsaRen.CoreClient.ReadRequestBody(
               stream, streamHandler, arrayPool, msg));
           return AsyncPrimitives.MakeAsync<Unit>(
-            new WelsaRen.CoreClient.mn(streamHandler, body));
+            new WelsaRen.CoreClient.ReadRequestTryWith(streamHandler, body));
         }
     }
 
     [Serializable]
-    internal sealed class mp : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class LengthRequestReturnUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerNonUserCode]
-        internal mp()
+        internal LengthRequestReturnUnit()
         {
         }
 
         public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, (Unit) null);
 
-        internal static readonly WelsaRen.CoreClient.mp com =
-          new WelsaRen.CoreClient.mp();
+        internal static readonly WelsaRen.CoreClient.LengthRequestReturnUnit Instance =
+          new WelsaRen.CoreClient.LengthRequestReturnUnit();
     }
 
     [Serializable]
-    internal sealed class mq : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class LengthRequestAfterSend : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         [DebuggerNonUserCode]
-        internal mq()
+        internal LengthRequestAfterSend()
         {
         }
 
-        public override FSharpAsync<Unit> Invoke(Unit _arg25) => AsyncPrimitives.MakeAsync<Unit>(WelsaRen.CoreClient.mp.com);
+        public override FSharpAsync<Unit> Invoke(Unit _arg25) => AsyncPrimitives.MakeAsync<Unit>(WelsaRen.CoreClient.LengthRequestReturnUnit.Instance);
 
-        internal static readonly WelsaRen.CoreClient.mq con =
-          new WelsaRen.CoreClient.mq();
+        internal static readonly WelsaRen.CoreClient.LengthRequestAfterSend Instance =
+          new WelsaRen.CoreClient.LengthRequestAfterSend();
     }
 
     [Serializable]
-    internal sealed class mr : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class LengthRequestBindSend : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<Unit> computation;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
         [DebuggerNonUserCode]
-        internal mr(
+        internal LengthRequestBindSend(
           FSharpAsync<Unit> computation,
           FSharpFunc<Unit, FSharpAsync<Unit>> binder)
         {
@@ -373,35 +373,35 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class ms : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class PositionRequestReturnUnit : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerNonUserCode]
-        internal ms()
+        internal PositionRequestReturnUnit()
         {
         }
 
         public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, (Unit) null);
 
-        internal static readonly WelsaRen.CoreClient.ms coo =
-          new WelsaRen.CoreClient.ms();
+        internal static readonly WelsaRen.CoreClient.PositionRequestReturnUnit Instance =
+          new WelsaRen.CoreClient.PositionRequestReturnUnit();
     }
 
     [Serializable]
-    internal sealed class mt : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class PositionRequestAfterSend : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         [DebuggerNonUserCode]
-        internal mt()
+        internal PositionRequestAfterSend()
         {
         }
 
-        public override FSharpAsync<Unit> Invoke(Unit _arg26) => AsyncPrimitives.MakeAsync<Unit>(WelsaRen.CoreClient.ms.coo);
+        public override FSharpAsync<Unit> Invoke(Unit _arg26) => AsyncPrimitives.MakeAsync<Unit>(WelsaRen.CoreClient.PositionRequestReturnUnit.Instance);
 
-        internal static readonly WelsaRen.CoreClient.mt cop =
-          new WelsaRen.CoreClient.mt();
+        internal static readonly WelsaRen.CoreClient.PositionRequestAfterSend Instance =
+          new WelsaRen.CoreClient.PositionRequestAfterSend();
     }
 
     [Serializable]
-    internal sealed partial class mu : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed partial class PositionRequestBindSend : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         public FSharpAsync<Unit> computation;

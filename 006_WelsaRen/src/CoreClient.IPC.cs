@@ -54,7 +54,7 @@ namespace WelsaRen
 
         /// <summary>Each message received from a UI process goes to receiveBytes.</summary>
         [Serializable]
-        internal sealed class nu : FSharpFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>
+        internal sealed class ReceiveClientMessage : FSharpFunc<ReadOnlyMemory<byte>, FSharpAsync<Unit>>
         {
             public Client coreClient;
             public FSharpFunc<Guid, IPCHandler> streamHandlerCreator;
@@ -63,7 +63,7 @@ namespace WelsaRen
             public Dictionary<Guid, IPCHandler> streamIds;
 
             [DebuggerNonUserCode]
-            internal nu(Client coreClient, FSharpFunc<Guid, IPCHandler> streamHandlerCreator, IPCHandler cHandler, SequenceCache sequenceIds, Dictionary<Guid, IPCHandler> streamIds)
+            internal ReceiveClientMessage(Client coreClient, FSharpFunc<Guid, IPCHandler> streamHandlerCreator, IPCHandler cHandler, SequenceCache sequenceIds, Dictionary<Guid, IPCHandler> streamIds)
             {
                 this.coreClient = coreClient;
                 this.streamHandlerCreator = streamHandlerCreator;
@@ -94,7 +94,7 @@ namespace WelsaRen
                 case 2:
                     return setStreamLength(stream, streamHandler, msg);
                 case 3:
-                    return builder.Delay(new mo(stream, streamHandler, arrayPool, msg));
+                    return builder.Delay(new ReadRequest(stream, streamHandler, arrayPool, msg));
                 case 4:
                     // The loop stops after this request; the stream and its handler are closed.
                     opened.contents = false;
@@ -103,9 +103,9 @@ namespace WelsaRen
                     streamHandler.Dispose();
                     return builder.Zero();
                 case 5:
-                    return AsyncPrimitives.MakeAsync(new mr(FSharpAsync.Ignore(streamHandler.Send(BitConverter.GetBytes(stream.Length))), mq.con));
+                    return AsyncPrimitives.MakeAsync(new LengthRequestBindSend(FSharpAsync.Ignore(streamHandler.Send(BitConverter.GetBytes(stream.Length))), LengthRequestAfterSend.Instance));
                 case 6:
-                    return AsyncPrimitives.MakeAsync(new mu(FSharpAsync.Ignore(streamHandler.Send(BitConverter.GetBytes(stream.Position))), mt.cop));
+                    return AsyncPrimitives.MakeAsync(new PositionRequestBindSend(FSharpAsync.Ignore(streamHandler.Send(BitConverter.GetBytes(stream.Position))), PositionRequestAfterSend.Instance));
                 case 7:
                     return forwardToStream(stream, streamHandler, msg);
                 case 8:
@@ -120,14 +120,14 @@ namespace WelsaRen
 
         /// <summary>Set length: the Int64 after the first byte, then a 0 byte back.</summary>
         [Serializable]
-        internal sealed class le : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class SetStreamLengthBody : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public Streams.IStream stream;
             public IPCHandler streamHandler;
             public ReadOnlyMemory<byte> msg;
 
             [DebuggerNonUserCode]
-            internal le(Streams.IStream stream, IPCHandler streamHandler, ReadOnlyMemory<byte> msg)
+            internal SetStreamLengthBody(Streams.IStream stream, IPCHandler streamHandler, ReadOnlyMemory<byte> msg)
             {
                 this.stream = stream;
                 this.streamHandler = streamHandler;
@@ -144,20 +144,20 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class kt : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class AbortFlushAfterSend : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerNonUserCode]
-            internal kt()
+            internal AbortFlushAfterSend()
             {
             }
 
             public override FSharpAsync<Unit> Invoke(Unit _arg1) => ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
 
-            internal static readonly kt cob = new kt();
+            internal static readonly AbortFlushAfterSend Instance = new AbortFlushAfterSend();
         }
 
         [Serializable]
-        internal sealed class ku : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class AbortFlushBindSend : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
@@ -165,7 +165,7 @@ namespace WelsaRen
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal ku(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal AbortFlushBindSend(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -175,20 +175,20 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class lg : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class AbortSetLengthAfterSend : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerNonUserCode]
-            internal lg()
+            internal AbortSetLengthAfterSend()
             {
             }
 
             public override FSharpAsync<Unit> Invoke(Unit _arg1) => ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
 
-            internal static readonly lg cof = new lg();
+            internal static readonly AbortSetLengthAfterSend Instance = new AbortSetLengthAfterSend();
         }
 
         [Serializable]
-        internal sealed class lh : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class AbortSetLengthBindSend : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
@@ -196,7 +196,7 @@ namespace WelsaRen
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal lh(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal AbortSetLengthBindSend(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -206,20 +206,20 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class ls : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class AbortWriteAfterSend : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             [DebuggerNonUserCode]
-            internal ls()
+            internal AbortWriteAfterSend()
             {
             }
 
             public override FSharpAsync<Unit> Invoke(Unit _arg1) => ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
 
-            internal static readonly ls coj = new ls();
+            internal static readonly AbortWriteAfterSend Instance = new AbortWriteAfterSend();
         }
 
         [Serializable]
-        internal sealed class lt : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class AbortWriteBindSend : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
@@ -227,7 +227,7 @@ namespace WelsaRen
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal lt(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal AbortWriteBindSend(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -238,13 +238,13 @@ namespace WelsaRen
 
         /// <summary>The read's printf line, taking its three numbers one at a time.</summary>
         [Serializable]
-        internal sealed class lz : FSharpFunc<int, FSharpFunc<long, FSharpFunc<int, Unit>>>
+        internal sealed class ReadRequestPrintLine : FSharpFunc<int, FSharpFunc<long, FSharpFunc<int, Unit>>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<int, FSharpFunc<long, FSharpFunc<int, Unit>>> clo1;
 
             [DebuggerNonUserCode]
-            internal lz(FSharpFunc<int, FSharpFunc<long, FSharpFunc<int, Unit>>> clo1)
+            internal ReadRequestPrintLine(FSharpFunc<int, FSharpFunc<long, FSharpFunc<int, Unit>>> clo1)
             {
                 this.clo1 = clo1;
             }
@@ -254,13 +254,13 @@ namespace WelsaRen
 
         /// <summary>Once the read's buffer is sent, it goes back to the pool.</summary>
         [Serializable]
-        internal sealed class ma : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReadRequestReleaseBuffer : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public ArrayPool<byte> arrayPool;
             public byte[] buffer;
 
             [DebuggerNonUserCode]
-            internal ma(ArrayPool<byte> arrayPool, byte[] buffer)
+            internal ReadRequestReleaseBuffer(ArrayPool<byte> arrayPool, byte[] buffer)
             {
                 this.arrayPool = arrayPool;
                 this.buffer = buffer;
@@ -270,7 +270,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class mb : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class ReadRequestBindBuffer : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
@@ -278,7 +278,7 @@ namespace WelsaRen
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal mb(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal ReadRequestBindBuffer(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -288,14 +288,14 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed partial class mc
+        internal sealed partial class ReadRequestSendBuffer
         {
             public IPCHandler streamHandler;
             public ArrayPool<byte> arrayPool;
             public byte[] buffer;
 
             [DebuggerNonUserCode]
-            internal mc(IPCHandler streamHandler, ArrayPool<byte> arrayPool, byte[] buffer)
+            internal ReadRequestSendBuffer(IPCHandler streamHandler, ArrayPool<byte> arrayPool, byte[] buffer)
             {
                 this.streamHandler = streamHandler;
                 this.arrayPool = arrayPool;
@@ -303,10 +303,10 @@ namespace WelsaRen
             }
         }
 
-        internal sealed partial class mu
+        internal sealed partial class PositionRequestBindSend
         {
             [DebuggerNonUserCode]
-            internal mu(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal PositionRequestBindSend(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;

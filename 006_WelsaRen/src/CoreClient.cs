@@ -265,8 +265,8 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = kt.cob;
-            return AsyncPrimitives.MakeAsync<Unit>(new ku(computation, continuation));
+            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = AbortFlushAfterSend.Instance;
+            return AsyncPrimitives.MakeAsync<Unit>(new AbortFlushBindSend(computation, continuation));
         }
 
         [DebuggerNonUserCode]
@@ -276,8 +276,8 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = lg.cof;
-            return AsyncPrimitives.MakeAsync<Unit>(new lh(computation, continuation));
+            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = AbortSetLengthAfterSend.Instance;
+            return AsyncPrimitives.MakeAsync<Unit>(new AbortSetLengthBindSend(computation, continuation));
         }
 
         [DebuggerNonUserCode]
@@ -287,8 +287,8 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = ls.coj;
-            return AsyncPrimitives.MakeAsync<Unit>(new lt(computation, continuation));
+            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = AbortWriteAfterSend.Instance;
+            return AsyncPrimitives.MakeAsync<Unit>(new AbortWriteBindSend(computation, continuation));
         }
 
         [DebuggerNonUserCode]
@@ -302,8 +302,8 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = mk.col;
-            return AsyncPrimitives.MakeAsync<Unit>(new ml(computation, continuation));
+            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = ReadErrorAfterSend.Instance;
+            return AsyncPrimitives.MakeAsync<Unit>(new ReadErrorBindSend(computation, continuation));
         }
 
         [DebuggerNonUserCode]

@@ -36,7 +36,7 @@ namespace WelsaRen
                     builder.Delay(FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(__ =>
                         builder.Bind<ReadOnlyMemory<byte>, Unit>(
                             cHandler.Receive(CancellationToken.None),
-                            new nu(coreClient, streamHandlerCreator, cHandler, sequenceIds, streamIds)))))));
+                            new ReceiveClientMessage(coreClient, streamHandlerCreator, cHandler, sequenceIds, streamIds)))))));
         }
 
         static FSharpAsync<Unit> serveClient(CoreTypes.ICoreClient<CoreTypes.CoreModel, CoreTypes.CoreMsg> coreClient,
