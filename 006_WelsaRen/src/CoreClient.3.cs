@@ -32,8 +32,8 @@ namespace WelsaRen
 				// or a blocking follow-up command never holds the caller's thread or the mailbox's
 				// default thread.
 				FSharpAsync<Unit> fSharpAsync = FSharpAsync.SwitchToNewThread();
-				FSharpFunc<Unit, FSharpAsync<Unit>> binder = new ei<Model, Msg>(update, msgEvents, errorEvents, model, inbox);
-				return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)new ej(fSharpAsync, binder));
+				FSharpFunc<Unit, FSharpAsync<Unit>> binder = new ReceiveUpdateLoop<Model, Msg>(update, msgEvents, errorEvents, model, inbox);
+				return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)new RunLoopBindStep(fSharpAsync, binder));
 			}
 		}
 

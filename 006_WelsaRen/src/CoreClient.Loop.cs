@@ -26,12 +26,12 @@ namespace WelsaRen
         /// The dispatch handed to init's commands: posts each message to the loop's inbox.
         /// </summary>
         [Serializable]
-        internal sealed class dz<Msg> : FSharpFunc<Msg, Unit>
+        internal sealed class InitCommandDispatch<Msg> : FSharpFunc<Msg, Unit>
         {
             public FSharpMailboxProcessor<Msg> inbox;
 
             [DebuggerNonUserCode]
-            internal dz(FSharpMailboxProcessor<Msg> inbox)
+            internal InitCommandDispatch(FSharpMailboxProcessor<Msg> inbox)
             {
                 this.inbox = inbox;
             }
@@ -48,12 +48,12 @@ namespace WelsaRen
         /// inbox, behind the ones already waiting.
         /// </summary>
         [Serializable]
-        internal sealed class eb<Msg> : FSharpFunc<Msg, Unit>
+        internal sealed class UpdateCommandDispatch<Msg> : FSharpFunc<Msg, Unit>
         {
             public FSharpMailboxProcessor<Msg> inbox;
 
             [DebuggerNonUserCode]
-            internal eb(FSharpMailboxProcessor<Msg> inbox)
+            internal UpdateCommandDispatch(FSharpMailboxProcessor<Msg> inbox)
             {
                 this.inbox = inbox;
             }
@@ -72,7 +72,7 @@ namespace WelsaRen
         /// and the loop goes on with the next message.
         /// </summary>
         [Serializable]
-        internal sealed class ei<Model, Msg> : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReceiveUpdateLoop<Model, Msg> : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public FSharpFunc<Msg, FSharpFunc<Model, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>>> update;
 
@@ -85,7 +85,7 @@ namespace WelsaRen
             public FSharpMailboxProcessor<Msg> inbox;
 
             [DebuggerNonUserCode]
-            internal ei(FSharpFunc<Msg, FSharpFunc<Model, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>>> update, FSharpEvent<Tuple<Model, Model, Msg>> msgEvents, FSharpEvent<Tuple<Model, Exception>> errorEvents, FSharpRef<Model> model, FSharpMailboxProcessor<Msg> inbox)
+            internal ReceiveUpdateLoop(FSharpFunc<Msg, FSharpFunc<Model, Tuple<Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>>> update, FSharpEvent<Tuple<Model, Model, Msg>> msgEvents, FSharpEvent<Tuple<Model, Exception>> errorEvents, FSharpRef<Model> model, FSharpMailboxProcessor<Msg> inbox)
             {
                 this.update = update;
                 this.msgEvents = msgEvents;
@@ -121,7 +121,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class ej : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class RunLoopBindStep : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
@@ -130,7 +130,7 @@ namespace WelsaRen
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal ej(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal RunLoopBindStep(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;

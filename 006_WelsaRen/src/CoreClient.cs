@@ -21,13 +21,13 @@ namespace WelsaRen
         [DebuggerNonUserCode]
         internal static void dispatchSub<Msg>(FSharpMailboxProcessor<Msg> inbox, FSharpFunc<FSharpFunc<Msg, Unit>, Unit> sub)
         {
-            sub.Invoke(new dz<Msg>(inbox));
+            sub.Invoke(new InitCommandDispatch<Msg>(inbox));
         }
 
         [DebuggerNonUserCode]
         internal static void dispatchSubAlt<Msg>(FSharpMailboxProcessor<Msg> inbox, FSharpFunc<FSharpFunc<Msg, Unit>, Unit> sub)
         {
-            sub.Invoke(new eb<Msg>(inbox));
+            sub.Invoke(new UpdateCommandDispatch<Msg>(inbox));
         }
 
         [CompilationArgumentCounts(new int[] { 1, 1, 1, 1 })]
