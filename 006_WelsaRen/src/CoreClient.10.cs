@@ -51,7 +51,7 @@ namespace WelsaRen
             AsyncBuilder builder = ExtraTopLevelOperators.DefaultAsyncBuilder;
             FSharpAsync<Unit> attempt =
                 builder.Delay(FuncConvert.FromFunc((Unit _) =>
-                    builder.Bind(cmk<Shared.LoginModel, string>(handler, callbackDictionary, System.Guid.NewGuid(), "LoginAttempt", "", loginModel),
+                    builder.Bind(callShared<Shared.LoginModel, string>(handler, callbackDictionary, System.Guid.NewGuid(), "LoginAttempt", "", loginModel),
                         FuncConvert.FromFunc((string token) => {
                           // A null token from the service means the login was rejected, so onFail
                           // runs instead of onSuccess.

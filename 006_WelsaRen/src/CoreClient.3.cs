@@ -363,7 +363,7 @@ namespace WelsaRen
 				{
 					// Each fallback call uses a new Guid, so concurrent lookups never share a
 					// callback slot.
-					return cmk<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "FileExists", path);
+					return callShared<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "FileExists", path);
 				}
 				return AsyncPrimitives.MakeAsync<bool>(new ReturnBool(fExists));
 			}
@@ -452,7 +452,7 @@ namespace WelsaRen
 			{
 				if (!fExists)
 				{
-					return cmk<string, FileMetaData>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetFileMetadata", path);
+					return callShared<string, FileMetaData>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetFileMetadata", path);
 				}
 				return localVFS.GetFileMetadata(path);
 			}

@@ -421,7 +421,7 @@ namespace WelsaRen
                         request = new Tuple<string, string>(this.pathFrom, this.pathTo);
                         // A fresh Guid is made for every request. It is the key into
                         // callbackDictionary, so two copies in flight never share a slot.
-                        return WelsaRen.CoreClient.cmk<
+                        return WelsaRen.CoreClient.callShared<
                            Tuple<string, string>, Microsoft.FSharp.Core.Unit
                        >(
                           this.handler, this.callbackDictionary, System.Guid.NewGuid(),

@@ -70,7 +70,7 @@ namespace WelsaRen
     internal sealed class gz : FSharpFunc<bool, FSharpAsync<Unit>>
     {
       /// <summary>
-      /// The same callback dictionary is shared with cmk, which is given a new Guid per request, so
+      /// The same callback dictionary is shared with callShared, which is given a new Guid per request, so
       /// each remote call gets its own key there.
       /// </summary>
       public CoreClient.IPCHandler handler;
@@ -92,7 +92,7 @@ namespace WelsaRen
         // Local delete runs only when FileExists reported true; any other case, including a path
         // the local store cannot see, is sent to the peer under "VFS"/"DeleteFile" with a fresh
         // Guid, so nothing is deleted locally.
-        return fExists ? this.localVFS.DeleteFile(this.path) : CoreClient.cmk<string, Unit>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "DeleteFile", this.path);
+        return fExists ? this.localVFS.DeleteFile(this.path) : CoreClient.callShared<string, Unit>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "DeleteFile", this.path);
       }
     }
 
@@ -168,7 +168,7 @@ namespace WelsaRen
         // The local create is chosen when the parent directory exists locally, not when the file
         // does. If the parent is absent, the peer is asked to create the file, so the file never
         // exists in both places from this branch.
-        return fExists ? this.localVFS.CreateFile(this.path) : CoreClient.cmk<string, Unit>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "CreateFile", this.path);
+        return fExists ? this.localVFS.CreateFile(this.path) : CoreClient.callShared<string, Unit>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "CreateFile", this.path);
       }
     }
 
@@ -245,7 +245,7 @@ namespace WelsaRen
       {
         // Opening falls back to the peer only when the file is missing locally; the stream
         // returned by the peer then stands in for the local IStream with the same type.
-        return fExists ? this.localVFS.OpenFile(this.path) : CoreClient.cmk<string, Streams.IStream>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "OpenFile", this.path);
+        return fExists ? this.localVFS.OpenFile(this.path) : CoreClient.callShared<string, Streams.IStream>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "OpenFile", this.path);
       }
     }
 
@@ -459,7 +459,7 @@ namespace WelsaRen
         // Only a negative local answer goes to the peer; a local true is returned as-is without a
         // remote call. The remote answer then passes through hl, which logs it and returns it
         // unchanged.
-        return fExists ? AsyncPrimitives.MakeAsync<bool>((FSharpFunc<AsyncActivation<bool>, AsyncReturn>) new CoreClient.hn(fExists)) : AsyncPrimitives.MakeAsync<bool>((FSharpFunc<AsyncActivation<bool>, AsyncReturn>) new CoreClient.hm(CoreClient.cmk<string, bool>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "DirectoryExists", this.path), (FSharpFunc<bool, FSharpAsync<bool>>) CoreClient.hl.cnm));
+        return fExists ? AsyncPrimitives.MakeAsync<bool>((FSharpFunc<AsyncActivation<bool>, AsyncReturn>) new CoreClient.hn(fExists)) : AsyncPrimitives.MakeAsync<bool>((FSharpFunc<AsyncActivation<bool>, AsyncReturn>) new CoreClient.hm(CoreClient.callShared<string, bool>(this.handler, this.callbackDictionary, Guid.NewGuid(), "VFS", "DirectoryExists", this.path), (FSharpFunc<bool, FSharpAsync<bool>>) CoreClient.hl.cnm));
       }
     }
 

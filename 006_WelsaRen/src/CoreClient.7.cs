@@ -26,7 +26,7 @@ namespace WelsaRen {
                     // so a false result means neither side reports the directory.
                     if(fExists)
                         return DefaultAsyncBuilder.Return(fExists);
-                    return cmk<string, bool>(handler, callbackDictionary, 
+                    return callShared<string, bool>(handler, callbackDictionary, 
                         Guid.NewGuid(),
                         "VFS", "DirectoryExists", path);
                     }))));
@@ -45,7 +45,7 @@ namespace WelsaRen {
                     if(fExists)
                         return localVFS.CreateDirectory(path);
                     else
-                        return cmk<string, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "CreateDirectory", path);
+                        return callShared<string, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "CreateDirectory", path);
                     }));
             }));
         }
@@ -66,7 +66,7 @@ namespace WelsaRen {
             return asyncSeq.Delay(FuncConvert.FromFunc<Unit, EntrySeq>(_ => {
                 // Every page request reuses the caller's contextId, so all pages of one listing
                 // share that correlation key in callbackDictionary.
-                var request = cmk<Tuple<string, FSharpOption<int>,FSharpOption<string>,FSharpOption<string>, FSharpOption<bool>, FSharpOption<bool>>, Entry[]>(
+                var request = callShared<Tuple<string, FSharpOption<int>,FSharpOption<string>,FSharpOption<string>, FSharpOption<bool>, FSharpOption<bool>>, Entry[]>(
                     handler, 
                     callbackDictionary, 
                     contextId, 

@@ -66,7 +66,7 @@ namespace WelsaRen
                 // The remote unmount always runs, even when the local one succeeded, so a mount
                 // name present on both sides is removed from both. This call blocks the calling
                 // thread until the remote side replies.
-                var remoteResult = FSharpAsync.RunSynchronously(CoreClient.cmk<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "UnMount", mount), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                var remoteResult = FSharpAsync.RunSynchronously(CoreClient.callShared<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "UnMount", mount), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
                 // The local result wins when it is true; otherwise the remote result decides, so
                 // the method returns true if either side removed the mount.
                 if (localResult == true)
@@ -137,7 +137,7 @@ namespace WelsaRen
                                 return localVFS.DeleteDirectory(path);
                             /* we havent got a local parent so we need to go to the server */
                             else
-                                return CoreClient.cmk<string, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "DeleteDirectory", path);
+                                return CoreClient.callShared<string, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "DeleteDirectory", path);
                         }));
                     }));
 
@@ -150,7 +150,7 @@ namespace WelsaRen
 
                 // Each call gets a fresh Guid, which is presumably the key that matches the reply
                 // to its entry in callbackDictionary.
-                return CoreClient.cmk<Tuple<string, string>, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "MoveDirectory", arg);
+                return CoreClient.callShared<Tuple<string, string>, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "MoveDirectory", arg);
             }
 
             void IDisposable.Dispose()
@@ -163,12 +163,12 @@ namespace WelsaRen
             /// from the remote side, with each one blocking until the reply arrives.
             /// </summary>
             string Dependencies.IFileSystem.Name() => 
-                FSharpAsync.RunSynchronously(CoreClient.cmk<Unit, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "Name", null), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.RunSynchronously(CoreClient.callShared<Unit, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "Name", null), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
 
             Microsoft.FSharp.Collections.FSharpMap<string, Dependencies.MountedFileSystemInfo> Dependencies.IMountableFileSystem.MountedFileSystems()
             {
                 // The remote map is fetched first and used as the starting state of the fold.
-                var remoteMounts = FSharpAsync.RunSynchronously(CoreClient.cmk<Unit, FSharpMap<string, Dependencies.MountedFileSystemInfo>>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "MountedFileSystems", null), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                var remoteMounts = FSharpAsync.RunSynchronously(CoreClient.callShared<Unit, FSharpMap<string, Dependencies.MountedFileSystemInfo>>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "MountedFileSystems", null), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
 
                 // The fold adds every local mount to the remote map. Map.Add replaces an existing
                 // key, so when a mount name exists on both sides, the local entry wins.
@@ -181,29 +181,29 @@ namespace WelsaRen
 
                 // The result is Unit, so it is discarded. Running the call synchronously still
                 // makes any remote failure surface as an exception here.
-                _ = FSharpAsync.RunSynchronously(CoreClient.cmk<Tuple<string, Dependencies.IconOverrides>, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "AddMountIconOverides", args), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                _ = FSharpAsync.RunSynchronously(CoreClient.callShared<Tuple<string, Dependencies.IconOverrides>, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "AddMountIconOverides", args), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
             }
 
-            Dependencies.IconOverrides Dependencies.IMountableFileSystem.GetMountIconOverides(string path) => FSharpAsync.RunSynchronously(CoreClient.cmk<string, Dependencies.IconOverrides>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetMountIconOverides", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+            Dependencies.IconOverrides Dependencies.IMountableFileSystem.GetMountIconOverides(string path) => FSharpAsync.RunSynchronously(CoreClient.callShared<string, Dependencies.IconOverrides>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetMountIconOverides", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
 
-            bool Dependencies.IMountableFileSystem.RemoveMountIconOverides(string path) => FSharpAsync.RunSynchronously(CoreClient.cmk<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "RemoveMountIconOverides", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+            bool Dependencies.IMountableFileSystem.RemoveMountIconOverides(string path) => FSharpAsync.RunSynchronously(CoreClient.callShared<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "RemoveMountIconOverides", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
 
             void Dependencies.IMountableFileSystem.AddMountNormalizedPath(string path, string replacement)
             {
                 var args = Tuple.Create(path, replacement);
 
-                _ = FSharpAsync.RunSynchronously(CoreClient.cmk<Tuple<string, string>, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "AddMountNormalizedPath", args), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                _ = FSharpAsync.RunSynchronously(CoreClient.callShared<Tuple<string, string>, Unit>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "AddMountNormalizedPath", args), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
             }
             string Dependencies.IMountableFileSystem.GetMountNormalizedPath(string path) =>
-                FSharpAsync.RunSynchronously(CoreClient.cmk<string, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetMountNormalizedPath", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.RunSynchronously(CoreClient.callShared<string, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetMountNormalizedPath", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
 
             bool Dependencies.IMountableFileSystem.RemoveMountNormalizedPath(string path) =>
-                FSharpAsync.RunSynchronously(CoreClient.cmk<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "RemoveMountNormalizedPath", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.RunSynchronously(CoreClient.callShared<string, bool>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "RemoveMountNormalizedPath", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
             string Dependencies.IMountableFileSystem.GetMountPathFromNormalizedPath(string path) =>
-                FSharpAsync.RunSynchronously(CoreClient.cmk<string, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetMountPathFromNormalizedPath", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.RunSynchronously(CoreClient.callShared<string, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "GetMountPathFromNormalizedPath", path), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
 
             string Dependencies.IFileSystem.NativePath() =>
-                FSharpAsync.RunSynchronously(CoreClient.cmk<Unit, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "NativePath", null), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.RunSynchronously(CoreClient.callShared<Unit, string>(handler, callbackDictionary, Guid.NewGuid(), "VFS", "NativePath", null), FSharpOption<int>.None, FSharpOption<System.Threading.CancellationToken>.None);
           
         }
 

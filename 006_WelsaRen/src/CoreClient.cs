@@ -107,7 +107,7 @@ namespace WelsaRen
             callbackDictionary.Add(callBackId, new Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>(new DecodeCallback<R>(s, e), e));
         }
 
-        internal static FSharpAsync<R> cmk<A, R>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid callBackId, string propertyName, string funcName, A arg)
+        internal static FSharpAsync<R> callShared<A, R>(IPCHandler handler, Dictionary<Guid, Tuple<FSharpFunc<object, Unit>, FSharpFunc<Exception, Unit>>> callbackDictionary, Guid callBackId, string propertyName, string funcName, A arg)
         {
             return FSharpAsync.FromContinuations<R>(new CallSharedBody<A, R>(handler, callbackDictionary, callBackId, propertyName, funcName, arg));
         }
@@ -121,7 +121,7 @@ namespace WelsaRen
         {
             // Each storage call gets a new id, so calls running at the same time never share a
             // callback entry.
-            FSharpAsync<TResult> computation = cmk<TArg, TResult>(handler, callbackDictionary, Guid.NewGuid(), "Storage", name, arg);
+            FSharpAsync<TResult> computation = callShared<TArg, TResult>(handler, callbackDictionary, Guid.NewGuid(), "Storage", name, arg);
             // This blocks the calling thread until the backend replies or rejects the call.
             return FSharpAsync.RunSynchronously(computation, null, null);
         }
