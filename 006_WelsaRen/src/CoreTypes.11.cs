@@ -384,7 +384,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed partial class persistRootPath : FSharpFunc<string, string>
+        internal sealed partial class SettingsFileGet : FSharpFunc<string, string>
         {
             public string @file;
 
@@ -393,7 +393,7 @@ namespace WelsaRen
             /// <summary>
             /// Captures the file and an object for the storage getter closure.
             /// </summary>
-            internal persistRootPath(string @file, object l
+            internal SettingsFileGet(string @file, object l
                 ) : base()
             {
                 this.@file = @file;
@@ -402,7 +402,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed partial class persistRootPath1 : OptimizedClosures.FSharpFunc<string, string, Unit>
+        internal sealed partial class SettingsFileSet : OptimizedClosures.FSharpFunc<string, string, Unit>
         {
             public string @file;
 
@@ -411,7 +411,7 @@ namespace WelsaRen
             /// <summary>
             /// Captures the same file and object for the two-argument storage setter closure.
             /// </summary>
-            internal persistRootPath1(string @file, object l
+            internal SettingsFileSet(string @file, object l
                 ) : base()
             {
                 this.@file = @file;
@@ -420,7 +420,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed partial class clearRootPath : FSharpFunc<Unit, Unit>
+        internal sealed partial class SettingsFileClear : FSharpFunc<Unit, Unit>
         {
             public string @file;
 

@@ -17,7 +17,7 @@ namespace WelsaRen
         public static StringStorage createFileStringStorage(string file)
         {
             object l = new object();
-            return new StringStorage(new persistRootPath(file, l), new persistRootPath1(file, l), new clearRootPath(file, l));
+            return new StringStorage(new SettingsFileGet(file, l), new SettingsFileSet(file, l), new SettingsFileClear(file, l));
         }
 
         internal static FSharpMap<string, string> readSettings(string file)
@@ -30,7 +30,7 @@ namespace WelsaRen
             return r.IsOk ? r.ResultValue : MapModule.Empty<string, string>();
         }
 
-        internal sealed partial class persistRootPath
+        internal sealed partial class SettingsFileGet
         {
             public override string Invoke(string name)
             {
@@ -42,7 +42,7 @@ namespace WelsaRen
             }
         }
 
-        internal sealed partial class persistRootPath1
+        internal sealed partial class SettingsFileSet
         {
             public override Unit Invoke(string name, string value)
             {
@@ -56,9 +56,9 @@ namespace WelsaRen
             }
         }
 
-        internal sealed partial class clearRootPath
+        internal sealed partial class SettingsFileClear
         {
-            internal clearRootPath(string @file, object l)
+            internal SettingsFileClear(string @file, object l)
             {
                 this.@file = @file;
                 this.l = l;
