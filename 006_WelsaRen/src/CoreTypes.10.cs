@@ -337,7 +337,7 @@ namespace WelsaRen
                 // write is computed from the same base position.
                 long start = @this.position;
                 long end = @this.position + buffer.Length;
-                FSharpAsync<Unit> writeAll = dal(@this, buffer, start, end, null);
+                FSharpAsync<Unit> writeAll = sendChunks(@this, buffer, start, end, null);
                 FSharpFunc<Unit, FSharpAsync<Unit>> advance = new WriteAdvancePosition(@this, buffer);
                 return AsyncPrimitives.MakeAsync<Unit>(new WriteBindStep(writeAll, advance));
             }

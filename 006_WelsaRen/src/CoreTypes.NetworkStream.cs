@@ -211,7 +211,7 @@ namespace WelsaRen
         }
 
         /// <summary>Sends buffer as chunks from lockedPosition up to endPosition.</summary>
-        internal static FSharpAsync<Unit> dal(NetworkStream @this, ReadOnlyMemory<byte> buffer, long lockedPosition, long endPosition, Unit unitVar) =>
+        internal static FSharpAsync<Unit> sendChunks(NetworkStream @this, ReadOnlyMemory<byte> buffer, long lockedPosition, long endPosition, Unit unitVar) =>
             ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new WriteLoopBody(@this, buffer, lockedPosition, endPosition));
 
         /// <summary>Waits for the peer's answer to a flush: any Flush request, its fields ignored.</summary>
