@@ -103,7 +103,7 @@ namespace WelsaRen
                 var tag1
                     => ((UploadProgress)obj).Tag switch {
                         var tag2
-                            => tag1 == tag2 ? dam(((UploadProgress)this), obj, null) : tag1 - tag2
+                            => tag1 == tag2 ? CompareUnions(((UploadProgress)this), obj, null) : tag1 - tag2
                     }
             } : 1;
 
@@ -113,7 +113,7 @@ namespace WelsaRen
                 var tag1
                     => ((UploadProgress)obj).Tag switch {
                         var tag2
-                            => tag1 == tag2 ? dan(comp, ((UploadProgress)this), ((UploadProgress)obj), null) : tag1 - tag2
+                            => tag1 == tag2 ? CompareUnions(comp, ((UploadProgress)this), ((UploadProgress)obj), null) : tag1 - tag2
                     }
             } : -1;
 
@@ -179,7 +179,7 @@ namespace WelsaRen
                     }
             } : false;
 
-            public bool Equals(UploadProgress obj) => this == null ? obj == null : dao(((UploadProgress)this), obj, null);
+            public bool Equals(UploadProgress obj) => this == null ? obj == null : EqualUnions(((UploadProgress)this), obj, null);
 
             public sealed override bool Equals(object obj) => obj is UploadProgress other ? Equals(other) : false;
 

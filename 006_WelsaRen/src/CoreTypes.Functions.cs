@@ -243,10 +243,10 @@ namespace WelsaRen
 
         /// <summary>UploadProgress fields of one case, in order: Zipping's percent then file,
         /// Uploading's percent then rate.</summary>
-        internal static int dam(UploadProgress @this, UploadProgress obj, Unit unitVar) =>
-            dan(LanguagePrimitives.GenericComparer, @this, obj, unitVar);
+        internal static int CompareUnions(UploadProgress @this, UploadProgress obj, Unit unitVar) =>
+            CompareUnions(LanguagePrimitives.GenericComparer, @this, obj, unitVar);
 
-        internal static int dan(IComparer comp, UploadProgress @this, UploadProgress obj, Unit unitVar)
+        internal static int CompareUnions(IComparer comp, UploadProgress @this, UploadProgress obj, Unit unitVar)
         {
             if (@this is UploadProgress.Zipping zipping)
             {
@@ -260,7 +260,7 @@ namespace WelsaRen
             return result != 0 ? result : uploading._bps.CompareTo(otherUploading._bps);
         }
 
-        internal static bool dao(UploadProgress @this, UploadProgress obj, Unit unitVar) =>
+        internal static bool EqualUnions(UploadProgress @this, UploadProgress obj, Unit unitVar) =>
             @this.Equals(obj, LanguagePrimitives.GenericEqualityERComparer);
     }
 }
