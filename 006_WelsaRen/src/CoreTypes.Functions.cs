@@ -92,11 +92,11 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bdq : FSharpFunc<AsyncActivation<object>, AsyncReturn>
+        internal sealed class ReturnBoxed : FSharpFunc<AsyncActivation<object>, AsyncReturn>
         {
             public object res;
 
-            internal bdq(object res)
+            internal ReturnBoxed(object res)
             {
                 this.res = res;
             }

@@ -34,7 +34,7 @@ namespace WelsaRen
             {
                 // For a value type T this assignment boxes, so every call allocates.
                 object res2 = res;
-                return AsyncPrimitives.MakeAsync<object>(new bdq(res2));
+                return AsyncPrimitives.MakeAsync<object>(new ReturnBoxed(res2));
             }
 
             internal static readonly BoxResult<T> Instance = new BoxResult<T>();
