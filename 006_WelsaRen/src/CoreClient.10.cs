@@ -179,7 +179,7 @@ namespace WelsaRen
                     // The token is taken from ddo when present; with no token the event is still
                     // sent with None.
                     FSharpOption<string> token = OptionModule.Map(FuncConvert.FromFunc((Shared.TokenResult result) => result.Token), coreClientProxy.Model.ddo);
-                    FSharpAsync<Unit> send = FSharpAsync.Ignore(CoreTypes.dah<Unit>(CoreTypes.API.Event.Invoke(new Tuple<FSharpOption<string>, Shared.EventType>(token, @event))));
+                    FSharpAsync<Unit> send = FSharpAsync.Ignore(CoreTypes.asResult<Unit>(CoreTypes.API.Event.Invoke(new Tuple<FSharpOption<string>, Shared.EventType>(token, @event))));
                     // The event is sent fire-and-forget; the result is ignored and nothing reports
                     // a failure.
                     FSharpAsync.Start(send, null);

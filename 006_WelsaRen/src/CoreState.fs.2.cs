@@ -167,7 +167,7 @@ namespace WelsaRen
         // is only known through reflection.
         MethodInfo unbox = typeof(CoreTypes.AsyncMethods).GetMethod("Unbox", BindingFlags.Static | BindingFlags.Public).MakeGenericMethod(new Type[] { resultType });
         FSharpAsync<object> task = LanguagePrimitives.IntrinsicFunctions.UnboxGeneric<FSharpAsync<object>>(unbox.Invoke(null, new object[] { invoked }));
-        FSharpAsync<FSharpResult<object, Exception>> valueAsync = CoreTypes.dah<object>(task);
+        FSharpAsync<FSharpResult<object, Exception>> valueAsync = CoreTypes.asResult<object>(task);
         FSharpFunc<FSharpResult<object, Exception>, FSharpAsync<Unit>> binder = new SendResult(model, callbackId, dataChannel, propertyInfo);
         return AsyncPrimitives.MakeAsync<Unit>(new BindInvokeResult(valueAsync, binder)); }
     }

@@ -75,7 +75,7 @@ namespace WelsaRen
         }
 
         /// <summary>Runs asyncOp and gives Ok of its result, or Error of the exception it raised.</summary>
-        public static FSharpAsync<FSharpResult<T, Exception>> dah<T>(FSharpAsync<T> asyncOp) =>
+        public static FSharpAsync<FSharpResult<T, Exception>> asResult<T>(FSharpAsync<T> asyncOp) =>
             ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new AsResult<T>(asyncOp));
 
         public static FSharpAsync<FSharpResult<T, Exception>> dag<T>(Exception exn) =>

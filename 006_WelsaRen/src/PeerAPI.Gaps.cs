@@ -78,7 +78,7 @@ namespace WelsaRen
         internal static void addEvent(ICoreClient<CoreModel, CoreMsg> coreClient, EventType @event)
         {
             FSharpOption<string> token = OptionModule.Map(FuncConvert.FromFunc((TokenResult result) => result.Token), coreClient.Model.ddo);
-            FSharpAsync.Start(FSharpAsync.Ignore(dah(API.Event.Invoke(Tuple.Create(token, @event)))), null);
+            FSharpAsync.Start(FSharpAsync.Ignore(asResult(API.Event.Invoke(Tuple.Create(token, @event)))), null);
         }
 
         // ------------------------------------------------------------------ tryGetConnection (PeerAPI.2.2)

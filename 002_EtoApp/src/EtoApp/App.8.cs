@@ -355,7 +355,7 @@ namespace EtoApp
                 { 
                     // The login token is optional: events are still sent without a token when no
                     // one is logged in. The result is ignored and errors are not reported.
-                    FSharpAsync<Unit> computation = FSharpAsync.Ignore<FSharpResult<Unit, Exception>>(WelsaRen.CoreTypes.dah<Unit>(WelsaRen.CoreTypes.API.Event.Invoke(new Tuple<FSharpOption<string>, EventType>(OptionModule.Map<TokenResult, string>(TokenSelector.Selector, coreClientProxy.Model.ddo), @event))));
+                    FSharpAsync<Unit> computation = FSharpAsync.Ignore<FSharpResult<Unit, Exception>>(WelsaRen.CoreTypes.asResult<Unit>(WelsaRen.CoreTypes.API.Event.Invoke(new Tuple<FSharpOption<string>, EventType>(OptionModule.Map<TokenResult, string>(TokenSelector.Selector, coreClientProxy.Model.ddo), @event))));
 
                     // Logging runs in the background so that the caller does not wait on the
                     // network call.
