@@ -220,7 +220,7 @@ namespace WelsaRen
         {
         }
 
-        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, (Unit) null);
+        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, null);
 
         internal static readonly WelsaRen.CoreClient.ReadErrorReturnUnit Instance =
           new WelsaRen.CoreClient.ReadErrorReturnUnit();
@@ -288,7 +288,7 @@ namespace WelsaRen
         public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
         {
           return AsyncPrimitives.TryWith<Unit>(ctxt, this.computation,
-            (FSharpFunc<Exception, FSharpOption<FSharpAsync<Unit>>>) new WelsaRen.CoreClient.ReadRequestOnError(streamHandler));
+            new WelsaRen.CoreClient.ReadRequestOnError(streamHandler));
         }
     }
 
@@ -315,7 +315,7 @@ namespace WelsaRen
         public override FSharpAsync<Unit> Invoke(Unit unitVar)
         {
           FSharpAsync<Unit> body = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(
-            (FSharpFunc<Unit, FSharpAsync<Unit>>) new WelsaRen.CoreClient.ReadRequestBody(
+            new WelsaRen.CoreClient.ReadRequestBody(
               stream, streamHandler, arrayPool, msg));
           return AsyncPrimitives.MakeAsync<Unit>(
             new WelsaRen.CoreClient.ReadRequestTryWith(streamHandler, body));
@@ -330,7 +330,7 @@ namespace WelsaRen
         {
         }
 
-        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, (Unit) null);
+        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, null);
 
         internal static readonly WelsaRen.CoreClient.LengthRequestReturnUnit Instance =
           new WelsaRen.CoreClient.LengthRequestReturnUnit();
@@ -380,7 +380,7 @@ namespace WelsaRen
         {
         }
 
-        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, (Unit) null);
+        public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) => AsyncActivation<Unit>.Success(ctxt, null);
 
         internal static readonly WelsaRen.CoreClient.PositionRequestReturnUnit Instance =
           new WelsaRen.CoreClient.PositionRequestReturnUnit();

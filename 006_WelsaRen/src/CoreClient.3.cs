@@ -33,7 +33,7 @@ namespace WelsaRen
 				// default thread.
 				FSharpAsync<Unit> fSharpAsync = FSharpAsync.SwitchToNewThread();
 				FSharpFunc<Unit, FSharpAsync<Unit>> binder = new ReceiveUpdateLoop<Model, Msg>(update, msgEvents, errorEvents, model, inbox);
-				return AsyncPrimitives.MakeAsync<Unit>((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)new RunLoopBindStep(fSharpAsync, binder));
+				return AsyncPrimitives.MakeAsync<Unit>(new RunLoopBindStep(fSharpAsync, binder));
 			}
 		}
 

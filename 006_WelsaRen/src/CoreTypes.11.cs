@@ -85,7 +85,7 @@ namespace WelsaRen
             /// thing everywhere below.
             /// </summary>
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-            public int Tag => ((UploadProgress)this) switch
+            public int Tag => this switch
             {
                 Uploading _ => 1,
                 _ => 0,
@@ -99,21 +99,21 @@ namespace WelsaRen
             /// Values are ordered by case first, so every Zipping sorts before every Uploading.
             /// Fields are compared only when both cases match.
             /// </summary>
-            public int CompareTo(UploadProgress obj) => this == null ? obj == null ? 0 : -1 : !(obj is null) ? ((UploadProgress)this).Tag switch {
+            public int CompareTo(UploadProgress obj) => this == null ? obj == null ? 0 : -1 : !(obj is null) ? this.Tag switch {
                 var tag1
                     => ((UploadProgress)obj).Tag switch {
                         var tag2
-                            => tag1 == tag2 ? CompareUnions(((UploadProgress)this), obj, null) : tag1 - tag2
+                            => tag1 == tag2 ? CompareUnions(this, obj, null) : tag1 - tag2
                     }
             } : 1;
 
             public int CompareTo(object obj) => CompareTo((UploadProgress)obj);
 
-            public int CompareTo(object obj, System.Collections.IComparer comp) => obj == null ? this == null ? 0 : 1 : !((UploadProgress)obj is null) ? ((UploadProgress)this).Tag switch {
+            public int CompareTo(object obj, System.Collections.IComparer comp) => obj == null ? this == null ? 0 : 1 : !((UploadProgress)obj is null) ? this.Tag switch {
                 var tag1
                     => ((UploadProgress)obj).Tag switch {
                         var tag2
-                            => tag1 == tag2 ? CompareUnions(comp, ((UploadProgress)this), ((UploadProgress)obj), null) : tag1 - tag2
+                            => tag1 == tag2 ? CompareUnions(comp, this, ((UploadProgress)obj), null) : tag1 - tag2
                     }
             } : -1;
 
@@ -125,7 +125,7 @@ namespace WelsaRen
                 }
                 // The hash starts from the case tag, so a Zipping and an Uploading with similar
                 // fields still tend to hash apart.
-                var tag = ((UploadProgress)this).Tag;
+                var tag = this.Tag;
                 switch (tag)
                 {
                     case 0:
@@ -154,13 +154,13 @@ namespace WelsaRen
 
             public sealed override int GetHashCode() => GetHashCode(LanguagePrimitives.GenericEqualityComparer);
 
-            public bool Equals(object obj, System.Collections.IEqualityComparer comp) => this == null ? obj == null : obj is UploadProgress other ? ((UploadProgress)this).Tag switch {
+            public bool Equals(object obj, System.Collections.IEqualityComparer comp) => this == null ? obj == null : obj is UploadProgress other ? this.Tag switch {
                 var tag1
                     => ((UploadProgress)other).Tag switch {
                         var tag2
-                            => tag1 == tag2 ? ((UploadProgress)this).Tag switch {
+                            => tag1 == tag2 ? this.Tag switch {
                                 0
-                                    => ((Zipping)((UploadProgress)this)) switch {
+                                    => ((Zipping)this) switch {
                                         var x
                                             => ((Zipping)((UploadProgress)other)) switch {
                                                 var y
@@ -168,7 +168,7 @@ namespace WelsaRen
                                             },
                                     },
                                 _
-                                    => ((Uploading)((UploadProgress)this)) switch {
+                                    => ((Uploading)this) switch {
                                         var x
                                             => ((Uploading)((UploadProgress)other)) switch {
                                                 var y
@@ -179,7 +179,7 @@ namespace WelsaRen
                     }
             } : false;
 
-            public bool Equals(UploadProgress obj) => this == null ? obj == null : EqualUnions(((UploadProgress)this), obj, null);
+            public bool Equals(UploadProgress obj) => this == null ? obj == null : EqualUnions(this, obj, null);
 
             public sealed override bool Equals(object obj) => obj is UploadProgress other ? Equals(other) : false;
 
