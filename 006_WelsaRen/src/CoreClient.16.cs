@@ -24,8 +24,7 @@ namespace WelsaRen {
 									FuncConvert.FromFunc<FileMetaData, FSharpAsync<Tuple<DateTime,long>>>(metadata => {
 										DateTime dateTime = metadata.LastModified;
 										long size = metadata.Size;
-										Tuple<DateTime,long> t2 = new Tuple<DateTime, long>(dateTime, size);
-										return asyncBuilder.Return(t2);
+										return asyncBuilder.Return(new Tuple<DateTime, long>(dateTime, size));
 									}));
 						}
 					}));

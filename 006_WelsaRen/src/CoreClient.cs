@@ -143,7 +143,7 @@ namespace WelsaRen
                 FSharpFunc<object, Unit> r = callback.Item1;
                 // The entry is removed before the callback runs, so a reply is delivered at most
                 // once and a duplicate reply with the same id is ignored.
-                bool removed = callbackDictionary.Remove(callBackId);
+                callbackDictionary.Remove(callBackId);
                 r.Invoke(res);
             }
         }
@@ -156,7 +156,7 @@ namespace WelsaRen
             if (callbackDictionary.TryGetValue(callBackId, out callback))
             {
                 FSharpFunc<object, Unit> s = callback.Item1;
-                bool removed = callbackDictionary.Remove(callBackId);
+                callbackDictionary.Remove(callBackId);
                 // The stream wraps a handler made for the stream id sent by the backend, which is
                 // separate from the id used to match the call.
                 IStream stream = new IPCStream(streamHandlerCreator.Invoke(id));
@@ -172,7 +172,7 @@ namespace WelsaRen
             if (callbackDictionary.TryGetValue(callBackId, out callback))
             {
                 FSharpFunc<Exception, Unit> e = callback.Item2;
-                bool removed = callbackDictionary.Remove(callBackId);
+                callbackDictionary.Remove(callBackId);
                 // Only the error text crosses the channel, so the caller gets a plain exception
                 // carrying that message.
                 e.Invoke(new Exception(err));
@@ -265,8 +265,7 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = AbortFlushAfterSend.Instance;
-            return AsyncPrimitives.MakeAsync<Unit>(new AbortFlushBindSend(computation, continuation));
+            return AsyncPrimitives.MakeAsync<Unit>(new AbortFlushBindSend(computation, AbortFlushAfterSend.Instance));
         }
 
         [DebuggerNonUserCode]
@@ -276,8 +275,7 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = AbortSetLengthAfterSend.Instance;
-            return AsyncPrimitives.MakeAsync<Unit>(new AbortSetLengthBindSend(computation, continuation));
+            return AsyncPrimitives.MakeAsync<Unit>(new AbortSetLengthBindSend(computation, AbortSetLengthAfterSend.Instance));
         }
 
         [DebuggerNonUserCode]
@@ -287,8 +285,7 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = AbortWriteAfterSend.Instance;
-            return AsyncPrimitives.MakeAsync<Unit>(new AbortWriteBindSend(computation, continuation));
+            return AsyncPrimitives.MakeAsync<Unit>(new AbortWriteBindSend(computation, AbortWriteAfterSend.Instance));
         }
 
         [DebuggerNonUserCode]
@@ -302,8 +299,7 @@ namespace WelsaRen
             {
                 1
             }));
-            FSharpFunc<Unit, FSharpAsync<Unit>> continuation = ReadErrorAfterSend.Instance;
-            return AsyncPrimitives.MakeAsync<Unit>(new ReadErrorBindSend(computation, continuation));
+            return AsyncPrimitives.MakeAsync<Unit>(new ReadErrorBindSend(computation, ReadErrorAfterSend.Instance));
         }
 
         [DebuggerNonUserCode]
