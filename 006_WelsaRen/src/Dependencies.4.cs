@@ -335,15 +335,15 @@ public static partial class Dependencies
     }
 
     /// <summary>
-    /// Moves the file when both paths belong to the same file system.
+    /// Moves the directory when both paths belong to the same file system.
     /// </summary>
-    internal sealed class MoveFileAfterResolve : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class MoveDirectoryAfterResolve : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public VFS @this;
         public string pathFrom;
         public string pathTo;
 
-        internal MoveFileAfterResolve(VFS @this, string pathFrom, string pathTo)
+        internal MoveDirectoryAfterResolve(VFS @this, string pathFrom, string pathTo)
         {
             this.@this = @this;
             this.pathFrom = pathFrom;
@@ -363,12 +363,12 @@ public static partial class Dependencies
         }
     }
 
-    internal sealed class MoveFileBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class MoveDirectoryTargetBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         public FSharpAsync<Unit> computation;
         public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
-        internal MoveFileBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+        internal MoveDirectoryTargetBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
         {
             this.computation = computation;
             this.binder = binder;
@@ -381,15 +381,15 @@ public static partial class Dependencies
     }
 
     /// <summary>
-    /// Resolves the destination path, then moves the file.
+    /// Resolves the destination path, then moves the directory.
     /// </summary>
-    internal sealed class MoveFileAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class MoveDirectoryResolveTarget : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public VFS @this;
         public string pathFrom;
         public string pathTo;
 
-        internal MoveFileAsync(VFS @this, string pathFrom, string pathTo)
+        internal MoveDirectoryResolveTarget(VFS @this, string pathFrom, string pathTo)
         {
             this.@this = @this;
             this.pathFrom = pathFrom;
@@ -399,17 +399,17 @@ public static partial class Dependencies
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
             var resolve = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, pathTo, false);
-            FSharpFunc<Unit, FSharpAsync<Unit>> move = new MoveFileAfterResolve(@this, pathFrom, pathTo);
-            return AsyncPrimitives.MakeAsync<Unit>(new MoveFileBind(resolve, move));
+            FSharpFunc<Unit, FSharpAsync<Unit>> move = new MoveDirectoryAfterResolve(@this, pathFrom, pathTo);
+            return AsyncPrimitives.MakeAsync<Unit>(new MoveDirectoryTargetBind(resolve, move));
         }
     }
 
-    internal sealed class ResolveBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class MoveDirectorySourceBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
         public FSharpAsync<Unit> computation;
         public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
-        internal ResolveBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+        internal MoveDirectorySourceBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
         {
             this.computation = computation;
             this.binder = binder;
@@ -422,16 +422,16 @@ public static partial class Dependencies
     }
 
     /// <summary>
-    /// Moves a directory: resolves the source path, then MoveFileAsync resolves the target and
+    /// Moves a directory: resolves the source path, then MoveDirectoryResolveTarget resolves the target and
     /// moves it within the one file system that owns both.
     /// </summary>
-    internal sealed class bya : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class MoveDirectoryAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
         public VFS @this;
         public string pathFrom;
         public string pathTo;
 
-        internal bya(VFS @this, string pathFrom, string pathTo)
+        internal MoveDirectoryAsync(VFS @this, string pathFrom, string pathTo)
         {
             this.@this = @this;
             this.pathFrom = pathFrom;
@@ -441,8 +441,8 @@ public static partial class Dependencies
         public override FSharpAsync<Unit> Invoke(Unit unit)
         {
             var resolve = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(@this.pathResolver, @this, pathFrom, false);
-            FSharpFunc<Unit, FSharpAsync<Unit>> move = new MoveFileAsync(@this, pathFrom, pathTo);
-            return AsyncPrimitives.MakeAsync<Unit>(new ResolveBind(resolve, move));
+            FSharpFunc<Unit, FSharpAsync<Unit>> move = new MoveDirectoryResolveTarget(@this, pathFrom, pathTo);
+            return AsyncPrimitives.MakeAsync<Unit>(new MoveDirectorySourceBind(resolve, move));
         }
     }
 }

@@ -323,7 +323,7 @@ namespace WelsaRen
 
             FSharpAsync<Unit> IFileSystem.MoveDirectory(string pathFrom, string pathTo)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bya(this, pathFrom, pathTo));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new MoveDirectoryAsync(this, pathFrom, pathTo));
             }
 
             void IDisposable.Dispose()
