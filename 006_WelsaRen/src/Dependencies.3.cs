@@ -14,7 +14,7 @@ namespace WelsaRen
     /// deleted on fs1.
     /// </summary>
     [Serializable]
-    internal sealed class bwe : FSharpFunc<IStream, FSharpAsync<Unit>>
+    internal sealed class MoveFileCopyThenDelete : FSharpFunc<IStream, FSharpAsync<Unit>>
     {
       public string pathFrom;
       public string pathTo;
@@ -22,7 +22,7 @@ namespace WelsaRen
       public IFileSystem fs1;
 
       [DebuggerNonUserCode]
-      internal bwe(string pathFrom, string pathTo, IFileSystem fs2, IFileSystem fs1)
+      internal MoveFileCopyThenDelete(string pathFrom, string pathTo, IFileSystem fs2, IFileSystem fs1)
       {
         this.pathFrom = pathFrom;
         this.pathTo = pathTo;
@@ -44,7 +44,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed partial class bwf : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed partial class MoveFileOpenBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<IStream> computation;
@@ -52,7 +52,7 @@ namespace WelsaRen
       public FSharpFunc<IStream, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal bwf(FSharpAsync<IStream> computation, FSharpFunc<IStream, FSharpAsync<Unit>> binder)
+      internal MoveFileOpenBind(FSharpAsync<IStream> computation, FSharpFunc<IStream, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -60,7 +60,7 @@ namespace WelsaRen
 
       public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
       {
-        // Binds the opened stream to the binder, the bwe built in bwg. The copy only starts once
+        // Binds the opened stream to the binder, the MoveFileCopyThenDelete built in MoveFileAfterResolve. The copy only starts once
         // OpenFile has produced the stream.
         return AsyncPrimitives.Bind<Unit, IStream>(ctxt, this.computation, this.binder);
       }
@@ -68,14 +68,14 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bwg : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class MoveFileAfterResolve : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string pathFrom;
       public string pathTo;
 
       [DebuggerNonUserCode]
-      internal bwg(VFS @this, string pathFrom, string pathTo)
+      internal MoveFileAfterResolve(VFS @this, string pathFrom, string pathTo)
       {
         this.@this = @this;
         this.pathFrom = pathFrom;
@@ -84,8 +84,8 @@ namespace WelsaRen
 
       public override FSharpAsync<Unit> Invoke(Unit _arg9)
       {
-        // Both storages are looked up only after both paths have gone through pathResolver in bwk
-        // and bwi, so the lookups see any mounting that resolution performed.
+        // Both storages are looked up only after both paths have gone through pathResolver in MoveFileAsync
+        // and MoveFileResolveTarget, so the lookups see any mounting that resolution performed.
         FSharpOption<IFileSystem> fsOption1 = @this.getFS(pathFrom);
         FSharpOption<IFileSystem> fsOption2 = @this.getFS(pathTo);
         if (fsOption1 != null)
@@ -106,11 +106,11 @@ namespace WelsaRen
             }
             fileSystem1 = fsOption4.Value;
             fileSystem2 = fsOption3.Value;
-            // Different storages: the source is opened on the first storage and bwe receives both
+            // Different storages: the source is opened on the first storage and MoveFileCopyThenDelete receives both
             // storages to finish the transfer through the stream.
             FSharpAsync<IStream> computation = fileSystem2.OpenFile(pathFrom);
-            FSharpFunc<IStream, FSharpAsync<Unit>> binder = new bwe(pathFrom, pathTo, fileSystem1, fileSystem2);
-            return AsyncPrimitives.MakeAsync<Unit>(new bwf(computation, binder));
+            FSharpFunc<IStream, FSharpAsync<Unit>> binder = new MoveFileCopyThenDelete(pathFrom, pathTo, fileSystem1, fileSystem2);
+            return AsyncPrimitives.MakeAsync<Unit>(new MoveFileOpenBind(computation, binder));
           }
         }
         // Raised when either path has no mount. It also covers the case where the source resolved
@@ -120,7 +120,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bwh : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class MoveFileTargetBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -128,7 +128,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal bwh(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      internal MoveFileTargetBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -136,21 +136,21 @@ namespace WelsaRen
 
       public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt)
       {
-        // Runs the resolution computation, then continues with bwg after it completes.
+        // Runs the resolution computation, then continues with MoveFileAfterResolve after it completes.
         return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation, this.binder);
       }
     }
 
 
     [Serializable]
-    internal sealed class bwi : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class MoveFileResolveTarget : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string pathFrom;
       public string pathTo;
 
       [DebuggerNonUserCode]
-      internal bwi(VFS @this, string pathFrom, string pathTo)
+      internal MoveFileResolveTarget(VFS @this, string pathFrom, string pathTo)
       {
         this.@this = @this;
         this.pathFrom = pathFrom;
@@ -161,13 +161,13 @@ namespace WelsaRen
       {
         // Step 2 of the move: resolve the destination path with the same false flag as the source.
         FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, pathTo, false);
-        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwg(@this, pathFrom, pathTo);
-        return AsyncPrimitives.MakeAsync<Unit>(new bwh(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new MoveFileAfterResolve(@this, pathFrom, pathTo);
+        return AsyncPrimitives.MakeAsync<Unit>(new MoveFileTargetBind(computation, binder));
       }
     }
 
     [Serializable]
-    internal sealed class bwj : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class MoveFileSourceBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -175,7 +175,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal bwj(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      internal MoveFileSourceBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -189,14 +189,14 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bwk : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class MoveFileAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string pathFrom;
       public string pathTo;
 
       [DebuggerNonUserCode]
-      internal bwk(VFS @this, string pathFrom, string pathTo)
+      internal MoveFileAsync(VFS @this, string pathFrom, string pathTo)
       {
         this.@this = @this;
         this.pathFrom = pathFrom;
@@ -205,22 +205,22 @@ namespace WelsaRen
 
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
-        // Move pipeline, step 1: resolve the source path. bwi then resolves the destination, and
-        // bwg performs the move or copy. Each step starts only after the previous async finishes.
+        // Move pipeline, step 1: resolve the source path. MoveFileResolveTarget then resolves the destination, and
+        // MoveFileAfterResolve performs the move or copy. Each step starts only after the previous async finishes.
         FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, pathFrom, false);
-        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwi(@this, pathFrom, pathTo);
-        return AsyncPrimitives.MakeAsync<Unit>(new bwj(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new MoveFileResolveTarget(@this, pathFrom, pathTo);
+        return AsyncPrimitives.MakeAsync<Unit>(new MoveFileSourceBind(computation, binder));
       }
     }
 
     [Serializable]
-    internal sealed class bwl : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class DeleteFileAfterResolve : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwl(VFS @this, string path)
+      internal DeleteFileAfterResolve(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -235,7 +235,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bwm : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class DeleteFileBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -243,7 +243,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal bwm(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      internal DeleteFileBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -257,13 +257,13 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bwn : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class DeleteFileAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwn(VFS @this, string path)
+      internal DeleteFileAsync(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -271,22 +271,22 @@ namespace WelsaRen
 
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
-        // Delete runs in two stages: resolve the path first, then bwl deletes on whichever storage
+        // Delete runs in two stages: resolve the path first, then DeleteFileAfterResolve deletes on whichever storage
         // getFS returns afterwards.
         FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
-        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwl(@this, path);
-        return AsyncPrimitives.MakeAsync<Unit>(new bwm(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new DeleteFileAfterResolve(@this, path);
+        return AsyncPrimitives.MakeAsync<Unit>(new DeleteFileBind(computation, binder));
       }
     }
 
     [Serializable]
-    internal sealed class bwo : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class CreateFileAfterResolve : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwo(VFS @this, string path)
+      internal CreateFileAfterResolve(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -300,7 +300,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bwp : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+    internal sealed class CreateFileBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -308,7 +308,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
       [DebuggerNonUserCode]
-      internal bwp(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+      internal CreateFileBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -322,13 +322,13 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bwq : FSharpFunc<Unit, FSharpAsync<Unit>>
+    internal sealed class CreateFileAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwq(VFS @this, string path)
+      internal CreateFileAsync(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -336,22 +336,22 @@ namespace WelsaRen
 
       public override FSharpAsync<Unit> Invoke(Unit unitVar)
       {
-        // Create runs in two stages: resolve first, then bwo creates the file on the storage found
+        // Create runs in two stages: resolve first, then CreateFileAfterResolve creates the file on the storage found
         // after resolution.
         FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
-        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bwo(@this, path);
-        return AsyncPrimitives.MakeAsync<Unit>(new bwp(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<Unit>> binder = new CreateFileAfterResolve(@this, path);
+        return AsyncPrimitives.MakeAsync<Unit>(new CreateFileBind(computation, binder));
       }
     }
 
     [Serializable]
-    internal sealed class bwr : FSharpFunc<Unit, FSharpAsync<IStream>>
+    internal sealed class OpenFileAfterResolve : FSharpFunc<Unit, FSharpAsync<IStream>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwr(VFS @this, string path)
+      internal OpenFileAfterResolve(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -365,7 +365,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bws : FSharpFunc<AsyncActivation<IStream>, AsyncReturn>
+    internal sealed class OpenFileBind : FSharpFunc<AsyncActivation<IStream>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -373,7 +373,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<IStream>> binder;
 
       [DebuggerNonUserCode]
-      internal bws(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<IStream>> binder)
+      internal OpenFileBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<IStream>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -389,13 +389,13 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bwt : FSharpFunc<Unit, FSharpAsync<IStream>>
+    internal sealed class OpenFileAsync : FSharpFunc<Unit, FSharpAsync<IStream>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwt(VFS @this, string path)
+      internal OpenFileAsync(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -403,11 +403,11 @@ namespace WelsaRen
 
       public override FSharpAsync<IStream> Invoke(Unit unitVar)
       {
-        // Open runs in two stages: resolve first, then bwr opens the file, yielding an IStream
+        // Open runs in two stages: resolve first, then OpenFileAfterResolve opens the file, yielding an IStream
         // rather than Unit.
         FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
-        FSharpFunc<Unit, FSharpAsync<IStream>> binder = new bwr(@this, path);
-        return AsyncPrimitives.MakeAsync<IStream>(new bws(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<IStream>> binder = new OpenFileAfterResolve(@this, path);
+        return AsyncPrimitives.MakeAsync<IStream>(new OpenFileBind(computation, binder));
       }
     }
 
@@ -603,13 +603,13 @@ namespace WelsaRen
     /// storage owns is no folder.
     /// </summary>
     [Serializable]
-    internal sealed class bxe : FSharpFunc<Unit, FSharpAsync<bool>>
+    internal sealed class DirectoryExistsAfterResolve : FSharpFunc<Unit, FSharpAsync<bool>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bxe(VFS @this, string path)
+      internal DirectoryExistsAfterResolve(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -631,7 +631,7 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bxf : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    internal sealed class DirectoryExistsBind : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
     {
       [DebuggerBrowsable(DebuggerBrowsableState.Never)]
       public FSharpAsync<Unit> computation;
@@ -639,7 +639,7 @@ namespace WelsaRen
       public FSharpFunc<Unit, FSharpAsync<bool>> binder;
 
       [DebuggerNonUserCode]
-      internal bxf(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<bool>> binder)
+      internal DirectoryExistsBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<bool>> binder)
       {
         this.computation = computation;
         this.binder = binder;
@@ -653,13 +653,13 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bxg : FSharpFunc<Unit, FSharpAsync<bool>>
+    internal sealed class DirectoryExistsAsync : FSharpFunc<Unit, FSharpAsync<bool>>
     {
       public VFS @this;
       public string path;
 
       [DebuggerNonUserCode]
-      internal bxg(VFS @this, string path)
+      internal DirectoryExistsAsync(VFS @this, string path)
       {
         this.@this = @this;
         this.path = path;
@@ -667,10 +667,10 @@ namespace WelsaRen
 
       public override FSharpAsync<bool> Invoke(Unit unitVar)
       {
-        // Resolves the path before bxe computes the boolean result for it.
+        // Resolves the path before DirectoryExistsAfterResolve computes the boolean result for it.
         FSharpAsync<Unit> computation = FSharpFunc<VFS, string>.InvokeFast<bool, FSharpAsync<Unit>>(this.@this.pathResolver, this.@this, path, false);
-        FSharpFunc<Unit, FSharpAsync<bool>> binder = new bxe(@this, path);
-        return AsyncPrimitives.MakeAsync<bool>(new bxf(computation, binder));
+        FSharpFunc<Unit, FSharpAsync<bool>> binder = new DirectoryExistsAfterResolve(@this, path);
+        return AsyncPrimitives.MakeAsync<bool>(new DirectoryExistsBind(computation, binder));
       }
     }
 

@@ -278,32 +278,32 @@ namespace WelsaRen
 
             FSharpAsync<Unit> IFileSystem.CopyFile(string pathFrom, string pathTo)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bvw(this, pathFrom, pathTo));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new CopyFileAsync(this, pathFrom, pathTo));
             }
 
             FSharpAsync<Unit> IFileSystem.MoveFile(string pathFrom, string pathTo)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bwk(this, pathFrom, pathTo));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new MoveFileAsync(this, pathFrom, pathTo));
             }
 
             FSharpAsync<Unit> IFileSystem.DeleteFile(string path)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bwn(this, path));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new DeleteFileAsync(this, path));
             }
 
             FSharpAsync<Unit> IFileSystem.CreateFile(string path)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bwq(this, path));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new CreateFileAsync(this, path));
             }
 
             FSharpAsync<IStream> IFileSystem.OpenFile(string path)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<IStream>(new bwt(this, path));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<IStream>(new OpenFileAsync(this, path));
             }
 
             FSharpAsync<bool> IFileSystem.DirectoryExists(string path)
             {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<bool>(new bxg(this, path));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<bool>(new DirectoryExistsAsync(this, path));
             }
 
             FSharpAsync<Unit> IFileSystem.CreateDirectory(string path)
@@ -690,7 +690,7 @@ namespace WelsaRen
         /// their streams (copyFile).
         /// </summary>
         [Serializable]
-        internal sealed class bvw : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class CopyFileAsync : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public VFS @this;
 
@@ -698,7 +698,7 @@ namespace WelsaRen
 
             public string pathTo;
 
-            internal bvw(VFS @this, string pathFrom, string pathTo)
+            internal CopyFileAsync(VFS @this, string pathFrom, string pathTo)
             {
                 this.@this = @this;
                 this.pathFrom = pathFrom;
