@@ -412,15 +412,15 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bwu : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    internal sealed class ReturnIsAFolder : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
     {
       /// <summary>
       /// Shared stateless instance that completes immediately with true.
       /// </summary>
-      internal static readonly bwu dmw = new bwu();
+      internal static readonly ReturnIsAFolder Instance = new ReturnIsAFolder();
 
       [DebuggerNonUserCode]
-      internal bwu()
+      internal ReturnIsAFolder()
       {
       }
 
@@ -432,12 +432,12 @@ namespace WelsaRen
 
 
     [Serializable]
-    internal sealed class bwv : FSharpFunc<string, bool>
+    internal sealed class MountKeyUnderPath : FSharpFunc<string, bool>
     {
       public string path;
 
       [DebuggerNonUserCode]
-      internal bwv(string path)
+      internal MountKeyUnderPath(string path)
       {
         this.path = path;
       }
@@ -484,29 +484,29 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bwy : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
+    internal sealed class ReturnNotAFolder : FSharpFunc<AsyncActivation<bool>, AsyncReturn>
     {
-      internal static readonly bwy dmz = new bwy();
+      internal static readonly ReturnNotAFolder Instance = new ReturnNotAFolder();
 
       [DebuggerNonUserCode]
-      internal bwy()
+      internal ReturnNotAFolder()
       {
       }
 
       public override AsyncReturn Invoke(AsyncActivation<bool> ctxt)
       {
-        // Completes immediately with false. The mirror image is bwu/bww/bwx, which return true.
+        // Completes immediately with false. The mirror image is ReturnIsAFolder/bww/bwx, which return true.
         return AsyncActivation<bool>.Success(ctxt, false);
       }
     }
 
     [Serializable]
-    internal sealed class bwz : FSharpFunc<string, Tuple<string, Tuple<IFileSystem, MountedFileSystemInfo>>>
+    internal sealed class MountEntryForKey : FSharpFunc<string, Tuple<string, Tuple<IFileSystem, MountedFileSystemInfo>>>
     {
       public VFS @this;
 
       [DebuggerNonUserCode]
-      internal bwz(VFS @this)
+      internal MountEntryForKey(VFS @this)
       {
         this.@this = @this;
       }
@@ -520,12 +520,12 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bxa : FSharpFunc<string, bool>
+    internal sealed class PathUnderMountKey : FSharpFunc<string, bool>
     {
       public string path;
 
       [DebuggerNonUserCode]
-      internal bxa(string path)
+      internal PathUnderMountKey(string path)
       {
         this.path = path;
       }
@@ -539,12 +539,12 @@ namespace WelsaRen
     }
 
     [Serializable]
-    internal sealed class bxb : OptimizedClosures.FSharpFunc<string, string, int>
+    internal sealed class LongestKeyFirst : OptimizedClosures.FSharpFunc<string, string, int>
     {
-      internal static readonly bxb dna = new bxb();
+      internal static readonly LongestKeyFirst Instance = new LongestKeyFirst();
 
       [DebuggerNonUserCode]
-      internal bxb()
+      internal LongestKeyFirst()
       {
       }
 
@@ -617,16 +617,16 @@ namespace WelsaRen
 
       public override FSharpAsync<bool> Invoke(Unit _arg17)
       {
-        if (Microsoft.FSharp.Collections.SeqModule.Exists<string>(new bwv(path), @this.mountDictionary.Keys))
+        if (Microsoft.FSharp.Collections.SeqModule.Exists<string>(new MountKeyUnderPath(path), @this.mountDictionary.Keys))
         {
-          return AsyncPrimitives.MakeAsync<bool>(bwu.dmw);
+          return AsyncPrimitives.MakeAsync<bool>(ReturnIsAFolder.Instance);
         }
         FSharpOption<IFileSystem> fsOption = @this.getFS(path);
         if (fsOption != null)
         {
           return fsOption.Value.DirectoryExists(path);
         }
-        return AsyncPrimitives.MakeAsync<bool>(bwy.dmz);
+        return AsyncPrimitives.MakeAsync<bool>(ReturnNotAFolder.Instance);
       }
     }
 

@@ -474,8 +474,8 @@ namespace WelsaRen {
     /// <returns>None if no filesystem was found, Some(...) which is the mount key with its IFileSystem and info</returns>
     [DebuggerNonUserCode]
     internal static FSharpOption<Tuple<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>> VFSTryFindMount(Dependencies.VFS @this, string path, Unit unitVar0) {
-      Dependencies.bwz dependency = new Dependencies.bwz(@this);
-      Dependencies.bxa dependency1 = new Dependencies.bxa(path);
+      Dependencies.MountEntryForKey dependency = new Dependencies.MountEntryForKey(@this);
+      Dependencies.PathUnderMountKey dependency1 = new Dependencies.PathUnderMountKey(path);
       System.Collections.Generic.ICollection<string> keys = @this.mountDictionary.Keys;
       System.Collections.Generic.IEnumerable<string> source = keys;
       if (source == null) {
@@ -484,7 +484,7 @@ namespace WelsaRen {
       // The mount keys are sorted first and the first key the predicate accepts wins. Because of
       // this, the result depends on the sort order, not on dictionary enumeration order. An empty
       // mount table yields None.
-      return OptionModule.Map<string, Tuple<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.bxb.dna, source)));
+      return OptionModule.Map<string, Tuple<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.LongestKeyFirst.Instance, source)));
     }
 
     /// <summary>Searches for a mounted filesystem based off of a path</summary>
@@ -493,8 +493,8 @@ namespace WelsaRen {
     [DebuggerNonUserCode]
     internal static FSharpOption<Dependencies.IFileSystem> VFSTryFindFileSystem(Dependencies.VFS @this, string path, Unit unitVar0) {
       Dependencies.VFS fVFS = @this;
-      Dependencies.byd dependency = new Dependencies.byd(fVFS);
-      Dependencies.bxa dependency1 = new Dependencies.bxa(path);
+      Dependencies.FileSystemForKey dependency = new Dependencies.FileSystemForKey(fVFS);
+      Dependencies.PathUnderMountKey dependency1 = new Dependencies.PathUnderMountKey(path);
       System.Collections.Generic.ICollection<string> keys = fVFS.mountDictionary.Keys;
       System.Collections.Generic.IEnumerable<string> source = keys;
       if (source == null) {
@@ -502,7 +502,7 @@ namespace WelsaRen {
       }
       // The search uses the same sort-then-first-match scheme as VFSTryFindMount, but only the
       // file system is returned.
-      return OptionModule.Map<string, Dependencies.IFileSystem>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.bxb.dna, source)));
+      return OptionModule.Map<string, Dependencies.IFileSystem>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.LongestKeyFirst.Instance, source)));
     }
 
     /// <summary>Gets file metadata from a filesystem with a new file length</summary>
@@ -533,7 +533,7 @@ namespace WelsaRen {
       System.Collections.Generic.List<Memory<byte>> item = @this.fileStore[str];
       // The destination gets its own List instance, so adding or removing chunks on one path
       // leaves the other path's list unchanged.
-      strs[_arg2] = new System.Collections.Generic.List<Memory<byte>>(SeqModule.Map<Memory<byte>, Memory<byte>>(Dependencies.byn.dnj, (System.Collections.Generic.IEnumerable<Memory<byte>>)item));
+      strs[_arg2] = new System.Collections.Generic.List<Memory<byte>>(SeqModule.Map<Memory<byte>, Memory<byte>>(Dependencies.CopyChunk.Instance, (System.Collections.Generic.IEnumerable<Memory<byte>>)item));
       @this.metadataStore[str1] = @this.metadataStore[str];
     }
 
@@ -619,11 +619,11 @@ namespace WelsaRen {
 
     /// <summary>The file system of the mount at key.</summary>
     [Serializable]
-    internal sealed class byd : FSharpFunc<string, Dependencies.IFileSystem> {
+    internal sealed class FileSystemForKey : FSharpFunc<string, Dependencies.IFileSystem> {
       public Dependencies.VFS fVFS;
 
       [DebuggerNonUserCode]
-      internal byd(Dependencies.VFS fVFS) {
+      internal FileSystemForKey(Dependencies.VFS fVFS) {
         this.fVFS = fVFS;
       }
 
@@ -634,11 +634,11 @@ namespace WelsaRen {
 
     /// <summary>A copy of a chunk in a new array, so the two files no longer share bytes.</summary>
     [Serializable]
-    internal sealed class byn : FSharpFunc<Memory<byte>, Memory<byte>> {
-      internal static readonly Dependencies.byn dnj = new Dependencies.byn();
+    internal sealed class CopyChunk : FSharpFunc<Memory<byte>, Memory<byte>> {
+      internal static readonly Dependencies.CopyChunk Instance = new Dependencies.CopyChunk();
 
       [DebuggerNonUserCode]
-      internal byn() {
+      internal CopyChunk() {
       }
 
       public override Memory<byte> Invoke(Memory<byte> chunk) {

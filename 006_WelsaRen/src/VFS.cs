@@ -330,7 +330,7 @@ namespace WelsaRen
             {
                 // Every mounted file system is disposed before the dictionary is cleared, so no
                 // mount is left open after the VFS goes.
-                SeqModule.Iterate<IFileSystem>(byb.dng, SeqModule.Map<Tuple<IFileSystem, MountedFileSystemInfo>, IFileSystem>(byc.dnh, mountDictionary.Values));
+                SeqModule.Iterate<IFileSystem>(DisposeFileSystem.Instance, SeqModule.Map<Tuple<IFileSystem, MountedFileSystemInfo>, IFileSystem>(FileSystemOfMount.Instance, mountDictionary.Values));
                 mountDictionary.Clear();
             }
 
@@ -653,12 +653,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class byb : FSharpFunc<IFileSystem, Unit>
+        internal sealed class DisposeFileSystem : FSharpFunc<IFileSystem, Unit>
         {
-            internal static readonly byb dng = new byb();
+            internal static readonly DisposeFileSystem Instance = new DisposeFileSystem();
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal byb()
+            internal DisposeFileSystem()
             {
             }
 
@@ -670,12 +670,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class byc : FSharpFunc<Tuple<IFileSystem, MountedFileSystemInfo>, IFileSystem>
+        internal sealed class FileSystemOfMount : FSharpFunc<Tuple<IFileSystem, MountedFileSystemInfo>, IFileSystem>
         {
-            internal static readonly byc dnh = new byc();
+            internal static readonly FileSystemOfMount Instance = new FileSystemOfMount();
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal byc()
+            internal FileSystemOfMount()
             {
             }
 
