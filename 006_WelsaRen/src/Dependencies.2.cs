@@ -258,7 +258,7 @@ return result;
 }
 }
 
-internal sealed class buv : IFileSystem
+internal sealed class NullFileSystem : IFileSystem
 {
 private static FSharpAsync<T> Delayed<T>(Func<FSharpAsync<T>> body)
 {
@@ -350,11 +350,11 @@ return "";
 }
 }
 
-internal sealed class bux : FSharpFunc<Tuple<string, global::Shared.EntryMetadata>, Tuple<string, global::Shared.EntryMetadata>>
+internal sealed class PrefixEntryPath : FSharpFunc<Tuple<string, global::Shared.EntryMetadata>, Tuple<string, global::Shared.EntryMetadata>>
 {
 public string key;
 
-internal bux(string key)
+internal PrefixEntryPath(string key)
 {
 this.key = key;
 }
@@ -367,13 +367,13 @@ return new Tuple<string, global::Shared.EntryMetadata>(key.TrimEnd('/') + "/" + 
 }
 }
 
-internal sealed partial class buy : IFileSystem
+internal sealed partial class WrapperFileSystem : IFileSystem
 {
 public string key;
 
 public IFileSystem fs;
 
-internal buy(string key, IFileSystem fs)
+internal WrapperFileSystem(string key, IFileSystem fs)
 {
 this.key = key;
 this.fs = fs;

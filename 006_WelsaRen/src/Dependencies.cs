@@ -407,7 +407,7 @@ namespace WelsaRen {
     [CompilationMapping(SourceConstructFlags.Value)]
     public static Dependencies.IFileSystem nullFS {
       get {
-        return w.ac.Dependencies.dnp;
+        return w.ac.Dependencies.nullFS;
       }
     }
 
@@ -417,7 +417,7 @@ namespace WelsaRen {
     /// <returns>object type of IFileSystem</returns>
     [CompilationArgumentCounts(new int[] { 1, 1 })]
     public static Dependencies.IFileSystem createWrapperFS(string key, Dependencies.IFileSystem fs) {
-      return (Dependencies.IFileSystem)(new Dependencies.buy(key, fs));
+      return (Dependencies.IFileSystem)(new Dependencies.WrapperFileSystem(key, fs));
     }
 
     /// <summary>Adds a filesystem to the VFS</summary>

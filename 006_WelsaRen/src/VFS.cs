@@ -12,7 +12,7 @@ namespace WelsaRen
 {
     public static partial class Dependencies
     {
-        internal sealed partial class buy : IFileSystem
+        internal sealed partial class WrapperFileSystem : IFileSystem
         {
             FSharpAsync<Unit> IFileSystem.CopyFile(string pathFrom, string pathTo)
             {
@@ -68,9 +68,9 @@ namespace WelsaRen
                 FSharpOption<bool> arg5 = recursive;
                 bool recursive2 = Microsoft.FSharp.Core.Operators.DefaultArg<bool>(arg5, false);
                 // The wrapped system returns paths relative to the mount, and each entry then goes
-                // through bux built with the key. The cut-off prefix is removed on the way in.
+                // through PrefixEntryPath built with the key. The cut-off prefix is removed on the way in.
                 return FSharp.Control.AsyncSeq.map<Tuple<string, EntryMetadata>, Tuple<string, EntryMetadata>>(
-                    new bux(key),
+                    new PrefixEntryPath(key),
                     fs.EnumerateEntries(path.Substring(key.Length), FSharpOption<int>.Some(pageSize2), FSharpOption<string>.Some(filter2), FSharpOption<string>.Some(sortby2), FSharpOption<bool>.Some(isAsc2), FSharpOption<bool>.Some(recursive2))
                 );
             }

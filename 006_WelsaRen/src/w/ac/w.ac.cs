@@ -96,6 +96,6 @@ namespace w.ac
     internal static class Dependencies
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        internal static readonly WelsaRen.Dependencies.IFileSystem dnp = new WelsaRen.Dependencies.buv();
+        internal static readonly WelsaRen.Dependencies.IFileSystem nullFS = new WelsaRen.Dependencies.NullFileSystem();
     }
 }
