@@ -57,9 +57,9 @@ namespace WelsaRen
                 if (v == length) return;
                 else if (v > length)
                 {
-                    // With no data there is no partial bucket to top up, so all v bytes go to dof.
+                    // With no data there is no partial bucket to top up, so all v bytes go to AppendBuckets.
                     if (length == 0L || buckets.Count == 0)
-                        dof(this, v);
+                        AppendBuckets(this, v);
                     else
                     {
                         var buffer_ = buckets[buckets.Count - 1];
@@ -81,7 +81,7 @@ namespace WelsaRen
                         else
                         {
                             // The last bucket is padded to a full bucketSize first, so the
-                            // invariant in GetLength holds before dof is given the bytes that did
+                            // invariant in GetLength holds before AppendBuckets is given the bytes that did
                             // not fit.
                             if (buffer_.Length != this.bucketSize)
                             {
@@ -89,7 +89,7 @@ namespace WelsaRen
                                 buffer_.CopyTo(tmp);
                                 buckets[buckets.Count - 1] = tmp;
                             }
-                            dof(this, toAdd - empty);
+                            AppendBuckets(this, toAdd - empty);
                         }
                     }
                 }

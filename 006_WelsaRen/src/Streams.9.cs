@@ -48,40 +48,40 @@ namespace WelsaRen{
             }
 
             /// <summary>
-            /// Resizing works through ciq even though writes are ignored, so Length can still be
+            /// Resizing works through ReadOnlySetLength even though writes are ignored, so Length can still be
             /// changed.
             /// </summary>
             public override FSharpAsync<Unit> SetLengthAsync(long v) {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new ciq(this, v));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new ReadOnlySetLength(this, v));
             }
 
             /// <summary>
             /// The written bytes are dropped, and position and buffer stay untouched.
             /// </summary>
             public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer) {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(cir.Instance);
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(ReadOnlyIgnoreWrite.Instance);
             }
 
             public override FSharpAsync<int> ReadAsync(Memory<byte> buffer) {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new cit(this, buffer));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new ReadOnlyRead(this, buffer));
             }
 
             /// <summary>
             /// Nothing is held back between calls, so flushing has nothing to do.
             /// </summary>
             public override FSharpAsync<Unit> FlushAsync() {
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(ciu.Instance);
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(ReadOnlyFlush.Instance);
             }
         }
 
         [Serializable]
-        internal sealed partial class cin : FSharpFunc<Unit, FSharpAsync<Unit>> {
+        internal sealed partial class ReadOnlySwapBuffer : FSharpFunc<Unit, FSharpAsync<Unit>> {
             public SimpleReadOnlyMemoryStream @this;
 
             public Memory<byte> tmpBuffer;
 
             [DebuggerNonUserCode]
-            internal cin(SimpleReadOnlyMemoryStream @this, Memory<byte> tmpBuffer) {
+            internal ReadOnlySwapBuffer(SimpleReadOnlyMemoryStream @this, Memory<byte> tmpBuffer) {
                 this.@this = @this;
                 this.tmpBuffer = tmpBuffer;
             }
@@ -97,12 +97,12 @@ namespace WelsaRen{
         }
 
         [Serializable]
-        internal sealed class cio : FSharpFunc<Unit, FSharpAsync<Unit>> {
+        internal sealed class ReadOnlySwapStep : FSharpFunc<Unit, FSharpAsync<Unit>> {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation2;
 
             [DebuggerNonUserCode]
-            internal cio(FSharpAsync<Unit> computation2) {
+            internal ReadOnlySwapStep(FSharpAsync<Unit> computation2) {
                 this.computation2 = computation2;
             }
 
@@ -112,7 +112,7 @@ namespace WelsaRen{
         }
 
         [Serializable]
-        internal sealed class cip : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
+        internal sealed class ReadOnlyResizeBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn> {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation1;
 
@@ -120,13 +120,13 @@ namespace WelsaRen{
             public FSharpFunc<Unit, FSharpAsync<Unit>> part2;
 
             [DebuggerNonUserCode]
-            internal cip(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2) {
+            internal ReadOnlyResizeBind(FSharpAsync<Unit> computation1, FSharpFunc<Unit, FSharpAsync<Unit>> part2) {
                 this.computation1 = computation1;
                 this.part2 = part2;
             }
 
             /// <summary>
-            /// Runs the copy into the new buffer before the swap in cin.
+            /// Runs the copy into the new buffer before the swap in ReadOnlySwapBuffer.
             /// </summary>
             public override AsyncReturn Invoke(AsyncActivation<Unit> ctxt) {
                 return AsyncPrimitives.Bind<Unit, Unit>(ctxt, this.computation1, this.part2);
@@ -134,19 +134,19 @@ namespace WelsaRen{
         }
 
         [Serializable]
-        internal sealed partial class ciq : FSharpFunc<Unit, FSharpAsync<Unit>> {
+        internal sealed partial class ReadOnlySetLength : FSharpFunc<Unit, FSharpAsync<Unit>> {
             public SimpleReadOnlyMemoryStream @this;
 
             public long v;
 
             [DebuggerNonUserCode]
-            internal ciq(SimpleReadOnlyMemoryStream @this, long v) {
+            internal ReadOnlySetLength(SimpleReadOnlyMemoryStream @this, long v) {
                 this.@this = @this;
                 this.v = v;
             }
 
             /// <summary>
-            /// Same resize rule as cic, for the read-only stream. An equal length is a no-op, and v
+            /// Same resize rule as SimpleMemoryStream.SetLengthAsync, for the read-only stream. An equal length is a no-op, and v
             /// must fit in an int.
             /// </summary>
             public override FSharpAsync<Unit> Invoke(Unit unitVar) {
@@ -167,10 +167,10 @@ namespace WelsaRen{
                         computation1 = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
                     }
 
-                    FSharpAsync<Unit> computation2 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new cin(this.@this, tmpBuffer));
+                    FSharpAsync<Unit> computation2 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new ReadOnlySwapBuffer(this.@this, tmpBuffer));
 
-                    // The copy runs before cin swaps the new memory in.
-                    return AsyncPrimitives.MakeAsync<Unit>(new cip(computation1, new cio(computation2)));
+                    // The copy runs before ReadOnlySwapBuffer swaps the new memory in.
+                    return AsyncPrimitives.MakeAsync<Unit>(new ReadOnlyResizeBind(computation1, new ReadOnlySwapStep(computation2)));
                 }
 
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
@@ -178,24 +178,24 @@ namespace WelsaRen{
         }
 
         [Serializable]
-        internal sealed class cir : FSharpFunc<Unit, FSharpAsync<Unit>> {
+        internal sealed class ReadOnlyIgnoreWrite : FSharpFunc<Unit, FSharpAsync<Unit>> {
             [DebuggerNonUserCode]
-            internal cir() {
+            internal ReadOnlyIgnoreWrite() {
             }
 
             public override FSharpAsync<Unit> Invoke(Unit unitVar) {
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             }
 
-            internal static readonly cir Instance = new cir();
+            internal static readonly ReadOnlyIgnoreWrite Instance = new ReadOnlyIgnoreWrite();
         }
 
         [Serializable]
-        internal sealed class cis : FSharpFunc<AsyncActivation<int>, AsyncReturn> {
+        internal sealed class ReadOnlyReadResult : FSharpFunc<AsyncActivation<int>, AsyncReturn> {
             public int count;
 
             [DebuggerNonUserCode]
-            internal cis(int count) {
+            internal ReadOnlyReadResult(int count) {
                 this.count = count;
             }
 
@@ -205,13 +205,13 @@ namespace WelsaRen{
         }
 
         [Serializable]
-        internal sealed partial class cit : FSharpFunc<Unit, FSharpAsync<int>> {
+        internal sealed partial class ReadOnlyRead : FSharpFunc<Unit, FSharpAsync<int>> {
             public SimpleReadOnlyMemoryStream @this;
 
             public Memory<byte> buffer;
 
             [DebuggerNonUserCode]
-            internal cit(SimpleReadOnlyMemoryStream @this, Memory<byte> buffer) {
+            internal ReadOnlyRead(SimpleReadOnlyMemoryStream @this, Memory<byte> buffer) {
                 this.@this = @this;
                 this.buffer = buffer;
             }
@@ -231,27 +231,27 @@ namespace WelsaRen{
                 // Position moves by the bytes actually copied, never by the caller's buffer size.
                 this.@this.position += num;
 
-                return AsyncPrimitives.MakeAsync<int>(new cis(num));
+                return AsyncPrimitives.MakeAsync<int>(new ReadOnlyReadResult(num));
             }
         }
 
         [Serializable]
-        internal sealed class ciu : FSharpFunc<Unit, FSharpAsync<Unit>> {
+        internal sealed class ReadOnlyFlush : FSharpFunc<Unit, FSharpAsync<Unit>> {
             [DebuggerNonUserCode]
-            internal ciu() {
+            internal ReadOnlyFlush() {
             }
 
             public override FSharpAsync<Unit> Invoke(Unit unitVar) {
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             }
 
-            internal static readonly ciu Instance = new ciu();
+            internal static readonly ReadOnlyFlush Instance = new ReadOnlyFlush();
         }
 
         [Serializable]
-        internal sealed class civ<T> : FSharpFunc<IStream, FSharpOption<T>> where T : IStream {
+        internal sealed class FindWrappedStream<T> : FSharpFunc<IStream, FSharpOption<T>> where T : IStream {
             [DebuggerNonUserCode]
-            internal civ() {
+            internal FindWrappedStream() {
             }
 
             /// <summary>
@@ -292,7 +292,7 @@ namespace WelsaRen{
                 return null;
             }
 
-            internal static readonly civ<T> dqo = new civ<T>();
+            internal static readonly FindWrappedStream<T> Instance = new FindWrappedStream<T>();
         }
 
         [Serializable]
@@ -302,7 +302,7 @@ namespace WelsaRen{
             }
 
             /// <summary>
-            /// Same search as civ: the stream itself first, then a cached stream's cache before its
+            /// Same search as FindWrappedStream: the stream itself first, then a cached stream's cache before its
             /// source, and buffered streams unwrapped one layer at a time.
             /// </summary>
             public override FSharpOption<T> Invoke(IStream stream) {

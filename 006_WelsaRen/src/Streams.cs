@@ -227,7 +227,7 @@ namespace WelsaRen
         /// last, which is sized to the remainder. Example: with bucketSize 4096 and 10000 bytes,
         /// the buckets are 4096, 4096 and 1808.
         /// </summary>
-        internal static void dof(WelsaRen.Streams.MemoryStream @this, long lengthLeft)
+        internal static void AppendBuckets(WelsaRen.Streams.MemoryStream @this, long lengthLeft)
         {
             while (true)
             {
@@ -372,7 +372,7 @@ namespace WelsaRen
         /// </summary>
         public static global::Microsoft.FSharp.Core.FSharpOption<T> tryStream<T>(global::WelsaRen.Streams.IStream stream) where T : Streams.IStream
         {
-            global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Core.FSharpOption<T>> cast = global::WelsaRen.Streams.civ<T>.dqo;
+            global::Microsoft.FSharp.Core.FSharpFunc<global::WelsaRen.Streams.IStream, global::Microsoft.FSharp.Core.FSharpOption<T>> cast = global::WelsaRen.Streams.FindWrappedStream<T>.Instance;
             return cast.Invoke(stream);
         }
 
