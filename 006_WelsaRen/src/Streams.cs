@@ -368,7 +368,7 @@ namespace WelsaRen
         }
 
         /// <summary>
-        /// Returns Some only when the stream has type T, and None otherwise.
+        /// The stream, or the first one it wraps (through cached and buffered streams), of type T; else None.
         /// </summary>
         public static global::Microsoft.FSharp.Core.FSharpOption<T> tryStream<T>(global::WelsaRen.Streams.IStream stream) where T : Streams.IStream
         {
