@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace WelsaRen {
   public static partial class Streams {
-    internal sealed partial class ccz<M, T> : OptimizedClosures.FSharpFunc<int, Streams.IStream, FSharpAsync<T>> {
+    internal sealed partial class SlicedPartOperationMapper<M, T> : OptimizedClosures.FSharpFunc<int, Streams.IStream, FSharpAsync<T>> {
       /// <summary>
       /// For the generic form, part i starts at streamRead * i in the buffer. The last part also
       /// takes the remainder, so together the parts cover the whole buffer even when it does not
@@ -59,7 +59,7 @@ namespace WelsaRen {
           int alignTo = this.alignTo * (length / this.@this.streams.Length / this.alignTo);
           // The position is read once, before any part starts, so every part seeks relative to the
           // same base even though they run at the same time.
-          FSharpAsync<T>[] async = ArrayModule.MapIndexed<Streams.IStream, FSharpAsync<T>>(new ccz<M, T>(slice, get_Length, this.@this, buffer, op, position, length, alignTo), this.@this.streams);
+          FSharpAsync<T>[] async = ArrayModule.MapIndexed<Streams.IStream, FSharpAsync<T>>(new SlicedPartOperationMapper<M, T>(slice, get_Length, this.@this, buffer, op, position, length, alignTo), this.@this.streams);
           return FSharpAsync.Parallel<T>((IEnumerable<FSharpAsync<T>>)async);
         }
       }
@@ -494,8 +494,8 @@ namespace WelsaRen {
         // The buffer is clipped so no part is asked to read past the logical end. The int cast
         // holds because this branch runs only when the remainder is smaller than buffer.Length.
         Memory<byte> memory = num >= this.buffer.Length ? this.buffer : this.buffer.Slice(0, (int)num);
-        // dpe is passed as the alignment unit for splitting the buffer across the parts.
-        FSharpAsync<int[]> async = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int[]>(new ReadAllSegments(this.@this, memory, this.@this.dpe));
+        // blockSize is passed as the alignment unit for splitting the buffer across the parts.
+        FSharpAsync<int[]> async = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int[]>(new ReadAllSegments(this.@this, memory, this.@this.blockSize));
         // Advancing the position is bound after the parallel read, so it sees the results of all
         // parts.
         FSharpFunc<int[], FSharpAsync<int>> binder = new AdvancePosition(this.@this, memory);

@@ -194,7 +194,7 @@ namespace WelsaRen {
       /// The read is delayed, so nothing touches either stream until the returned async is started.
       /// </summary>
       public override FSharpAsync<int> ReadAsync(Memory<byte> buffer) {
-        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new ccm(this, buffer));
+        return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<int>(new CachedStreamRead(this, buffer));
       }
     }
 
@@ -473,11 +473,11 @@ namespace WelsaRen {
     /// that span, then reads the gaps from the cached stream and the rest from the cache.
     /// </summary>
     [Serializable]
-    internal sealed class ccm : FSharpFunc<Unit, FSharpAsync<int>> {
+    internal sealed class CachedStreamRead : FSharpFunc<Unit, FSharpAsync<int>> {
       public CachedStream @this;
       public Memory<byte> buffer;
 
-      internal ccm(CachedStream @this, Memory<byte> buffer) {
+      internal CachedStreamRead(CachedStream @this, Memory<byte> buffer) {
         this.@this = @this;
         this.buffer = buffer;
       }

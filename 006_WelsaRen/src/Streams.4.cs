@@ -19,7 +19,7 @@ namespace WelsaRen
             /// </summary>
             internal IStream[] streams;
             
-            internal int dpe;
+            internal int blockSize;
             
             /// <summary>
             /// This position is shared by all the streams. Each operation reads it once and then
@@ -36,7 +36,7 @@ namespace WelsaRen
             public MultiStream(IStream[] streams, FSharpOption<int> blockSize)
             {
                 this.streams = streams;
-                this.dpe = Operators.DefaultArg<int>(blockSize, (int) Config.chunkSize);
+                this.blockSize = Operators.DefaultArg<int>(blockSize, (int) Config.chunkSize);
                 this.position = 0L;
                 this.size = 0L;
                 foreach (IStream stream in streams)
@@ -103,7 +103,7 @@ namespace WelsaRen
 
             public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer)
             {
-                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.cef(this, buffer));
+                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.WriteAllPartsThenAdvance(this, buffer));
             }
 
             public override void Close()
@@ -610,7 +610,7 @@ namespace WelsaRen
         }
         
         [Serializable]
-        internal sealed partial class ccz<M, T> : OptimizedClosures.FSharpFunc<int, IStream, FSharpAsync<T>>
+        internal sealed partial class SlicedPartOperationMapper<M, T> : OptimizedClosures.FSharpFunc<int, IStream, FSharpAsync<T>>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice;
@@ -631,7 +631,7 @@ namespace WelsaRen
             public int streamRead;
 
             [DebuggerNonUserCode]
-            internal ccz(FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice, FSharpFunc<M, int> get_Length, MultiStream @this, M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, long lockedPosition, int length, int streamRead)
+            internal SlicedPartOperationMapper(FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice, FSharpFunc<M, int> get_Length, MultiStream @this, M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, long lockedPosition, int length, int streamRead)
             {
                 this.slice = slice;
                 this.get_Length = get_Length;

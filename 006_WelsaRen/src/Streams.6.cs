@@ -91,7 +91,7 @@ namespace WelsaRen
     /// Serves a read of count bytes from the internal buffer when the whole range is in it, and
     /// otherwise refills the buffer from the stream at the position first. With useCaching, once
     /// more than half of a full buffer has been read, the unread rest moves to the front and a
-    /// background read (ceq) fills the space freed behind it.
+    /// background read (BackgroundReadAhead) fills the space freed behind it.
     /// </summary>
     [Serializable]
     internal sealed class ReadFromBuffer : FSharpFunc<Unit, FSharpAsync<int>>
@@ -125,8 +125,8 @@ namespace WelsaRen
             this.@this.bufCount = this.@this.bufCount - read;
             long streamPosition = this.@this.bufPos + this.@this.bufCount;
             int toRead = (int)Math.Min((long)read, this.@this.stream.Length - streamPosition);
-            System.Threading.Tasks.Task<Unit> backgroundRead = FSharpAsync.StartAsTask<Unit>(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new Streams.ceq(this.@this, streamPosition, toRead)), null, null);
-            this.@this.currentBackgroundReadTask = global::Shared.Async.Cache<Unit>(AsyncPrimitives.MakeAsync<Unit>(new Streams.cek(FSharpAsync.AwaitTask<Unit>(backgroundRead), Streams.cej.dpr)));
+            System.Threading.Tasks.Task<Unit> backgroundRead = FSharpAsync.StartAsTask<Unit>(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new Streams.BackgroundReadAhead(this.@this, streamPosition, toRead)), null, null);
+            this.@this.currentBackgroundReadTask = global::Shared.Async.Cache<Unit>(AsyncPrimitives.MakeAsync<Unit>(new Streams.AwaitBackgroundRead(FSharpAsync.AwaitTask<Unit>(backgroundRead), Streams.AfterBackgroundRead.Instance)));
           }
           this.@this.position = this.@this.position + count;
           return ExtraTopLevelOperators.DefaultAsyncBuilder.Return<int>(count);

@@ -219,7 +219,7 @@ namespace WelsaRen
         {
             // Each accessor gets a fresh, empty range list that the returned function keeps.
             var accessors = new System.Collections.Generic.List<System.Tuple<long, long>>();
-            return new global::WelsaRen.Streams.ceg<a, b>(cacheStreamAccessor, streamToCacheAccessor, accessors);
+            return new global::WelsaRen.Streams.MakeCachedStream<a, b>(cacheStreamAccessor, streamToCacheAccessor, accessors);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace WelsaRen
             return cast.Invoke(stream);
         }
 
-        public static global::Microsoft.FSharp.Control.FSharpAsync<byte[]> streamToBytes(global::WelsaRen.Streams.IStream stream) => global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<byte[]>(new global::WelsaRen.Streams.cjb(stream));
+        public static global::Microsoft.FSharp.Control.FSharpAsync<byte[]> streamToBytes(global::WelsaRen.Streams.IStream stream) => global::Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<byte[]>(new global::WelsaRen.Streams.StreamToBytesBody(stream));
 
         [global::System.Serializable]
         [global::Microsoft.FSharp.Core.AbstractClassAttribute]
@@ -683,12 +683,12 @@ namespace WelsaRen
         /// Body of streamToBytes: reads the whole stream from its start into a new array.
         /// </summary>
         [global::System.Serializable]
-        internal sealed class cjb : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<byte[]>>
+        internal sealed class StreamToBytesBody : global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<byte[]>>
         {
             public global::WelsaRen.Streams.IStream stream;
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal cjb(global::WelsaRen.Streams.IStream stream)
+            internal StreamToBytesBody(global::WelsaRen.Streams.IStream stream)
             {
                 this.stream = stream;
             }

@@ -227,10 +227,10 @@ namespace WelsaRen
         }
 
         [System.Serializable()]
-        internal class cef : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        internal class WriteAllPartsThenAdvance : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
         {
             [System.Diagnostics.DebuggerNonUserCode()]
-            internal cef(Streams.MultiStream @this, System.ReadOnlyMemory<byte> buffer) : base()
+            internal WriteAllPartsThenAdvance(Streams.MultiStream @this, System.ReadOnlyMemory<byte> buffer) : base()
             {
                 this.@this = @this;
                 this.buffer = buffer;
@@ -244,7 +244,7 @@ namespace WelsaRen
                 // The parallel write must finish before the position is advanced. If a part fails,
                 // the bind never reaches AdvanceWritePosition, so position and size stay
                 // unchanged.
-                Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> tupledArg = Microsoft.FSharp.Control.FSharpAsync.Ignore<Microsoft.FSharp.Core.Unit[]>(Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit[]>(new Streams.WriteAllParts(this.@this, this.buffer, this.@this.dpe)));
+                Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> tupledArg = Microsoft.FSharp.Control.FSharpAsync.Ignore<Microsoft.FSharp.Core.Unit[]>(Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit[]>(new Streams.WriteAllParts(this.@this, this.buffer, this.@this.blockSize)));
                 Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder = new Streams.AdvanceWritePosition(this.@this, this.buffer);
                 return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new Streams.WriteAllPartsBind(tupledArg, binder));
             }
@@ -256,10 +256,10 @@ namespace WelsaRen
         /// instance.
         /// </summary>
         [System.Serializable()]
-        internal class ceg<TCacheStream, TStreamToCache> : Microsoft.FSharp.Core.FSharpFunc<System.Guid, Streams.IStream> where TCacheStream : Streams.IStream where TStreamToCache : Streams.IStream
+        internal class MakeCachedStream<TCacheStream, TStreamToCache> : Microsoft.FSharp.Core.FSharpFunc<System.Guid, Streams.IStream> where TCacheStream : Streams.IStream where TStreamToCache : Streams.IStream
         {
             [System.Diagnostics.DebuggerNonUserCode()]
-            internal ceg(Microsoft.FSharp.Core.FSharpFunc<System.Guid, TCacheStream> cacheStreamAccessor, Microsoft.FSharp.Core.FSharpFunc<System.Guid, TStreamToCache> streamToCacheAccessor, System.Collections.Generic.List<System.Tuple<long, long>> sortedDownloadedRanges) : base()
+            internal MakeCachedStream(Microsoft.FSharp.Core.FSharpFunc<System.Guid, TCacheStream> cacheStreamAccessor, Microsoft.FSharp.Core.FSharpFunc<System.Guid, TStreamToCache> streamToCacheAccessor, System.Collections.Generic.List<System.Tuple<long, long>> sortedDownloadedRanges) : base()
             {
                 this.cacheStreamAccessor = cacheStreamAccessor;
                 this.streamToCacheAccessor = streamToCacheAccessor;
@@ -297,7 +297,7 @@ namespace WelsaRen
                 this.useCaching = Microsoft.FSharp.Core.Operators.DefaultArg<bool>(useCaching, true);
                 // No background read is running yet: the task is an empty one, and it counts as
                 // completed.
-                this.currentBackgroundReadTask = global::Shared.Async.Cache<Microsoft.FSharp.Core.Unit>(Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(Streams.ceh.dpp));
+                this.currentBackgroundReadTask = global::Shared.Async.Cache<Microsoft.FSharp.Core.Unit>(Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Microsoft.FSharp.Core.Unit>(Streams.NoBackgroundRead.Instance));
                 this.bufPos = 0L;
                 this.bufCount = 0;
                 this.backgroundCompleted = true;
@@ -407,10 +407,10 @@ namespace WelsaRen
         }
 
         [System.Serializable()]
-        internal class ceh : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        internal class NoBackgroundRead : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
         {
             [System.Diagnostics.DebuggerNonUserCode()]
-            internal ceh() : base()
+            internal NoBackgroundRead() : base()
             {
             }
 
@@ -419,7 +419,7 @@ namespace WelsaRen
                 return Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             }
 
-            internal static readonly ceh dpp = new ceh();
+            internal static readonly NoBackgroundRead Instance = new NoBackgroundRead();
         }
 
         [System.Serializable()]
@@ -439,10 +439,10 @@ namespace WelsaRen
         }
 
         [System.Serializable()]
-        internal class cej : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        internal class AfterBackgroundRead : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
         {
             [System.Diagnostics.DebuggerNonUserCode()]
-            internal cej() : base()
+            internal AfterBackgroundRead() : base()
             {
             }
 
@@ -451,14 +451,14 @@ namespace WelsaRen
                 return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(Streams.CompletedStep.Instance);
             }
 
-            internal static readonly cej dpr = new cej();
+            internal static readonly AfterBackgroundRead Instance = new AfterBackgroundRead();
         }
 
         [System.Serializable()]
-        internal class cek : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>
+        internal class AwaitBackgroundRead : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>
         {
             [System.Diagnostics.DebuggerNonUserCode()]
-            internal cek(Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder) : base()
+            internal AwaitBackgroundRead(Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder) : base()
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -579,10 +579,10 @@ namespace WelsaRen
         /// toRead bytes starting at streamPosition, then marks the background work completed.
         /// </summary>
         [System.Serializable()]
-        internal class ceq : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        internal class BackgroundReadAhead : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
         {
             [System.Diagnostics.DebuggerNonUserCode()]
-            internal ceq(Streams.BufferedStream @this, long streamPosition, int toRead) : base()
+            internal BackgroundReadAhead(Streams.BufferedStream @this, long streamPosition, int toRead) : base()
             {
                 this.@this = @this;
                 this.streamPosition = streamPosition;
