@@ -65,7 +65,7 @@ namespace WelsaRen
         /// <summary>
         /// Passes once at most eight chunks are left in the native buffer.
         /// </summary>
-        private static FSharpFunc<ulong, FSharpOption<Unit>> bufferWaitHandler => bjg.dfv;
+        private static FSharpFunc<ulong, FSharpOption<Unit>> bufferWaitHandler => BufferLowEnough.Instance;
 
         private static FSharpAsync<Unit> waitForBufferDrain(NDRTCDataChannel @this)
         {
@@ -74,7 +74,7 @@ namespace WelsaRen
             if (@this.currentLeft > (ulong)(8L * Config.chunkSize))
                 return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(
                     Event.waitWithTimeout<ulong, Unit>(bufferWaitHandler, -1, @this.bufferChangedEvent.Publish,
-                        new bjh { @this = @this }),
+                        new RaiseCurrentBufferLevel { @this = @this }),
                     FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(_ => ExtraTopLevelOperators.DefaultAsyncBuilder.Zero()));
             return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
         }

@@ -262,10 +262,10 @@ namespace WelsaRen
                 this.dcPtr = dcPtr;
                 destroyed = false;
                 closed = false;
-                onStateChange = new WebRTCImplementation.WebRTCNative.dc_on_state_change(new WebRTCImplementation.bja { @this = @this }.Invoke);
+                onStateChange = new WebRTCImplementation.WebRTCNative.dc_on_state_change(new WebRTCImplementation.NativeChannelStateChanged { @this = @this }.Invoke);
                 bufferChangedEvent = new FSharpEvent<ulong>();
-                onMessage = new WebRTCImplementation.WebRTCNative.dc_on_message(new WebRTCImplementation.bje { @this = this, this0 = @this }.Invoke);
-                onBufferedAmountChange = new WebRTCImplementation.WebRTCNative.dc_on_ba_change(new WebRTCImplementation.bjf { @this = this }.Invoke);
+                onMessage = new WebRTCImplementation.WebRTCNative.dc_on_message(new WebRTCImplementation.NativeChannelMessage { @this = this, this0 = @this }.Invoke);
+                onBufferedAmountChange = new WebRTCImplementation.WebRTCNative.dc_on_ba_change(new WebRTCImplementation.NativeBufferedAmountChanged { @this = this }.Invoke);
                 onStateChangeHandle = GCHandle.Alloc(onStateChange);
                 onMessageHandle = GCHandle.Alloc(onMessage);
                 onBufferedAmountChangeHandle = GCHandle.Alloc(onBufferedAmountChange);

@@ -44,7 +44,7 @@ namespace WelsaRen
                 {
                 }
 
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<RTCSessionDescription>(new bll(this));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<RTCSessionDescription>(new NativeCreateAnswer(this));
             }
 
             FSharpAsync<WebRTC.RTCDataChannelBase> WebRTC.IRTCPeerConnection.CreateDataChannel(string label, bool ordered)
@@ -57,7 +57,7 @@ namespace WelsaRen
                 {
                 }
 
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<WebRTC.RTCDataChannelBase>(new blo(this, label, ordered));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<WebRTC.RTCDataChannelBase>(new NativeCreateDataChannel(this, label, ordered));
             }
 
             FSharpAsync<RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateOffer()
@@ -70,7 +70,7 @@ namespace WelsaRen
                 {
                 }
 
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<RTCSessionDescription>(new blx(this));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<RTCSessionDescription>(new NativeCreateOffer(this));
             }
 
             FSharpFunc<Unit, Unit> WebRTC.IRTCPeerConnection.OnConnectionStateChange
@@ -186,7 +186,7 @@ namespace WelsaRen
                 {
                 }
 
-                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bmp(this, arg1));
+                return ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new NativeSetRemoteDescription(this, arg1));
             }
 
             /// <summary>
@@ -286,12 +286,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bll : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
+        internal sealed class NativeCreateAnswer : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
         {
             public NDRTCPeerConnection @this;
 
             [DebuggerNonUserCode]
-            internal bll(NDRTCPeerConnection @this)
+            internal NativeCreateAnswer(NDRTCPeerConnection @this)
             {
                 this.@this = @this;
             }
@@ -303,14 +303,14 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class blo : FSharpFunc<Unit, FSharpAsync<WebRTC.RTCDataChannelBase>>
+        internal sealed class NativeCreateDataChannel : FSharpFunc<Unit, FSharpAsync<WebRTC.RTCDataChannelBase>>
         {
             public NDRTCPeerConnection @this;
             public string label;
             public bool ordered;
 
             [DebuggerNonUserCode]
-            internal blo(NDRTCPeerConnection @this, string label, bool ordered)
+            internal NativeCreateDataChannel(NDRTCPeerConnection @this, string label, bool ordered)
             {
                 this.@this = @this;
                 this.label = label;
@@ -324,12 +324,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class blx : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
+        internal sealed class NativeCreateOffer : FSharpFunc<Unit, FSharpAsync<RTCSessionDescription>>
         {
             public NDRTCPeerConnection @this;
 
             [DebuggerNonUserCode]
-            internal blx(NDRTCPeerConnection @this)
+            internal NativeCreateOffer(NDRTCPeerConnection @this)
             {
                 this.@this = @this;
             }
@@ -341,13 +341,13 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bmp : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class NativeSetRemoteDescription : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public NDRTCPeerConnection @this;
             public RTCSessionDescription arg1;
 
             [DebuggerNonUserCode]
-            internal bmp(NDRTCPeerConnection @this, RTCSessionDescription arg1)
+            internal NativeSetRemoteDescription(NDRTCPeerConnection @this, RTCSessionDescription arg1)
             {
                 this.@this = @this;
                 this.arg1 = arg1;
@@ -363,7 +363,7 @@ namespace WelsaRen
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilationMapping(SourceConstructFlags.Closure)]
         [SpecialName]
-        internal sealed class bja
+        internal sealed class NativeChannelStateChanged
         {
             public FSharpRef<NDRTCDataChannel> @this;
             /// <summary>
@@ -391,12 +391,12 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bjb : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class ReturnPooledArray : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public byte[] arr;
 
             [DebuggerNonUserCode]
-            internal bjb(byte[] arr)
+            internal ReturnPooledArray(byte[] arr)
             {
                 this.arr = arr;
             }
@@ -413,7 +413,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bjc : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
+        internal sealed class ReturnArrayAfterHandlerBind : FSharpFunc<AsyncActivation<Unit>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Unit> computation;
@@ -422,7 +422,7 @@ namespace WelsaRen
             public FSharpFunc<Unit, FSharpAsync<Unit>> binder;
 
             [DebuggerNonUserCode]
-            internal bjc(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
+            internal ReturnArrayAfterHandlerBind(FSharpAsync<Unit> computation, FSharpFunc<Unit, FSharpAsync<Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -439,14 +439,14 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bjd : FSharpFunc<Unit, FSharpAsync<Unit>>
+        internal sealed class HandlePooledBinaryMessage : FSharpFunc<Unit, FSharpAsync<Unit>>
         {
             public FSharpRef<NDRTCDataChannel> @this;
             public byte[] arr;
             public Memory<byte> mem;
 
             [DebuggerNonUserCode]
-            internal bjd(FSharpRef<NDRTCDataChannel> @this, byte[] arr, Memory<byte> mem)
+            internal HandlePooledBinaryMessage(FSharpRef<NDRTCDataChannel> @this, byte[] arr, Memory<byte> mem)
             {
                 this.@this = @this;
                 this.arr = arr;
@@ -461,8 +461,8 @@ namespace WelsaRen
             {
                 NDRTCDataChannel contents = this.@this.contents;
                 FSharpAsync<Unit> computation = IntrinsicFunctions.CheckThis<NDRTCDataChannel>(contents).OnBinaryMessage.Invoke(this.mem);
-                FSharpFunc<Unit, FSharpAsync<Unit>> binder = new bjb(this.arr);
-                return AsyncPrimitives.MakeAsync<Unit>(new bjc(computation, binder));
+                FSharpFunc<Unit, FSharpAsync<Unit>> binder = new ReturnPooledArray(this.arr);
+                return AsyncPrimitives.MakeAsync<Unit>(new ReturnArrayAfterHandlerBind(computation, binder));
             }
         }
 
@@ -470,7 +470,7 @@ namespace WelsaRen
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilationMapping(SourceConstructFlags.Closure)]
         [SpecialName]
-        internal sealed class bje
+        internal sealed class NativeChannelMessage
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public NDRTCDataChannel @this;
@@ -503,7 +503,7 @@ namespace WelsaRen
                         new ReadOnlySpan<byte>(ptr.ToPointer(), num2).CopyTo(mem.Span);
                         // The handler runs later on the thread pool, so mem must own its bytes by
                         // then and cannot point back at ptr.
-                        FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new bjd(this.this0, arr, mem));
+                        FSharpAsync<Unit> computation = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(new HandlePooledBinaryMessage(this.this0, arr, mem));
                         FSharpAsync.Start(computation, null);
                     }
                     else
@@ -526,7 +526,7 @@ namespace WelsaRen
         [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
         [CompilationMapping(SourceConstructFlags.Closure)]
         [SpecialName]
-        internal sealed class bjf
+        internal sealed class NativeBufferedAmountChanged
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public NDRTCDataChannel @this;
@@ -542,10 +542,10 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class bjg : FSharpFunc<ulong, FSharpOption<Unit>>
+        internal sealed class BufferLowEnough : FSharpFunc<ulong, FSharpOption<Unit>>
         {
             [DebuggerNonUserCode]
-            internal bjg()
+            internal BufferLowEnough()
             {
             }
 
@@ -566,11 +566,11 @@ namespace WelsaRen
                 return null;
             }
 
-            internal static readonly bjg dfv = new bjg();
+            internal static readonly BufferLowEnough Instance = new BufferLowEnough();
         }
 
         [Serializable]
-        internal sealed class bjh : FSharpFunc<Unit, Unit>
+        internal sealed class RaiseCurrentBufferLevel : FSharpFunc<Unit, Unit>
         {
             public NDRTCDataChannel @this;
             /// <summary>
