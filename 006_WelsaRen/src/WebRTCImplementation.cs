@@ -405,15 +405,15 @@ namespace WelsaRen
 
             internal WebRTCImplementation.MainCreator mainValue;
 
-            internal FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> dfq;
+            internal FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> connectionStateHandler;
 
-            internal FSharpFunc<WebRTC.RTCDataChannelBase, Microsoft.FSharp.Core.Unit> dfr;
+            internal FSharpFunc<WebRTC.RTCDataChannelBase, Microsoft.FSharp.Core.Unit> dataChannelHandler;
 
-            internal FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Microsoft.FSharp.Core.Unit> dfs;
+            internal FSharpFunc<WebRTC.RTCPeerConnectionIceEvent, Microsoft.FSharp.Core.Unit> iceCandidateHandler;
 
-            internal FSharpAsync<Microsoft.FSharp.Core.Unit> dft;
+            internal FSharpAsync<Microsoft.FSharp.Core.Unit> iceGathered;
 
-            internal int dfu;
+            internal int initState;
 
             /// <summary>
             /// A native peer connection; its callbacks reach the handlers set on the interface,
@@ -430,12 +430,12 @@ namespace WelsaRen
                 onDatachannel = new WebRTCImplementation.WebRTCNative.on_datachannel(new WebRTCImplementation.DataChannelCallback { connection = this, selfRef = @this }.Invoke);
                 pco = WebRTCImplementation.WebRTCNative.createPeerConnection("stun:" + Config.stunServers[0], onIceCandidate, onConnectionState, onDatachannel);
                 mainValue = WebRTCImplementation.MainCreator.NoMain;
-                dfq = WebRTCImplementation.UnitIdentity.Instance;
-                dfr = WebRTCImplementation.IgnoreDataChannel.Instance;
-                dfs = WebRTCImplementation.IgnoreIceEvent.Instance;
-                dft = WebRTCImplementation.cache(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(WebRTCImplementation.EmptyAsync.Instance));
+                connectionStateHandler = WebRTCImplementation.UnitIdentity.Instance;
+                dataChannelHandler = WebRTCImplementation.IgnoreDataChannel.Instance;
+                iceCandidateHandler = WebRTCImplementation.IgnoreIceEvent.Instance;
+                iceGathered = WebRTCImplementation.cache(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(WebRTCImplementation.EmptyAsync.Instance));
                 @this.contents = this;
-                Volatile.Write(ref dfu, 1);
+                Volatile.Write(ref initState, 1);
             }
 
             public WebRTCImplementation.MainCreator main

@@ -20,8 +20,8 @@ namespace WelsaRen
         {
             FSharpAsync<Unit> WebRTC.IRTCPeerConnection.AddIceCandidate(string candidate, string sdpMid, int sdpMLineIndex, FSharpOption<string> usernameFragment)
             {
-                // Every member first checks dfu and calls FailInit when dfu is below 1.
-                if (Volatile.Read(ref dfu) < 1)
+                // Every member first checks initState and calls FailInit when initState is below 1.
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
@@ -36,7 +36,7 @@ namespace WelsaRen
 
             FSharpAsync<RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateAnswer()
             {
-                if (Volatile.Read(ref dfu) < 1)
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
@@ -49,7 +49,7 @@ namespace WelsaRen
 
             FSharpAsync<WebRTC.RTCDataChannelBase> WebRTC.IRTCPeerConnection.CreateDataChannel(string label, bool ordered)
             {
-                if (Volatile.Read(ref dfu) < 1)
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
@@ -62,7 +62,7 @@ namespace WelsaRen
 
             FSharpAsync<RTCSessionDescription> WebRTC.IRTCPeerConnection.CreateOffer()
             {
-                if (Volatile.Read(ref dfu) < 1)
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
@@ -78,7 +78,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -86,12 +86,12 @@ namespace WelsaRen
                     {
                     }
 
-                    return dfq;
+                    return connectionStateHandler;
                 }
                 [System.Diagnostics.DebuggerNonUserCode]
                 set
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -99,7 +99,7 @@ namespace WelsaRen
                     {
                     }
 
-                    dfq = value;
+                    connectionStateHandler = value;
                 }
             }
 
@@ -108,7 +108,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -116,12 +116,12 @@ namespace WelsaRen
                     {
                     }
 
-                    return dfr;
+                    return dataChannelHandler;
                 }
                 [System.Diagnostics.DebuggerNonUserCode]
                 set
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -129,7 +129,7 @@ namespace WelsaRen
                     {
                     }
 
-                    dfr = value;
+                    dataChannelHandler = value;
                 }
             }
 
@@ -138,7 +138,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -146,12 +146,12 @@ namespace WelsaRen
                     {
                     }
 
-                    return dfs;
+                    return iceCandidateHandler;
                 }
                 [System.Diagnostics.DebuggerNonUserCode]
                 set
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -159,13 +159,13 @@ namespace WelsaRen
                     {
                     }
 
-                    dfs = value;
+                    iceCandidateHandler = value;
                 }
             }
 
             FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetLocalDescription(RTCSessionDescription arg1)
             {
-                if (Volatile.Read(ref dfu) < 1)
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
@@ -178,7 +178,7 @@ namespace WelsaRen
 
             FSharpAsync<Unit> WebRTC.IRTCPeerConnection.SetRemoteDescription(RTCSessionDescription arg1)
             {
-                if (Volatile.Read(ref dfu) < 1)
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
@@ -197,7 +197,7 @@ namespace WelsaRen
                 [System.Diagnostics.DebuggerNonUserCode]
                 get
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -205,7 +205,7 @@ namespace WelsaRen
                     {
                     }
 
-                    return dft;
+                    return iceGathered;
                 }
             }
 
@@ -216,7 +216,7 @@ namespace WelsaRen
             {
                 get
                 {
-                    if (Volatile.Read(ref dfu) < 1)
+                    if (Volatile.Read(ref initState) < 1)
                     {
                         IntrinsicFunctions.FailInit();
                     }
@@ -234,7 +234,7 @@ namespace WelsaRen
             /// </summary>
             void IDisposable.Dispose()
             {
-                if (Volatile.Read(ref dfu) < 1)
+                if (Volatile.Read(ref initState) < 1)
                 {
                     IntrinsicFunctions.FailInit();
                 }
