@@ -17,10 +17,10 @@ namespace WelsaRen
 {
     public static partial class WebRTCImplementation
     {
-        internal sealed partial class bmo : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>
+        internal sealed partial class NativeSetDescriptionBind : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>
         {
             [System.Diagnostics.DebuggerNonUserCode]
-            internal bmo(Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder)
+            internal NativeSetDescriptionBind(Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation, Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -36,7 +36,7 @@ namespace WelsaRen
             }
         }
 
-        internal sealed partial class bmo
+        internal sealed partial class NativeSetDescriptionBind
         {
             [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
             public Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> computation;
@@ -48,10 +48,10 @@ namespace WelsaRen
         /// Success placeholder until the real continuation is stored; it only logs.
         /// </summary>
         [Serializable]
-        internal sealed class bmh : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
+        internal sealed class PendingSuccess : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>
         {
             [System.Diagnostics.DebuggerNonUserCode]
-            internal bmh()
+            internal PendingSuccess()
             {
             }
 
@@ -61,17 +61,17 @@ namespace WelsaRen
                 return null;
             }
 
-            internal static readonly WebRTCImplementation.bmh dgv = new WebRTCImplementation.bmh();
+            internal static readonly WebRTCImplementation.PendingSuccess Instance = new WebRTCImplementation.PendingSuccess();
         }
 
         /// <summary>
         /// Failure placeholder until the real continuation is stored; it only logs.
         /// </summary>
         [Serializable]
-        internal sealed class bmi : Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>
+        internal sealed class PendingFailure : Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>
         {
             [System.Diagnostics.DebuggerNonUserCode]
-            internal bmi()
+            internal PendingFailure()
             {
             }
 
@@ -81,7 +81,7 @@ namespace WelsaRen
                 return null;
             }
 
-            internal static readonly WebRTCImplementation.bmi dgw = new WebRTCImplementation.bmi();
+            internal static readonly WebRTCImplementation.PendingFailure Instance = new WebRTCImplementation.PendingFailure();
         }
 
         /// <summary>
@@ -89,11 +89,11 @@ namespace WelsaRen
         /// </summary>
         [Serializable]
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-        internal sealed class bmj
+        internal sealed class NativeSetSdpSuccess
         {
             public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess;
 
-            internal bmj(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess)
+            internal NativeSetSdpSuccess(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess)
             {
                 this.onSuccess = onSuccess;
             }
@@ -109,11 +109,11 @@ namespace WelsaRen
         /// </summary>
         [Serializable]
         [Microsoft.FSharp.Core.CompilationMapping(Microsoft.FSharp.Core.SourceConstructFlags.Closure)]
-        internal sealed class bmk
+        internal sealed class NativeSetSdpFailure
         {
             public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure;
 
-            internal bmk(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure)
+            internal NativeSetSdpFailure(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure)
             {
                 this.onFailure = onFailure;
             }
@@ -129,7 +129,7 @@ namespace WelsaRen
         /// description (as an offer when its type is Offer).
         /// </summary>
         [Serializable]
-        internal sealed class bml : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.OperationCanceledException, Microsoft.FSharp.Core.Unit>>, Microsoft.FSharp.Core.Unit>
+        internal sealed class StartNativeSetDescription : Microsoft.FSharp.Core.FSharpFunc<System.Tuple<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Core.FSharpFunc<System.OperationCanceledException, Microsoft.FSharp.Core.Unit>>, Microsoft.FSharp.Core.Unit>
         {
             public WebRTCImplementation.NDRTCPeerConnection @this;
             public Shared.RTC.RTCSessionDescription arg1;
@@ -139,7 +139,7 @@ namespace WelsaRen
             public WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal bml(WebRTCImplementation.NDRTCPeerConnection @this, Shared.RTC.RTCSessionDescription arg1, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure, WebRTCImplementation.WebRTCNative.success_set_sdp successCallback, WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback)
+            internal StartNativeSetDescription(WebRTCImplementation.NDRTCPeerConnection @this, Shared.RTC.RTCSessionDescription arg1, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure, WebRTCImplementation.WebRTCNative.success_set_sdp successCallback, WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback)
             {
                 this.@this = @this;
                 this.arg1 = arg1;
@@ -163,7 +163,7 @@ namespace WelsaRen
         /// their handles.
         /// </summary>
         [Serializable]
-        internal sealed class bmn : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
+        internal sealed class ReleaseSetDescriptionCallbacks : Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>>
         {
             public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess;
             public Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure;
@@ -173,7 +173,7 @@ namespace WelsaRen
             public System.Runtime.InteropServices.GCHandle failureHandle;
 
             [System.Diagnostics.DebuggerNonUserCode]
-            internal bmn(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure, WebRTCImplementation.WebRTCNative.success_set_sdp successCallback, WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback, System.Runtime.InteropServices.GCHandle successHandle, System.Runtime.InteropServices.GCHandle failureHandle)
+            internal ReleaseSetDescriptionCallbacks(Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess, Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure, WebRTCImplementation.WebRTCNative.success_set_sdp successCallback, WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback, System.Runtime.InteropServices.GCHandle successHandle, System.Runtime.InteropServices.GCHandle failureHandle)
             {
                 this.onSuccess = onSuccess;
                 this.onFailure = onFailure;
@@ -217,15 +217,15 @@ namespace WelsaRen
                 // The success handler sits in a mutable ref cell, so the continuation captured
                 // later by FromContinuations can be written into it. The callback reads the cell
                 // when it fires, not when the delegate is built.
-                Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>>(WebRTCImplementation.bmh.dgv);
+                Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>> onSuccess = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit>>(WebRTCImplementation.PendingSuccess.Instance);
 
                 // The failure handler also lives in a ref cell for the same reason. It holds a
                 // placeholder until the real continuation is stored.
-                Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>>(WebRTCImplementation.bmi.dgw);
+                Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>> onFailure = new Microsoft.FSharp.Core.FSharpRef<Microsoft.FSharp.Core.FSharpFunc<System.Exception, Microsoft.FSharp.Core.Unit>>(WebRTCImplementation.PendingFailure.Instance);
 
-                WebRTCImplementation.WebRTCNative.success_set_sdp successCallback = new WebRTCImplementation.WebRTCNative.success_set_sdp(new WebRTCImplementation.bmj(onSuccess).Invoke);
+                WebRTCImplementation.WebRTCNative.success_set_sdp successCallback = new WebRTCImplementation.WebRTCNative.success_set_sdp(new WebRTCImplementation.NativeSetSdpSuccess(onSuccess).Invoke);
 
-                WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback = new WebRTCImplementation.WebRTCNative.failure_set_sdp(new WebRTCImplementation.bmk(onFailure).Invoke);
+                WebRTCImplementation.WebRTCNative.failure_set_sdp failureCallback = new WebRTCImplementation.WebRTCNative.failure_set_sdp(new WebRTCImplementation.NativeSetSdpFailure(onFailure).Invoke);
 
                 // Pinning the success delegate with a GCHandle keeps it from being collected while
                 // native code may still call it. Without this, a callback after a collection could
@@ -238,16 +238,16 @@ namespace WelsaRen
 
                 // FromContinuations does nothing until the async is started. Building it here does
                 // not call into native code yet.
-                Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> setDescription = Microsoft.FSharp.Control.FSharpAsync.FromContinuations<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.bml(this.@this, arg1, onSuccess, onFailure, successCallback, failureCallback));
+                Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> setDescription = Microsoft.FSharp.Control.FSharpAsync.FromContinuations<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.StartNativeSetDescription(this.@this, arg1, onSuccess, onFailure, successCallback, failureCallback));
 
                 // The release step gets the same refs, delegates and handles that the set step
                 // uses. This keeps them all reachable until release runs.
-                Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> release = new WebRTCImplementation.bmn(onSuccess, onFailure, successCallback, failureCallback, successHandle, failureHandle);
+                Microsoft.FSharp.Core.FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit>> release = new WebRTCImplementation.ReleaseSetDescriptionCallbacks(onSuccess, onFailure, successCallback, failureCallback, successHandle, failureHandle);
 
                 // Binding the two steps makes the release step run only after setDescription has
                 // completed. If release ran earlier, the handles would be freed while a native
                 // callback could still arrive.
-                return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.bmo(setDescription, release));
+                return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(new WebRTCImplementation.NativeSetDescriptionBind(setDescription, release));
             }
         }
 
