@@ -53,24 +53,24 @@ namespace WelsaRen
                         // The continuation receives the bool from the existence check and produces
                         // the optional metadata. It holds its own reference to coreClient and
                         // localPath, so the mapped path is fixed at this point.
-                        FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>> continuation = new auv(coreClient, localPath);
+                        FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>> continuation = new EntryMetadataAfterFolderCheck(coreClient, localPath);
                         // Running the check and the continuation as one async keeps the result
                         // lazy. Nothing past the mapping happens until the returned computation is
                         // started, and a fault in DirectoryExists surfaces through the async
                         // rather than being thrown here.
-                        return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new auw(exists, continuation));
+                        return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new FolderCheckBind(exists, continuation));
                     }
                     // A mapped entry without bit 0 gives None (null is the F# representation of
                     // None for options). It is still wrapped in an async so every branch has the
                     // same return shape.
                     FSharpOption<EntryMetadata> none = null;
-                    return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new aux(none));
+                    return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new ReturnUnflaggedEntry(none));
                 }
                 // An unknown path, where the mapper returns None, also completes with None rather
                 // than throwing. Callers must treat None as "no such entry" and cannot tell it
                 // apart from the unflagged case above.
                 FSharpOption<EntryMetadata> missing = null;
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new auy(missing));
+                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new ReturnMissingEntry(missing));
             }
         }
 

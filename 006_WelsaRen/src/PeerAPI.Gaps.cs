@@ -103,14 +103,14 @@ namespace WelsaRen
 
         /// <summary>Folder when the folder check found one, else the file's metadata, else None.</summary>
         [Serializable]
-        internal sealed class auv : FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>>
+        internal sealed class EntryMetadataAfterFolderCheck : FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>>
         {
             public ICoreClient<CoreModel, CoreMsg> coreClient;
 
             public string localPath;
 
             [DebuggerNonUserCode]
-            internal auv(ICoreClient<CoreModel, CoreMsg> coreClient, string localPath)
+            internal EntryMetadataAfterFolderCheck(ICoreClient<CoreModel, CoreMsg> coreClient, string localPath)
             {
                 this.coreClient = coreClient;
                 this.localPath = localPath;
@@ -132,7 +132,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class auw : FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>
+        internal sealed class FolderCheckBind : FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<bool> computation;
@@ -141,7 +141,7 @@ namespace WelsaRen
             public FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>> binder;
 
             [DebuggerNonUserCode]
-            internal auw(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>> binder)
+            internal FolderCheckBind(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<FSharpOption<EntryMetadata>>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -152,13 +152,13 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class aux : FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>
+        internal sealed class ReturnUnflaggedEntry : FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpOption<EntryMetadata> value;
 
             [DebuggerNonUserCode]
-            internal aux(FSharpOption<EntryMetadata> value)
+            internal ReturnUnflaggedEntry(FSharpOption<EntryMetadata> value)
             {
                 this.value = value;
             }
@@ -168,13 +168,13 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class auy : FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>
+        internal sealed class ReturnMissingEntry : FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpOption<EntryMetadata> value;
 
             [DebuggerNonUserCode]
-            internal auy(FSharpOption<EntryMetadata> value)
+            internal ReturnMissingEntry(FSharpOption<EntryMetadata> value)
             {
                 this.value = value;
             }
@@ -204,7 +204,7 @@ namespace WelsaRen
 
         /// <summary>A known share, fetched from the server: mapped again, then answered.</summary>
         [Serializable]
-        internal sealed class axl : FSharpFunc<Tuple<string, FSharpList<ShareMember>>, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>>
+        internal sealed class MapKnownShare : FSharpFunc<Tuple<string, FSharpList<ShareMember>>, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>>
         {
             public ICoreClient<CoreModel, CoreMsg> coreClient;
 
@@ -213,7 +213,7 @@ namespace WelsaRen
             public Guid shareId;
 
             [DebuggerNonUserCode]
-            internal axl(ICoreClient<CoreModel, CoreMsg> coreClient, string path, Guid shareId)
+            internal MapKnownShare(ICoreClient<CoreModel, CoreMsg> coreClient, string path, Guid shareId)
             {
                 this.coreClient = coreClient;
                 this.path = path;
@@ -225,7 +225,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class axm : FSharpFunc<AsyncActivation<Tuple<string, Guid, FSharpList<ShareMember>>>, AsyncReturn>
+        internal sealed class KnownShareBind : FSharpFunc<AsyncActivation<Tuple<string, Guid, FSharpList<ShareMember>>>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<Tuple<string, FSharpList<ShareMember>>> computation;
@@ -234,7 +234,7 @@ namespace WelsaRen
             public FSharpFunc<Tuple<string, FSharpList<ShareMember>>, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder;
 
             [DebuggerNonUserCode]
-            internal axm(FSharpAsync<Tuple<string, FSharpList<ShareMember>>> computation, FSharpFunc<Tuple<string, FSharpList<ShareMember>>, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder)
+            internal KnownShareBind(FSharpAsync<Tuple<string, FSharpList<ShareMember>>> computation, FSharpFunc<Tuple<string, FSharpList<ShareMember>>, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
@@ -249,7 +249,7 @@ namespace WelsaRen
         /// the server (named after the path, on this device), which is then mapped to the path.
         /// </summary>
         [Serializable]
-        internal sealed class ayb : FSharpFunc<bool, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>>
+        internal sealed class CreateShareForPath : FSharpFunc<bool, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>>
         {
             public ICoreClient<CoreModel, CoreMsg> coreClient;
 
@@ -258,7 +258,7 @@ namespace WelsaRen
             public string name;
 
             [DebuggerNonUserCode]
-            internal ayb(ICoreClient<CoreModel, CoreMsg> coreClient, string path, string name)
+            internal CreateShareForPath(ICoreClient<CoreModel, CoreMsg> coreClient, string path, string name)
             {
                 this.coreClient = coreClient;
                 this.path = path;
@@ -282,7 +282,7 @@ namespace WelsaRen
         }
 
         [Serializable]
-        internal sealed class ayc : FSharpFunc<AsyncActivation<Tuple<string, Guid, FSharpList<ShareMember>>>, AsyncReturn>
+        internal sealed class NewShareBind : FSharpFunc<AsyncActivation<Tuple<string, Guid, FSharpList<ShareMember>>>, AsyncReturn>
         {
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpAsync<bool> computation;
@@ -291,7 +291,7 @@ namespace WelsaRen
             public FSharpFunc<bool, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder;
 
             [DebuggerNonUserCode]
-            internal ayc(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder)
+            internal NewShareBind(FSharpAsync<bool> computation, FSharpFunc<bool, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder)
             {
                 this.computation = computation;
                 this.binder = binder;
