@@ -417,7 +417,7 @@ namespace WelsaRen {
     /// <returns>object type of IFileSystem</returns>
     [CompilationArgumentCounts(new int[] { 1, 1 })]
     public static Dependencies.IFileSystem createWrapperFS(string key, Dependencies.IFileSystem fs) {
-      return (Dependencies.IFileSystem)(new Dependencies.WrapperFileSystem(key, fs));
+      return new Dependencies.WrapperFileSystem(key, fs);
     }
 
     /// <summary>Adds a filesystem to the VFS</summary>
@@ -425,26 +425,26 @@ namespace WelsaRen {
     internal static bool VFSMount(Dependencies.VFS vfs, string mountTo, Dependencies.IFileSystem fs, bool hidden, int orderPriority, Shared.EntryMetadata metadata, Unit unitVar0) {
       // Mounting to an occupied key returns false and leaves the existing mount in place. The key
       // must match exactly.
-      if (((System.Collections.Generic.IDictionary<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>)vfs.mountDictionary).ContainsKey(mountTo)) {
+      if (vfs.mountDictionary.ContainsKey(mountTo)) {
         return false;
       }
       // Name and NativePath are read from fs once, at mount time. Later changes in fs are not
       // reflected in the stored info.
       Dependencies.MountedFileSystemInfo mountedFileSystemInfo =
         new Dependencies.MountedFileSystemInfo(fs.Name(), mountTo, fs.NativePath(), hidden, orderPriority, metadata);
-      ((System.Collections.Generic.IDictionary<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>)vfs.mountDictionary).Add(mountTo, new Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>(fs, mountedFileSystemInfo));
+      vfs.mountDictionary.Add(mountTo, new Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>(fs, mountedFileSystemInfo));
       return true;
     }
 
     /// <summary>Removes a filesystem from the VFS</summary>
     [DebuggerNonUserCode]
     internal static bool VFSUnmount(Dependencies.VFS vfs, string mount, Unit unitVar0) {
-      int count = ((System.Collections.Generic.ICollection<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>)vfs.mountDictionary).Count;
+      int count = vfs.mountDictionary.Count;
       System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>> keyValuePair;
       System.Collections.Generic.IDictionary<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>> dictionaries = vfs.mountDictionary;
       // The entries are copied to an array first, because removing from a dictionary while
       // enumerating it throws InvalidOperationException.
-      System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>[] tuples = SeqModule.ToArray<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>((System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>)dictionaries);
+      System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>[] tuples = SeqModule.ToArray<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>(dictionaries);
       if (tuples == null) {
         throw new ArgumentNullException("array");
       }
@@ -457,7 +457,7 @@ namespace WelsaRen {
         }
       }
       // The result is true only if at least one mount was removed.
-      return count > ((System.Collections.Generic.ICollection<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>)vfs.mountDictionary).Count;
+      return count > vfs.mountDictionary.Count;
     }
 
     /// <summary>Converts a VFS to a generic FSharpMap object to be used by scripts and CLI functions</summary>
@@ -466,7 +466,7 @@ namespace WelsaRen {
       System.Collections.Generic.IDictionary<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>> dictionaries = vfs.mountDictionary;
       // The map is an immutable snapshot, ordered by key. Mounts added or removed afterwards do
       // not change it.
-      return MapModule.OfSeq<string, Dependencies.MountedFileSystemInfo>(SeqModule.Map<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>, Tuple<string, Dependencies.MountedFileSystemInfo>>(Dependencies.MountInfoSelector.Instance, (System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>)dictionaries));
+      return MapModule.OfSeq<string, Dependencies.MountedFileSystemInfo>(SeqModule.Map<System.Collections.Generic.KeyValuePair<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>, Tuple<string, Dependencies.MountedFileSystemInfo>>(Dependencies.MountInfoSelector.Instance, dictionaries));
     }
 
     /// <summary>Searches for a mounted filesystem based off of a path</summary>

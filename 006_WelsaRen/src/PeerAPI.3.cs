@@ -58,19 +58,19 @@ namespace WelsaRen
                         // lazy. Nothing past the mapping happens until the returned computation is
                         // started, and a fault in DirectoryExists surfaces through the async
                         // rather than being thrown here.
-                        return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new FolderCheckBind(exists, continuation));
+                        return AsyncPrimitives.MakeAsync(new FolderCheckBind(exists, continuation));
                     }
                     // A mapped entry without bit 0 gives None (null is the F# representation of
                     // None for options). It is still wrapped in an async so every branch has the
                     // same return shape.
                     FSharpOption<EntryMetadata> none = null;
-                    return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new ReturnUnflaggedEntry(none));
+                    return AsyncPrimitives.MakeAsync(new ReturnUnflaggedEntry(none));
                 }
                 // An unknown path, where the mapper returns None, also completes with None rather
                 // than throwing. Callers must treat None as "no such entry" and cannot tell it
                 // apart from the unflagged case above.
                 FSharpOption<EntryMetadata> missing = null;
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<FSharpOption<EntryMetadata>>, AsyncReturn>)new ReturnMissingEntry(missing));
+                return AsyncPrimitives.MakeAsync(new ReturnMissingEntry(missing));
             }
         }
 
@@ -139,7 +139,7 @@ namespace WelsaRen
             {
                 // Builds a fresh async around the shared singleton on each call. The singleton
                 // holds no state, so sharing it between callers is harmless.
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)ReturnUnit1.Instance);
+                return AsyncPrimitives.MakeAsync(ReturnUnit1.Instance);
             }
 
             static DelayReturnUnit1()
@@ -206,7 +206,7 @@ namespace WelsaRen
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
                 // Returns a new async around the shared instance that completes with unit.
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)ReturnUnit2.Instance);
+                return AsyncPrimitives.MakeAsync(ReturnUnit2.Instance);
             }
 
             static DelayReturnUnit2()
@@ -275,7 +275,7 @@ namespace WelsaRen
             {
                 // Each call wraps the shared stateless instance in a new async that always yields
                 // true.
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<bool>, AsyncReturn>)ReturnTrue1.Instance);
+                return AsyncPrimitives.MakeAsync(ReturnTrue1.Instance);
             }
 
             static DelayReturnTrue1()
@@ -408,7 +408,7 @@ namespace WelsaRen
             public override FSharpAsync<bool> Invoke(Unit unitVar)
             {
                 // Each call returns a new async that always yields true.
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<bool>, AsyncReturn>)ReturnTrue2.Instance);
+                return AsyncPrimitives.MakeAsync(ReturnTrue2.Instance);
             }
 
             static DelayReturnTrue2()
@@ -520,7 +520,7 @@ namespace WelsaRen
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
                 // Returns a new async that finishes with unit and does nothing else.
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)ReturnUnit3.Instance);
+                return AsyncPrimitives.MakeAsync(ReturnUnit3.Instance);
             }
 
             static DelayReturnUnit3()
@@ -588,7 +588,7 @@ namespace WelsaRen
             public override FSharpAsync<Unit> Invoke(Unit unitVar)
             {
                 // Returns a new async that finishes with unit immediately.
-                return AsyncPrimitives.MakeAsync((FSharpFunc<AsyncActivation<Unit>, AsyncReturn>)ReturnUnit4.Instance);
+                return AsyncPrimitives.MakeAsync(ReturnUnit4.Instance);
             }
 
             static DelayReturnUnit4()

@@ -51,12 +51,12 @@ namespace WelsaRen
                             // a token is present whenever a shared path is resolved.
                             FSharpAsync<Tuple<string, FSharpList<ShareMember>>> tupledArg = API.GetShare.Invoke(new Tuple<string, Guid>(this.coreClient.Model.ddo.Value.Token, value));
                             FSharpFunc<Tuple<string, FSharpList<ShareMember>>, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder = new PeerAPI.MapKnownShare(this.coreClient, item2, value);
-                            return AsyncPrimitives.MakeAsync<Tuple<string, Guid, FSharpList<ShareMember>>>((FSharpFunc<AsyncActivation<Tuple<string, Guid, FSharpList<ShareMember>>>, AsyncReturn>)new PeerAPI.KnownShareBind(tupledArg, binder));
+                            return AsyncPrimitives.MakeAsync<Tuple<string, Guid, FSharpList<ShareMember>>>(new PeerAPI.KnownShareBind(tupledArg, binder));
                         }
                         string item3 = Config.nameFromPath(item2);
                         FSharpAsync<bool> tupledArg2 = this.coreClient.Model.dds.DirectoryExists(item2);
                         FSharpFunc<bool, FSharpAsync<Tuple<string, Guid, FSharpList<ShareMember>>>> binder2 = new PeerAPI.CreateShareForPath(this.coreClient, item2, item3);
-                        return AsyncPrimitives.MakeAsync<Tuple<string, Guid, FSharpList<ShareMember>>>((FSharpFunc<AsyncActivation<Tuple<string, Guid, FSharpList<ShareMember>>>, AsyncReturn>)new PeerAPI.NewShareBind(tupledArg2, binder2));
+                        return AsyncPrimitives.MakeAsync<Tuple<string, Guid, FSharpList<ShareMember>>>(new PeerAPI.NewShareBind(tupledArg2, binder2));
                     }
                     // Reached only when the permission bit is missing; the share lookups above
                     // always return before this.

@@ -52,7 +52,7 @@ namespace WelsaRen
             /// </summary>
             internal FSharpAsync<T[]> PrepareReadWrite<M, T>(M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, int alignTo)
             {
-                return DefaultAsyncBuilder.Delay<T[]>((FSharpFunc<Unit, FSharpAsync<T[]>>) new Streams.PrepareReadWriteBody<M, T>(this, buffer, op, alignTo));
+                return DefaultAsyncBuilder.Delay<T[]>(new Streams.PrepareReadWriteBody<M, T>(this, buffer, op, alignTo));
             }
 
             /// <summary>
@@ -61,12 +61,12 @@ namespace WelsaRen
             /// </summary>
             internal FSharpAsync<T[]> PrepareSlicedReadWrite<M, T>(FSharpFunc<M, FSharpFunc<int, FSharpFunc<int, M>>> slice, FSharpFunc<M, int> get_Length, M buffer, FSharpFunc<IStream, FSharpFunc<M, FSharpAsync<T>>> op, int alignTo)
             {
-                return DefaultAsyncBuilder.Delay<T[]>((FSharpFunc<Unit, FSharpAsync<T[]>>) new Streams.MapParallel<M, T>(slice, get_Length, this, buffer, op, alignTo));
+                return DefaultAsyncBuilder.Delay<T[]>(new Streams.MapParallel<M, T>(slice, get_Length, this, buffer, op, alignTo));
             }
 
             public override FSharpAsync<Unit> FlushAsync()
             {
-                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.FlushAll(this));
+                return DefaultAsyncBuilder.Delay<Unit>(new Streams.FlushAll(this));
             }
 
             public override long Length
@@ -79,7 +79,7 @@ namespace WelsaRen
 
             public override FSharpAsync<Unit> SetLengthAsync(long v)
             {
-                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.SetLength(this, v));
+                return DefaultAsyncBuilder.Delay<Unit>(new Streams.SetLength(this, v));
             }
 
             public override long Position
@@ -98,12 +98,12 @@ namespace WelsaRen
 
             public override FSharpAsync<int> ReadAsync(Memory<byte> buffer)
             {
-                return DefaultAsyncBuilder.Delay<int>((FSharpFunc<Unit, FSharpAsync<int>>) new Streams.ReadBuffer(this, buffer));
+                return DefaultAsyncBuilder.Delay<int>(new Streams.ReadBuffer(this, buffer));
             }
 
             public override FSharpAsync<Unit> WriteAsync(ReadOnlyMemory<byte> buffer)
             {
-                return DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.WriteAllPartsThenAdvance(this, buffer));
+                return DefaultAsyncBuilder.Delay<Unit>(new Streams.WriteAllPartsThenAdvance(this, buffer));
             }
 
             public override void Close()
@@ -225,7 +225,7 @@ namespace WelsaRen
                 {
                     long offset = ranges[index].Item1;
                     int count = ranges[index].Item2;
-                    reads[index] = DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) new Streams.ReadMissingRange(@this, buffer, offset, count));
+                    reads[index] = DefaultAsyncBuilder.Delay<Unit>(new Streams.ReadMissingRange(@this, buffer, offset, count));
                     index += 1;
                 }
                 // The reads are folded onto an empty starting computation, so they run one after
@@ -233,7 +233,7 @@ namespace WelsaRen
                 // after it never start.
                 fSharpAsync = ArrayModule.Fold<FSharpAsync<Unit>, FSharpAsync<Unit>>(
                     (FSharpFunc<FSharpAsync<Unit>, FSharpFunc<FSharpAsync<Unit>, FSharpAsync<Unit>>>) Streams.SequenceTasksFolder.Instance,
-                    DefaultAsyncBuilder.Delay<Unit>((FSharpFunc<Unit, FSharpAsync<Unit>>) Streams.ReturnZero.Instance),
+                    DefaultAsyncBuilder.Delay<Unit>(Streams.ReturnZero.Instance),
                     reads);
                 // The continuation gets the computed ranges as well as the originals, so the
                 // returned count can be worked out once every gap has been filled.
@@ -441,7 +441,7 @@ namespace WelsaRen
                 {
                     toRead = streamRead;
                 }
-                return DefaultAsyncBuilder.Delay<T>((FSharpFunc<Unit, FSharpAsync<T>>) new PartOperation<M, T>(buffer, op, lockedPosition, stream, start, toRead));
+                return DefaultAsyncBuilder.Delay<T>(new PartOperation<M, T>(buffer, op, lockedPosition, stream, start, toRead));
             }
         }
         

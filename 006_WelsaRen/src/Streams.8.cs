@@ -192,7 +192,7 @@ namespace WelsaRen
                         // added by SetLengthAsync, so they are left out.
                         tmpBuffer.Slice(0, tmpBuffer.Length - buffer.Length).CopyTo(this.Buffer.Slice(((int)this.position) + buffer.Length));
                         buffer.CopyTo(this.Buffer.Slice((int)this.position));
-                        this.position += ((long)(int)(long)(buffer.Length));
+                        this.position += buffer.Length;
                         return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
                     });
                     return ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(computation1, binder);

@@ -29,7 +29,7 @@ internal sealed class AfterSleep
   
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit _arg1) {
     // Wraps the immediate success so the sleep's continuation yields an async, as Bind requires.
-    return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>((FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>) WebRTC.bpc.Instance);
+    return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(WebRTC.bpc.Instance);
   }
   
   internal static readonly WebRTC.AfterSleep Instance = new WebRTC.AfterSleep();
@@ -210,7 +210,7 @@ internal sealed class AfterMessage
   }
   
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit _arg3) {
-    return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>((FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>) WebRTC.AfterMessageReturn.Instance);
+    return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(WebRTC.AfterMessageReturn.Instance);
   }
   
   internal static readonly WebRTC.AfterMessage Instance = new WebRTC.AfterMessage();
@@ -456,7 +456,7 @@ internal sealed class AfterSendString
   }
   
   public override Microsoft.FSharp.Control.FSharpAsync<Microsoft.FSharp.Core.Unit> Invoke(Microsoft.FSharp.Core.Unit _arg4) {
-    return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>((FSharpFunc<Microsoft.FSharp.Control.AsyncActivation<Microsoft.FSharp.Core.Unit>, Microsoft.FSharp.Control.AsyncReturn>) WebRTC.AfterSendReturn.Instance);
+    return Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<Microsoft.FSharp.Core.Unit>(WebRTC.AfterSendReturn.Instance);
   }
 
   internal static readonly WebRTC.AfterSendString Instance = new WebRTC.AfterSendString();

@@ -13,7 +13,7 @@ namespace WelsaRen {
       }
       public override global::Microsoft.FSharp.Control.FSharpAsync<string> Invoke(int _arg18) {
         global::System.Threading.CancellationToken cancellationToken = default;
-        ((global::System.IO.Stream)tempFile).Position = rLocation;
+        tempFile.Position = rLocation;
         global::Microsoft.FSharp.Control.FSharpAsync<global::Microsoft.FSharp.Core.Unit> write = global::Microsoft.FSharp.Control.FSharpAsync.AwaitTask(tempFile.WriteAsync(new global::System.ReadOnlyMemory<byte>(data, 0, _arg18), cancellationToken).AsTask());
         global::Microsoft.FSharp.Core.FSharpFunc<global::Microsoft.FSharp.Core.Unit, global::Microsoft.FSharp.Control.FSharpAsync<string>> afterWrite = new global::WelsaRen.CoreClient.qv(tempFile);
         return global::Microsoft.FSharp.Control.AsyncPrimitives.MakeAsync<string>(new global::WelsaRen.CoreClient.qw(write, afterWrite));
