@@ -11,10 +11,9 @@ using static WelsaRen.WebRTC;
 namespace WelsaRen
 {
     /// <summary>
-    /// Functions and closures the other PeerAPI files call and no file holds, written in their
-    /// shapes: the listing helpers of listEntries, the move of the path operations, the event
-    /// log, the steps of tryGetConnection (whose bodies are PeerAPI.5's closures), the entry
-    /// lookup and share closures, and the body of CreateStreamForEntry.
+    /// Helpers the other PeerAPI files call: the listing helpers of listEntries, the move of the
+    /// path operations, the event log, the steps of tryGetConnection (whose bodies are PeerAPI.5's
+    /// closures), the entry lookup and share closures, and the body of CreateStreamForEntry.
     /// </summary>
     public static partial class PeerAPI
     {
