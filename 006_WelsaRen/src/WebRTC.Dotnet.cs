@@ -153,7 +153,7 @@ namespace WelsaRen
             {
                 this.onSuccess.contents = tupledArg.Item1;
                 this.onFailure.contents = tupledArg.Item2;
-                WebRTCImplementation.WebRTCNative.setLocalDescription(this.@this.pco, this.arg1.Type.Tag == 0, this.arg1.SDP, this.successCallback, this.failureCallback);
+                WebRTCImplementation.WebRTCNative.setLocalDescription(this.@this.pco, this.arg1.Type.Tag == Shared.RTC.RTCSdpType.Tags.Offer, this.arg1.SDP, this.successCallback, this.failureCallback);
                 return null;
             }
         }

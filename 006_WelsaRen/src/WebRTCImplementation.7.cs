@@ -512,7 +512,7 @@ namespace WelsaRen
         return FSharpAsync.AwaitTask(this.@this.connection.setLocalDescription(new SIPSorcery.Net.RTCSessionDescriptionInit
         {
           sdp = this.arg1.SDP,
-          type = (this.arg1.Type.Tag == 0) ? SIPSorcery.Net.RTCSdpType.offer : SIPSorcery.Net.RTCSdpType.answer
+          type = (this.arg1.Type.Tag == Shared.RTC.RTCSdpType.Tags.Offer) ? SIPSorcery.Net.RTCSdpType.offer : SIPSorcery.Net.RTCSdpType.answer
         }));
       }
     }
@@ -541,7 +541,7 @@ namespace WelsaRen
         SIPSorcery.Net.RTCSessionDescriptionInit anon = new SIPSorcery.Net.RTCSessionDescriptionInit
         {
           sdp = _arg1.SDP,
-          type = (_arg1.Type.Tag == 0) ? SIPSorcery.Net.RTCSdpType.offer : SIPSorcery.Net.RTCSdpType.answer
+          type = (_arg1.Type.Tag == Shared.RTC.RTCSdpType.Tags.Offer) ? SIPSorcery.Net.RTCSdpType.offer : SIPSorcery.Net.RTCSdpType.answer
         };
 
         // The result of setRemoteDescription is checked here; a rejected description raises an
