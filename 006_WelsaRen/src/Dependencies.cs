@@ -474,8 +474,8 @@ namespace WelsaRen {
     /// <returns>None if no filesystem was found, Some(...) which is the mount key with its IFileSystem and info</returns>
     [DebuggerNonUserCode]
     internal static FSharpOption<Tuple<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>> VFSTryFindMount(Dependencies.VFS @this, string path, Unit unitVar0) {
-      Dependencies.MountEntryForKey dependency = new Dependencies.MountEntryForKey(@this);
-      Dependencies.PathUnderMountKey dependency1 = new Dependencies.PathUnderMountKey(path);
+      Dependencies.MountEntryForKey lookUp = new Dependencies.MountEntryForKey(@this);
+      Dependencies.PathUnderMountKey ownsPath = new Dependencies.PathUnderMountKey(path);
       System.Collections.Generic.ICollection<string> keys = @this.mountDictionary.Keys;
       System.Collections.Generic.IEnumerable<string> source = keys;
       if (source == null) {
@@ -484,7 +484,7 @@ namespace WelsaRen {
       // The mount keys are sorted first and the first key the predicate accepts wins. Because of
       // this, the result depends on the sort order, not on dictionary enumeration order. An empty
       // mount table yields None.
-      return OptionModule.Map<string, Tuple<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.LongestKeyFirst.Instance, source)));
+      return OptionModule.Map<string, Tuple<string, Tuple<Dependencies.IFileSystem, Dependencies.MountedFileSystemInfo>>>(lookUp, SeqModule.TryFind<string>(ownsPath, SeqModule.SortWith<string>(Dependencies.LongestKeyFirst.Instance, source)));
     }
 
     /// <summary>Searches for a mounted filesystem based off of a path</summary>
@@ -493,8 +493,8 @@ namespace WelsaRen {
     [DebuggerNonUserCode]
     internal static FSharpOption<Dependencies.IFileSystem> VFSTryFindFileSystem(Dependencies.VFS @this, string path, Unit unitVar0) {
       Dependencies.VFS fVFS = @this;
-      Dependencies.FileSystemForKey dependency = new Dependencies.FileSystemForKey(fVFS);
-      Dependencies.PathUnderMountKey dependency1 = new Dependencies.PathUnderMountKey(path);
+      Dependencies.FileSystemForKey lookUp = new Dependencies.FileSystemForKey(fVFS);
+      Dependencies.PathUnderMountKey ownsPath = new Dependencies.PathUnderMountKey(path);
       System.Collections.Generic.ICollection<string> keys = fVFS.mountDictionary.Keys;
       System.Collections.Generic.IEnumerable<string> source = keys;
       if (source == null) {
@@ -502,7 +502,7 @@ namespace WelsaRen {
       }
       // The search uses the same sort-then-first-match scheme as VFSTryFindMount, but only the
       // file system is returned.
-      return OptionModule.Map<string, Dependencies.IFileSystem>(dependency, SeqModule.TryFind<string>(dependency1, SeqModule.SortWith<string>(Dependencies.LongestKeyFirst.Instance, source)));
+      return OptionModule.Map<string, Dependencies.IFileSystem>(lookUp, SeqModule.TryFind<string>(ownsPath, SeqModule.SortWith<string>(Dependencies.LongestKeyFirst.Instance, source)));
     }
 
     /// <summary>Gets file metadata from a filesystem with a new file length</summary>
