@@ -61,8 +61,8 @@ namespace Pages.Login
         /// TypeOfLogin: the form shown; LoginEnabled: signing in (not registering), the second
         /// password box is off then; disableControls: the password box is off while an attempt
         /// runs; Launched: signed in, the email box and the button stay off; gka and gkb: the
-        /// server group and login type chosen; gke: an attempt is waiting for its answer, fwt
-        /// shows in place of the form.
+        /// server group and login type chosen; gke: an attempt is waiting for its answer,
+        /// SigningInPane shows in place of the form.
         /// </summary>
         [Serializable]
         [CompilationMapping(SourceConstructFlags.RecordType)]

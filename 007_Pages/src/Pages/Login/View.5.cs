@@ -23,17 +23,17 @@ namespace Pages.Login {
 
         public static Tuple<string, FSharpList<b>, FSharpList<c>, WidgetBuilder<a, IForm>> view<a, b, c>(Types.Model model, FSharpFunc<Types.Msg, a> msgMap) {
 
-            var isServerRadioCheck = fwq<Types.ConnectionGroup, a>(model, new ahm<a>(msgMap), model.gka);
+            var isServerRadioCheck = UnionRadioButtons<Types.ConnectionGroup, a>(model, new ConnectionGroupChosen<a>(msgMap), model.gka);
 
-            var isProductionRadioCheck = fwq<Types.LoginType, a>(model, new ahn<a>(msgMap), model.gkb);
+            var isProductionRadioCheck = UnionRadioButtons<Types.LoginType, a>(model, new LoginTypeChosen<a>(msgMap), model.gkb);
 
-            ScalarList outerScalars = ahp.fxi.Invoke(Eto.Forms.Orientation.Horizontal).Invoke(ScalarList.empty());
-            outerScalars = ahv.fxo.Invoke(Eto.Forms.VerticalAlignment.Stretch).Invoke(outerScalars);
+            ScalarList outerScalars = OuterOrientationSetter.Instance.Invoke(Eto.Forms.Orientation.Horizontal).Invoke(ScalarList.empty());
+            outerScalars = OuterVerticalAlignmentSetter.Instance.Invoke(Eto.Forms.VerticalAlignment.Stretch).Invoke(outerScalars);
             var outerStack = new CollectionBuilder<a, IStackLayout, IControl>(Fabulous.Eto.StackLayout.WidgetKey, outerScalars, Fabulous.Eto.StackLayout.Items);
 
-            ScalarList innerScalars = ahz.fxs.Invoke(Eto.Forms.Orientation.Vertical).Invoke(ScalarList.empty());
-            innerScalars = aib.fxu.Invoke(10).Invoke(innerScalars);
-            innerScalars = aid.fxw.Invoke(Eto.Forms.HorizontalAlignment.Left).Invoke(innerScalars);
+            ScalarList innerScalars = InnerOrientationSetter.Instance.Invoke(Eto.Forms.Orientation.Vertical).Invoke(ScalarList.empty());
+            innerScalars = InnerSpacingSetter.Instance.Invoke(10).Invoke(innerScalars);
+            innerScalars = InnerHorizontalAlignmentSetter.Instance.Invoke(Eto.Forms.HorizontalAlignment.Left).Invoke(innerScalars);
             var innerStack = new CollectionBuilder<a, IStackLayout, IControl>(Fabulous.Eto.StackLayout.WidgetKey, innerScalars, Fabulous.Eto.StackLayout.Items);
 
             float scaling = Helper.coreClient.Model.ddl.DeviceType is DeviceType.Android or DeviceType.IOS ? 1f : 1f;
@@ -48,13 +48,13 @@ namespace Pages.Login {
 
             // The builder's size truncates the float dimensions toward zero, so 398.7 wide becomes
             // 398.
-            var clock = Drawable<a>(paint: new ais<a>(model, msgMap, scaling, pushTop, clock_size, UI_SECTION_HEIGHT),
+            var clock = Drawable<a>(paint: new ClockPaintHandler<a>(model, msgMap, scaling, pushTop, clock_size, UI_SECTION_HEIGHT),
                                     size: new Size((int)clock_size.Width, (int)clock_size.Height));
 
             var clockContent = new Content<a>(MutStackArray1.T<Widget>.NewOne(StackLayoutItem<a>(clock).Compile()));
-            // When gke is set, the result of fwt replaces the credential form in the same slot
-            // below the clock.
-            Content<a> pane = model.gke ? fwt<a>(null) : BuildLoginView<a>(model, msgMap, null);
+            // When gke is set, the result of SigningInPane replaces the credential form in the same
+            // slot below the clock.
+            Content<a> pane = model.gke ? SigningInPane<a>(null) : BuildLoginView<a>(model, msgMap, null);
             var clockWidgets = clockContent.Widgets;
             // Clock widgets come first so the drawing stays above the pane; the local copy is
             // needed because combineMut takes its first argument by ref.
@@ -68,7 +68,7 @@ namespace Pages.Login {
             var form = new WidgetBuilder<a, IForm>(Fabulous.Eto.Form.WidgetKey,
                                                    new BuilderAttributes(ScalarList.empty(),
                                                                          FSharpValueOption<WidgetAttribute[]>.NewValueSome(new WidgetAttribute[] {
-                                                                             auj<a>.gjp.Invoke(WithItems(outerStack, content))
+                                                                             FormContentMapper<a>.Instance.Invoke(WithItems(outerStack, content))
                                                                          }),
                                                                          FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
 
@@ -99,7 +99,7 @@ namespace Pages.Login {
             return new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
                                                           new BuilderAttributes(ScalarList.empty(),
                                                                                 FSharpValueOption<WidgetAttribute[]>.NewValueSome(new WidgetAttribute[] {
-                                                                                    aja<a>.fyr.Invoke(o)
+                                                                                    DrawableItemContentMapper<a>.Instance.Invoke(o)
                                                                                 }),
                                                                                 FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
         }
@@ -109,7 +109,7 @@ namespace Pages.Login {
             return new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
                                                           new BuilderAttributes(ScalarList.empty(),
                                                                                 FSharpValueOption<WidgetAttribute[]>.NewValueSome(new WidgetAttribute[] {
-                                                                                    aty<a>.gje.Invoke(o)
+                                                                                    StackLayoutItemContentMapper<a>.Instance.Invoke(o)
                                                                                 }),
                                                                                 FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
         }

@@ -11,17 +11,18 @@ using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous
 namespace Pages.Login
 {
     // The closures of the Login page's view (View.cs ... View.5.cs): the handlers that turn the
-    // controls' events into the page's messages, the radio choice (fwq), the waiting pane (fwt),
-    // the clock's painting (ais), and for each optional argument of a widget the fallback (None
-    // adds nothing) and the setter (Some adds the attribute), the chooser of the given widget
-    // attributes and the mappers that make a child widget an attribute.
+    // controls' events into the page's messages, the radio choice (UnionRadioButtons), the
+    // waiting pane (SigningInPane), the clock's painting (ClockPaintHandler), and for each
+    // optional argument of a widget the fallback (None adds nothing) and the setter (Some adds the
+    // attribute), the chooser of the given widget attributes and the mappers that make a child
+    // widget an attribute.
     public static partial class View
     {
         /// <summary>
         /// One radio button per case of the union T, the one equal to current checked; checking
         /// one sends onCheck of its case.
         /// </summary>
-        internal static Content<a> fwq<T, a>(Types.Model model, FSharpFunc<T, a> onCheck, T current)
+        internal static Content<a> UnionRadioButtons<T, a>(Types.Model model, FSharpFunc<T, a> onCheck, T current)
         {
             UnionCaseInfo[] cases = FSharpType.GetUnionCases(typeof(T), null);
             var items = new Widget[cases.Length];
@@ -38,7 +39,7 @@ namespace Pages.Login
         }
 
         /// <summary>Shown in place of the form while a sign-in waits for its answer.</summary>
-        internal static Content<a> fwt<a>(Unit unitVar)
+        internal static Content<a> SigningInPane<a>(Unit unitVar)
         {
             var label = new WidgetBuilder<a, ILabel>(Fabulous.Eto.Label.WidgetKey, new ScalarAttribute(TextControl.Text.Key, "Signing in...", 0ul));
             return new Content<a>(WidgetArray.NewOne(new WidgetBuilder<a, IStackLayoutItem>(Fabulous.Eto.StackLayoutItem.WidgetKey,
@@ -61,11 +62,11 @@ namespace Pages.Login
         }
 
         /// <summary>The server group chosen.</summary>
-        internal sealed class ahm<a> : FSharpFunc<Types.ConnectionGroup, a>
+        internal sealed class ConnectionGroupChosen<a> : FSharpFunc<Types.ConnectionGroup, a>
         {
             public FSharpFunc<Types.Msg, a> msgMap;
 
-            internal ahm(FSharpFunc<Types.Msg, a> msgMap)
+            internal ConnectionGroupChosen(FSharpFunc<Types.Msg, a> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -74,11 +75,11 @@ namespace Pages.Login
         }
 
         /// <summary>The login type chosen.</summary>
-        internal sealed class ahn<a> : FSharpFunc<Types.LoginType, a>
+        internal sealed class LoginTypeChosen<a> : FSharpFunc<Types.LoginType, a>
         {
             public FSharpFunc<Types.Msg, a> msgMap;
 
-            internal ahn(FSharpFunc<Types.Msg, a> msgMap)
+            internal LoginTypeChosen(FSharpFunc<Types.Msg, a> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -168,7 +169,7 @@ namespace Pages.Login
         /// Paints the clock above the form: the time in the accent colour, pushTop lower on
         /// mobiles, and the date in the section below it. Sends no message.
         /// </summary>
-        internal sealed class ais<a> : OptimizedClosures.FSharpFunc<Eto.Forms.Drawable, Eto.Forms.PaintEventArgs, object>
+        internal sealed class ClockPaintHandler<a> : OptimizedClosures.FSharpFunc<Eto.Forms.Drawable, Eto.Forms.PaintEventArgs, object>
         {
             public Types.Model model;
             public FSharpFunc<Types.Msg, a> msgMap;
@@ -177,7 +178,7 @@ namespace Pages.Login
             public Eto.Drawing.SizeF clock_size;
             public float UI_SECTION_HEIGHT;
 
-            internal ais(Types.Model model, FSharpFunc<Types.Msg, a> msgMap, float scaling, float pushTop, Eto.Drawing.SizeF clock_size, float UI_SECTION_HEIGHT)
+            internal ClockPaintHandler(Types.Model model, FSharpFunc<Types.Msg, a> msgMap, float scaling, float pushTop, Eto.Drawing.SizeF clock_size, float UI_SECTION_HEIGHT)
             {
                 this.model = model;
                 this.msgMap = msgMap;
@@ -1545,88 +1546,88 @@ namespace Pages.Login
             public override WidgetAttribute Invoke(WidgetBuilder<msg, ILinkButton> builder) => Fabulous.Eto.StackLayoutItem.Control.WithValue(builder.Compile());
         }
 
-        internal sealed class ahp : FSharpFunc<Eto.Forms.Orientation, ScalarsFunc>
+        internal sealed class OuterOrientationSetter : FSharpFunc<Eto.Forms.Orientation, ScalarsFunc>
         {
-            internal static readonly ahp fxi = new ahp();
+            internal static readonly OuterOrientationSetter Instance = new OuterOrientationSetter();
 
-            internal ahp()
+            internal OuterOrientationSetter()
             {
             }
 
             public override ScalarsFunc Invoke(Eto.Forms.Orientation value) => new ScalarAdder(Fabulous.Eto.StackLayout.Orientation.WithValue(value));
         }
 
-        internal sealed class ahv : FSharpFunc<Eto.Forms.VerticalAlignment, ScalarsFunc>
+        internal sealed class OuterVerticalAlignmentSetter : FSharpFunc<Eto.Forms.VerticalAlignment, ScalarsFunc>
         {
-            internal static readonly ahv fxo = new ahv();
+            internal static readonly OuterVerticalAlignmentSetter Instance = new OuterVerticalAlignmentSetter();
 
-            internal ahv()
+            internal OuterVerticalAlignmentSetter()
             {
             }
 
             public override ScalarsFunc Invoke(Eto.Forms.VerticalAlignment value) => new ScalarAdder(Fabulous.Eto.StackLayout.VerticalContentAlignment.WithValue(value));
         }
 
-        internal sealed class ahz : FSharpFunc<Eto.Forms.Orientation, ScalarsFunc>
+        internal sealed class InnerOrientationSetter : FSharpFunc<Eto.Forms.Orientation, ScalarsFunc>
         {
-            internal static readonly ahz fxs = new ahz();
+            internal static readonly InnerOrientationSetter Instance = new InnerOrientationSetter();
 
-            internal ahz()
+            internal InnerOrientationSetter()
             {
             }
 
             public override ScalarsFunc Invoke(Eto.Forms.Orientation value) => new ScalarAdder(Fabulous.Eto.StackLayout.Orientation.WithValue(value));
         }
 
-        internal sealed class aib : FSharpFunc<int, ScalarsFunc>
+        internal sealed class InnerSpacingSetter : FSharpFunc<int, ScalarsFunc>
         {
-            internal static readonly aib fxu = new aib();
+            internal static readonly InnerSpacingSetter Instance = new InnerSpacingSetter();
 
-            internal aib()
+            internal InnerSpacingSetter()
             {
             }
 
             public override ScalarsFunc Invoke(int value) => new ScalarAdder(Fabulous.Eto.StackLayout.Spacing.WithValue(value));
         }
 
-        internal sealed class aid : FSharpFunc<Eto.Forms.HorizontalAlignment, ScalarsFunc>
+        internal sealed class InnerHorizontalAlignmentSetter : FSharpFunc<Eto.Forms.HorizontalAlignment, ScalarsFunc>
         {
-            internal static readonly aid fxw = new aid();
+            internal static readonly InnerHorizontalAlignmentSetter Instance = new InnerHorizontalAlignmentSetter();
 
-            internal aid()
+            internal InnerHorizontalAlignmentSetter()
             {
             }
 
             public override ScalarsFunc Invoke(Eto.Forms.HorizontalAlignment value) => new ScalarAdder(Fabulous.Eto.StackLayout.HorizontalContentAlignment.WithValue(value));
         }
 
-        internal sealed class auj<a> : FSharpFunc<WidgetBuilder<a, IStackLayout>, WidgetAttribute>
+        internal sealed class FormContentMapper<a> : FSharpFunc<WidgetBuilder<a, IStackLayout>, WidgetAttribute>
         {
-            internal static readonly auj<a> gjp = new auj<a>();
+            internal static readonly FormContentMapper<a> Instance = new FormContentMapper<a>();
 
-            internal auj()
+            internal FormContentMapper()
             {
             }
 
             public override WidgetAttribute Invoke(WidgetBuilder<a, IStackLayout> builder) => Fabulous.Eto.Panel.Content.WithValue(builder.Compile());
         }
 
-        internal sealed class aja<a> : FSharpFunc<WidgetBuilder<a, IDrawable>, WidgetAttribute>
+        internal sealed class DrawableItemContentMapper<a> : FSharpFunc<WidgetBuilder<a, IDrawable>, WidgetAttribute>
         {
-            internal static readonly aja<a> fyr = new aja<a>();
+            internal static readonly DrawableItemContentMapper<a> Instance = new DrawableItemContentMapper<a>();
 
-            internal aja()
+            internal DrawableItemContentMapper()
             {
             }
 
             public override WidgetAttribute Invoke(WidgetBuilder<a, IDrawable> builder) => Fabulous.Eto.StackLayoutItem.Control.WithValue(builder.Compile());
         }
 
-        internal sealed class aty<a> : FSharpFunc<WidgetBuilder<a, IStackLayout>, WidgetAttribute>
+        internal sealed class StackLayoutItemContentMapper<a> : FSharpFunc<WidgetBuilder<a, IStackLayout>, WidgetAttribute>
         {
-            internal static readonly aty<a> gje = new aty<a>();
+            internal static readonly StackLayoutItemContentMapper<a> Instance = new StackLayoutItemContentMapper<a>();
 
-            internal aty()
+            internal StackLayoutItemContentMapper()
             {
             }
 
