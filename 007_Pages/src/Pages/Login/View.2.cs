@@ -71,9 +71,9 @@ public static partial class View {
     // Confirmation password field
     Attrs passwordAttrs = Attrs.empty();
     passwordAttrs = ApplyOptional(NoPasswordTextAttr.Instance, PasswordTextAttr.Instance, FSharpOption<string>.None, passwordAttrs);
-    passwordAttrs = ApplyOptional(NoPasswordEnabledAttr.Instance, PasswordEnabledAttr.Instance, FSharpOption<bool>.None, passwordAttrs);
+    passwordAttrs = ApplyOptional(NoPasswordReadOnlyAttr.Instance, PasswordReadOnlyAttr.Instance, FSharpOption<bool>.None, passwordAttrs);
     passwordAttrs = ApplyOptional(NoPasswordMaxLengthAttr.Instance, PasswordMaxLengthAttr.Instance, FSharpOption<int>.None, passwordAttrs);
-    passwordAttrs = ApplyOptional(NoPasswordPaddingCharAttr.Instance, PasswordPaddingCharAttr.Instance, FSharpOption<char>.None, passwordAttrs);
+    passwordAttrs = ApplyOptional(NoPasswordCharAttr.Instance, PasswordCharAttr.Instance, FSharpOption<char>.None, passwordAttrs);
     var passwordBox = new WidgetBuilder<TMsg, IPasswordBox>(
       Fabulous.Eto.PasswordBox.WidgetKey,
       (passwordAttrs,
@@ -93,7 +93,7 @@ public static partial class View {
     // Event-carrying scalars keep their data in the boxed value, so the numeric slot is 0.
     passwordBox = AddAttribute(passwordBox, new ScalarAttribute(Fabulous.Eto.Control.EnabledWithEvent.Key, enabled, 0ul));
 
-    FSharpFunc<string, FSharpFunc<EventArgs, TMsg>> onTextChanged = new TextChangedDispatcher<TMsg>(msgMap);
+    FSharpFunc<string, FSharpFunc<EventArgs, TMsg>> onTextChanged = new PasswordConfirmChangedHandler<TMsg>(msgMap);
     // Value and handler travel together: the field shows PasswordConfirm, and every edit is passed
     // through msgMap as a page message.
     var text = new Fabulous.Eto.ValueEventData<string, EventArgs>(

@@ -47,7 +47,7 @@ namespace Pages.Login
             scalars = OptionModule.DefaultValue(SignUpHorizontalAlignFallback.Instance, OptionModule.Map(SignUpHorizontalAlignSetter.Instance, horizontalAlignment)).Invoke(Attrs.empty());
             scalars = OptionModule.DefaultValue(SignUpVerticalAlignFallback.Instance, OptionModule.Map(SignUpVerticalAlignSetter.Instance, verticalAlignment)).Invoke(scalars);
             WidgetBuilder<msg, IStackLayoutItem> item = new WidgetBuilder<msg, IStackLayoutItem>(itemKey, (
-                OptionModule.DefaultValue(SignUpEnabledFallback.Instance, OptionModule.Map(SignUpEnabledSetter.Instance, expand)).Invoke(scalars),
+                OptionModule.DefaultValue(SignUpExpandFallback.Instance, OptionModule.Map(SignUpExpandSetter.Instance, expand)).Invoke(scalars),
                 FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose(SignUpItemFilter.Instance, new FSharpOption<WidgetAttribute>[] { OptionModule.Map(SignUpItemContentMapper<msg>.Instance, content) })),
                 FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
             // Compile turns the row builder into a Widget, held as one-element content so it can
@@ -78,7 +78,7 @@ namespace Pages.Login
             scalars = OptionModule.DefaultValue(ForgotHorizontalAlignFallback.Instance, OptionModule.Map(ForgotHorizontalAlignSetter.Instance, horizontalAlignment)).Invoke(Attrs.empty());
             scalars = OptionModule.DefaultValue(ForgotVerticalAlignFallback.Instance, OptionModule.Map(ForgotVerticalAlignSetter.Instance, verticalAlignment)).Invoke(scalars);
             item = new WidgetBuilder<msg, IStackLayoutItem>(itemKey, (
-                OptionModule.DefaultValue(ForgotEnabledFallback.Instance, OptionModule.Map(ForgotEnabledSetter.Instance, expand)).Invoke(scalars),
+                OptionModule.DefaultValue(ForgotExpandFallback.Instance, OptionModule.Map(ForgotExpandSetter.Instance, expand)).Invoke(scalars),
                 FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose(ForgotItemFilter.Instance, new FSharpOption<WidgetAttribute>[] { OptionModule.Map(ForgotItemContentMapper<msg>.Instance, content) })),
                 FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
             Content<msg> _arg2 = new Content<msg>(MutStackArray1.T<Widget>.NewOne(item.Compile()));

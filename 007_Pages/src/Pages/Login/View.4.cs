@@ -34,7 +34,7 @@ namespace Pages.Login
             WidgetBuilder<a, ILabel> emailLabel = WithScalar(NewWidget<a, ILabel>(Fabulous.Eto.Label.WidgetKey), new ScalarAttribute(TextControl.Text.Key, "Email", 0ul));
             Content<a> content3 = StackItem(emailLabel);
 
-            FSharpFunc<string, FSharpFunc<EventArgs, a>> emailChanged = new TextChangedMapper<a>(msgMap);
+            FSharpFunc<string, FSharpFunc<EventArgs, a>> emailChanged = new EmailChangedHandler<a>(msgMap);
             WidgetBuilder<a, ITextBox> emailBox = NewWidget<a, ITextBox>(Fabulous.Eto.TextBox.WidgetKey);
             // The email box can only be edited until the app has launched. No value is pushed in,
             // so what the user types is not overwritten.
@@ -74,7 +74,7 @@ namespace Pages.Login
             Content<a> register = content2;
 
             bool notLaunched = !model.Launched;
-            FSharpFunc<Eto.Forms.Button, FSharpFunc<EventArgs, a>> signInClicked = new ButtonClickMapper<a>(msgMap);
+            FSharpFunc<Eto.Forms.Button, FSharpFunc<EventArgs, a>> signInClicked = new SignInClickHandler<a>(msgMap);
             WidgetBuilder<a, IButton> button1 = WithScalar(NewWidget<a, IButton>(Fabulous.Eto.Button.WidgetKey), new ScalarAttribute(TextControl.Text.Key, "Sign In", 0ul));
             button1 = WithScalar(button1, new ScalarAttribute(Fabulous.Eto.Button.Click.Key, BoxHandler(signInClicked), 0ul));
             button1 = WithScalar(button1, new ScalarAttribute(Control.BackgroundColor.Key, Helper.currentTheme.AccentColor, 0ul));

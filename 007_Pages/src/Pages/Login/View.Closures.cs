@@ -88,11 +88,11 @@ namespace Pages.Login
         }
 
         /// <summary>The email typed.</summary>
-        internal sealed class TextChangedMapper<a> : OptimizedClosures.FSharpFunc<string, EventArgs, a>
+        internal sealed class EmailChangedHandler<a> : OptimizedClosures.FSharpFunc<string, EventArgs, a>
         {
             public FSharpFunc<Types.Msg, a> msgMap;
 
-            internal TextChangedMapper(FSharpFunc<Types.Msg, a> msgMap)
+            internal EmailChangedHandler(FSharpFunc<Types.Msg, a> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -101,11 +101,11 @@ namespace Pages.Login
         }
 
         /// <summary>The password typed.</summary>
-        internal sealed class TextChangedHandler<TMsg> : OptimizedClosures.FSharpFunc<string, EventArgs, TMsg>
+        internal sealed class PasswordChangedHandler<TMsg> : OptimizedClosures.FSharpFunc<string, EventArgs, TMsg>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
 
-            internal TextChangedHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
+            internal PasswordChangedHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -114,11 +114,11 @@ namespace Pages.Login
         }
 
         /// <summary>The password typed again (Register).</summary>
-        internal sealed class TextChangedDispatcher<TMsg> : OptimizedClosures.FSharpFunc<string, EventArgs, TMsg>
+        internal sealed class PasswordConfirmChangedHandler<TMsg> : OptimizedClosures.FSharpFunc<string, EventArgs, TMsg>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
 
-            internal TextChangedDispatcher(FSharpFunc<Types.Msg, TMsg> msgMap)
+            internal PasswordConfirmChangedHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -127,11 +127,11 @@ namespace Pages.Login
         }
 
         /// <summary>Sign In clicked.</summary>
-        internal sealed class ButtonClickMapper<a> : OptimizedClosures.FSharpFunc<Eto.Forms.Button, EventArgs, a>
+        internal sealed class SignInClickHandler<a> : OptimizedClosures.FSharpFunc<Eto.Forms.Button, EventArgs, a>
         {
             public FSharpFunc<Types.Msg, a> msgMap;
 
-            internal ButtonClickMapper(FSharpFunc<Types.Msg, a> msgMap)
+            internal SignInClickHandler(FSharpFunc<Types.Msg, a> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -479,22 +479,22 @@ namespace Pages.Login
             public override ScalarsFunc Invoke(string value) => new ScalarAdder(Fabulous.Eto.TextControl.Text.WithValue(value));
         }
 
-        internal sealed class PasswordBoolDefaultFn : FSharpFunc<Scalars, Scalars>
+        internal sealed class PasswordReadOnlyDefaultFn : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly PasswordBoolDefaultFn Instance = new PasswordBoolDefaultFn();
+            internal static readonly PasswordReadOnlyDefaultFn Instance = new PasswordReadOnlyDefaultFn();
 
-            internal PasswordBoolDefaultFn()
+            internal PasswordReadOnlyDefaultFn()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class PasswordBoolMapFn : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class PasswordReadOnlyMapFn : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly PasswordBoolMapFn Instance = new PasswordBoolMapFn();
+            internal static readonly PasswordReadOnlyMapFn Instance = new PasswordReadOnlyMapFn();
 
-            internal PasswordBoolMapFn()
+            internal PasswordReadOnlyMapFn()
             {
             }
 
@@ -963,22 +963,22 @@ namespace Pages.Login
             public override ScalarsFunc Invoke(string value) => new ScalarAdder(Fabulous.Eto.TextControl.Text.WithValue(value));
         }
 
-        internal sealed class NoPasswordEnabledAttr : FSharpFunc<Scalars, Scalars>
+        internal sealed class NoPasswordReadOnlyAttr : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly NoPasswordEnabledAttr Instance = new NoPasswordEnabledAttr();
+            internal static readonly NoPasswordReadOnlyAttr Instance = new NoPasswordReadOnlyAttr();
 
-            internal NoPasswordEnabledAttr()
+            internal NoPasswordReadOnlyAttr()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class PasswordEnabledAttr : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class PasswordReadOnlyAttr : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly PasswordEnabledAttr Instance = new PasswordEnabledAttr();
+            internal static readonly PasswordReadOnlyAttr Instance = new PasswordReadOnlyAttr();
 
-            internal PasswordEnabledAttr()
+            internal PasswordReadOnlyAttr()
             {
             }
 
@@ -1007,22 +1007,22 @@ namespace Pages.Login
             public override ScalarsFunc Invoke(int value) => new ScalarAdder(Fabulous.Eto.PasswordBox.MaxLength.WithValue(value));
         }
 
-        internal sealed class NoPasswordPaddingCharAttr : FSharpFunc<Scalars, Scalars>
+        internal sealed class NoPasswordCharAttr : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly NoPasswordPaddingCharAttr Instance = new NoPasswordPaddingCharAttr();
+            internal static readonly NoPasswordCharAttr Instance = new NoPasswordCharAttr();
 
-            internal NoPasswordPaddingCharAttr()
+            internal NoPasswordCharAttr()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class PasswordPaddingCharAttr : FSharpFunc<char, ScalarsFunc>
+        internal sealed class PasswordCharAttr : FSharpFunc<char, ScalarsFunc>
         {
-            internal static readonly PasswordPaddingCharAttr Instance = new PasswordPaddingCharAttr();
+            internal static readonly PasswordCharAttr Instance = new PasswordCharAttr();
 
-            internal PasswordPaddingCharAttr()
+            internal PasswordCharAttr()
             {
             }
 
@@ -1315,22 +1315,22 @@ namespace Pages.Login
             public override ScalarsFunc Invoke(Eto.Forms.VerticalAlignment? value) => new ScalarAdder(Fabulous.Eto.StackLayoutItem.VerticalAlignment<object>().WithValue(value));
         }
 
-        internal sealed class SignUpEnabledFallback : FSharpFunc<Scalars, Scalars>
+        internal sealed class SignUpExpandFallback : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly SignUpEnabledFallback Instance = new SignUpEnabledFallback();
+            internal static readonly SignUpExpandFallback Instance = new SignUpExpandFallback();
 
-            internal SignUpEnabledFallback()
+            internal SignUpExpandFallback()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class SignUpEnabledSetter : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class SignUpExpandSetter : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly SignUpEnabledSetter Instance = new SignUpEnabledSetter();
+            internal static readonly SignUpExpandSetter Instance = new SignUpExpandSetter();
 
-            internal SignUpEnabledSetter()
+            internal SignUpExpandSetter()
             {
             }
 
@@ -1502,22 +1502,22 @@ namespace Pages.Login
             public override ScalarsFunc Invoke(Eto.Forms.VerticalAlignment? value) => new ScalarAdder(Fabulous.Eto.StackLayoutItem.VerticalAlignment<object>().WithValue(value));
         }
 
-        internal sealed class ForgotEnabledFallback : FSharpFunc<Scalars, Scalars>
+        internal sealed class ForgotExpandFallback : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly ForgotEnabledFallback Instance = new ForgotEnabledFallback();
+            internal static readonly ForgotExpandFallback Instance = new ForgotExpandFallback();
 
-            internal ForgotEnabledFallback()
+            internal ForgotExpandFallback()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class ForgotEnabledSetter : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class ForgotExpandSetter : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly ForgotEnabledSetter Instance = new ForgotEnabledSetter();
+            internal static readonly ForgotExpandSetter Instance = new ForgotExpandSetter();
 
-            internal ForgotEnabledSetter()
+            internal ForgotExpandSetter()
             {
             }
 

@@ -88,7 +88,7 @@ namespace Pages.Login
 
             // Password box
             FSharpOption<string> passwordText = null;
-            FSharpOption<bool> passwordFlag = null;
+            FSharpOption<bool> passwordReadOnly = null;
             FSharpOption<int> maxLength = null;
             FSharpOption<char> passwordChar = null;
             // Font and cursor are reassigned to None so the password box gets no font or cursor
@@ -98,7 +98,7 @@ namespace Pages.Login
 
             Attrs passwordAttrs = Attrs.empty();
             passwordAttrs = OptionModule.DefaultValue<AttrsFn>(PasswordTextDefaultFn.Instance, OptionModule.Map<string, AttrsFn>(PasswordTextMapFn.Instance, passwordText)).Invoke(passwordAttrs);
-            passwordAttrs = OptionModule.DefaultValue<AttrsFn>(PasswordBoolDefaultFn.Instance, OptionModule.Map<bool, AttrsFn>(PasswordBoolMapFn.Instance, passwordFlag)).Invoke(passwordAttrs);
+            passwordAttrs = OptionModule.DefaultValue<AttrsFn>(PasswordReadOnlyDefaultFn.Instance, OptionModule.Map<bool, AttrsFn>(PasswordReadOnlyMapFn.Instance, passwordReadOnly)).Invoke(passwordAttrs);
             passwordAttrs = OptionModule.DefaultValue<AttrsFn>(MaxLengthDefaultFn.Instance, OptionModule.Map<int, AttrsFn>(MaxLengthMapFn.Instance, maxLength)).Invoke(passwordAttrs);
             passwordAttrs = OptionModule.DefaultValue<AttrsFn>(PasswordCharDefaultFn.Instance, OptionModule.Map<char, AttrsFn>(PasswordCharMapFn.Instance, passwordChar)).Invoke(passwordAttrs);
 
@@ -135,7 +135,7 @@ namespace Pages.Login
             FSharpOption<string> textValue = null;
             // Every text change is turned into a TMsg through msgMap, so the parent's update
             // receives it.
-            FSharpFunc<string, FSharpFunc<EventArgs, TMsg>> textChanged = new TextChangedHandler<TMsg>(msgMap);
+            FSharpFunc<string, FSharpFunc<EventArgs, TMsg>> textChanged = new PasswordChangedHandler<TMsg>(msgMap);
             var onTextChanged = FSharpOption<FSharpFunc<string, FSharpFunc<EventArgs, TMsg>>>.Some(textChanged);
             var textData = new ValueEventData<string, EventArgs>(
                 textValue,
