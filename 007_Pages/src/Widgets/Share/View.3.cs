@@ -38,23 +38,23 @@ public static partial class View
         // shows up the next time this view is built.
         Image image = FSharpFunc<string, Shared.Icon>.InvokeFast<Image>(Helper.uiDependencies.jrx, Helper.currentTheme.jqd.ToHex(true), Shared.Icon.Link);
         FSharpOption<Image> some = FSharpOption<Image>.Some(image);
-        // some is always Some, so only the mapped branch is used. The eoe.jjs default is reached
-        // only when there is no image.
-        FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>> item9 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eoe.jjs, OptionModule.Map<Image, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eof.jjt, some));
+        // some is always Some, so only the mapped branch is used. The LinkImageDefault.Instance
+        // default is reached only when there is no image.
+        FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>> item9 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkImageDefault.Instance, OptionModule.Map<Image, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkImageSetter.Instance, some));
         // bx is None, so the cursor slot below maps to None.
         FSharpOption<WidgetBuilder<TMsg, ICursor>> bx = null;
         int wEY = global::Fabulous.Eto.ImageView.WidgetKey;
         StackAllocatedCollections.StackList.StackList<ScalarAttribute> item10 = StackAllocatedCollections.StackList.StackList<ScalarAttribute>.empty();
-        FSharpValueOption<WidgetAttribute[]> vSome = FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(View.eog.jju, new FSharpOption<WidgetAttribute>[]
+        FSharpValueOption<WidgetAttribute[]> vSome = FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(View.LinkImageAttributeFilter.Instance, new FSharpOption<WidgetAttribute>[]
         {
-            OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(View.eoh<TMsg>.jjv, bx)
+            OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(View.LinkImageCursorMapper<TMsg>.Instance, bx)
         }));
         WidgetBuilder<TMsg, IImageView> widget = new WidgetBuilder<TMsg, IImageView>(wEY, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(item9.Invoke(item10), vSome, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
         WidgetBuilder<TMsg, IImageView> item11 = widget;
         ScalarAttributeDefinitions.SimpleScalarAttributeDefinition<FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>>> mouseEnter = global::Fabulous.Eto.Control.MouseEnter;
         // The handler receives msgMap, the only route from this widget's Msg to the caller's TMsg.
         // The leave and down handlers below get the same mapping.
-        FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>> mouse = new View.eoi<TMsg>(msgMap);
+        FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>> mouse = new View.LinkIconMouseEnterHandler<TMsg>(msgMap);
         ScalarAttribute scalarAttribute = new ScalarAttribute(mouseEnter.Key, mouse, 0UL);
         ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>> valueTuple = item11.Attributes;
         FSharpValueOption<WidgetCollectionAttribute[]> item = valueTuple.Item3;
@@ -65,7 +65,7 @@ public static partial class View
         // collections.
         item7 = new WidgetBuilder<TMsg, IImageView>(item11.Key, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(StackAllocatedCollections.StackList.StackList<ScalarAttribute>.add(ref item10, scalarAttribute), item12, item));
         mouseEnter = global::Fabulous.Eto.Control.MouseLeave;
-        FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>> mouse2 = new View.eoj<TMsg>(msgMap);
+        FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>> mouse2 = new View.LinkIconMouseLeaveHandler<TMsg>(msgMap);
         scalarAttribute = new ScalarAttribute(mouseEnter.Key, mouse2, 0UL);
         // Each step reads Attributes from the builder made just before it. Reading an older
         // builder here would silently drop the handlers already added.
@@ -75,7 +75,7 @@ public static partial class View
         item10 = valueTuple.Item1;
         item6 = new WidgetBuilder<TMsg, IImageView>(item7.Key, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(StackAllocatedCollections.StackList.StackList<ScalarAttribute>.add(ref item10, scalarAttribute), item12, item));
         mouseEnter = global::Fabulous.Eto.Control.MouseDown;
-        FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>> mouse3 = new View.eok<TMsg>(msgMap);
+        FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>> mouse3 = new View.LinkIconMouseDownHandler<TMsg>(msgMap);
         scalarAttribute = new ScalarAttribute(mouseEnter.Key, mouse3, 0UL);
         valueTuple = item6.Attributes;
         item = valueTuple.Item3;
@@ -105,14 +105,14 @@ public static partial class View
         FSharpOption<bool> bY = null;
         int wEY2 = global::Fabulous.Eto.StackLayoutItem.WidgetKey;
         StackAllocatedCollections.StackList.StackList<ScalarAttribute> start = StackAllocatedCollections.StackList.StackList<ScalarAttribute>.empty();
-        StackAllocatedCollections.StackList.StackList<ScalarAttribute> item13 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eol.jjw, OptionModule.Map<HorizontalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eom.jjx, none)).Invoke(start);
-        item10 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eon.jjy, OptionModule.Map<VerticalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eoo.jjz, none2)).Invoke(item13);
+        StackAllocatedCollections.StackList.StackList<ScalarAttribute> item13 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemHorizontalAlignmentDefault.Instance, OptionModule.Map<HorizontalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemHorizontalAlignmentSetter.Instance, none)).Invoke(start);
+        item10 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemVerticalAlignmentDefault.Instance, OptionModule.Map<VerticalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemVerticalAlignmentSetter.Instance, none2)).Invoke(item13);
         // arg is always Some, so the image view is placed in the stack item's widget attributes.
-        item12 = FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(View.eor.jkc, new FSharpOption<WidgetAttribute>[]
+        item12 = FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(View.LinkItemAttributeFilter.Instance, new FSharpOption<WidgetAttribute>[]
         {
-            OptionModule.Map<WidgetBuilder<TMsg, IImageView>, WidgetAttribute>(View.eos<TMsg>.jkd, arg)
+            OptionModule.Map<WidgetBuilder<TMsg, IImageView>, WidgetAttribute>(View.LinkItemImageMapper<TMsg>.Instance, arg)
         }));
-        WidgetBuilder<TMsg, IStackLayoutItem> stackItem = new WidgetBuilder<TMsg, IStackLayoutItem>(wEY2, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eop.jka, OptionModule.Map<bool, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.eoq.jkb, bY)).Invoke(item10), item12, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+        WidgetBuilder<TMsg, IStackLayoutItem> stackItem = new WidgetBuilder<TMsg, IStackLayoutItem>(wEY2, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemExpandDefault.Instance, OptionModule.Map<bool, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemExpandSetter.Instance, bY)).Invoke(item10), item12, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
         // This sets horizontal centring on the stack item, not on the image, so the 35 by 35 icon
         // sits in the middle of its row.
         ScalarAttributeDefinitions.SimpleScalarAttributeDefinition<HorizontalAlignment?> horizontalAlignment = global::Fabulous.Eto.StackLayoutItem.HorizontalAlignment<object>();

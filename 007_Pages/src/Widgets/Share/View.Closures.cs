@@ -72,11 +72,11 @@ namespace Widgets.Share
         }
 
         /// <summary>The pointer over the link icon shows a hand; sends no message.</summary>
-        internal sealed class eoi<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
+        internal sealed class LinkIconMouseEnterHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
 
-            internal eoi(FSharpFunc<Types.Msg, TMsg> msgMap)
+            internal LinkIconMouseEnterHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -89,11 +89,11 @@ namespace Widgets.Share
         }
 
         /// <summary>The pointer leaving the link icon shows the arrow again; sends no message.</summary>
-        internal sealed class eoj<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
+        internal sealed class LinkIconMouseLeaveHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
 
-            internal eoj(FSharpFunc<Types.Msg, TMsg> msgMap)
+            internal LinkIconMouseLeaveHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -106,11 +106,11 @@ namespace Widgets.Share
         }
 
         /// <summary>The link icon pressed: the share's link is copied.</summary>
-        internal sealed class eok<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
+        internal sealed class LinkIconMouseDownHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.Control, Eto.Forms.MouseEventArgs, object>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
 
-            internal eok(FSharpFunc<Types.Msg, TMsg> msgMap)
+            internal LinkIconMouseDownHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -436,44 +436,44 @@ namespace Widgets.Share
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class eoe : FSharpFunc<Scalars, Scalars>
+        internal sealed class LinkImageDefault : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly eoe jjs = new eoe();
+            internal static readonly LinkImageDefault Instance = new LinkImageDefault();
 
-            internal eoe()
+            internal LinkImageDefault()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class eof : FSharpFunc<Eto.Drawing.Image, ScalarsFunc>
+        internal sealed class LinkImageSetter : FSharpFunc<Eto.Drawing.Image, ScalarsFunc>
         {
-            internal static readonly eof jjt = new eof();
+            internal static readonly LinkImageSetter Instance = new LinkImageSetter();
 
-            internal eof()
+            internal LinkImageSetter()
             {
             }
 
             public override ScalarsFunc Invoke(Eto.Drawing.Image value) => new ScalarAdder(Fabulous.Eto.ImageView.Image.WithValue(value));
         }
 
-        internal sealed class eog : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
+        internal sealed class LinkImageAttributeFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
         {
-            internal static readonly eog jju = new eog();
+            internal static readonly LinkImageAttributeFilter Instance = new LinkImageAttributeFilter();
 
-            internal eog()
+            internal LinkImageAttributeFilter()
             {
             }
 
             public override FSharpOption<WidgetAttribute> Invoke(FSharpOption<WidgetAttribute> attribute) => attribute;
         }
 
-        internal sealed class eoh<TMsg> : FSharpFunc<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>
+        internal sealed class LinkImageCursorMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>
         {
-            internal static readonly eoh<TMsg> jjv = new eoh<TMsg>();
+            internal static readonly LinkImageCursorMapper<TMsg> Instance = new LinkImageCursorMapper<TMsg>();
 
-            internal eoh()
+            internal LinkImageCursorMapper()
             {
             }
 
@@ -481,22 +481,22 @@ namespace Widgets.Share
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class eol : FSharpFunc<Scalars, Scalars>
+        internal sealed class LinkItemHorizontalAlignmentDefault : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly eol jjw = new eol();
+            internal static readonly LinkItemHorizontalAlignmentDefault Instance = new LinkItemHorizontalAlignmentDefault();
 
-            internal eol()
+            internal LinkItemHorizontalAlignmentDefault()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class eom : FSharpFunc<Eto.Forms.HorizontalAlignment?, ScalarsFunc>
+        internal sealed class LinkItemHorizontalAlignmentSetter : FSharpFunc<Eto.Forms.HorizontalAlignment?, ScalarsFunc>
         {
-            internal static readonly eom jjx = new eom();
+            internal static readonly LinkItemHorizontalAlignmentSetter Instance = new LinkItemHorizontalAlignmentSetter();
 
-            internal eom()
+            internal LinkItemHorizontalAlignmentSetter()
             {
             }
 
@@ -504,22 +504,22 @@ namespace Widgets.Share
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class eon : FSharpFunc<Scalars, Scalars>
+        internal sealed class LinkItemVerticalAlignmentDefault : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly eon jjy = new eon();
+            internal static readonly LinkItemVerticalAlignmentDefault Instance = new LinkItemVerticalAlignmentDefault();
 
-            internal eon()
+            internal LinkItemVerticalAlignmentDefault()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class eoo : FSharpFunc<Eto.Forms.VerticalAlignment?, ScalarsFunc>
+        internal sealed class LinkItemVerticalAlignmentSetter : FSharpFunc<Eto.Forms.VerticalAlignment?, ScalarsFunc>
         {
-            internal static readonly eoo jjz = new eoo();
+            internal static readonly LinkItemVerticalAlignmentSetter Instance = new LinkItemVerticalAlignmentSetter();
 
-            internal eoo()
+            internal LinkItemVerticalAlignmentSetter()
             {
             }
 
@@ -527,44 +527,44 @@ namespace Widgets.Share
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class eop : FSharpFunc<Scalars, Scalars>
+        internal sealed class LinkItemExpandDefault : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly eop jka = new eop();
+            internal static readonly LinkItemExpandDefault Instance = new LinkItemExpandDefault();
 
-            internal eop()
+            internal LinkItemExpandDefault()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class eoq : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class LinkItemExpandSetter : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly eoq jkb = new eoq();
+            internal static readonly LinkItemExpandSetter Instance = new LinkItemExpandSetter();
 
-            internal eoq()
+            internal LinkItemExpandSetter()
             {
             }
 
             public override ScalarsFunc Invoke(bool value) => new ScalarAdder(Fabulous.Eto.StackLayoutItem.Expand.WithValue(value));
         }
 
-        internal sealed class eor : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
+        internal sealed class LinkItemAttributeFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
         {
-            internal static readonly eor jkc = new eor();
+            internal static readonly LinkItemAttributeFilter Instance = new LinkItemAttributeFilter();
 
-            internal eor()
+            internal LinkItemAttributeFilter()
             {
             }
 
             public override FSharpOption<WidgetAttribute> Invoke(FSharpOption<WidgetAttribute> attribute) => attribute;
         }
 
-        internal sealed class eos<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IImageView>, WidgetAttribute>
+        internal sealed class LinkItemImageMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IImageView>, WidgetAttribute>
         {
-            internal static readonly eos<TMsg> jkd = new eos<TMsg>();
+            internal static readonly LinkItemImageMapper<TMsg> Instance = new LinkItemImageMapper<TMsg>();
 
-            internal eos()
+            internal LinkItemImageMapper()
             {
             }
 
