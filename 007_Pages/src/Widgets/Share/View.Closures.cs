@@ -209,22 +209,22 @@ namespace Widgets.Share
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class VisibilityDefault : FSharpFunc<Scalars, Scalars>
+        internal sealed class ShowBorderDefault : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly VisibilityDefault Instance = new VisibilityDefault();
+            internal static readonly ShowBorderDefault Instance = new ShowBorderDefault();
 
-            internal VisibilityDefault()
+            internal ShowBorderDefault()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class VisibilityMapper : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class ShowBorderMapper : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly VisibilityMapper Instance = new VisibilityMapper();
+            internal static readonly ShowBorderMapper Instance = new ShowBorderMapper();
 
-            internal VisibilityMapper()
+            internal ShowBorderMapper()
             {
             }
 
@@ -391,22 +391,22 @@ namespace Widgets.Share
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class StackVisibilityDefault : FSharpFunc<Scalars, Scalars>
+        internal sealed class ItemExpandDefault : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly StackVisibilityDefault Instance = new StackVisibilityDefault();
+            internal static readonly ItemExpandDefault Instance = new ItemExpandDefault();
 
-            internal StackVisibilityDefault()
+            internal ItemExpandDefault()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class StackVisibilityMapper : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class ItemExpandMapper : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly StackVisibilityMapper Instance = new StackVisibilityMapper();
+            internal static readonly ItemExpandMapper Instance = new ItemExpandMapper();
 
-            internal StackVisibilityMapper()
+            internal ItemExpandMapper()
             {
             }
 

@@ -24,7 +24,7 @@ namespace Widgets.Share
       // Every optional drop-down setting starts as None, so each one takes its default modifier
       // below.
       FSharpOption<Eto.Forms.IIndirectBinding<Eto.Drawing.Image>> imageBinding = FSharpOption<Eto.Forms.IIndirectBinding<Eto.Drawing.Image>>.None;
-      FSharpOption<bool> visible = FSharpOption<bool>.None;
+      FSharpOption<bool> showBorder = FSharpOption<bool>.None;
       FSharpOption<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<EventArgs, TMsg>>> changed = FSharpOption<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<EventArgs, TMsg>>>.None;
       FSharpOption<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<EventArgs, TMsg>>> selected = FSharpOption<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<EventArgs, TMsg>>>.None;
       FSharpOption<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<Eto.Forms.DropDownFormatEventArgs, TMsg>>> format = FSharpOption<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<Eto.Forms.DropDownFormatEventArgs, TMsg>>>.None;
@@ -37,7 +37,7 @@ namespace Widgets.Share
       // None. The result is applied to the list returned by the previous step, so the steps run in
       // a chain.
       scalars = OptionModule.DefaultValue<AttributesModifier>(EmptyStackDefault.Instance, OptionModule.Map<Eto.Forms.IIndirectBinding<Eto.Drawing.Image>, AttributesModifier>(ImageBindingMapper.Instance, imageBinding)).Invoke(scalars);
-      scalars = OptionModule.DefaultValue<AttributesModifier>(VisibilityDefault.Instance, OptionModule.Map<bool, AttributesModifier>(VisibilityMapper.Instance, visible)).Invoke(scalars);
+      scalars = OptionModule.DefaultValue<AttributesModifier>(ShowBorderDefault.Instance, OptionModule.Map<bool, AttributesModifier>(ShowBorderMapper.Instance, showBorder)).Invoke(scalars);
       scalars = OptionModule.DefaultValue<AttributesModifier>(ChangedHandlerDefault.Instance, OptionModule.Map<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<EventArgs, TMsg>>, AttributesModifier>(ChangedHandlerMapper<TMsg>.Instance, changed)).Invoke(scalars);
       scalars = OptionModule.DefaultValue<AttributesModifier>(SelectedHandlerDefault.Instance, OptionModule.Map<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<EventArgs, TMsg>>, AttributesModifier>(SelectedHandlerMapper<TMsg>.Instance, selected)).Invoke(scalars);
       scalars = OptionModule.DefaultValue<AttributesModifier>(FormatHandlerDefault.Instance, OptionModule.Map<FSharpFunc<Eto.Forms.DropDown, FSharpFunc<Eto.Forms.DropDownFormatEventArgs, TMsg>>, AttributesModifier>(FormatHandlerMapper<TMsg>.Instance, format)).Invoke(scalars);
@@ -79,13 +79,13 @@ namespace Widgets.Share
       FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.IDropDown>> control = FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.IDropDown>>.Some(dropDown);
       FSharpOption<Eto.Forms.HorizontalAlignment?> horizontalAlignment = FSharpOption<Eto.Forms.HorizontalAlignment?>.None;
       FSharpOption<Eto.Forms.VerticalAlignment?> verticalAlignment = FSharpOption<Eto.Forms.VerticalAlignment?>.None;
-      FSharpOption<bool> itemVisible = FSharpOption<bool>.None;
+      FSharpOption<bool> itemExpand = FSharpOption<bool>.None;
 
       int stackItemKey = Fabulous.Eto.StackLayoutItem.WidgetKey;
       ScalarAttributes itemScalars = ScalarAttributes.empty();
       itemScalars = OptionModule.DefaultValue<AttributesModifier>(HorizontalAlignmentDefault.Instance, OptionModule.Map<Eto.Forms.HorizontalAlignment?, AttributesModifier>(HorizontalAlignmentMapper.Instance, horizontalAlignment)).Invoke(itemScalars);
       itemScalars = OptionModule.DefaultValue<AttributesModifier>(VerticalAlignmentDefault.Instance, OptionModule.Map<Eto.Forms.VerticalAlignment?, AttributesModifier>(VerticalAlignmentMapper.Instance, verticalAlignment)).Invoke(itemScalars);
-      itemScalars = OptionModule.DefaultValue<AttributesModifier>(StackVisibilityDefault.Instance, OptionModule.Map<bool, AttributesModifier>(StackVisibilityMapper.Instance, itemVisible)).Invoke(itemScalars);
+      itemScalars = OptionModule.DefaultValue<AttributesModifier>(ItemExpandDefault.Instance, OptionModule.Map<bool, AttributesModifier>(ItemExpandMapper.Instance, itemExpand)).Invoke(itemScalars);
       // The drop-down is the stack item's only child widget. Because control is always Some here,
       // the filtered array keeps it.
       FSharpOption<WidgetAttribute>[] itemWidgets = new FSharpOption<WidgetAttribute>[]
