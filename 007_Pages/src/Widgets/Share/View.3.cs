@@ -41,15 +41,15 @@ public static partial class View
         // some is always Some, so only the mapped branch is used. The LinkImageDefault.Instance
         // default is reached only when there is no image.
         FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>> item9 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkImageDefault.Instance, OptionModule.Map<Image, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkImageSetter.Instance, some));
-        // bx is None, so the cursor slot below maps to None.
-        FSharpOption<WidgetBuilder<TMsg, ICursor>> bx = null;
-        int wEY = global::Fabulous.Eto.ImageView.WidgetKey;
+        // cursor is None, so the cursor slot below maps to None.
+        FSharpOption<WidgetBuilder<TMsg, ICursor>> cursor = null;
+        int imageViewKey = global::Fabulous.Eto.ImageView.WidgetKey;
         StackAllocatedCollections.StackList.StackList<ScalarAttribute> item10 = StackAllocatedCollections.StackList.StackList<ScalarAttribute>.empty();
         FSharpValueOption<WidgetAttribute[]> vSome = FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(View.LinkImageAttributeFilter.Instance, new FSharpOption<WidgetAttribute>[]
         {
-            OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(View.LinkImageCursorMapper<TMsg>.Instance, bx)
+            OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(View.LinkImageCursorMapper<TMsg>.Instance, cursor)
         }));
-        WidgetBuilder<TMsg, IImageView> widget = new WidgetBuilder<TMsg, IImageView>(wEY, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(item9.Invoke(item10), vSome, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+        WidgetBuilder<TMsg, IImageView> widget = new WidgetBuilder<TMsg, IImageView>(imageViewKey, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(item9.Invoke(item10), vSome, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
         WidgetBuilder<TMsg, IImageView> item11 = widget;
         ScalarAttributeDefinitions.SimpleScalarAttributeDefinition<FSharpFunc<Control, FSharpFunc<MouseEventArgs, object>>> mouseEnter = global::Fabulous.Eto.Control.MouseEnter;
         // The handler receives msgMap, the only route from this widget's Msg to the caller's TMsg.
@@ -100,19 +100,19 @@ public static partial class View
         FSharpOption<WidgetBuilder<TMsg, IImageView>> arg = FSharpOption<WidgetBuilder<TMsg, IImageView>>.Some(item3);
         // All three stack-item options are None, so each DefaultValue takes its fallback. Centring
         // is added later as an explicit attribute rather than through these options.
-        FSharpOption<HorizontalAlignment?> none = null;
-        FSharpOption<VerticalAlignment?> none2 = null;
-        FSharpOption<bool> bY = null;
-        int wEY2 = global::Fabulous.Eto.StackLayoutItem.WidgetKey;
+        FSharpOption<HorizontalAlignment?> itemHorizontalAlignment = null;
+        FSharpOption<VerticalAlignment?> itemVerticalAlignment = null;
+        FSharpOption<bool> itemExpand = null;
+        int stackItemKey = global::Fabulous.Eto.StackLayoutItem.WidgetKey;
         StackAllocatedCollections.StackList.StackList<ScalarAttribute> start = StackAllocatedCollections.StackList.StackList<ScalarAttribute>.empty();
-        StackAllocatedCollections.StackList.StackList<ScalarAttribute> item13 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemHorizontalAlignmentDefault.Instance, OptionModule.Map<HorizontalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemHorizontalAlignmentSetter.Instance, none)).Invoke(start);
-        item10 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemVerticalAlignmentDefault.Instance, OptionModule.Map<VerticalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemVerticalAlignmentSetter.Instance, none2)).Invoke(item13);
+        StackAllocatedCollections.StackList.StackList<ScalarAttribute> item13 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemHorizontalAlignmentDefault.Instance, OptionModule.Map<HorizontalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemHorizontalAlignmentSetter.Instance, itemHorizontalAlignment)).Invoke(start);
+        item10 = OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemVerticalAlignmentDefault.Instance, OptionModule.Map<VerticalAlignment?, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemVerticalAlignmentSetter.Instance, itemVerticalAlignment)).Invoke(item13);
         // arg is always Some, so the image view is placed in the stack item's widget attributes.
         item12 = FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(View.LinkItemAttributeFilter.Instance, new FSharpOption<WidgetAttribute>[]
         {
             OptionModule.Map<WidgetBuilder<TMsg, IImageView>, WidgetAttribute>(View.LinkItemImageMapper<TMsg>.Instance, arg)
         }));
-        WidgetBuilder<TMsg, IStackLayoutItem> stackItem = new WidgetBuilder<TMsg, IStackLayoutItem>(wEY2, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemExpandDefault.Instance, OptionModule.Map<bool, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemExpandSetter.Instance, bY)).Invoke(item10), item12, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
+        WidgetBuilder<TMsg, IStackLayoutItem> stackItem = new WidgetBuilder<TMsg, IStackLayoutItem>(stackItemKey, new ValueTuple<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, FSharpValueOption<WidgetAttribute[]>, FSharpValueOption<WidgetCollectionAttribute[]>>(OptionModule.DefaultValue<FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemExpandDefault.Instance, OptionModule.Map<bool, FSharpFunc<StackAllocatedCollections.StackList.StackList<ScalarAttribute>, StackAllocatedCollections.StackList.StackList<ScalarAttribute>>>(View.LinkItemExpandSetter.Instance, itemExpand)).Invoke(item10), item12, FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
         // This sets horizontal centring on the stack item, not on the image, so the 35 by 35 icon
         // sits in the middle of its row.
         ScalarAttributeDefinitions.SimpleScalarAttributeDefinition<HorizontalAlignment?> horizontalAlignment = global::Fabulous.Eto.StackLayoutItem.HorizontalAlignment<object>();

@@ -19,7 +19,7 @@ namespace Widgets.Share
     {
       // FindIndex throws KeyNotFoundException when no entry matches, so items must hold an entry
       // for the member's current share target. An empty list always throws.
-      int index1 = ListModule.FindIndex<Tuple<string, long>>(new ShareItemMatcher(shareMember), items);
+      int selectedIndex = ListModule.FindIndex<Tuple<string, long>>(new ShareItemMatcher(shareMember), items);
 
       // Every optional drop-down setting starts as None, so each one takes its default modifier
       // below.
@@ -65,11 +65,11 @@ namespace Widgets.Share
 
       // The handler captures the preselected index found above along with the member and the item
       // list. It is wrapped in Some so the mapping below always produces an event handler.
-      FSharpOption<FSharpFunc<int, FSharpFunc<EventArgs, TMsg>>> onSelectedIndexChanged = FSharpOption<FSharpFunc<int, FSharpFunc<EventArgs, TMsg>>>.Some(new SelectedIndexChangedHandler<TMsg>(msgMap, shareMember, items, index1));
-      // Some(index1) makes the matched entry the selected one. The mapper turns the TMsg-typed
-      // handler into one returning object, the form the event attribute stores.
+      FSharpOption<FSharpFunc<int, FSharpFunc<EventArgs, TMsg>>> onSelectedIndexChanged = FSharpOption<FSharpFunc<int, FSharpFunc<EventArgs, TMsg>>>.Some(new SelectedIndexChangedHandler<TMsg>(msgMap, shareMember, items, selectedIndex));
+      // Some(selectedIndex) makes the matched entry the selected one. The mapper turns the
+      // TMsg-typed handler into one returning object, the form the event attribute stores.
       Fabulous.Eto.ValueEventData<int, EventArgs> selectedIndexData = new Fabulous.Eto.ValueEventData<int, EventArgs>(
-        FSharpOption<int>.Some(index1),
+        FSharpOption<int>.Some(selectedIndex),
         OptionModule.Map<FSharpFunc<int, FSharpFunc<EventArgs, TMsg>>, FSharpFunc<int, FSharpFunc<EventArgs, object>>>(SelectedIndexMapper<TMsg>.Instance, onSelectedIndexChanged));
       attribute = new ScalarAttribute(Fabulous.Eto.ListControl.SelectedIndexWithEvent.Key, selectedIndexData, 0ul);
       attributes = dropDown.Attributes;
