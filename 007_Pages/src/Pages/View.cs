@@ -55,18 +55,18 @@ namespace Pages {
         FSharpOption<WidgetBuilder<TMsg, ICursor>> cursor = null;
 
         var webViewScalars = ScalarList.empty();
-        webViewScalars = ApplyScalar(SourceDefaults.hgu, SourceUpdater.hgv, FSharpOption<Uri>.Some(source), webViewScalars);
-        webViewScalars = ApplyScalar(IsEnabledDefaults.hgw, IsEnabledUpdater.hgx, isEnabled, webViewScalars);
-        webViewScalars = ApplyScalar(LoadedDefaults.hgy, LoadedUpdater<TMsg>.hgz, onLoaded, webViewScalars);
-        webViewScalars = ApplyScalar(LoadedSecondaryDefaults.hha, LoadedSecondaryUpdater<TMsg>.hhb, onLoadedSecondary, webViewScalars);
-        webViewScalars = ApplyScalar(LoadingDefaults.hhc, LoadingUpdater<TMsg>.hhd, onLoading, webViewScalars);
-        webViewScalars = ApplyScalar(NewWindowDefaults.hhe, NewWindowUpdater<TMsg>.hhf, onNewWindow, webViewScalars);
-        webViewScalars = ApplyScalar(TitleDefaults.hhg, TitleUpdater<TMsg>.hhh, onTitleChanged, webViewScalars);
+        webViewScalars = ApplyScalar(SourceDefaults.Instance, SourceUpdater.Instance, FSharpOption<Uri>.Some(source), webViewScalars);
+        webViewScalars = ApplyScalar(IsEnabledDefaults.Instance, IsEnabledUpdater.Instance, isEnabled, webViewScalars);
+        webViewScalars = ApplyScalar(LoadedDefaults.Instance, LoadedUpdater<TMsg>.Instance, onLoaded, webViewScalars);
+        webViewScalars = ApplyScalar(LoadedSecondaryDefaults.Instance, LoadedSecondaryUpdater<TMsg>.Instance, onLoadedSecondary, webViewScalars);
+        webViewScalars = ApplyScalar(LoadingDefaults.Instance, LoadingUpdater<TMsg>.Instance, onLoading, webViewScalars);
+        webViewScalars = ApplyScalar(NewWindowDefaults.Instance, NewWindowUpdater<TMsg>.Instance, onNewWindow, webViewScalars);
+        webViewScalars = ApplyScalar(TitleDefaults.Instance, TitleUpdater<TMsg>.Instance, onTitleChanged, webViewScalars);
         // Choose drops None entries, so with no cursor this is an empty array, still passed as
         // ValueSome.
         var webViewWidgets = ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(
-            ChooseFirstFilter.hhi,
-            new[] { OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(CursorMapper<TMsg>.hhj, cursor) });
+            ChooseFirstFilter.Instance,
+            new[] { OptionModule.Map<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>(CursorMapper<TMsg>.Instance, cursor) });
         var webView = new WidgetBuilder<TMsg, IWebView>(
             WebView.WidgetKey,
             (webViewScalars, FSharpValueOption<WidgetAttribute[]>.NewValueSome(webViewWidgets), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
@@ -74,11 +74,11 @@ namespace Pages {
         FSharpOption<bool?> appFlag = null;
         FSharpOption<bool?> bpsFlag = null;
         var controlScalars = ScalarList.empty();
-        controlScalars = ApplyScalar(AppDefaults.hhk, AppUpdater.hhl, appFlag, controlScalars);
-        controlScalars = ApplyScalar(BpsDefaults.hhm, BpsUpdater.hhn, bpsFlag, controlScalars);
+        controlScalars = ApplyScalar(AppDefaults.Instance, AppUpdater.Instance, appFlag, controlScalars);
+        controlScalars = ApplyScalar(BpsDefaults.Instance, BpsUpdater.Instance, bpsFlag, controlScalars);
         var controlWidgets = ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(
-            ChooseSecondFilter.hho,
-            new[] { OptionModule.Map<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>(CommandMapper<TMsg>.hhp, FSharpOption<WidgetBuilder<TMsg, IWebView>>.Some(webView)) });
+            ChooseSecondFilter.Instance,
+            new[] { OptionModule.Map<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>(CommandMapper<TMsg>.Instance, FSharpOption<WidgetBuilder<TMsg, IWebView>>.Some(webView)) });
         var control = new WidgetBuilder<TMsg, IDynamicControl>(
             DynamicControl.WidgetKey,
             (controlScalars, FSharpValueOption<WidgetAttribute[]>.NewValueSome(controlWidgets), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));

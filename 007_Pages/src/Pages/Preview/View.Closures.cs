@@ -136,7 +136,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class SourceDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly SourceDefaults hgu = new SourceDefaults();
+            internal static readonly SourceDefaults Instance = new SourceDefaults();
 
             internal SourceDefaults()
             {
@@ -147,7 +147,7 @@ namespace Pages.Preview
 
         internal sealed class SourceUpdater : FSharpFunc<Uri, ScalarsFunc>
         {
-            internal static readonly SourceUpdater hgv = new SourceUpdater();
+            internal static readonly SourceUpdater Instance = new SourceUpdater();
 
             internal SourceUpdater()
             {
@@ -159,7 +159,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class IsEnabledDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly IsEnabledDefaults hgw = new IsEnabledDefaults();
+            internal static readonly IsEnabledDefaults Instance = new IsEnabledDefaults();
 
             internal IsEnabledDefaults()
             {
@@ -170,7 +170,7 @@ namespace Pages.Preview
 
         internal sealed class IsEnabledUpdater : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly IsEnabledUpdater hgx = new IsEnabledUpdater();
+            internal static readonly IsEnabledUpdater Instance = new IsEnabledUpdater();
 
             internal IsEnabledUpdater()
             {
@@ -182,7 +182,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class LoadedDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly LoadedDefaults hgy = new LoadedDefaults();
+            internal static readonly LoadedDefaults Instance = new LoadedDefaults();
 
             internal LoadedDefaults()
             {
@@ -193,7 +193,7 @@ namespace Pages.Preview
 
         internal sealed class LoadedUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly LoadedUpdater<TMsg> hgz = new LoadedUpdater<TMsg>();
+            internal static readonly LoadedUpdater<TMsg> Instance = new LoadedUpdater<TMsg>();
 
             internal LoadedUpdater()
             {
@@ -205,7 +205,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class LoadedSecondaryDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly LoadedSecondaryDefaults hha = new LoadedSecondaryDefaults();
+            internal static readonly LoadedSecondaryDefaults Instance = new LoadedSecondaryDefaults();
 
             internal LoadedSecondaryDefaults()
             {
@@ -216,7 +216,7 @@ namespace Pages.Preview
 
         internal sealed class LoadedSecondaryUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly LoadedSecondaryUpdater<TMsg> hhb = new LoadedSecondaryUpdater<TMsg>();
+            internal static readonly LoadedSecondaryUpdater<TMsg> Instance = new LoadedSecondaryUpdater<TMsg>();
 
             internal LoadedSecondaryUpdater()
             {
@@ -228,7 +228,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class LoadingDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly LoadingDefaults hhc = new LoadingDefaults();
+            internal static readonly LoadingDefaults Instance = new LoadingDefaults();
 
             internal LoadingDefaults()
             {
@@ -239,7 +239,7 @@ namespace Pages.Preview
 
         internal sealed class LoadingUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadingEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly LoadingUpdater<TMsg> hhd = new LoadingUpdater<TMsg>();
+            internal static readonly LoadingUpdater<TMsg> Instance = new LoadingUpdater<TMsg>();
 
             internal LoadingUpdater()
             {
@@ -251,7 +251,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class NewWindowDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly NewWindowDefaults hhe = new NewWindowDefaults();
+            internal static readonly NewWindowDefaults Instance = new NewWindowDefaults();
 
             internal NewWindowDefaults()
             {
@@ -262,7 +262,7 @@ namespace Pages.Preview
 
         internal sealed class NewWindowUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewNewWindowEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly NewWindowUpdater<TMsg> hhf = new NewWindowUpdater<TMsg>();
+            internal static readonly NewWindowUpdater<TMsg> Instance = new NewWindowUpdater<TMsg>();
 
             internal NewWindowUpdater()
             {
@@ -274,7 +274,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class TitleDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly TitleDefaults hhg = new TitleDefaults();
+            internal static readonly TitleDefaults Instance = new TitleDefaults();
 
             internal TitleDefaults()
             {
@@ -285,7 +285,7 @@ namespace Pages.Preview
 
         internal sealed class TitleUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewTitleEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly TitleUpdater<TMsg> hhh = new TitleUpdater<TMsg>();
+            internal static readonly TitleUpdater<TMsg> Instance = new TitleUpdater<TMsg>();
 
             internal TitleUpdater()
             {
@@ -296,7 +296,7 @@ namespace Pages.Preview
 
         internal sealed class ChooseFirstFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
         {
-            internal static readonly ChooseFirstFilter hhi = new ChooseFirstFilter();
+            internal static readonly ChooseFirstFilter Instance = new ChooseFirstFilter();
 
             internal ChooseFirstFilter()
             {
@@ -307,7 +307,7 @@ namespace Pages.Preview
 
         internal sealed class CursorMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>
         {
-            internal static readonly CursorMapper<TMsg> hhj = new CursorMapper<TMsg>();
+            internal static readonly CursorMapper<TMsg> Instance = new CursorMapper<TMsg>();
 
             internal CursorMapper()
             {
@@ -319,7 +319,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class AppDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly AppDefaults hhk = new AppDefaults();
+            internal static readonly AppDefaults Instance = new AppDefaults();
 
             internal AppDefaults()
             {
@@ -330,7 +330,7 @@ namespace Pages.Preview
 
         internal sealed class AppUpdater : FSharpFunc<bool?, ScalarsFunc>
         {
-            internal static readonly AppUpdater hhl = new AppUpdater();
+            internal static readonly AppUpdater Instance = new AppUpdater();
 
             internal AppUpdater()
             {
@@ -342,7 +342,7 @@ namespace Pages.Preview
         /// <summary>None: the attribute is left unset.</summary>
         internal sealed class BpsDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly BpsDefaults hhm = new BpsDefaults();
+            internal static readonly BpsDefaults Instance = new BpsDefaults();
 
             internal BpsDefaults()
             {
@@ -353,7 +353,7 @@ namespace Pages.Preview
 
         internal sealed class BpsUpdater : FSharpFunc<bool?, ScalarsFunc>
         {
-            internal static readonly BpsUpdater hhn = new BpsUpdater();
+            internal static readonly BpsUpdater Instance = new BpsUpdater();
 
             internal BpsUpdater()
             {
@@ -364,7 +364,7 @@ namespace Pages.Preview
 
         internal sealed class ChooseSecondFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
         {
-            internal static readonly ChooseSecondFilter hho = new ChooseSecondFilter();
+            internal static readonly ChooseSecondFilter Instance = new ChooseSecondFilter();
 
             internal ChooseSecondFilter()
             {
@@ -375,7 +375,7 @@ namespace Pages.Preview
 
         internal sealed class CommandMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>
         {
-            internal static readonly CommandMapper<TMsg> hhp = new CommandMapper<TMsg>();
+            internal static readonly CommandMapper<TMsg> Instance = new CommandMapper<TMsg>();
 
             internal CommandMapper()
             {

@@ -85,7 +85,7 @@ namespace Pages.Settings
         /// <summary>Loads the drives and the download folder as Initialize does.</summary>
         private static Cmd Load() =>
             Fabulous.Cmd.ofAsyncMsg(FSharpAsync.FromContinuations<Msg>(new CommandRunner(Msg.NewShowErrorMessage("Something went wrong, please try again later"),
-                ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(AsyncMessageSource.hxb))));
+                ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(AsyncMessageSource.Instance))));
 
         internal sealed partial class CommandRunner
         {
@@ -219,13 +219,13 @@ namespace Pages.Settings
         }
 
         /// <summary>
-        /// hxb: the drives of this device (the mounted file systems of the stored drives) and the
+        /// Loads the drives of this device (the mounted file systems of the stored drives) and the
         /// download folder. The core mounts the drives on UpdateMYFS: it is asked to, and they are
         /// read once it did.
         /// </summary>
         internal sealed class AsyncMessageSource : FSharpFunc<Unit, FSharpAsync<Msg>>
         {
-            internal static readonly AsyncMessageSource hxb = new AsyncMessageSource();
+            internal static readonly AsyncMessageSource Instance = new AsyncMessageSource();
 
             internal AsyncMessageSource()
             {

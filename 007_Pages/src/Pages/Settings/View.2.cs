@@ -36,18 +36,18 @@ namespace Pages.Settings
             // Each step takes the list built so far and returns the extended one, so the order of
             // these steps is the order of the attributes.
             radioScalars = OptionModule.DefaultValue<ScalarTransform>(
-                TextAttributeTransform.ihy,
-                OptionModule.Map<string, ScalarTransform>(TextAttributeMapper.ihz, textOption)).Invoke(radioScalars);
+                TextAttributeTransform.Instance,
+                OptionModule.Map<string, ScalarTransform>(TextAttributeMapper.Instance, textOption)).Invoke(radioScalars);
             radioScalars = OptionModule.DefaultValue<ScalarTransform>(
-                RadioCheckedTransform.iia,
-                OptionModule.Map<FSharpFunc<global::Eto.Forms.RadioButton, FSharpFunc<EventArgs, TMsg>>, ScalarTransform>(RadioButtonMessageMapper<TMsg>.iib, onRadioEvent)).Invoke(radioScalars);
+                RadioCheckedTransform.Instance,
+                OptionModule.Map<FSharpFunc<global::Eto.Forms.RadioButton, FSharpFunc<EventArgs, TMsg>>, ScalarTransform>(RadioButtonMessageMapper<TMsg>.Instance, onRadioEvent)).Invoke(radioScalars);
 
             global::Fabulous.ScalarAttributeDefinitions.SimpleScalarAttributeDefinition<global::Fabulous.Eto.ValueEventData<bool, EventArgs>> checkedDefinition = global::Fabulous.Eto.RadioButton.CheckedWithEvent;
             // The checked value and its handler travel in one attribute, so a change to either is
             // seen as a change to that attribute.
             global::Fabulous.Eto.ValueEventData<bool, EventArgs> checkedData = new global::Fabulous.Eto.ValueEventData<bool, EventArgs>(
                 checkedOption,
-                OptionModule.Map<FSharpFunc<bool, FSharpFunc<EventArgs, TMsg>>, FSharpFunc<bool, FSharpFunc<EventArgs, object>>>(CheckedEventDataMapper<TMsg>.iic, onCheckedOption));
+                OptionModule.Map<FSharpFunc<bool, FSharpFunc<EventArgs, TMsg>>, FSharpFunc<bool, FSharpFunc<EventArgs, object>>>(CheckedEventDataMapper<TMsg>.Instance, onCheckedOption));
 
             global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IRadioButton> radioButton = new global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IRadioButton>(
                 radioButtonKey,
@@ -55,11 +55,11 @@ namespace Pages.Settings
                     ScalarList.@add(ref radioScalars, new global::Fabulous.ScalarAttribute(checkedDefinition.Key, checkedData, 0UL)),
                     WidgetAttributes.NewValueSome(
                         ArrayModule.Choose<FSharpOption<global::Fabulous.WidgetAttribute>, global::Fabulous.WidgetAttribute>(
-                            OptionalAttributeFilter.iid,
+                            OptionalAttributeFilter.Instance,
                             new FSharpOption<global::Fabulous.WidgetAttribute>[]
                             {
-                                OptionModule.Map<global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IFont>, global::Fabulous.WidgetAttribute>(FontWidgetMapper<TMsg>.iie, font),
-                                OptionModule.Map<global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.ICursor>, global::Fabulous.WidgetAttribute>(CursorWidgetMapper<TMsg>.iif, cursor)
+                                OptionModule.Map<global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IFont>, global::Fabulous.WidgetAttribute>(FontWidgetMapper<TMsg>.Instance, font),
+                                OptionModule.Map<global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.ICursor>, global::Fabulous.WidgetAttribute>(CursorWidgetMapper<TMsg>.Instance, cursor)
                             })),
                     WidgetCollections.ValueNone));
 
@@ -73,14 +73,14 @@ namespace Pages.Settings
             int stackLayoutItemKey = global::Fabulous.Eto.StackLayoutItem.WidgetKey;
             ScalarList itemScalars = ScalarList.empty();
             itemScalars = OptionModule.DefaultValue<ScalarTransform>(
-                HorizontalAlignmentTransform.iig,
-                OptionModule.Map<Nullable<global::Eto.Forms.HorizontalAlignment>, ScalarTransform>(HorizontalAlignmentMapper.iih, horizontalAlignment)).Invoke(itemScalars);
+                HorizontalAlignmentTransform.Instance,
+                OptionModule.Map<Nullable<global::Eto.Forms.HorizontalAlignment>, ScalarTransform>(HorizontalAlignmentMapper.Instance, horizontalAlignment)).Invoke(itemScalars);
             itemScalars = OptionModule.DefaultValue<ScalarTransform>(
-                VerticalAlignmentTransform.iii,
-                OptionModule.Map<Nullable<global::Eto.Forms.VerticalAlignment>, ScalarTransform>(VerticalAlignmentMapper.iij, verticalAlignment)).Invoke(itemScalars);
+                VerticalAlignmentTransform.Instance,
+                OptionModule.Map<Nullable<global::Eto.Forms.VerticalAlignment>, ScalarTransform>(VerticalAlignmentMapper.Instance, verticalAlignment)).Invoke(itemScalars);
             itemScalars = OptionModule.DefaultValue<ScalarTransform>(
-                ItemEnabledTransform.iik,
-                OptionModule.Map<bool, ScalarTransform>(CheckedAttributeMapper.iil, expand)).Invoke(itemScalars);
+                ItemEnabledTransform.Instance,
+                OptionModule.Map<bool, ScalarTransform>(CheckedAttributeMapper.Instance, expand)).Invoke(itemScalars);
 
             global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IStackLayoutItem> stackLayoutItem = new global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IStackLayoutItem>(
                 stackLayoutItemKey,
@@ -88,10 +88,10 @@ namespace Pages.Settings
                     itemScalars,
                     WidgetAttributes.NewValueSome(
                         ArrayModule.Choose<FSharpOption<global::Fabulous.WidgetAttribute>, global::Fabulous.WidgetAttribute>(
-                            OptionalAttributeChooser.iim,
+                            OptionalAttributeChooser.Instance,
                             new FSharpOption<global::Fabulous.WidgetAttribute>[]
                             {
-                                OptionModule.Map<global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IRadioButton>, global::Fabulous.WidgetAttribute>(ButtonWidgetMapper<TMsg>.iin, content)
+                                OptionModule.Map<global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IRadioButton>, global::Fabulous.WidgetAttribute>(ButtonWidgetMapper<TMsg>.Instance, content)
                             })),
                     WidgetCollections.ValueNone));
 

@@ -87,7 +87,7 @@ namespace Pages.Settings
         // BuildThemeButton: the radio button and its item.
         internal sealed class TextAttributeTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly TextAttributeTransform ihy = new TextAttributeTransform();
+            internal static readonly TextAttributeTransform Instance = new TextAttributeTransform();
 
             internal TextAttributeTransform()
             {
@@ -98,7 +98,7 @@ namespace Pages.Settings
 
         internal sealed class TextAttributeMapper : FSharpFunc<string, ScalarsFunc>
         {
-            internal static readonly TextAttributeMapper ihz = new TextAttributeMapper();
+            internal static readonly TextAttributeMapper Instance = new TextAttributeMapper();
 
             internal TextAttributeMapper()
             {
@@ -109,7 +109,7 @@ namespace Pages.Settings
 
         internal sealed class RadioCheckedTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly RadioCheckedTransform iia = new RadioCheckedTransform();
+            internal static readonly RadioCheckedTransform Instance = new RadioCheckedTransform();
 
             internal RadioCheckedTransform()
             {
@@ -121,7 +121,7 @@ namespace Pages.Settings
         /// <summary>The radio button's click handler as its Click attribute.</summary>
         internal sealed class RadioButtonMessageMapper<TMsg> : FSharpFunc<FSharpFunc<Forms.RadioButton, FSharpFunc<EventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly RadioButtonMessageMapper<TMsg> iib = new RadioButtonMessageMapper<TMsg>();
+            internal static readonly RadioButtonMessageMapper<TMsg> Instance = new RadioButtonMessageMapper<TMsg>();
 
             internal RadioButtonMessageMapper()
             {
@@ -134,7 +134,7 @@ namespace Pages.Settings
         /// <summary>The handler of the Checked change, giving its message as object.</summary>
         internal sealed class CheckedEventDataMapper<TMsg> : FSharpFunc<FSharpFunc<bool, FSharpFunc<EventArgs, TMsg>>, FSharpFunc<bool, FSharpFunc<EventArgs, object>>>
         {
-            internal static readonly CheckedEventDataMapper<TMsg> iic = new CheckedEventDataMapper<TMsg>();
+            internal static readonly CheckedEventDataMapper<TMsg> Instance = new CheckedEventDataMapper<TMsg>();
 
             internal CheckedEventDataMapper()
             {
@@ -146,7 +146,7 @@ namespace Pages.Settings
 
         internal sealed class OptionalAttributeFilter : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
         {
-            internal static readonly OptionalAttributeFilter iid = new OptionalAttributeFilter();
+            internal static readonly OptionalAttributeFilter Instance = new OptionalAttributeFilter();
 
             internal OptionalAttributeFilter()
             {
@@ -157,7 +157,7 @@ namespace Pages.Settings
 
         internal sealed class FontWidgetMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IFont>, WidgetAttribute>
         {
-            internal static readonly FontWidgetMapper<TMsg> iie = new FontWidgetMapper<TMsg>();
+            internal static readonly FontWidgetMapper<TMsg> Instance = new FontWidgetMapper<TMsg>();
 
             internal FontWidgetMapper()
             {
@@ -168,7 +168,7 @@ namespace Pages.Settings
 
         internal sealed class CursorWidgetMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, ICursor>, WidgetAttribute>
         {
-            internal static readonly CursorWidgetMapper<TMsg> iif = new CursorWidgetMapper<TMsg>();
+            internal static readonly CursorWidgetMapper<TMsg> Instance = new CursorWidgetMapper<TMsg>();
 
             internal CursorWidgetMapper()
             {
@@ -179,7 +179,7 @@ namespace Pages.Settings
 
         internal sealed class HorizontalAlignmentTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly HorizontalAlignmentTransform iig = new HorizontalAlignmentTransform();
+            internal static readonly HorizontalAlignmentTransform Instance = new HorizontalAlignmentTransform();
 
             internal HorizontalAlignmentTransform()
             {
@@ -190,7 +190,7 @@ namespace Pages.Settings
 
         internal sealed class HorizontalAlignmentMapper : FSharpFunc<Forms.HorizontalAlignment?, ScalarsFunc>
         {
-            internal static readonly HorizontalAlignmentMapper iih = new HorizontalAlignmentMapper();
+            internal static readonly HorizontalAlignmentMapper Instance = new HorizontalAlignmentMapper();
 
             internal HorizontalAlignmentMapper()
             {
@@ -201,7 +201,7 @@ namespace Pages.Settings
 
         internal sealed class VerticalAlignmentTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly VerticalAlignmentTransform iii = new VerticalAlignmentTransform();
+            internal static readonly VerticalAlignmentTransform Instance = new VerticalAlignmentTransform();
 
             internal VerticalAlignmentTransform()
             {
@@ -212,7 +212,7 @@ namespace Pages.Settings
 
         internal sealed class VerticalAlignmentMapper : FSharpFunc<Forms.VerticalAlignment?, ScalarsFunc>
         {
-            internal static readonly VerticalAlignmentMapper iij = new VerticalAlignmentMapper();
+            internal static readonly VerticalAlignmentMapper Instance = new VerticalAlignmentMapper();
 
             internal VerticalAlignmentMapper()
             {
@@ -223,7 +223,7 @@ namespace Pages.Settings
 
         internal sealed class ItemEnabledTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly ItemEnabledTransform iik = new ItemEnabledTransform();
+            internal static readonly ItemEnabledTransform Instance = new ItemEnabledTransform();
 
             internal ItemEnabledTransform()
             {
@@ -235,7 +235,7 @@ namespace Pages.Settings
         /// <summary>The item's expand flag.</summary>
         internal sealed class CheckedAttributeMapper : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly CheckedAttributeMapper iil = new CheckedAttributeMapper();
+            internal static readonly CheckedAttributeMapper Instance = new CheckedAttributeMapper();
 
             internal CheckedAttributeMapper()
             {
@@ -246,7 +246,7 @@ namespace Pages.Settings
 
         internal sealed class OptionalAttributeChooser : FSharpFunc<FSharpOption<WidgetAttribute>, FSharpOption<WidgetAttribute>>
         {
-            internal static readonly OptionalAttributeChooser iim = new OptionalAttributeChooser();
+            internal static readonly OptionalAttributeChooser Instance = new OptionalAttributeChooser();
 
             internal OptionalAttributeChooser()
             {
@@ -258,7 +258,7 @@ namespace Pages.Settings
         /// <summary>The radio button as the item's control.</summary>
         internal sealed class ButtonWidgetMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IRadioButton>, WidgetAttribute>
         {
-            internal static readonly ButtonWidgetMapper<TMsg> iin = new ButtonWidgetMapper<TMsg>();
+            internal static readonly ButtonWidgetMapper<TMsg> Instance = new ButtonWidgetMapper<TMsg>();
 
             internal ButtonWidgetMapper()
             {
