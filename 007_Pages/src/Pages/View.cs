@@ -46,9 +46,9 @@ namespace Pages {
 
         var source = new Uri(url);
         // Null is F# None here, so each of these attributes falls back to its defaults.
-        FSharpOption<bool> isEnabled = null;
-        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>> onLoaded = null;
-        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>> onLoadedSecondary = null;
+        FSharpOption<bool> contextMenuEnabled = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>> onNavigated = null;
+        FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>> onDocumentLoaded = null;
         FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadingEventArgs, TMsg>>> onLoading = null;
         FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewNewWindowEventArgs, TMsg>>> onNewWindow = null;
         FSharpOption<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewTitleEventArgs, TMsg>>> onTitleChanged = null;
@@ -56,9 +56,9 @@ namespace Pages {
 
         var webViewScalars = ScalarList.empty();
         webViewScalars = ApplyScalar(SourceDefaults.Instance, SourceUpdater.Instance, FSharpOption<Uri>.Some(source), webViewScalars);
-        webViewScalars = ApplyScalar(IsEnabledDefaults.Instance, IsEnabledUpdater.Instance, isEnabled, webViewScalars);
-        webViewScalars = ApplyScalar(LoadedDefaults.Instance, LoadedUpdater<TMsg>.Instance, onLoaded, webViewScalars);
-        webViewScalars = ApplyScalar(LoadedSecondaryDefaults.Instance, LoadedSecondaryUpdater<TMsg>.Instance, onLoadedSecondary, webViewScalars);
+        webViewScalars = ApplyScalar(ContextMenuDefaults.Instance, ContextMenuUpdater.Instance, contextMenuEnabled, webViewScalars);
+        webViewScalars = ApplyScalar(NavigatedDefaults.Instance, NavigatedUpdater<TMsg>.Instance, onNavigated, webViewScalars);
+        webViewScalars = ApplyScalar(DocumentLoadedDefaults.Instance, DocumentLoadedUpdater<TMsg>.Instance, onDocumentLoaded, webViewScalars);
         webViewScalars = ApplyScalar(LoadingDefaults.Instance, LoadingUpdater<TMsg>.Instance, onLoading, webViewScalars);
         webViewScalars = ApplyScalar(NewWindowDefaults.Instance, NewWindowUpdater<TMsg>.Instance, onNewWindow, webViewScalars);
         webViewScalars = ApplyScalar(TitleDefaults.Instance, TitleUpdater<TMsg>.Instance, onTitleChanged, webViewScalars);
@@ -71,14 +71,14 @@ namespace Pages {
             WebView.WidgetKey,
             (webViewScalars, FSharpValueOption<WidgetAttribute[]>.NewValueSome(webViewWidgets), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
 
-        FSharpOption<bool?> appFlag = null;
-        FSharpOption<bool?> bpsFlag = null;
+        FSharpOption<bool?> xScale = null;
+        FSharpOption<bool?> yScale = null;
         var controlScalars = ScalarList.empty();
-        controlScalars = ApplyScalar(AppDefaults.Instance, AppUpdater.Instance, appFlag, controlScalars);
-        controlScalars = ApplyScalar(BpsDefaults.Instance, BpsUpdater.Instance, bpsFlag, controlScalars);
+        controlScalars = ApplyScalar(XScaleDefaults.Instance, XScaleUpdater.Instance, xScale, controlScalars);
+        controlScalars = ApplyScalar(YScaleDefaults.Instance, YScaleUpdater.Instance, yScale, controlScalars);
         var controlWidgets = ArrayModule.Choose<FSharpOption<WidgetAttribute>, WidgetAttribute>(
             ChooseSecondFilter.Instance,
-            new[] { OptionModule.Map<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>(CommandMapper<TMsg>.Instance, FSharpOption<WidgetBuilder<TMsg, IWebView>>.Some(webView)) });
+            new[] { OptionModule.Map<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>(WebViewControlMapper<TMsg>.Instance, FSharpOption<WidgetBuilder<TMsg, IWebView>>.Some(webView)) });
         var control = new WidgetBuilder<TMsg, IDynamicControl>(
             DynamicControl.WidgetKey,
             (controlScalars, FSharpValueOption<WidgetAttribute[]>.NewValueSome(controlWidgets), FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));

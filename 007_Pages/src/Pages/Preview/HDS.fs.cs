@@ -72,7 +72,7 @@ namespace Pages.Preview
             menuItem = AddScalar(menuItem, new ScalarAttribute(Fabulous.Eto.MenuItem.Text.Key, "Open", 0UL));
             // The handler holds msgMap, so a click sends the page message mapped into the parent's
             // message type.
-            menuItem = AddScalar(menuItem, new ScalarAttribute(Fabulous.Eto.MenuItem.Click.Key, new ClickHandler<TMsg>(msgMap), 0UL));
+            menuItem = AddScalar(menuItem, new ScalarAttribute(Fabulous.Eto.MenuItem.Click.Key, new OpenMenuItemClickHandler<TMsg>(msgMap), 0UL));
 
             // The compiled item is wrapped as a single-widget Content.
             return new Content<TMsg>(WidgetArray.NewOne(menuItem.Compile()));

@@ -45,7 +45,7 @@ namespace Pages.Preview
             // and the button.
             if (Helper.coreClient.Model.ddl.CanOpenFile.Invoke(model.hoh))
             {
-                widgets = hdx<a>(msgMap, null);
+                widgets = BuildOpenButton<a>(msgMap, null);
             }
             else
             {

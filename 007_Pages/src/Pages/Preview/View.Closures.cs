@@ -11,17 +11,17 @@ using WidgetArray = Fabulous.StackAllocatedCollections.MutStackArray1.T<Fabulous
 namespace Pages.Preview
 {
     // The closures of the Preview page's view pieces (view, BuildOpenMenuItem, BuildFileWebView)
-    // and the fallback's open widgets (hdx): the handlers that turn the menu, tool bar and button
-    // clicks into the page's messages, and for each optional argument of a widget the fallback
-    // (None adds nothing) and the setter (Some adds the attribute), the chooser of the given
-    // widget attributes and the mappers that make a child widget an attribute.
+    // and the fallback's open widgets (BuildOpenButton): the handlers that turn the menu, tool
+    // bar and button clicks into the page's messages, and for each optional argument of a widget
+    // the fallback (None adds nothing) and the setter (Some adds the attribute), the chooser of
+    // the given widget attributes and the mappers that make a child widget an attribute.
     public static partial class View
     {
         /// <summary>
         /// What opens the file with the device's own program: an Open button, in a layout item
         /// like the fallback's other controls.
         /// </summary>
-        internal static Content<a> hdx<a>(FSharpFunc<Types.Msg, a> msgMap, Unit unitVar)
+        internal static Content<a> BuildOpenButton<a>(FSharpFunc<Types.Msg, a> msgMap, Unit unitVar)
         {
             var button = new WidgetBuilder<a, IButton>(Fabulous.Eto.Button.WidgetKey, Fabulous.Eto.TextControl.Text.WithValue("Open"))
                 .AddScalar(Fabulous.Eto.Button.Click.WithValue(new OpenButtonClickHandler<a>(msgMap)));
@@ -43,11 +43,11 @@ namespace Pages.Preview
         }
 
         /// <summary>File, Open clicked.</summary>
-        internal sealed class ClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.MenuItem, EventArgs, TMsg>
+        internal sealed class OpenMenuItemClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Eto.Forms.MenuItem, EventArgs, TMsg>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
 
-            internal ClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
+            internal OpenMenuItemClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap)
             {
                 this.msgMap = msgMap;
             }
@@ -157,22 +157,22 @@ namespace Pages.Preview
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class IsEnabledDefaults : FSharpFunc<Scalars, Scalars>
+        internal sealed class ContextMenuDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly IsEnabledDefaults Instance = new IsEnabledDefaults();
+            internal static readonly ContextMenuDefaults Instance = new ContextMenuDefaults();
 
-            internal IsEnabledDefaults()
+            internal ContextMenuDefaults()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class IsEnabledUpdater : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class ContextMenuUpdater : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly IsEnabledUpdater Instance = new IsEnabledUpdater();
+            internal static readonly ContextMenuUpdater Instance = new ContextMenuUpdater();
 
-            internal IsEnabledUpdater()
+            internal ContextMenuUpdater()
             {
             }
 
@@ -180,22 +180,22 @@ namespace Pages.Preview
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class LoadedDefaults : FSharpFunc<Scalars, Scalars>
+        internal sealed class NavigatedDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly LoadedDefaults Instance = new LoadedDefaults();
+            internal static readonly NavigatedDefaults Instance = new NavigatedDefaults();
 
-            internal LoadedDefaults()
+            internal NavigatedDefaults()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class LoadedUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
+        internal sealed class NavigatedUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly LoadedUpdater<TMsg> Instance = new LoadedUpdater<TMsg>();
+            internal static readonly NavigatedUpdater<TMsg> Instance = new NavigatedUpdater<TMsg>();
 
-            internal LoadedUpdater()
+            internal NavigatedUpdater()
             {
             }
 
@@ -203,22 +203,22 @@ namespace Pages.Preview
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class LoadedSecondaryDefaults : FSharpFunc<Scalars, Scalars>
+        internal sealed class DocumentLoadedDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly LoadedSecondaryDefaults Instance = new LoadedSecondaryDefaults();
+            internal static readonly DocumentLoadedDefaults Instance = new DocumentLoadedDefaults();
 
-            internal LoadedSecondaryDefaults()
+            internal DocumentLoadedDefaults()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class LoadedSecondaryUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
+        internal sealed class DocumentLoadedUpdater<TMsg> : FSharpFunc<FSharpFunc<Eto.Forms.WebView, FSharpFunc<Eto.Forms.WebViewLoadedEventArgs, TMsg>>, ScalarsFunc>
         {
-            internal static readonly LoadedSecondaryUpdater<TMsg> Instance = new LoadedSecondaryUpdater<TMsg>();
+            internal static readonly DocumentLoadedUpdater<TMsg> Instance = new DocumentLoadedUpdater<TMsg>();
 
-            internal LoadedSecondaryUpdater()
+            internal DocumentLoadedUpdater()
             {
             }
 
@@ -317,22 +317,22 @@ namespace Pages.Preview
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class AppDefaults : FSharpFunc<Scalars, Scalars>
+        internal sealed class XScaleDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly AppDefaults Instance = new AppDefaults();
+            internal static readonly XScaleDefaults Instance = new XScaleDefaults();
 
-            internal AppDefaults()
+            internal XScaleDefaults()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class AppUpdater : FSharpFunc<bool?, ScalarsFunc>
+        internal sealed class XScaleUpdater : FSharpFunc<bool?, ScalarsFunc>
         {
-            internal static readonly AppUpdater Instance = new AppUpdater();
+            internal static readonly XScaleUpdater Instance = new XScaleUpdater();
 
-            internal AppUpdater()
+            internal XScaleUpdater()
             {
             }
 
@@ -340,22 +340,22 @@ namespace Pages.Preview
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class BpsDefaults : FSharpFunc<Scalars, Scalars>
+        internal sealed class YScaleDefaults : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly BpsDefaults Instance = new BpsDefaults();
+            internal static readonly YScaleDefaults Instance = new YScaleDefaults();
 
-            internal BpsDefaults()
+            internal YScaleDefaults()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class BpsUpdater : FSharpFunc<bool?, ScalarsFunc>
+        internal sealed class YScaleUpdater : FSharpFunc<bool?, ScalarsFunc>
         {
-            internal static readonly BpsUpdater Instance = new BpsUpdater();
+            internal static readonly YScaleUpdater Instance = new YScaleUpdater();
 
-            internal BpsUpdater()
+            internal YScaleUpdater()
             {
             }
 
@@ -373,11 +373,11 @@ namespace Pages.Preview
             public override FSharpOption<WidgetAttribute> Invoke(FSharpOption<WidgetAttribute> attribute) => attribute;
         }
 
-        internal sealed class CommandMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>
+        internal sealed class WebViewControlMapper<TMsg> : FSharpFunc<WidgetBuilder<TMsg, IWebView>, WidgetAttribute>
         {
-            internal static readonly CommandMapper<TMsg> Instance = new CommandMapper<TMsg>();
+            internal static readonly WebViewControlMapper<TMsg> Instance = new WebViewControlMapper<TMsg>();
 
-            internal CommandMapper()
+            internal WebViewControlMapper()
             {
             }
 
