@@ -85,7 +85,7 @@ namespace Pages.Settings
         /// <summary>Loads the drives and the download folder as Initialize does.</summary>
         private static Cmd Load() =>
             Fabulous.Cmd.ofAsyncMsg(FSharpAsync.FromContinuations<Msg>(new CommandRunner(Msg.NewShowErrorMessage("Something went wrong, please try again later"),
-                ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(AsyncMessageSource.Instance))));
+                ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(LoadDrives.Instance))));
 
         internal sealed partial class CommandRunner
         {
@@ -223,11 +223,11 @@ namespace Pages.Settings
         /// download folder. The core mounts the drives on UpdateMYFS: it is asked to, and they are
         /// read once it did.
         /// </summary>
-        internal sealed class AsyncMessageSource : FSharpFunc<Unit, FSharpAsync<Msg>>
+        internal sealed class LoadDrives : FSharpFunc<Unit, FSharpAsync<Msg>>
         {
-            internal static readonly AsyncMessageSource Instance = new AsyncMessageSource();
+            internal static readonly LoadDrives Instance = new LoadDrives();
 
-            internal AsyncMessageSource()
+            internal LoadDrives()
             {
             }
 

@@ -52,7 +52,7 @@ public static partial class State
           str1, devSettingsChunkSize);
         Msg error = Msg.NewShowErrorMessage("Something went wrong, please try again later");
         // Delay defers the load until the command runs it, not while the model is built.
-        FSharpAsync<Msg> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(AsyncMessageSource.Instance);
+        FSharpAsync<Msg> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(LoadDrives.Instance);
         return new Tuple<Types.Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>(model,
           Cmd.ofAsyncMsg(FSharpAsync.FromContinuations<Msg>(
             new CommandRunner(error, fsharpAsync))));

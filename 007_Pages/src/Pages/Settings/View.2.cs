@@ -39,7 +39,7 @@ namespace Pages.Settings
                 TextAttributeTransform.Instance,
                 OptionModule.Map<string, ScalarTransform>(TextAttributeMapper.Instance, textOption)).Invoke(radioScalars);
             radioScalars = OptionModule.DefaultValue<ScalarTransform>(
-                RadioCheckedTransform.Instance,
+                RadioClickTransform.Instance,
                 OptionModule.Map<FSharpFunc<global::Eto.Forms.RadioButton, FSharpFunc<EventArgs, TMsg>>, ScalarTransform>(RadioButtonMessageMapper<TMsg>.Instance, onRadioEvent)).Invoke(radioScalars);
 
             global::Fabulous.ScalarAttributeDefinitions.SimpleScalarAttributeDefinition<global::Fabulous.Eto.ValueEventData<bool, EventArgs>> checkedDefinition = global::Fabulous.Eto.RadioButton.CheckedWithEvent;
@@ -79,8 +79,8 @@ namespace Pages.Settings
                 VerticalAlignmentTransform.Instance,
                 OptionModule.Map<Nullable<global::Eto.Forms.VerticalAlignment>, ScalarTransform>(VerticalAlignmentMapper.Instance, verticalAlignment)).Invoke(itemScalars);
             itemScalars = OptionModule.DefaultValue<ScalarTransform>(
-                ItemEnabledTransform.Instance,
-                OptionModule.Map<bool, ScalarTransform>(CheckedAttributeMapper.Instance, expand)).Invoke(itemScalars);
+                ExpandTransform.Instance,
+                OptionModule.Map<bool, ScalarTransform>(ExpandAttributeMapper.Instance, expand)).Invoke(itemScalars);
 
             global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IStackLayoutItem> stackLayoutItem = new global::Fabulous.WidgetBuilder<TMsg, global::Fabulous.Eto.IStackLayoutItem>(
                 stackLayoutItemKey,

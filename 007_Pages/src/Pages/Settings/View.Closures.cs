@@ -44,12 +44,12 @@ namespace Pages.Settings
         }
 
         /// <summary>A drive's "X" clicked: the drive is removed.</summary>
-        internal sealed class LinkClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Forms.LinkButton, EventArgs, TMsg>
+        internal sealed class RemoveDriveClickHandler<TMsg> : OptimizedClosures.FSharpFunc<Forms.LinkButton, EventArgs, TMsg>
         {
             public FSharpFunc<Types.Msg, TMsg> msgMap;
             public MountedFileSystemInfo drive;
 
-            internal LinkClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap, MountedFileSystemInfo drive)
+            internal RemoveDriveClickHandler(FSharpFunc<Types.Msg, TMsg> msgMap, MountedFileSystemInfo drive)
             {
                 this.msgMap = msgMap;
                 this.drive = drive;
@@ -107,11 +107,11 @@ namespace Pages.Settings
             public override ScalarsFunc Invoke(string value) => new ScalarAdder(Fabulous.Eto.TextControl.Text.WithValue(value));
         }
 
-        internal sealed class RadioCheckedTransform : FSharpFunc<Scalars, Scalars>
+        internal sealed class RadioClickTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly RadioCheckedTransform Instance = new RadioCheckedTransform();
+            internal static readonly RadioClickTransform Instance = new RadioClickTransform();
 
-            internal RadioCheckedTransform()
+            internal RadioClickTransform()
             {
             }
 
@@ -221,11 +221,11 @@ namespace Pages.Settings
             public override ScalarsFunc Invoke(Forms.VerticalAlignment? value) => new ScalarAdder(Fabulous.Eto.StackLayoutItem.VerticalAlignment<object>().WithValue(value));
         }
 
-        internal sealed class ItemEnabledTransform : FSharpFunc<Scalars, Scalars>
+        internal sealed class ExpandTransform : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly ItemEnabledTransform Instance = new ItemEnabledTransform();
+            internal static readonly ExpandTransform Instance = new ExpandTransform();
 
-            internal ItemEnabledTransform()
+            internal ExpandTransform()
             {
             }
 
@@ -233,11 +233,11 @@ namespace Pages.Settings
         }
 
         /// <summary>The item's expand flag.</summary>
-        internal sealed class CheckedAttributeMapper : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class ExpandAttributeMapper : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly CheckedAttributeMapper Instance = new CheckedAttributeMapper();
+            internal static readonly ExpandAttributeMapper Instance = new ExpandAttributeMapper();
 
-            internal CheckedAttributeMapper()
+            internal ExpandAttributeMapper()
             {
             }
 
@@ -729,7 +729,7 @@ namespace Pages.Settings
 
             public override FSharpOption<WidgetAttribute> Invoke(FSharpOption<WidgetAttribute> attribute) => attribute;
         }
-        // BuildPageContent: the drive row, its path label, its "X" link and their items.
+        // BuildDriveRow: the drive row, its path label, its "X" link and their items.
         internal sealed class RowOrientationMapper : FSharpFunc<Forms.Orientation, ScalarsFunc>
         {
             internal static readonly RowOrientationMapper Instance = new RowOrientationMapper();

@@ -40,7 +40,7 @@ namespace Pages.Settings
 
             items.Add(PageItem<TMsg>(PageLabel<TMsg>("Drives of this device").Compile()).Compile());
             foreach (MountedFileSystemInfo drive in model.Drives)
-                items.AddRange(ContentWidgets(BuildPageContent(model, msgMap, drive)));
+                items.AddRange(ContentWidgets(BuildDriveRow(model, msgMap, drive)));
 
             items.Add(PageItem<TMsg>(PageCheckBox<TMsg>("Use native connections", model.UseNative, new UseNativeChecked<TMsg>(msgMap)).Compile()).Compile());
             items.Add(PageItem<TMsg>(PageCheckBox<TMsg>("Developer settings", model.DevSettings, new DevSettingsChecked<TMsg>(msgMap)).Compile()).Compile());

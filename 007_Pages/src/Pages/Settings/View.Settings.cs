@@ -24,7 +24,7 @@ namespace Pages.Settings
         /// over this method.
         /// </summary>
         [DebuggerNonUserCode]
-        internal static Content<TMsg> BuildPageContent<TMsg>(Types.Model model, FSharpFunc<Types.Msg, TMsg> msgMap, MountedFileSystemInfo drive)
+        internal static Content<TMsg> BuildDriveRow<TMsg>(Types.Model model, FSharpFunc<Types.Msg, TMsg> msgMap, MountedFileSystemInfo drive)
         {
             Scalars rowScalars = Scalars.empty();
             rowScalars = ApplyOption(rowScalars, RowOrientationMapper.Instance, RowOrientationDefault.Instance, FSharpOption<Forms.Orientation>.Some(Forms.Orientation.Horizontal));
@@ -62,7 +62,7 @@ namespace Pages.Settings
 
             // The handler captures msgMap and this drive, so each row's button reports its own
             // drive.
-            FSharpFunc<Forms.LinkButton, FSharpFunc<EventArgs, TMsg>> onClick = new LinkClickHandler<TMsg>(msgMap, drive);
+            FSharpFunc<Forms.LinkButton, FSharpFunc<EventArgs, TMsg>> onClick = new RemoveDriveClickHandler<TMsg>(msgMap, drive);
             Scalars linkScalars = Scalars.empty();
             linkScalars = ApplyOption(linkScalars, LinkTextMapper.Instance, LinkTextDefault.Instance, FSharpOption<string>.Some("X"));
             linkScalars = ApplyOption(linkScalars, LinkColorMapper.Instance, LinkColorDefault.Instance, FSharpOption<Drawing.Color>.None);
