@@ -137,7 +137,7 @@ namespace Pages.Login {
             switch (widgets.Tag) {
                 // A single widget is wrapped in a one-element array with count 1.
                 case 1:
-                    items = new ValueTuple<ushort, Widget[]>((ushort)1, new Widget[] { widgets.one });
+                    items = new ValueTuple<ushort, Widget[]>(1, new Widget[] { widgets.one });
                     break;
                 case 2:
                     // Tag 2 already carries the count and the array.
@@ -145,7 +145,7 @@ namespace Pages.Login {
                     break;
                 default:
                     // Anything else is treated as empty: count 0 and a null array.
-                    items = new ValueTuple<ushort, Widget[]>((ushort)0, null);
+                    items = new ValueTuple<ushort, Widget[]>(0, null);
                     break;
             }
 

@@ -125,7 +125,7 @@ namespace Pages.Login
                 OptionModule.Map<FSharpFunc<bool, FSharpFunc<EventArgs, TMsg>>, FSharpFunc<bool, FSharpFunc<EventArgs, object>>>(EnabledEventFn<TMsg>.Instance, onEnabledChanged));
             // The enabled value and its optional handler travel boxed in the attribute's object
             // slot, so the numeric slot stays 0.
-            var enabledAttr = new ScalarAttribute(Fabulous.Eto.Control.EnabledWithEvent.Key, (object)enabledData, 0ul);
+            var enabledAttr = new ScalarAttribute(Fabulous.Eto.Control.EnabledWithEvent.Key, enabledData, 0ul);
             // The builder's attributes are an immutable value tuple. Adding a scalar means taking
             // the tuple apart and building a new WidgetBuilder around the extended list.
             var (enabledScalars, enabledWidgets, enabledCollections) = passwordBox.Attributes;
@@ -140,13 +140,13 @@ namespace Pages.Login
             var textData = new ValueEventData<string, EventArgs>(
                 textValue,
                 OptionModule.Map<FSharpFunc<string, FSharpFunc<EventArgs, TMsg>>, FSharpFunc<string, FSharpFunc<EventArgs, object>>>(TextEventFn<TMsg>.Instance, onTextChanged));
-            var textAttr = new ScalarAttribute(Fabulous.Eto.TextControl.TextWithEvent.Key, (object)textData, 0ul);
+            var textAttr = new ScalarAttribute(Fabulous.Eto.TextControl.TextWithEvent.Key, textData, 0ul);
             var (textScalars, textWidgets, textCollections) = passwordBox.Attributes;
             passwordBox = new WidgetBuilder<TMsg, IPasswordBox>(passwordBox.Key, new BuilderAttrs(Attrs.add(ref textScalars, textAttr), textWidgets, textCollections));
 
             // The width of 300 fits in the attribute's numeric slot, so no boxed object is needed
             // and that slot is null.
-            var widthAttr = new ScalarAttribute(Fabulous.Eto.Control.Width.Key, (object)null, 300ul);
+            var widthAttr = new ScalarAttribute(Fabulous.Eto.Control.Width.Key, null, 300ul);
             var (widthScalars, widthWidgets, widthCollections) = passwordBox.Attributes;
             passwordBox = new WidgetBuilder<TMsg, IPasswordBox>(passwordBox.Key, new BuilderAttrs(Attrs.add(ref widthScalars, widthAttr), widthWidgets, widthCollections));
 

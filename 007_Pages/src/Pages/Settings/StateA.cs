@@ -25,9 +25,9 @@ namespace Pages.Settings
                 System.Threading.CancellationTokenSource cancellationTokenSource2 = new System.Threading.CancellationTokenSource();
                 // Delay defers building the command's workflow until it is started, so nothing
                 // runs here.
-                FSharpAsync<Types.Msg> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay((FSharpFunc<Unit, FSharpAsync<Types.Msg>>) new State.DeferredCmd(defaultCmd, aCmd));
+                FSharpAsync<Types.Msg> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new State.DeferredCmd(defaultCmd, aCmd));
                 // Start returns at once; None means the default cancellation token.
-                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay((FSharpFunc<Unit, FSharpAsync<Unit>>) new State.CmdWorkflow(defaultCmd, completed, cancellationTokenSource, cancellationTokenSource2, fSharpAsync)), FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new State.CmdWorkflow(defaultCmd, completed, cancellationTokenSource, cancellationTokenSource2, fSharpAsync)), FSharpOption<System.Threading.CancellationToken>.None);
                 // F# represents unit as null.
                 return null;
             }
