@@ -30,31 +30,31 @@ public static partial class State
               new Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>(Router.currentUrl(), FSharpList<Tuple<string, string>>.Empty),
               FSharpList<Tuple<FSharpList<string>, FSharpList<Tuple<string, string>>>>.Empty);
         }
-        string str = Helper.coreClient.Model.ddl.Storage.Get.Invoke("Name");
-        string name = "";
-        WelsaRen.Dependencies.MountedFileSystemInfo[] mountedFileSystemInfoArray = Array.Empty<WelsaRen.Dependencies.MountedFileSystemInfo>();
+        string name = Helper.coreClient.Model.ddl.Storage.Get.Invoke("Name");
+        string downloadPath = "";
+        WelsaRen.Dependencies.MountedFileSystemInfo[] drives = Array.Empty<WelsaRen.Dependencies.MountedFileSystemInfo>();
         Theme theme = Helper.coreClient.Model.ddl.Storage.GetTheme();
         string newPassword = "";
-        string newPassword1 = "";
+        string newPasswordConfirm = "";
         string invite = "";
         int num = 1;
         // The stored flag must equal "True" exactly, since the comparison is case-sensitive;
         // "true" or a missing value read as false.
-        bool flag = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("UseNative"), true.ToString());
+        bool useNative = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("UseNative"), true.ToString());
         FSharpOption<int> setup1 = setup;
-        bool flag1 = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettings"), true.ToString());
-        string str1 = Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsServer");
+        bool devSettings = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettings"), true.ToString());
+        string devSettingsServer = Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsServer");
         long result;
         // A missing or non-numeric stored chunk size falls back to the configured default rather
         // than zero.
         long devSettingsChunkSize = long.TryParse(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsChunkSize"), out result) ? result : WelsaRen.Config.chunkSize;
-        Types.Model model = new Types.Model(str, name, mountedFileSystemInfoArray, theme, newPassword, newPassword1, invite, num != 0, flag, setup1, flag1,
-          str1, devSettingsChunkSize);
+        Types.Model model = new Types.Model(name, downloadPath, drives, theme, newPassword, newPasswordConfirm, invite, num != 0, useNative, setup1, devSettings,
+          devSettingsServer, devSettingsChunkSize);
         Msg error = Msg.NewShowErrorMessage("Something went wrong, please try again later");
         // Delay defers the load until the command runs it, not while the model is built.
-        FSharpAsync<Msg> fsharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(LoadDrives.Instance);
+        FSharpAsync<Msg> loadDrives = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Msg>(LoadDrives.Instance);
         return new Tuple<Types.Model, FSharpList<FSharpFunc<FSharpFunc<Msg, Unit>, Unit>>>(model,
           Cmd.ofAsyncMsg(FSharpAsync.FromContinuations<Msg>(
-            new CommandRunner(error, fsharpAsync))));
+            new CommandRunner(error, loadDrives))));
     }
 }

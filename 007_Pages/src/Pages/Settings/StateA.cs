@@ -21,13 +21,13 @@ namespace Pages.Settings
                 completed = tupledArg.Item1;
                 error = tupledArg.Item2;
                 canceled = tupledArg.Item3;
-                System.Threading.CancellationTokenSource cancellationTokenSource = new System.Threading.CancellationTokenSource();
-                System.Threading.CancellationTokenSource cancellationTokenSource2 = new System.Threading.CancellationTokenSource();
+                System.Threading.CancellationTokenSource cancelTimeout = new System.Threading.CancellationTokenSource();
+                System.Threading.CancellationTokenSource cancelRequest = new System.Threading.CancellationTokenSource();
                 // Delay defers building the command's workflow until it is started, so nothing
                 // runs here.
-                FSharpAsync<Types.Msg> fSharpAsync = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new State.DeferredCmd(defaultCmd, aCmd));
+                FSharpAsync<Types.Msg> request = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new State.DeferredCmd(defaultCmd, aCmd));
                 // Start returns at once; None means the default cancellation token.
-                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new State.CmdWorkflow(defaultCmd, completed, cancellationTokenSource, cancellationTokenSource2, fSharpAsync)), FSharpOption<System.Threading.CancellationToken>.None);
+                FSharpAsync.Start(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new State.CmdWorkflow(defaultCmd, completed, cancelTimeout, cancelRequest, request)), FSharpOption<System.Threading.CancellationToken>.None);
                 // F# represents unit as null.
                 return null;
             }
