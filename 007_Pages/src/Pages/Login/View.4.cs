@@ -43,35 +43,31 @@ namespace Pages.Login
             emailBox = WithScalar(emailBox, new ScalarAttribute(Control.Width.Key, null, 300ul));
             Content<a> content4 = StackItem(emailBox);
 
-            Content<a> content1;
+            Content<a> login;
 
             // Both Login and Register show the password section. Any other login type leaves an
             // empty gap here.
             if (model.TypeOfLogin.Equals(LoginType.Register) || model.TypeOfLogin.Equals(LoginType.Login))
             {
-                content1 = BuildPasswordView<a>(model, msgMap, unitVar);
+                login = BuildPasswordView<a>(model, msgMap, unitVar);
             }
             else
             {
                 // Empty content adds no widgets, so the joins below keep the order of the rest.
-                content1 = new Content<a>(MutStackArray1.T<Widget>.Empty);
+                login = new Content<a>(MutStackArray1.T<Widget>.Empty);
             }
 
-            Content<a> login = content1;
-
-            Content<a> content2;
+            Content<a> register;
 
             // Only Register adds the extra form, and it comes after the password section.
             if (model.TypeOfLogin.Equals(LoginType.Register))
             {
-                content2 = BuildPasswordForm<a>(model, msgMap, unitVar);
+                register = BuildPasswordForm<a>(model, msgMap, unitVar);
             }
             else
             {
-                content2 = new Content<a>(MutStackArray1.T<Widget>.Empty);
+                register = new Content<a>(MutStackArray1.T<Widget>.Empty);
             }
-
-            Content<a> register = content2;
 
             bool notLaunched = !model.Launched;
             FSharpFunc<Eto.Forms.Button, FSharpFunc<EventArgs, a>> signInClicked = new SignInClickHandler<a>(msgMap);
@@ -94,31 +90,28 @@ namespace Pages.Login
                 button1 = WithScalar(parameter, new ScalarAttribute(TextControl.TextColor.Key, Eto.Drawing.Colors.White, 0ul));
             }
 
-            WidgetBuilder<a, IButton> button2 = button1;
             Content<a> content7;
 
             if (notLaunched)
             {
-                content7 = StackItem(button2);
+                content7 = StackItem(button1);
             }
             else
             {
-                content7 = StackItem(button2);
+                content7 = StackItem(button1);
             }
 
-            Content<a> content8;
+            Content<a> forgotPasswordLabel;
 
             // The forgot-password link is only added when signing in.
             if (model.TypeOfLogin.Equals(LoginType.Login))
             {
-                content8 = CreateLoginContent<a>(msgMap, unitVar);
+                forgotPasswordLabel = CreateLoginContent<a>(msgMap, unitVar);
             }
             else
             {
-                content8 = new Content<a>(MutStackArray1.T<Widget>.Empty);
+                forgotPasswordLabel = new Content<a>(MutStackArray1.T<Widget>.Empty);
             }
-
-            Content<a> forgotPasswordLabel = content8;
 
             // The items are joined from the bottom up, each one placed in front of everything
             // already joined, so the title ends up first. Keep this order when adding an item.

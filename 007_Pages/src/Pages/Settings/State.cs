@@ -37,18 +37,17 @@ public static partial class State
         string newPassword = "";
         string newPasswordConfirm = "";
         string invite = "";
-        int num = 1;
+        bool isBusy = true;
         // The stored flag must equal "True" exactly, since the comparison is case-sensitive;
         // "true" or a missing value read as false.
         bool useNative = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("UseNative"), true.ToString());
-        FSharpOption<int> setup1 = setup;
         bool devSettings = string.Equals(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettings"), true.ToString());
         string devSettingsServer = Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsServer");
         long result;
         // A missing or non-numeric stored chunk size falls back to the configured default rather
         // than zero.
         long devSettingsChunkSize = long.TryParse(Helper.coreClient.Model.ddl.Storage.Get.Invoke("DevSettingsChunkSize"), out result) ? result : WelsaRen.Config.chunkSize;
-        Types.Model model = new Types.Model(name, downloadPath, drives, theme, newPassword, newPasswordConfirm, invite, num != 0, useNative, setup1, devSettings,
+        Types.Model model = new Types.Model(name, downloadPath, drives, theme, newPassword, newPasswordConfirm, invite, isBusy, useNative, setup, devSettings,
           devSettingsServer, devSettingsChunkSize);
         Msg error = Msg.NewShowErrorMessage("Something went wrong, please try again later");
         // Delay defers the load until the command runs it, not while the model is built.
