@@ -58,9 +58,9 @@ public static partial class View
             // (count, array) pair. Any other tag is treated as empty and gives (0, null).
             switch (widgets.Tag)
             {
-                case 1:
+                case WidgetArray.Tags.One:
                     return (1, new[] { widgets.one });
-                case 2:
+                case WidgetArray.Tags.Many:
                     return widgets.Item;
                 default:
                     return (0, null);

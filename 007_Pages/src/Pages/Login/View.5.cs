@@ -136,10 +136,10 @@ namespace Pages.Login {
             ValueTuple<ushort, Widget[]> items;
             switch (widgets.Tag) {
                 // A single widget is wrapped in a one-element array with count 1.
-                case 1:
+                case MutStackArray1.T<Widget>.Tags.One:
                     items = new ValueTuple<ushort, Widget[]>(1, new Widget[] { widgets.one });
                     break;
-                case 2:
+                case MutStackArray1.T<Widget>.Tags.Many:
                     // Tag 2 already carries the count and the array.
                     items = widgets.Item;
                     break;

@@ -164,9 +164,9 @@ namespace Pages.Preview
             {
                 switch (source.Tag)
                 {
-                    case 1:
+                    case MutStackArray1.T<Widget>.Tags.One:
                         return new ValueTuple<ushort, Widget[]>(1, new[] { source.one });
-                    case 2:
+                    case MutStackArray1.T<Widget>.Tags.Many:
                         return source.Item;
                     default:
                         return new ValueTuple<ushort, Widget[]>(0, null);

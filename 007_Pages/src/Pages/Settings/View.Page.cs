@@ -59,9 +59,9 @@ namespace Pages.Settings
         {
             // Tag 1 holds one widget, tag 2 a count and an array, any other none.
             MutStackArray1.T<Widget> widgets = content.Widgets;
-            if (widgets.Tag == 1)
+            if (widgets.Tag == MutStackArray1.T<Widget>.Tags.One)
                 yield return widgets.one;
-            else if (widgets.Tag == 2)
+            else if (widgets.Tag == MutStackArray1.T<Widget>.Tags.Many)
                 for (int i = 0; i < widgets.Item.Item1; i++)
                     yield return widgets.Item.Item2[i];
         }

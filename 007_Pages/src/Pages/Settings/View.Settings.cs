@@ -108,10 +108,10 @@ namespace Pages.Settings
             // collection.
             switch (children.Tag)
             {
-                case 1:
+                case WidgetArray.Tags.One:
                     childArray = new ValueTuple<ushort, Widget[]>(1, new[] { children.one });
                     break;
-                case 2:
+                case WidgetArray.Tags.Many:
                     childArray = children.Item;
                     break;
                 default:
