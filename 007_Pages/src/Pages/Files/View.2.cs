@@ -79,16 +79,16 @@ namespace Pages.Files
       >(
         layoutKey,
         OptionModule.DefaultValue<ScalarListUpdate>(
-          StackLayoutFlagUnset.Instance,
+          StackLayoutAlignLabelsUnset.Instance,
           OptionModule.Map<bool, ScalarListUpdate>(
-            StackLayoutFlagSetter.Instance,
+            StackLayoutAlignLabelsSetter.Instance,
             flag
           )
         ).Invoke(scalars),
         Fabulous.Eto.StackLayout.Items
       );
 
-      // The flag variable is reused for the spinner's own flag attribute, set to true here.
+      // The flag variable is reused for the spinner's Enabled attribute, set to true here.
       flag = FSharpOption<bool>.Some(true);
       FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.ICursor>> cursor = null;
       int spinnerKey = Fabulous.Eto.Spinner.WidgetKey;
@@ -97,9 +97,9 @@ namespace Pages.Files
         spinnerKey,
         new WidgetAttributes(
           OptionModule.DefaultValue<ScalarListUpdate>(
-            SpinnerFlagUnset.Instance,
+            SpinnerEnabledUnset.Instance,
             OptionModule.Map<bool, ScalarListUpdate>(
-              SpinnerFlagSetter.Instance,
+              SpinnerEnabledSetter.Instance,
               flag
             )
           ).Invoke(scalars),
@@ -140,7 +140,7 @@ namespace Pages.Files
       ScalarAttribute sizeAttribute = new ScalarAttribute(sizeDefinition.Key, sizeData, 0UL);
       WidgetAttributes spinnerAttributes = spinner.Attributes;
       scalars = spinnerAttributes.Item1;
-      // The size attribute is appended to the spinner's scalars, which already hold the flag
+      // The size attribute is appended to the spinner's scalars, which already hold the Enabled
       // entry. The attribute arrays and collections are carried over unchanged.
       WidgetBuilder<TMsg, Fabulous.Eto.ISpinner> sizedSpinner = new WidgetBuilder<TMsg, Fabulous.Eto.ISpinner>(
         spinner.Key,

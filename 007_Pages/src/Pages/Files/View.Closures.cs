@@ -292,22 +292,22 @@ namespace Pages.Files
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class StackLayoutFlagUnset : FSharpFunc<Scalars, Scalars>
+        internal sealed class StackLayoutAlignLabelsUnset : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly StackLayoutFlagUnset Instance = new StackLayoutFlagUnset();
+            internal static readonly StackLayoutAlignLabelsUnset Instance = new StackLayoutAlignLabelsUnset();
 
-            internal StackLayoutFlagUnset()
+            internal StackLayoutAlignLabelsUnset()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class StackLayoutFlagSetter : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class StackLayoutAlignLabelsSetter : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly StackLayoutFlagSetter Instance = new StackLayoutFlagSetter();
+            internal static readonly StackLayoutAlignLabelsSetter Instance = new StackLayoutAlignLabelsSetter();
 
-            internal StackLayoutFlagSetter()
+            internal StackLayoutAlignLabelsSetter()
             {
             }
 
@@ -315,22 +315,22 @@ namespace Pages.Files
         }
 
         /// <summary>None: the attribute is left unset.</summary>
-        internal sealed class SpinnerFlagUnset : FSharpFunc<Scalars, Scalars>
+        internal sealed class SpinnerEnabledUnset : FSharpFunc<Scalars, Scalars>
         {
-            internal static readonly SpinnerFlagUnset Instance = new SpinnerFlagUnset();
+            internal static readonly SpinnerEnabledUnset Instance = new SpinnerEnabledUnset();
 
-            internal SpinnerFlagUnset()
+            internal SpinnerEnabledUnset()
             {
             }
 
             public override Scalars Invoke(Scalars scalars) => scalars;
         }
 
-        internal sealed class SpinnerFlagSetter : FSharpFunc<bool, ScalarsFunc>
+        internal sealed class SpinnerEnabledSetter : FSharpFunc<bool, ScalarsFunc>
         {
-            internal static readonly SpinnerFlagSetter Instance = new SpinnerFlagSetter();
+            internal static readonly SpinnerEnabledSetter Instance = new SpinnerEnabledSetter();
 
-            internal SpinnerFlagSetter()
+            internal SpinnerEnabledSetter()
             {
             }
 
