@@ -30,16 +30,16 @@ namespace Pages {
         }
 
         Console.WriteLine("Getting mount point");
-        var mppoint = Helper.coreClient.Model.ddl.GetMountPoint.Invoke(null);
-        var normiePath = Helper.coreClient.Model.dds.GetMountNormalizedPath(model.hoh);
+        var mountPoint = Helper.coreClient.Model.ddl.GetMountPoint.Invoke(null);
+        var normalizedPath = Helper.coreClient.Model.dds.GetMountNormalizedPath(model.hoh);
         // The normalized path uses '/', so it is converted only where the platform separator
         // differs.
-        var final = (Path.DirectorySeparatorChar == '/' ? normiePath : normiePath.Replace('/', Path.DirectorySeparatorChar));
+        var localPath = (Path.DirectorySeparatorChar == '/' ? normalizedPath : normalizedPath.Replace('/', Path.DirectorySeparatorChar));
         var prefix = "file://";
         var suffix = (Helper.coreClient.Model.ddl.DeviceType == DeviceType.Android ? "/" : "");
         // Nothing is inserted between the mount point and the path, so any separator between them
         // must come from one of the two values.
-        var url = prefix + suffix + mppoint + final;
+        var url = prefix + suffix + mountPoint + localPath;
         // Logged before the Uri is built, so the address still shows up if the constructor throws
         // on a malformed string.
         Console.WriteLine("File: " + url);

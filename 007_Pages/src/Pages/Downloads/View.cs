@@ -13,7 +13,7 @@ public static partial class View
     [DebuggerNonUserCode]
     internal static Content<TMsg> CreateButtonContent<TMsg>(FSharpFunc<Msg, TMsg> msgMap, RowData data, String text, Unit unitVar) {
         // None leaves each unset property at its default.
-        var widgetBuilder = Fabulous.Eto.Button.Create<TMsg>(
+        var button = Fabulous.Eto.Button.Create<TMsg>(
         text: FSharpOption<String>.Some(text), 
         image: FSharpOption<Image>.None, 
         imagePosition: FSharpOption<ButtonImagePosition>.None, 
@@ -30,12 +30,12 @@ public static partial class View
         font: FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.IFont>>.None, 
         cursor: FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.ICursor>>.None);
     // Alignment is set on the stack item, so the parent layout right-aligns the button.
-    var widgetBuilder2 = Fabulous.Eto.StackLayoutItem.Create<TMsg>(
-        content: FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.IButton>>.Some(widgetBuilder), 
+    var item = Fabulous.Eto.StackLayoutItem.Create<TMsg>(
+        content: FSharpOption<WidgetBuilder<TMsg, Fabulous.Eto.IButton>>.Some(button), 
         horizontalAlignment: FSharpOption<Nullable<HorizontalAlignment>>.Some(new Nullable<HorizontalAlignment>(HorizontalAlignment.Right)), 
         verticalAlignment: FSharpOption<Nullable<VerticalAlignment>>.None, 
         expand: FSharpOption<Boolean>.None);
-    return new Content<TMsg>(Fabulous.StackAllocatedCollections.MutStackArray1.T<Widget>.NewOne(widgetBuilder2.Compile()));
+    return new Content<TMsg>(Fabulous.StackAllocatedCollections.MutStackArray1.T<Widget>.NewOne(item.Compile()));
 }
 }
 }

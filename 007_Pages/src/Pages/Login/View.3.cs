@@ -52,7 +52,7 @@ namespace Pages.Login
                 FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
             // Compile turns the row builder into a Widget, held as one-element content so it can
             // be joined with the second row below.
-            Content<msg> _arg = new Content<msg>(MutStackArray1.T<Widget>.NewOne(item.Compile()));
+            Content<msg> signUpRow = new Content<msg>(MutStackArray1.T<Widget>.NewOne(item.Compile()));
 
             // Every option is reassigned before reuse, so the forgot-password link gets only its
             // own settings and none left over from the sign-up link.
@@ -81,12 +81,12 @@ namespace Pages.Login
                 OptionModule.DefaultValue(ForgotExpandFallback.Instance, OptionModule.Map(ForgotExpandSetter.Instance, expand)).Invoke(scalars),
                 FSharpValueOption<WidgetAttribute[]>.NewValueSome(ArrayModule.Choose(ForgotItemFilter.Instance, new FSharpOption<WidgetAttribute>[] { OptionModule.Map(ForgotItemContentMapper<msg>.Instance, content) })),
                 FSharpValueOption<WidgetCollectionAttribute[]>.ValueNone));
-            Content<msg> _arg2 = new Content<msg>(MutStackArray1.T<Widget>.NewOne(item.Compile()));
+            Content<msg> forgotPasswordRow = new Content<msg>(MutStackArray1.T<Widget>.NewOne(item.Compile()));
 
             // combineMut takes its first array by ref, so the widgets are copied into a local
             // first; the sign-up row stays ahead of the forgot-password row.
-            MutStackArray1.T<Widget> _this = _arg.Widgets;
-            return new Content<msg>(MutStackArray1.combineMut(ref _this, _arg2.Widgets));
+            MutStackArray1.T<Widget> widgets = signUpRow.Widgets;
+            return new Content<msg>(MutStackArray1.combineMut(ref widgets, forgotPasswordRow.Widgets));
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Pages.Login
         internal static Content<a> BuildLoginView<a>(Types.Model model, FSharpFunc<Types.Msg, a> msgMap, Unit unitVar)
         {
             WidgetBuilder<a, ILabel> titleLabel = WithScalar(NewWidget<a, ILabel>(Fabulous.Eto.Label.WidgetKey), new ScalarAttribute(TextControl.Text.Key, "Sign In", 0ul));
-            Content<a> control1 = StackItem(titleLabel);
+            Content<a> titleContent = StackItem(titleLabel);
 
             Eto.Drawing.Image logo = Eto.Drawing.Bitmap.FromResource("UILibrary.Eto.Resources.Images.AlbeVexLogo500.png", (System.Reflection.Assembly)null);
             WidgetBuilder<a, IImageView> logoView = WithScalar(NewWidget<a, IImageView>(ImageView.WidgetKey), new ScalarAttribute(ImageView.Image.Key, logo, 0ul));
@@ -29,10 +29,10 @@ namespace Pages.Login
             // 80.
             logoView = WithScalar(logoView, new ScalarAttribute(Control.Width.Key, null, 80ul));
             logoView = WithScalar(logoView, new ScalarAttribute(Control.Height.Key, null, 80ul));
-            Content<a> content = StackItem(logoView);
+            Content<a> logoContent = StackItem(logoView);
 
             WidgetBuilder<a, ILabel> emailLabel = WithScalar(NewWidget<a, ILabel>(Fabulous.Eto.Label.WidgetKey), new ScalarAttribute(TextControl.Text.Key, "Email", 0ul));
-            Content<a> content3 = StackItem(emailLabel);
+            Content<a> emailLabelContent = StackItem(emailLabel);
 
             FSharpFunc<string, FSharpFunc<EventArgs, a>> emailChanged = new EmailChangedHandler<a>(msgMap);
             WidgetBuilder<a, ITextBox> emailBox = NewWidget<a, ITextBox>(Fabulous.Eto.TextBox.WidgetKey);
@@ -41,7 +41,7 @@ namespace Pages.Login
             emailBox = WithScalar(emailBox, new ScalarAttribute(Control.EnabledWithEvent.Key, new ValueEventData<bool, EventArgs>(FSharpOption<bool>.Some(!model.Launched), null), 0ul));
             emailBox = WithScalar(emailBox, new ScalarAttribute(TextControl.TextWithEvent.Key, new ValueEventData<string, EventArgs>(null, FSharpOption<FSharpFunc<string, FSharpFunc<EventArgs, object>>>.Some(BoxHandler(emailChanged))), 0ul));
             emailBox = WithScalar(emailBox, new ScalarAttribute(Control.Width.Key, null, 300ul));
-            Content<a> content4 = StackItem(emailBox);
+            Content<a> emailBoxContent = StackItem(emailBox);
 
             Content<a> login;
 
@@ -90,15 +90,15 @@ namespace Pages.Login
                 button1 = WithScalar(parameter, new ScalarAttribute(TextControl.TextColor.Key, Eto.Drawing.Colors.White, 0ul));
             }
 
-            Content<a> content7;
+            Content<a> signInContent;
 
             if (notLaunched)
             {
-                content7 = StackItem(button1);
+                signInContent = StackItem(button1);
             }
             else
             {
-                content7 = StackItem(button1);
+                signInContent = StackItem(button1);
             }
 
             Content<a> forgotPasswordLabel;
@@ -115,7 +115,7 @@ namespace Pages.Login
 
             // The items are joined from the bottom up, each one placed in front of everything
             // already joined, so the title ends up first. Keep this order when adding an item.
-            MutStackArray1.T<Widget> widgets = content7.Widgets;
+            MutStackArray1.T<Widget> widgets = signInContent.Widgets;
             // combineMut takes its first list by reference, so widgets is reloaded from the next
             // item before every call.
             Content<a> content9 = new Content<a>(MutStackArray1.combineMut<Widget>(ref widgets, forgotPasswordLabel.Widgets));
@@ -126,16 +126,16 @@ namespace Pages.Login
             widgets = login.Widgets;
             Content<a> content11 = new Content<a>(MutStackArray1.combineMut<Widget>(ref widgets, content10.Widgets));
 
-            widgets = content4.Widgets;
+            widgets = emailBoxContent.Widgets;
             Content<a> content12 = new Content<a>(MutStackArray1.combineMut<Widget>(ref widgets, content11.Widgets));
 
-            widgets = content3.Widgets;
+            widgets = emailLabelContent.Widgets;
             Content<a> content13 = new Content<a>(MutStackArray1.combineMut<Widget>(ref widgets, content12.Widgets));
 
-            widgets = content.Widgets;
+            widgets = logoContent.Widgets;
             Content<a> content14 = new Content<a>(MutStackArray1.combineMut<Widget>(ref widgets, content13.Widgets));
 
-            widgets = control1.Widgets;
+            widgets = titleContent.Widgets;
             Content<a> result = new Content<a>(MutStackArray1.combineMut<Widget>(ref widgets, content14.Widgets));
             return result;
         }
