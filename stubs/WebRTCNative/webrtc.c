@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native WebRTC library (loaded by the app as DllImport("WebRTC"), i.e.
  * libWebRTC.so).  It exports the entry points declared in
- * 006_WelsaRen/src/WebRTCImplementation.7.cs (class WebRTCNative) with the same arguments.
+ * src/WelsaRen/WebRTCImplementation.NativeApiAndManagedClosures.cs (class WebRTCNative) with the same arguments.
  *
  * It is not a WebRTC implementation (no ICE, DTLS or SCTP).  Each peer connection listens on
  * 127.0.0.1 at an ephemeral port; the offer/answer carry that port, and one host candidate
