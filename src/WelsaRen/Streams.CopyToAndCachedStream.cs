@@ -102,7 +102,7 @@ namespace WelsaRen {
         // afterwards.
         if (firstReadLength > 0) {
           var firstRead = @this.ReadAsync(copyBuffers[bufferIndex.contents].Slice(0, firstReadLength));
-          FSharpFunc<int, FSharpAsync<Unit>> afterRead = new CopyAfterRead(@this, s, onCopyCallback, chunkLength, endPosition, startPosition, bufferIndex, firstReadLength, copyBuffers);
+          FSharpFunc<int, FSharpAsync<Unit>> afterRead = new CopyAfterRead(@this, s, onCopyCallback, chunkLength, endPosition, startPosition, bufferIndex, copyBuffers);
           copying = AsyncPrimitives.MakeAsync<Unit>(new BindRead(firstRead, afterRead));
         } else {
           copying = ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();

@@ -583,11 +583,10 @@ namespace WelsaRen
             public global::System.Int64 endPosition;
             public global::System.Int64 startPosition;
             public global::Microsoft.FSharp.Core.FSharpRef<int> index;
-            public global::System.Int32 len;
             public global::System.Memory<byte>[] buffers;
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-            internal CopyAfterRead(global::WelsaRen.Streams.IStream @this, global::WelsaRen.Streams.IStream s, global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit> onCopy, int bufferLength, long endPosition, long startPosition, global::Microsoft.FSharp.Core.FSharpRef<int> index, int len, global::System.Memory<byte>[] buffers)
+            internal CopyAfterRead(global::WelsaRen.Streams.IStream @this, global::WelsaRen.Streams.IStream s, global::Microsoft.FSharp.Core.FSharpFunc<long, global::Microsoft.FSharp.Core.Unit> onCopy, int bufferLength, long endPosition, long startPosition, global::Microsoft.FSharp.Core.FSharpRef<int> index, global::System.Memory<byte>[] buffers)
             {
                 this.@this = @this;
                 this.s = s;
@@ -596,7 +595,6 @@ namespace WelsaRen
                 this.endPosition = endPosition;
                 this.startPosition = startPosition;
                 this.index = index;
-                this.len = len;
                 this.buffers = buffers;
             }
 
