@@ -57,7 +57,7 @@ namespace Service
         static T run<T>(FSharpFunc<Unit, FSharpAsync<T>> step) =>
             FSharpAsync.RunSynchronously(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(step), null, null);
 
-        static FSharpRef<FSharpOption<IStream>> noStream() => new FSharpRef<FSharpOption<IStream>>(null);
+        internal static FSharpRef<FSharpOption<IStream>> noStream() => new FSharpRef<FSharpOption<IStream>>(null);
 
         /// <summary>
         /// Forgets what the caches hold for a name and for the folder that lists it.

@@ -545,7 +545,7 @@ namespace Service
             private FSharpAsync<NtStatus> TruncateExistingFile()
             {
                 this.OpenExistingFile();
-                return new SetEndOfFileOperation { @this = this.@this, fileName = this.@fileName, length = 0L, info = this.info, rentedStream = new FSharpRef<FSharpOption<IStream>>(null) }.Invoke(null);
+                return new SetEndOfFileOperation { @this = this.@this, fileName = this.@fileName, length = 0L, info = this.info, rentedStream = QuickFileService.noStream() }.Invoke(null);
             }
 
             private FSharpAsync<NtStatus> OpenExistingDirectory()
