@@ -246,9 +246,9 @@ internal static partial class Windows
             // comparison and the cache key both use the cleaned form.
             string sanitized_file_name = ServiceHelper.fileNameCleaner(@this.coreClient.Model, fileName);
             // The tuple only runs the DeleteOnClose assignment before yielding Zero. The flag is
-            // set when this closure runs, before the open is attempted. The test is equality, so a
-            // value that combines DeleteOnClose with other FileOptions leaves the flag unset.
-            FSharpAsync<Unit> part = (options == FileOptions.DeleteOnClose) ? (info.DeletePending = true, ExtraTopLevelOperators.DefaultAsyncBuilder.Zero()).Item2 : ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
+            // set when this closure runs, before the open is attempted, also when DeleteOnClose
+            // comes with other FileOptions.
+            FSharpAsync<Unit> part = ((options & FileOptions.DeleteOnClose) == FileOptions.DeleteOnClose) ? (info.DeletePending = true, ExtraTopLevelOperators.DefaultAsyncBuilder.Zero()).Item2 : ExtraTopLevelOperators.DefaultAsyncBuilder.Zero();
             FSharpAsync<NtStatus> computation2 = ExtraTopLevelOperators.DefaultAsyncBuilder.Delay(new OpenFileAsync(@this, mode, info, sanitized_file_name));
             FSharpFunc<Unit, FSharpAsync<NtStatus>> part2 = new ReturnComputation2(computation2);
             return AsyncPrimitives.MakeAsync(new SequenceThen(part, part2));

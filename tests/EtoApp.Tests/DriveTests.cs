@@ -202,6 +202,11 @@ public sealed class DriveTests : IDisposable
         Assert.True(onClose.DeletePending);
         Close(@"\local\b.txt", onClose);
         Info(@"\local\b.txt", DokanResult.FileNotFound);
+        // Also when the driver passes DeleteOnClose with other options.
+        WriteNew(@"\local\c.txt", "c");
+        var withOthers = Create(@"\local\c.txt", FileMode.Open, options: FileOptions.DeleteOnClose | FileOptions.SequentialScan);
+        Close(@"\local\c.txt", withOthers);
+        Info(@"\local\c.txt", DokanResult.FileNotFound);
 
         Assert.Equal(NtStatus.Success, drive.DeleteDirectory(@"\local\docs", Create(@"\local\docs", FileMode.Open)));
         Info(@"\local\docs", DokanResult.FileNotFound);
