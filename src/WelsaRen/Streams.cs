@@ -488,8 +488,8 @@ namespace WelsaRen
                 if (this.nextRead > 0)
                 {
                     // Flipping the index swaps the roles of the two buffers, so the one just read
-                    // into becomes the next one written from.
-                    this.index.contents = this.index.contents ^ 1;//minimise realocation as its a ring buffer
+                    // into becomes the next one written from; a single buffer keeps index 0.
+                    this.index.contents = (this.index.contents ^ 1) % this.buffers.Length;//minimise realocation as its a ring buffer
                     return global::WelsaRen.Streams.copyChunk(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, this.nextRead);
                 }
                 else
@@ -554,18 +554,20 @@ namespace WelsaRen
                 var blank = default(ArrayCollector<FSharpAsync<Unit>>);
                 var readCount = new FSharpRef<int>(0);
                 // Writes the chunk already read into the current buffer while the next chunk is
-                // read into the other buffer, so the read and the write never share memory.
+                // read into the other buffer, so the read and the write never share memory. With
+                // only one buffer, the read goes into that buffer after the write.
                 blank.Add(this.s.WriteAsync(this.buffers[this.index.contents].Slice(0, this.read)));
-                // With only one buffer, or nothing left to read, the read is skipped and a no-op
-                // takes its place, so the parallel pair still has two members.
-                if ((len > 0) && (this.buffers.Length > 1))
-                    blank.Add(ExtraTopLevelOperators.DefaultAsyncBuilder.Bind<int, Unit>(this.@this.ReadAsync(this.buffers[this.index.contents ^ 1].Slice(0, len)), FSharpFunc<int, FSharpAsync<Unit>>.FromConverter(n => { readCount.contents = n; return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); })));
+                // With nothing left to read, the read is skipped and a no-op takes its place, so
+                // the pair still has two members.
+                if (len > 0)
+                    blank.Add(ExtraTopLevelOperators.DefaultAsyncBuilder.Bind<int, Unit>(this.@this.ReadAsync(this.buffers[(this.index.contents ^ 1) % this.buffers.Length].Slice(0, len)), FSharpFunc<int, FSharpAsync<Unit>>.FromConverter(n => { readCount.contents = n; return ExtraTopLevelOperators.DefaultAsyncBuilder.Zero(); })));
                 else
                     blank.Add(ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<Unit>(global::WelsaRen.Streams.ZeroStep.Instance));
                 IEnumerable<FSharpAsync<Unit>> tasks = blank.Close();
                 // Both operations must finish before ContinueCopy swaps buffers. Otherwise the
-                // next read could overwrite data the write is still using.
-                firstTask = FSharpAsync.Ignore<Unit[]>(FSharpAsync.Parallel<Unit>(tasks, (FSharpOption<int>)null));
+                // next read could overwrite data the write is still using. One buffer runs them
+                // one at a time, the write first.
+                firstTask = FSharpAsync.Ignore<Unit[]>(FSharpAsync.Parallel<Unit>(tasks, this.buffers.Length > 1 ? null : FSharpOption<int>.Some(1)));
                 // The number of bytes ReadAsync returned is passed as the byte count for the next
                 // write, so a short read writes only the bytes actually read.
                 FSharpFunc<Unit, FSharpAsync<Unit>> secTask = FSharpFunc<Unit, FSharpAsync<Unit>>.FromConverter(u => new global::WelsaRen.Streams.ContinueCopy(this.@this, this.s, this.onCopy, this.bufferLength, this.endPosition, this.startPosition, this.buffers, this.index, readCount.contents).Invoke(u));

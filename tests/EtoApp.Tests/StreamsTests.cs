@@ -63,4 +63,15 @@ public class StreamsTests
         Assert.True(FSharpAsync.StartAsTask(copy, null, null).Wait(TimeSpan.FromSeconds(10)));
         Assert.Equal(data, Run(Streams.streamToBytes(target)));
     }
+
+    [Fact]
+    public void CopyThroughOneSuppliedBufferCopiesEverything()
+    {
+        var data = new byte[40];
+        new Random(9).NextBytes(data);
+        var target = new Streams.MemoryStream(7000, new List<Memory<byte>>());
+        var buffers = FSharpOption<Memory<byte>[]>.Some(new[] { new Memory<byte>(new byte[16]) });
+        Run(new Streams.SimpleMemoryStream(new Memory<byte>(data)).CopyToAsync(target, null, null, null, null, buffers));
+        Assert.Equal(data, Run(Streams.streamToBytes(target)));
+    }
 }
