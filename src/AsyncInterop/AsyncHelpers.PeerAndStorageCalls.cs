@@ -94,8 +94,9 @@ namespace AsyncInterop {
         // stops delivery to the clients after it in this loop. The state update still returns
         // normally.
         try {
-          // The client map is enumerated without a lock. A client added or removed during the loop
-          // can throw, and the catch below then ends the broadcast.
+          // The client map is enumerated under its lock, which the client handlers also take to
+          // add and remove themselves.
+          lock (this.service.clients)
           foreach (Tuple<IPublisher, ISubscriber> client in this.service.clients.Values)
           {
             // TryEnqueue returns false when a client's queue is full, and that result is ignored,

@@ -43,7 +43,7 @@ public static partial class CoreClient
     )
     {
         CoreState.logEvent.Invoke(EventType.NewError(e.Message, e.StackTrace));
-        clients.Remove(newClientId);
+        lock (clients) clients.Remove(newClientId);
         var vals = streamIds.Values;
         // Every open stream handler is closed before the dictionary is cleared, because after
         // Clear the handlers can no longer be reached to close them.

@@ -23,13 +23,15 @@ namespace WelsaRen
                 CoreModel current = tupledArg.Item2;
                 CoreMsg msg = tupledArg.Item3;
                 IPCTypes.IPCServerMessage message = IPCTypes.IPCServerMessage.NewEvents(IPCTypes.coreModelToIPC(current), msg);
-                // An exception while walking the clients, such as the collection changing during
-                // the loop, is swallowed. In that case the remaining clients miss this update.
+                // An exception while walking the clients is swallowed. In that case the remaining
+                // clients miss this update. The walk holds the table's lock, so clients connecting
+                // or leaving meanwhile wait for it.
                 try
                 {
                     // Each client gets its own encoded copy and its own fire-and-forget send. The
                     // Send result is discarded, so a failed delivery to one client does not stop
                     // the others.
+                    lock (clients)
                     foreach (IPCHandler handler in clients.Values)
                     {
                         // The encoding uses an indent of 4 and the shared extra coders from

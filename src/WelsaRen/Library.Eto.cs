@@ -68,7 +68,7 @@ namespace WelsaRen
             // The handler is stored in clients before the initial model is sent, so the handler in
             // clients may be given events before this client has its initial model.
             var handler = createClientHandler.Invoke(newId);
-            clients[newId] = handler;
+            lock (clients) clients[newId] = handler;
             var send = CoreTypes.IPCTypes.IPCServerMessage.NewInitialModel(CoreTypes.IPCTypes.coreModelToIPC(coreClient.Model));
             // The model is encoded as JSON with an indent of 4 using the extra coders from Config,
             // then turned into bytes with Encoding.Default.
