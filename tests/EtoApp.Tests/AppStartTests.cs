@@ -368,6 +368,7 @@ public class ServiceClientTests
 }
 
 /// <summary>Where runApp sends its arguments: "-d" to the service with all of them, a bad one nowhere.</summary>
+[Collection("ui")] // AppRun.Output swaps the console, which the self-test's test reads at the same time
 public class RunAppTests
 {
     [Fact]
